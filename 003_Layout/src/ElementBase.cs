@@ -1,0 +1,45 @@
+using System;
+
+/// <summary>
+/// Style holder for an element added through the builder; each applied style is merged and pushed
+/// to the owning span through styleAction.
+/// </summary>
+internal abstract class ElementBase<T> where T : class
+{
+    private readonly DocumentContext document;
+    private readonly Action<TextStyleModel> styleAction;
+    private readonly __nc5c1c17f1b4deaa155db23b2<T> element;
+
+    private TextStyleModel currentStyle;
+
+    protected abstract T CreateElement();
+
+    protected ElementBase(DocumentContext document, Action<TextStyleModel> styleAction)
+    {
+        currentStyle = TextStyleModel.brh;
+        this.document = document;
+        this.styleAction = styleAction;
+        // The element is built on first access through CreateElement.
+        element = new __nc5c1c17f1b4deaa155db23b2<T>(CreateElement);
+    }
+
+    public T Element => element.__nbd7333b06d436e7cae2560e0;
+    public void ApplyStyle(TextStyleModel style)
+    {
+        if (!style.bes(document))
+        {
+            throw new ArgumentException("The specified object is from another document and can not be used in this document.", nameof(style));
+        }
+
+        // Merges into the accumulated style and hands the whole result on, so earlier settings
+        // survive later calls.
+        currentStyle = currentStyle.ber(style);
+        styleAction(currentStyle);
+    }
+
+    public void ApplyStyleFrom(Func<TypographyModel, TextStyleModel> func)
+    {
+        TextStyleModel style = func.Invoke(document.bqt);
+        ApplyStyle(style);
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+/// <summary>
+/// Summary metrics for a set of measured lines, held under the Left, Right, Bottom and Top names.
+/// </summary>
+internal class LineCollection
+{
+    private readonly fl[] _elements;
+    private readonly double _maxAscent;
+    private readonly double _maxLineHeight;
+    private readonly double _minCenter;
+    private readonly double _maxCenter;
+    private readonly double _totalHeight;
+
+    [SuppressMessage("Performance", "CA1819:Properties should not return arrays")]
+    public fl[] Lines => _elements;
+    public double Left => _maxAscent;
+    public double Right => _maxLineHeight;
+    public double Bottom => _minCenter;
+    public double Top => _maxCenter;
+    public double Height => _totalHeight;
+    public LineCollection(fl[] elements)
+    {
+        _elements = elements;
+        double minCenter = double.MaxValue;
+        double maxCenter = double.MinValue;
+
+        foreach (fl element in elements)
+        {
+            fn m = element.bph;
+            _maxAscent = Math.Max(_maxAscent, m.bpp);
+            // Line height is the bpp value times the bps factor.
+            _maxLineHeight = Math.Max(_maxLineHeight, m.bpp * m.bps);
+            minCenter = Math.Min(minCenter, m.bpq);
+            maxCenter = Math.Max(maxCenter, m.bpr);
+            _totalHeight = _totalHeight + m.bpo;
+        }
+
+        // The bounds widen by half the gap between line height and ascent on each side; for
+        // example height 14 and ascent 10 add 2 above and below.
+        _minCenter = minCenter - (_maxLineHeight - _maxAscent) / 2;
+        _maxCenter = maxCenter + (_maxLineHeight - _maxAscent) / 2;
+    }
+}

@@ -1,0 +1,29 @@
+/// <summary>
+/// Text piece that registers a named section at its drawn position.
+/// </summary>
+internal class SectionSpan : TextRunSpan
+{
+    private string sectionName;
+
+    public SectionSpan(DocumentContext document, string str, string name)
+        : base(document, str)
+    {
+        SectionName = name;
+    }
+
+    public string SectionName
+    {
+        get => sectionName;
+        set => sectionName = value;
+    }
+
+    public override void Draw(RenderContext renderContext)
+    {
+        double dy = renderContext.Offset;
+        renderContext.Canvas.__n9c9f2ae96c0bbc0f4f78bd46(0, dy);
+        // The section marker is placed at the shifted origin with the piece's size.
+        renderContext.Canvas.__n31f3e944208936b5ff53cfaf(SectionName, renderContext.Size);
+        renderContext.Canvas.__n9c9f2ae96c0bbc0f4f78bd46(0, -dy);
+        base.Draw(renderContext);
+    }
+}

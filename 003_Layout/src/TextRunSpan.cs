@@ -1,0 +1,303 @@
+using System;
+
+using BitMiracle.Quaralix.Pdf;
+
+/// <summary>
+/// Plain text piece: lays out glyphs once, finds line breaks and draws background, underline and
+/// strike-through.
+/// </summary>
+internal class TextRunSpan : ez
+{
+    private const string Space = " ";
+    private readonly DocumentContext document;
+    private TextRun run;
+    private string text;
+    private TextStyleModel style = TextStyleModel.brh;
+
+    public TextRunSpan(DocumentContext document, string text)
+    {
+        this.document = document;
+        Text = text;
+    }
+
+    public bool IsEmpty => Text.Length == 0;
+
+    public string Text
+    {
+        get => text;
+        set => text = value;
+    }
+
+    public TextStyleModel Style
+    {
+        get => style;
+        set => style = value;
+    }
+
+    protected virtual bool CacheLayout => true;
+
+    public void Visit(Action<LayoutNode> action)
+    {
+    }
+
+    public virtual fn Measure(fm placementContext)
+    {
+        if (!CacheLayout)
+        {
+            run = null;
+        }
+
+        if (run == null)
+        {
+            PdfFont font = Style.bep();
+            double fontSize = Style.bef();
+            TextDirection direction = Style.bel();
+            // Spacing scales by the font size, using 16 when none is set; for example 0.1 times 16
+            // gives 1.6.
+            double spacing = Style.bej() * Style.brj.GetValueOrDefault(16);
+            run = TextLayoutHelper.LayoutText(Text, font, fontSize, direction, spacing, document);
+        }
+
+        GetAscentDescent(Style.bdx(), out double ascent, out double descent);
+
+        int start = placementContext.bpk;
+        // Leading spaces are skipped only when bpn is set and bpm is not.
+        if (!placementContext.bpm && placementContext.bpn)
+        {
+            while (start < run.Count && run[start].biu == Space)
+            {
+                start++;
+            }
+        }
+
+        if (run.Count == 0 || start == run.Count)
+        {
+            // An empty or all-space remainder still reports the line's ascent and descent with
+            // zero width.
+            return new fn(0, ascent, descent, Style.bei());
+        }
+
+        int end = run.IndexAtOffset(start, placementContext.bpl.Width);
+        // Returns null when not even one glyph fits.
+        if (end < start)
+        {
+            return null;
+        }
+
+        (int last, int next)? breakRange = FindBreak(run, start, end, placementContext.bpn);
+        if (breakRange == null)
+        {
+            return null;
+        }
+
+        return new fn(run.MeasureSpan(start, breakRange.Value.last), ascent, descent, Style.bei(),
+            start, breakRange.Value.last, breakRange.Value.next, run.Count - 1);
+    }
+
+    public virtual void Draw(RenderContext renderContext)
+    {
+        PdfColor background = Style.beh(out int backgroundOpacity);
+        // The background is drawn only when its opacity is non-zero, and before the text so it
+        // stays beneath.
+        if (backgroundOpacity != 0)
+        {
+            var origin = new PdfPoint(0, renderContext.Offset);
+            var rect = new PdfRectangle(origin, renderContext.Size);
+            renderContext.Canvas.__n42a0be5f7b8fe531de3052a9(rect, background, backgroundOpacity);
+        }
+
+        // Draw relies on a run built by an earlier Measure call.
+        if (run == null)
+        {
+            throw new InvalidOperationException("Inconsistent state of TextBlockSpan");
+        }
+
+        double baselineOffset = GetBaselineOffset(Style);
+        StyledTextRun styledRun = CreateStyledRun(run, renderContext.StartIndex, renderContext.EndIndex, Style, baselineOffset);
+        if (styledRun != null)
+        {
+            renderContext.Canvas.__n50a0f223bb57b1cd177bbcc7(styledRun);
+        }
+
+        if (Style.bem())
+        {
+            GetUnderlineMetrics(Style.bdx(), out double position, out double thickness);
+            // Superscript underlines stay on the main baseline rather than following the raised
+            // text.
+            double shift = Style.bek() == ab.Superscript ? 0 : baselineOffset;
+            DrawLine(renderContext, position + shift, thickness);
+        }
+
+        if (Style.ben())
+        {
+            GetStrikeMetrics(Style.bdx(), out double position, out double thickness);
+            // Strike-through is thinned to 62.5% for subscript and superscript text.
+            thickness *= Style.bek() == ab.Normal ? 1 : 0.625;
+            DrawLine(renderContext, position + baselineOffset, thickness);
+        }
+    }
+
+    private static double GetBaselineOffset(TextStyleModel style)
+    {
+        // Uses 12 when no font size is set: superscript raises by 12 times 0.35, that is 4.2, and
+        // subscript lowers by 1.2.
+        double fontSize = style.brj.GetValueOrDefault(12);
+        ab position = style.bek();
+
+        double factor;
+        switch (position)
+        {
+            case ab.Normal:
+                factor = 0;
+                break;
+
+            case ab.Subscript:
+                factor = 0.1;
+                break;
+
+            case ab.Superscript:
+                factor = -0.35;
+                break;
+
+            default:
+                throw new InvalidOperationException(string.Format("Unexpected {0} value: {1}", "FontPosition", position));
+        }
+
+        return fontSize * factor;
+    }
+
+    private static double ToUserSpace(double value, PdfMatrix matrix, double fontSize)
+    {
+        __naff3b5bd8255039886215236.__nbd7333b06d436e7cae2560e0(matrix, 0, value * fontSize, out double x, out double y);
+        return y;
+    }
+
+    private static void GetAscentDescent(TextStyleModel style, out double ascent, out double descent)
+    {
+        PdfFont font = style.bep();
+        PdfBox bounds = __naff3b5bd8255039886215236.__n216a6bbd2653609466e44d1a(font);
+        double fontSize = style.bef();
+        PdfMatrix matrix = font.TransformationMatrix;
+        // Takes the larger of the font ascent and the bounding box top, and the smaller descent,
+        // so tall glyphs are not clipped.
+        ascent = -ToUserSpace(Math.Max(font.Ascent, bounds.Top), matrix, fontSize);
+        descent = -ToUserSpace(Math.Min(font.Descent, bounds.Bottom), matrix, fontSize);
+    }
+
+    private static void GetUnderlineMetrics(TextStyleModel style, out double position, out double thickness)
+    {
+        GetLineMetrics(style, __naff3b5bd8255039886215236.__naa52cd823b66ae2f51565341, size => size * 0.1, out position, out thickness);
+    }
+
+    private static void GetStrikeMetrics(TextStyleModel style, out double position, out double thickness)
+    {
+        GetLineMetrics(style, __naff3b5bd8255039886215236.__n02b12c6625d8eb937a299901, size => size / 3, out position, out thickness);
+    }
+
+    private static void GetLineMetrics(TextStyleModel style, MetricsGetter getter, Func<double, double> defaultPosition,
+        out double position, out double thickness)
+    {
+        PdfFont font = style.bep();
+        double fontSize = style.bef();
+        // Defaults apply when the font gives no metrics: underline at a tenth of the size, strike
+        // at a third, thickness 5%; at size 12 that is 1.2, 4 and 0.6.
+        position = -defaultPosition.Invoke(fontSize);
+        thickness = fontSize * 0.05;
+
+        getter(font, out double? fontPosition, out double? fontThickness);
+        if (fontPosition == null || fontThickness == null)
+        {
+            return;
+        }
+
+        PdfMatrix matrix = font.TransformationMatrix;
+        position = -ToUserSpace(fontPosition.Value, matrix, fontSize);
+        // A zero thickness from the font keeps the default thickness.
+        if (!__naff3b5bd8255039886215236.__nd3bff2f46df9d97c71c9e1e2(fontThickness.Value, 0))
+        {
+            thickness = ToUserSpace(fontThickness.Value, matrix, fontSize);
+        }
+    }
+
+    private static StyledTextRun CreateStyledRun(TextRun run, int start, int end, TextStyleModel style, double baselineOffset)
+    {
+        if (run.Count == 0)
+        {
+            return null;
+        }
+
+        // An empty index range draws nothing.
+        if (start > end)
+        {
+            return null;
+        }
+
+        var glyphs = new (string, double)[end - start + 1];
+        for (int i = start; i <= end; i++)
+        {
+            glyphs[i - start] = (run[i].biu, run[i].biw);
+        }
+
+        PdfFont font = style.bep();
+        double fontSize = style.bef();
+        PdfColor color = style.beg(out int opacity);
+        int anchor = run.IsForward ? start : end;
+        // The origin shifts by the first drawn glyph's offset in reading direction, so the piece
+        // starts at zero.
+        var origin = new PdfPoint(-run[anchor].biw, baselineOffset);
+        return new StyledTextRun(glyphs, font, fontSize, origin, color, opacity);
+    }
+
+    private (int last, int next)? FindBreak(TextRun run, int start, int end, bool forceBreak)
+    {
+        // Reaching the last glyph ends the run with no further break.
+        if (end == run.Count - 1)
+        {
+            return (end, end);
+        }
+
+        // With beo set, breaks may fall at any glyph.
+        if (Style.beo())
+        {
+            return (end, end + 1);
+        }
+
+        // When the fitting glyph is followed by a space, the break skips that space.
+        if (run[end].biu != Space && run[end + 1].biu == Space)
+        {
+            return (end, end + 2);
+        }
+
+        int i = end;
+        for (; i >= start; i--)
+        {
+            if (run[i].biu == Space)
+            {
+                break;
+            }
+        }
+
+        // Otherwise the break falls at the last space in range, dropping the space itself.
+        if (i > 1 && i >= start)
+        {
+            return (i - 1, i + 1);
+        }
+
+        // No space found: returns null unless a forced break is allowed, which splits mid-word.
+        if (!forceBreak)
+        {
+            return null;
+        }
+
+        return (end, end + 1);
+    }
+
+    private void DrawLine(RenderContext renderContext, double position, double thickness)
+    {
+        var rect = new PdfRectangle(0, position, renderContext.Size.Width, thickness);
+        PdfColor color = Style.beg(out int opacity);
+        renderContext.Canvas.__n42a0be5f7b8fe531de3052a9(rect, color, opacity);
+    }
+
+    private delegate void MetricsGetter(PdfFont font, out double? position, out double? thickness);
+}
