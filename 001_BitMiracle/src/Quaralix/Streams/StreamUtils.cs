@@ -4,7 +4,7 @@ using System.Text;
 
 namespace BitMiracle.Quaralix.Streams
 {
-    internal class StreamUtils
+    internal static class StreamUtils
     {
         /// <summary>
         /// Compares both streams from the start. Their positions are left wherever the comparison
@@ -50,7 +50,7 @@ namespace BitMiracle.Quaralix.Streams
         /// A MemoryStream returns a copy of its contents. Other streams are read whole from the
         /// start, and the old position is restored even on exceptions.
         /// </summary>
-        public static byte[] ToArray(Stream stream)
+        public static byte[] ToArray(this Stream stream)
         {
             MemoryStream memoryStream = stream as MemoryStream;
             if (memoryStream != null)
@@ -74,7 +74,7 @@ namespace BitMiracle.Quaralix.Streams
         /// <summary>
         /// Encodes as Latin-1, so characters above U+00FF become '?'.
         /// </summary>
-        public static void WriteAscii(Stream stream, string value)
+        public static void WriteAscii(this Stream stream, string value)
         {
             byte[] buffer = Latin1.GetBytes(value);
             stream.Write(buffer, 0, buffer.Length);

@@ -1,7 +1,6 @@
 using BitMiracle.Quaralix.Pdf.Internal.Colors;
 using BitMiracle.Quaralix.Pdf.Internal.Patterns;
 using BitMiracle.Quaralix.Pdf.PublicToInternal;
-using BitMiracle.Quaralix.Pdf.PublicToInternal.MappingUtils;
 
 namespace BitMiracle.Quaralix.Pdf.Internal
 {

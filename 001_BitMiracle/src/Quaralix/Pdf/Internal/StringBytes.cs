@@ -29,6 +29,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         public static readonly byte[] Trailer = StringUtils.Latin1Encoding.GetBytes("trailer");
         public static readonly byte[] Space = StringUtils.Latin1Encoding.GetBytes(" ");
         public static readonly byte[] Linearized = StringUtils.Latin1Encoding.GetBytes("Linearized");
+        public static readonly byte[] LeftAngleBracketsAndSpace = StringUtils.Latin1Encoding.GetBytes("<< ");
+
+        public const byte Dot = (byte)'.';
+        public const byte ForwardSlash = (byte)'/';
 
         /// <summary>
         /// Returns true only for an object of unknown type whose raw bytes match. This is used to

@@ -108,7 +108,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         /// </summary>
         /// <param name="b">The char.</param>
         /// <returns><c>true</c> if the specified char is a digit, plus or minus sign, or a decimal point; otherwise, <c>false</c>.</returns>
-        public static bool IsDigitOrSign(byte b)
+        public static bool IsDigitOrSign(this byte b)
         {
             char c = (char)b;
             // '.' and signs are accepted, but exponent letters are not.

@@ -42,8 +42,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
             supportedColorSpaces.Add(matchGrayColorSpace, arr => new GrayColorSpaceImpl());
             supportedColorSpaces.Add(matchRgbColorSpace, arr => new RgbColorSpaceImpl());
             supportedColorSpaces.Add(matchCmykColorSpace, arr => new CmykColorSpaceImpl());
-            supportedColorSpaces.Add(CalRgbColorSpaceImpl.Match, arr => new CalRgbColorSpaceImpl(arr));
-            supportedColorSpaces.Add(CalGrayColorSpaceImpl.Match, arr => new CalGrayColorSpaceImpl(arr));
+            supportedColorSpaces.Add(CalRgbColorSpaceImpl.Match, arr => new CalRgbColorSpaceImpl(arr, m_document));
+            supportedColorSpaces.Add(CalGrayColorSpaceImpl.Match, arr => new CalGrayColorSpaceImpl(arr, m_document));
             // These lambdas read m_document when they run, not when they are added.
             supportedColorSpaces.Add(IndexedColorSpaceImpl.Match, arr => new IndexedColorSpaceImpl(arr, m_document));
             supportedColorSpaces.Add(ColorProfileImpl.Match, arr => new ColorProfileImpl(m_document, arr));

@@ -1,6 +1,5 @@
 using System;
 using BitMiracle.Quaralix.Pdf.Internal.Core;
-using BitMiracle.Quaralix.Pdf.Internal.Enumeration;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Fdf

@@ -3,7 +3,6 @@ using System.Globalization;
 
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 using BitMiracle.Quaralix.Pdf.PublicToInternal;
-using BitMiracle.Quaralix.Pdf.PublicToInternal.MappingUtils;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Functions
 {

@@ -2,7 +2,6 @@ using System;
 
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 using BitMiracle.Quaralix.Pdf.PublicToInternal;
-using BitMiracle.Quaralix.Pdf.PublicToInternal.MappingUtils;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Functions
 {

@@ -50,6 +50,17 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Functions
             get { return Range.Length / 2; }
         }
 
+        public override PdfObjectImpl GetFunctionObject()
+        {
+            return m_stream;
+        }
+
+        protected override PdfFunction createPublicFunction()
+        {
+            // Sampled functions are only read from documents; they have no public wrapper.
+            throw new NotSupportedException();
+        }
+
         protected override double[] calculateImpl(double[] input)
         {
             prepareInputMultipliers();

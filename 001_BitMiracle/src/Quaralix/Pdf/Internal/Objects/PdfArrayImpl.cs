@@ -413,5 +413,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             m_items.Clear();
             SetModified();
         }
+
+        protected override bool isEqualToImpl(PdfObjectImpl other)
+        {
+            // Items are compared in order, references by the object they point to.
+            return ObjectUtils.AreEqual(this, other);
+        }
     }
 }

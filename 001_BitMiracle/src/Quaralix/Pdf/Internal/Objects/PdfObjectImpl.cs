@@ -3,7 +3,6 @@ using System.Globalization;
 
 using BitMiracle.Quaralix.Pdf.Internal.Core;
 using BitMiracle.Quaralix.Pdf.Internal.Operators;
-using BitMiracle.Quaralix.Pdf.Internal.Text.Shaping;
 using BitMiracle.Quaralix.Streams;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Objects

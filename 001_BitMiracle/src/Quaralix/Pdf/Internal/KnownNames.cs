@@ -1,5 +1,4 @@
 using System;
-using BitMiracle.Quaralix.Pdf.Internal.Objects;
 
 namespace BitMiracle.Quaralix.Pdf.Internal
 {
@@ -9,7 +8,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
     /// <remarks>
     /// This class contains identifiers that are used for PDF internal purposes.
     /// </remarks>
-    internal static class Field
+    internal static partial class KnownNames
     {
         /// <summary>
         /// Names are stored without the leading slash used in PDF syntax. Matching must be exact

@@ -2,27 +2,28 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
 {
     using System.Collections.Generic;
     using System.Globalization;
+    using System.IO;
     using BitMiracle.Quaralix.Pdf.Internal.Encryption;
     using BitMiracle.Quaralix.Pdf.Internal.Objects;
     using BitMiracle.Quaralix.Streams;
     /// <internalonly />
     /// <exclude />
-    internal class XRefStateBeforeSave
+    internal partial class SaveContext
     {
         #region Public and internal methods
-        public static XRefStateBeforeSave Create(VirtualStream stream)
+        public static SaveContext Create(Stream stream)
         {
             return Create(stream, false);
         }
 
-        public static XRefStateBeforeSave Create(VirtualStream stream, bool withFormatting)
+        public static SaveContext Create(Stream stream, bool withFormatting)
         {
             return Create(stream, null, withFormatting, null);
         }
 
-        public static XRefStateBeforeSave Create(VirtualStream stream, Encryptor e, bool withFormatting, PdfObjectImpl.ObjectIdMapper mapper)
+        public static SaveContext Create(Stream stream, Encryptor e, bool withFormatting, PdfObjectImpl.ObjectIdMapper mapper)
         {
-            return new XRefStateBeforeSave() { Stream = stream, Encryptor = e, WithFormatting = withFormatting, Mapper = mapper };
+            return new SaveContext() { Stream = stream, Encryptor = e, WithFormatting = withFormatting, Mapper = mapper };
         }
 
         public IEnumerable<int> GetObjectsToWrite()
@@ -57,12 +58,18 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
                 PdfObjectImpl pdfObject = provider.GetObject(objectId);
                 if (pdfObject != null)
                 {
-                    XRefEntry entry = getEntry(xref, objectId);
                     // Record the offset before writing so that the entry points at the first byte
                     // of this object in the output. The original generation and in-use flag are
-                    // kept.
-                    m_modifications[objectId] = new XRefEntry(Stream.Length, entry.Generation, entry.InUse);
-                    Utils.WriteObject(this, pdfObject);
+                    // kept; without a source section the object's own generation is used.
+                    if (xref == null)
+                    {
+                        WriteObject(pdfObject);
+                    }
+                    else
+                    {
+                        XRefEntry entry = getEntry(xref, objectId);
+                        WriteObject(pdfObject, entry.Generation, entry.InUse);
+                    }
                 }
 
                 // Counted even when the provider returns no object. SavedObjectCount must equal
@@ -99,6 +106,94 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
             }
         }
 
+        /// <summary>
+        /// Writes an indirect object ("n g obj ... endobj") at the end of <see cref="Stream"/> and
+        /// records its offset for the cross-reference section.
+        /// </summary>
+        public void WriteObject(PdfObjectImpl obj)
+        {
+            WriteObject(obj, obj.Generation, true);
+        }
+
+        public void WriteObject(PdfObjectImpl obj, int generation, bool inUse)
+        {
+            // References are written with generation 0 when object streams are used, so the
+            // objects are too.
+            if (WithObjectStreams)
+                generation = 0;
+
+            int id = (Mapper != null) ? Mapper(obj.ID) : obj.ID;
+            m_modifications[obj.ID] = new XRefEntry(Stream.Length, generation, inUse);
+
+            // Strings of an object are encrypted with the key of the object that holds them. The
+            // key is set here once per object; streams set it again for their data.
+            Encryptor originalEncryptor = Encryptor;
+            if (ReferenceEquals(obj, EncryptDictionary))
+                Encryptor = null;
+
+            if (Encryptor != null)
+                Encryptor.InitEncryptionKey(id, generation, false);
+
+            // The object carries the written generation while it is written, because streams
+            // build their encryption key from it.
+            int originalGeneration = obj.Generation;
+            obj.SetGeneration(generation);
+            try
+            {
+                Stream.WriteAscii(string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\n", id, generation));
+                obj.Write(this);
+                Stream.WriteAscii("\nendobj\n");
+            }
+            finally
+            {
+                obj.SetGeneration(originalGeneration);
+                Encryptor = originalEncryptor;
+            }
+        }
+
+        public void WriteIndirectReference(int objectId, int generation)
+        {
+            // An object that is not written (a reference to a missing object) is the null object.
+            if (objectId <= 0)
+            {
+                Stream.WriteAscii("null");
+                return;
+            }
+
+            Stream.WriteAscii(string.Format(CultureInfo.InvariantCulture, "{0} {1} R", objectId, generation));
+        }
+
+        /// <summary>
+        /// Returns the offset at which the object with the given (source) number was written, or
+        /// -1 when it was not written directly.
+        /// </summary>
+        public long GetWrittenOffset(int objectId)
+        {
+            XRefEntry entry;
+            if (m_modifications.TryGetValue(objectId, out entry))
+                return entry.Offset;
+
+            return -1;
+        }
+
+        public int GetIndexInObjectStream(int objectId)
+        {
+            int index;
+            if (m_indexInObjectStream.TryGetValue(objectId, out index))
+                return index;
+
+            return -1;
+        }
+
+        public void AddToObjectStream(PdfObjectImpl obj, ObjectStreamBuilder builder)
+        {
+            if (ObjectToObjectStream == null)
+                ObjectToObjectStream = new Dictionary<int, ObjectStreamBuilder>();
+
+            m_indexInObjectStream[obj.ID] = builder.AddObject(obj, this);
+            ObjectToObjectStream[obj.ID] = builder;
+        }
+
         public int IdentityMapId(int existingId)
         {
             return existingId;
@@ -123,9 +218,20 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
         public bool WithFormatting;
         public PdfCompression Compression;
         public bool WithObjectStreams;
-        public VirtualStream Stream;
+        public Stream Stream;
+        public Stream IntermediateStream;
         public DocumentProblems Problems;
         public ICore Provider;
+
+        /// <summary>
+        /// The /Encrypt dictionary of the output; it is written without encryption.
+        /// </summary>
+        public PdfObjectImpl EncryptDictionary;
+
+        /// <summary>
+        /// Objects left out because they are equal to another object, mapped to that object.
+        /// </summary>
+        public Dictionary<int, int> Duplicates = new Dictionary<int, int>();
         #endregion
 
         #region Private methods
@@ -137,7 +243,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
         {
             XRefEntry result;
             if (!m_modifications.TryGetValue(index, out result))
-                result = xref.GetEntry(index);
+                result = (xref != null) ? xref.GetEntry(index) : XRefEntry.Free;
 
             return result;
         }
@@ -146,6 +252,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
         #region Private fields
         private Dictionary<int, XRefEntry> m_modifications = new Dictionary<int, XRefEntry>();
         private bool[] m_objectsToWrite;
+        private Dictionary<int, int> m_indexInObjectStream = new Dictionary<int, int>();
         #endregion
     }
 }

@@ -1,0 +1,106 @@
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+
+namespace BitMiracle.Quaralix.Pdf.Internal.Colors
+{
+    /// <summary>
+    /// [/ICCBased stream]: N components described by an ICC profile. Colours are shown through
+    /// the /Alternate space, or through the device space with N components when there is none.
+    /// </summary>
+    internal partial class ColorProfileImpl : ColorSpaceImpl
+    {
+        public const string FamilyName = "ICCBased";
+
+        private readonly PdfArrayImpl m_array;
+        private readonly PdfStreamImpl m_stream;
+        private readonly short m_componentCount;
+        private readonly ColorSpaceImpl m_alternate;
+        private readonly double[] m_range;
+
+        public ColorProfileImpl(IDocument document, PdfArrayImpl colorSpaceArray)
+        {
+            m_array = colorSpaceArray;
+            m_stream = colorSpaceArray.Count > 1 ? document.GetStream(colorSpaceArray[1]) : null;
+            if (m_stream == null)
+                throw new PdfException("ICCBased color space has no profile stream.");
+
+            PdfNumberImpl n = document.GetNumber(m_stream["N"]);
+            if (n == null || (n.IntValue != 1 && n.IntValue != 3 && n.IntValue != 4))
+                throw new PdfException("ICCBased color space has a wrong N.");
+
+            m_componentCount = (short)n.IntValue;
+
+            PdfObjectImpl alternate = m_stream["Alternate"];
+            if (alternate != null)
+            {
+                ColorSpaceFactory factory = document.ColorSpaceFactory ?? new ColorSpaceFactory(document);
+                m_alternate = factory.CreateColorSpace(alternate);
+            }
+
+            if (m_alternate == null || m_alternate.ComponentCount != m_componentCount)
+                m_alternate = createDeviceSpace(m_componentCount);
+
+            PdfArrayImpl range = document.GetArray(m_stream["Range"]);
+            if (range != null && range.Count == m_componentCount * 2)
+                m_range = range.ToDoubles(document);
+        }
+
+        public ColorProfileImpl(PdfArrayImpl colorSpaceArray, IDocument document)
+            : this(document, colorSpaceArray)
+        {
+        }
+
+        public override string Name
+        {
+            get { return FamilyName; }
+        }
+
+        public override short ComponentCount
+        {
+            get { return m_componentCount; }
+        }
+
+        public ColorSpaceImpl AlternateColorSpace
+        {
+            get { return m_alternate; }
+        }
+
+        public PdfStreamImpl ProfileStream
+        {
+            get { return m_stream; }
+        }
+
+        public static bool Match(IDocument document, PdfArrayImpl colorSpaceArray)
+        {
+            return MatchFamily(document, colorSpaceArray, FamilyName);
+        }
+
+        public override PdfObjectImpl GetColorSpaceObject()
+        {
+            return m_array;
+        }
+
+        public override double[] GetDefaultDecode(int bitsPerComponent)
+        {
+            if (m_range != null)
+                return (double[])m_range.Clone();
+
+            return base.GetDefaultDecode(bitsPerComponent);
+        }
+
+        public override double[] ToRgb(double[] components)
+        {
+            return m_alternate.ToRgb(components);
+        }
+
+        private static ColorSpaceImpl createDeviceSpace(int componentCount)
+        {
+            if (componentCount == 1)
+                return new GrayColorSpaceImpl();
+
+            if (componentCount == 3)
+                return new RgbColorSpaceImpl();
+
+            return new CmykColorSpaceImpl();
+        }
+    }
+}

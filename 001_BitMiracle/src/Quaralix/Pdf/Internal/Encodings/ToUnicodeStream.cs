@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+
+namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
+{
+    /// <summary>
+    /// The mapping of a font's ToUnicode CMap: character codes to the Unicode text they stand for.
+    /// </summary>
+    internal partial class ToUnicodeStream
+    {
+        private readonly Dictionary<int, string> m_map = new Dictionary<int, string>();
+
+        public int Count
+        {
+            get { return m_map.Count; }
+        }
+
+        public void Add(int code, string unicode)
+        {
+            m_map[code] = unicode;
+        }
+
+        public bool TryGetUnicode(int code, out string unicode)
+        {
+            return m_map.TryGetValue(code, out unicode);
+        }
+    }
+}

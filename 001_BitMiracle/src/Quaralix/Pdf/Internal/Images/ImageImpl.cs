@@ -1,0 +1,502 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using BitMiracle.Quaralix.Pdf.Internal.Colors;
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+
+namespace BitMiracle.Quaralix.Pdf.Internal.Images
+{
+    /// <summary>
+    /// An image XObject (or an inline image turned into one) read from its dictionary: size,
+    /// bits per component, colour space, masks, decode array, the compression its filters give,
+    /// and its samples decoded through StreamDecoder.
+    /// </summary>
+    internal partial class ImageImpl
+    {
+        private static readonly LogWrapper Log = new LogWrapper("ImageImpl");
+
+        private readonly IDocument m_document;
+        private readonly PdfStreamImpl m_stream;
+        private readonly byte[] m_inlineData;
+        private ColorSpaceImpl m_colorSpace;
+        private bool m_colorSpaceRead;
+        private ImageImpl m_maskImage;
+        private ImageImpl m_softMaskImage;
+        private PdfImage m_public;
+
+        public ImageImpl(IDocument document, PdfStreamImpl stream)
+            : this(document, stream, null)
+        {
+        }
+
+        /// <summary>
+        /// An inline image: its stream is not an object of the document, so its data (still
+        /// encoded) is kept here and decoded without the document's decoder cache, which is keyed
+        /// by object number.
+        /// </summary>
+        public ImageImpl(IDocument document, PdfStreamImpl stream, byte[] inlineData)
+        {
+            if (document == null)
+                throw new ArgumentNullException("document");
+
+            if (stream == null)
+                throw new ArgumentNullException("stream");
+
+            m_document = document;
+            m_stream = stream;
+            m_inlineData = inlineData;
+        }
+
+        public IDocument Document
+        {
+            get { return m_document; }
+        }
+
+        public PdfStreamImpl DictionaryStream
+        {
+            get { return m_stream; }
+        }
+
+        public bool IsInline
+        {
+            get { return m_inlineData != null; }
+        }
+
+        public PdfImage Public
+        {
+            get
+            {
+                if (m_public == null)
+                    m_public = new PdfImage(this);
+
+                return m_public;
+            }
+        }
+
+        public int Width
+        {
+            get { return getInt("Width", 0); }
+        }
+
+        public int Height
+        {
+            get { return getInt("Height", 0); }
+        }
+
+        /// <summary>
+        /// True for a stencil mask (/ImageMask true).
+        /// </summary>
+        public bool IsMask
+        {
+            get
+            {
+                PdfBooleanImpl imageMask = m_document.GetBool(m_stream["ImageMask"]);
+                return imageMask != null && imageMask.Value;
+            }
+        }
+
+        /// <summary>
+        /// 1 for a stencil mask; 0 when the entry is absent (a JPEG 2000 image may leave it out).
+        /// </summary>
+        public int BitsPerComponent
+        {
+            get
+            {
+                if (IsMask)
+                    return 1;
+
+                return getInt("BitsPerComponent", 0);
+            }
+        }
+
+        /// <summary>
+        /// 1 for a stencil mask, the colour space's count otherwise; 0 when the image has no
+        /// colour space it can be read from.
+        /// </summary>
+        public int ComponentCount
+        {
+            get
+            {
+                if (IsMask)
+                    return 1;
+
+                ColorSpaceImpl colorSpace = GetColorSpace();
+                return colorSpace != null ? colorSpace.ComponentCount : 0;
+            }
+        }
+
+        /// <summary>
+        /// The image given by a /Mask stream (a stencil mask), or null.
+        /// </summary>
+        public ImageImpl MaskImage
+        {
+            get
+            {
+                if (m_maskImage == null)
+                    m_maskImage = getImage("Mask");
+
+                return m_maskImage;
+            }
+        }
+
+        /// <summary>
+        /// The image given by /SMask, or null.
+        /// </summary>
+        public ImageImpl SoftMaskImage
+        {
+            get
+            {
+                if (m_softMaskImage == null)
+                    m_softMaskImage = getImage("SMask");
+
+                return m_softMaskImage;
+            }
+        }
+
+        /// <summary>
+        /// The colour-key mask (/Mask as an array of ranges), or null.
+        /// </summary>
+        public int[] MaskColor
+        {
+            get
+            {
+                PdfArrayImpl mask = m_document.GetArray(m_stream["Mask"]);
+                if (mask == null)
+                    return null;
+
+                int[] result = new int[mask.Count];
+                for (int i = 0; i < result.Length; i++)
+                {
+                    PdfNumberImpl number = m_document.GetNumber(mask[i]);
+                    result[i] = number != null ? (int)number.IntValue : 0;
+                }
+
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// The decode array of the image, or the default one of its colour space (of a stencil
+        /// mask: [0 1]) when it gives none or a wrong one.
+        /// </summary>
+        public double[] Decode
+        {
+            get
+            {
+                int count = ComponentCount;
+                double[] decode = DecodeArray.Parse(m_document.GetArray(m_stream["Decode"]), m_document);
+                if (decode != null && decode.Length == count * 2)
+                    return decode;
+
+                if (IsMask)
+                    return new double[] { 0, 1 };
+
+                ColorSpaceImpl colorSpace = GetColorSpace();
+                if (colorSpace != null)
+                    return colorSpace.GetDefaultDecode(BitsPerComponent);
+
+                return new double[0];
+            }
+        }
+
+        /// <summary>
+        /// The filter names of the stream, first applied first.
+        /// </summary>
+        public List<PdfNameImpl> GetFilters()
+        {
+            List<PdfNameImpl> result = new List<PdfNameImpl>();
+            PdfObjectImpl filter = m_document.GetDirectObject(m_stream["Filter"]);
+            PdfNameImpl name = filter as PdfNameImpl;
+            if (name != null)
+            {
+                result.Add(name);
+                return result;
+            }
+
+            PdfArrayImpl array = filter as PdfArrayImpl;
+            if (array == null)
+                return result;
+
+            for (int i = 0; i < array.Count; i++)
+            {
+                name = m_document.GetName(array[i]);
+                if (name != null)
+                    result.Add(name);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// The parameter dictionaries of the filters, by index; null where a filter has none.
+        /// </summary>
+        public List<PdfObjectImpl> GetDecodeParams()
+        {
+            List<PdfObjectImpl> result = new List<PdfObjectImpl>();
+            PdfObjectImpl parms = m_document.GetDirectObject(m_stream["DecodeParms"] ?? m_stream["DP"]);
+            PdfArrayImpl array = parms as PdfArrayImpl;
+            if (array != null)
+            {
+                for (int i = 0; i < array.Count; i++)
+                    result.Add(m_document.GetDictionary(array[i]));
+            }
+            else
+            {
+                result.Add(parms as PdfDictionaryImpl);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// The parameters of the image filter (the last one of the chain), or null.
+        /// </summary>
+        public PdfDictionaryImpl DecodeParams
+        {
+            get
+            {
+                List<PdfNameImpl> filters = GetFilters();
+                List<PdfObjectImpl> parms = GetDecodeParams();
+                int index = Math.Max(0, filters.Count - 1);
+                return index < parms.Count ? parms[index] as PdfDictionaryImpl : null;
+            }
+        }
+
+        /// <summary>
+        /// The compression of the image data as its filters tell it: the image codec when there
+        /// is one (CCITT fax with K &lt; 0 being Group 4), else LZW, Flate or RunLength, else
+        /// none.
+        /// </summary>
+        public PdfImageCompression Compression
+        {
+            get
+            {
+                List<PdfNameImpl> filters = GetFilters();
+                List<PdfObjectImpl> parms = GetDecodeParams();
+                for (int i = filters.Count - 1; i >= 0; i--)
+                {
+                    switch (KnownFilters.FromString(filters[i].Value))
+                    {
+                        case Filter.CCITTFaxDecode:
+                            PdfDictionaryImpl faxParms = i < parms.Count ? parms[i] as PdfDictionaryImpl : null;
+                            PdfNumberImpl k = faxParms != null ? m_document.GetNumber(faxParms["K"]) : null;
+                            return k != null && k.IntValue < 0 ? PdfImageCompression.Group4Fax : PdfImageCompression.Group3Fax;
+
+                        case Filter.DCTDecode:
+                            return PdfImageCompression.Jpeg;
+
+                        case Filter.JPXDecode:
+                            return PdfImageCompression.Jpeg2000;
+
+                        case Filter.JBIG2Decode:
+                            return PdfImageCompression.Jbig2;
+                    }
+                }
+
+                Filter[] general = { Filter.LZWDecode, Filter.FlateDecode, Filter.RunLengthDecode };
+                PdfImageCompression[] compressions = { PdfImageCompression.LZW, PdfImageCompression.Flate, PdfImageCompression.RunLength };
+                for (int g = 0; g < general.Length; g++)
+                {
+                    foreach (PdfNameImpl filter in filters)
+                    {
+                        if (KnownFilters.FromString(filter.Value) == general[g])
+                            return compressions[g];
+                    }
+                }
+
+                return PdfImageCompression.None;
+            }
+        }
+
+        /// <summary>
+        /// The colour space of the image, or null for a stencil mask and for an image that has
+        /// none (a JPEG 2000 image may take it from its data).
+        /// </summary>
+        public ColorSpaceImpl GetColorSpace()
+        {
+            if (!m_colorSpaceRead)
+            {
+                m_colorSpaceRead = true;
+                PdfObjectImpl colorSpace = m_stream["ColorSpace"];
+                if (colorSpace != null && !IsMask)
+                {
+                    ColorSpaceFactory factory = m_document.ColorSpaceFactory ?? new ColorSpaceFactory(m_document);
+                    m_colorSpace = factory.CreateColorSpace(colorSpace);
+                }
+            }
+
+            return m_colorSpace;
+        }
+
+        /// <summary>
+        /// The image data with the general filters (LZW, Flate, RunLength, ASCII, and their
+        /// predictors) undone. Filters that stay (DCT, CCITT fax, JPX, JBIG2) are returned
+        /// in remainingFilters, and the data is then still encoded by them.
+        /// </summary>
+        public Stream GetDecodedData(out List<PdfNameImpl> remainingFilters)
+        {
+            List<PdfNameImpl> filters = GetFilters();
+            StreamDecoder decoder;
+            if (m_inlineData != null)
+            {
+                Stream raw = m_document.CreateStream(m_inlineData);
+                raw.Position = 0;
+                if (filters.Count == 0)
+                {
+                    remainingFilters = filters;
+                    return raw;
+                }
+
+                decoder = new StreamDecoder(m_document, raw);
+                decoder.Filters = filters;
+                decoder.DecodeParams = GetDecodeParams();
+                decoder.Decode();
+                remainingFilters = decoder.Filters;
+                return decoder.Stream;
+            }
+
+            Stream data = m_stream.GetDecodedStream(m_document);
+            data.Position = 0;
+
+            // The decoder stops at the first filter it leaves on the data; the same filters
+            // are found here from the names.
+            remainingFilters = new List<PdfNameImpl>();
+            bool stopped = false;
+            foreach (PdfNameImpl filter in filters)
+            {
+                Filter known = KnownFilters.FromString(filter.Value);
+                if (!stopped && (known == Filter.None || known == Filter.DCTDecode || known == Filter.CCITTFaxDecode ||
+                    known == Filter.JPXDecode || known == Filter.JBIG2Decode))
+                {
+                    stopped = true;
+                }
+
+                if (stopped)
+                    remainingFilters.Add(filter);
+            }
+
+            return data;
+        }
+
+        /// <summary>
+        /// The samples of the image: Height rows of Width × ComponentCount × BitsPerComponent
+        /// bits, each row starting on a byte. Throws UnsupportedImageException when the data is
+        /// still encoded by an image codec.
+        /// </summary>
+        public byte[] GetSamples()
+        {
+            List<PdfNameImpl> remaining;
+            Stream data = GetDecodedData(out remaining);
+            if (remaining.Count != 0)
+                throw new UnsupportedImageException("Decoding " + remaining[0].Value + " images is not supported.");
+
+            data.Position = 0;
+            MemoryStream copy = new MemoryStream();
+            data.CopyTo(copy);
+
+            int rowLength = (Width * ComponentCount * BitsPerComponent + 7) / 8;
+            long expected = (long)rowLength * Height;
+            byte[] samples = copy.ToArray();
+            if (samples.Length != expected)
+            {
+                // Short data is padded with zeros and long data cut, as viewers show such files.
+                Log.Warn(m_stream, "Image data has {0} bytes instead of {1}", samples.Length, expected);
+                Array.Resize(ref samples, (int)expected);
+            }
+
+            return samples;
+        }
+
+        /// <summary>
+        /// The image as 8-bit RGB, three bytes per pixel, rows from the top: the samples through
+        /// the decode array and the colour space. A stencil mask gives black where it paints and
+        /// white elsewhere.
+        /// </summary>
+        public byte[] GetRgbPixels()
+        {
+            int width = Width;
+            int height = Height;
+            int bpc = BitsPerComponent;
+            int count = ComponentCount;
+            ColorSpaceImpl colorSpace = GetColorSpace();
+            if (bpc == 0 || count == 0 || (colorSpace == null && !IsMask))
+                throw new UnsupportedImageException("The image has no colour space or bit depth to decode with.");
+
+            byte[] samples = GetSamples();
+            double[] decode = Decode;
+            int maxValue = (1 << bpc) - 1;
+            int rowLength = (width * count * bpc + 7) / 8;
+
+            byte[] result = new byte[width * height * 3];
+            double[] components = new double[count];
+            for (int y = 0; y < height; y++)
+            {
+                int bitOffset = y * rowLength * 8;
+                for (int x = 0; x < width; x++)
+                {
+                    for (int c = 0; c < count; c++)
+                    {
+                        int value = readSample(samples, bitOffset, bpc);
+                        bitOffset += bpc;
+                        components[c] = decode[c * 2] + value * (decode[c * 2 + 1] - decode[c * 2]) / maxValue;
+                    }
+
+                    double[] rgb;
+                    if (IsMask)
+                    {
+                        // A decoded 0 paints the current colour (shown black here).
+                        double shade = components[0] < 0.5 ? 0 : 1;
+                        rgb = new double[] { shade, shade, shade };
+                    }
+                    else
+                    {
+                        rgb = colorSpace.ToRgb(components);
+                    }
+
+                    int pixel = (y * width + x) * 3;
+                    for (int c = 0; c < 3; c++)
+                        result[pixel + c] = (byte)Math.Round(Math.Max(0, Math.Min(1, rgb[c])) * 255);
+                }
+            }
+
+            return result;
+        }
+
+        private static int readSample(byte[] samples, int bitOffset, int bitsPerComponent)
+        {
+            if (bitsPerComponent == 8)
+                return samples[bitOffset >> 3];
+
+            if (bitsPerComponent == 16)
+                return (samples[bitOffset >> 3] << 8) | samples[(bitOffset >> 3) + 1];
+
+            int value = 0;
+            for (int i = 0; i < bitsPerComponent; i++)
+            {
+                int bit = bitOffset + i;
+                value = (value << 1) | ((samples[bit >> 3] >> (7 - (bit & 7))) & 1);
+            }
+
+            return value;
+        }
+
+        private ImageImpl getImage(string key)
+        {
+            PdfStreamImpl stream = m_document.GetStream(m_stream[key]);
+            if (stream == null)
+                return null;
+
+            return new ImageImpl(m_document, stream);
+        }
+
+        private int getInt(string key, int defaultValue)
+        {
+            PdfNumberImpl number = m_document.GetNumber(m_stream[key]);
+            if (number == null)
+                return defaultValue;
+
+            return (int)number.IntValue;
+        }
+    }
+}

@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using BitMiracle.Quaralix.Pdf;
+using BitMiracle.Quaralix.Pdf.Internal;
+using BitMiracle.Quaralix.Pdf.Internal.Codecs;
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+using Xunit;
+
+namespace Quaralix.Tests
+{
+    public class FilterTests
+    {
+        private delegate void Codec(Stream src, Stream dest);
+
+        private static byte[] run(Codec codec, byte[] data)
+        {
+            var dest = new MemoryStream();
+            codec(new MemoryStream(data), dest);
+            return dest.ToArray();
+        }
+
+        private static byte[] sampleData()
+        {
+            return Enumerable.Range(0, 3000).Select(i => (byte)(i * 7 + (i >> 5))).ToArray();
+        }
+
+        [Fact]
+        public void FlateRoundTripUsesZlibHeaderAndAdler32Trailer()
+        {
+            byte[] data = Encoding.ASCII.GetBytes("Wikipedia");
+            byte[] encoded = run(FlateCodec.Encode, data);
+
+            Assert.Equal(0x78, encoded[0]);
+            Assert.Equal(0, ((encoded[0] << 8) | encoded[1]) % 31);
+            // Adler-32 of "Wikipedia", big-endian.
+            Assert.Equal(new byte[] { 0x11, 0xE6, 0x03, 0x98 }, encoded.Skip(encoded.Length - 4).ToArray());
+            Assert.Equal(data, run(FlateCodec.Decode, encoded));
+        }
+
+        [Fact]
+        public void FlateKeepsDataWithoutChecksumAndFromTruncatedInput()
+        {
+            byte[] data = sampleData();
+            byte[] encoded = run(FlateCodec.Encode, data);
+
+            Assert.Equal(data, run(FlateCodec.Decode, encoded.Take(encoded.Length - 4).ToArray()));
+
+            byte[] partial = run(FlateCodec.Decode, encoded.Take(encoded.Length / 2).ToArray());
+            Assert.NotEmpty(partial);
+            Assert.Equal(data.Take(partial.Length).ToArray(), partial);
+        }
+
+        [Fact]
+        public void LzwDecodesSpecExampleAndHonoursEarlyChange()
+        {
+            // The example of PDF32000:2008 s7.4.4.2.
+            var dest = new MemoryStream();
+            LzwCodec.Decode(new MemoryStream(new byte[] { 0x80, 0x0B, 0x60, 0x50, 0x22, 0x0C, 0x0C, 0x85, 0x01 }), dest, 1);
+            Assert.Equal(new byte[] { 45, 45, 45, 45, 45, 65, 45, 45, 45, 66 }, dest.ToArray());
+
+            // Long enough for 10- and 11-bit codes, where the two settings switch at different
+            // codes.
+            byte[] data = sampleData();
+            for (int earlyChange = 0; earlyChange < 2; earlyChange++)
+            {
+                byte[] encoded = lzwEncode(data, earlyChange);
+                foreach (int decodeWith in new[] { 0, 1 })
+                {
+                    dest = new MemoryStream();
+                    LzwCodec.Decode(new MemoryStream(encoded), dest, decodeWith);
+                    Assert.Equal(decodeWith == earlyChange, data.SequenceEqual(dest.ToArray()));
+                }
+            }
+        }
+
+        [Fact]
+        public void AsciiFiltersSkipWhiteSpaceAndStopAtEndMarker()
+        {
+            // An odd last digit counts as followed by 0.
+            Assert.Equal(new byte[] { 0x61, 0x62, 0x60 }, run(AsciiHexCodec.Decode, Encoding.ASCII.GetBytes("61 6\n2 6>77")));
+
+            // 'z' is four zero bytes; a final group of 2 characters gives one byte.
+            byte[] decoded = run(Ascii85Codec.Decode, Encoding.ASCII.GetBytes("87cURD]i,\"Ebo80\nz!!~>87cUR"));
+            Assert.Equal(Encoding.ASCII.GetBytes("Hello World!").Concat(new byte[5]), decoded);
+        }
+
+        [Fact]
+        public void StreamDecoderRunsTheChainWithPredictorAndLeavesImageFilter()
+        {
+            // Two rows of 3 bytes with the PNG Up predictor, then Flate, then ASCIIHex.
+            byte[] predicted = { 2, 1, 2, 3, 2, 1, 1, 1 };
+            byte[] flate = run(FlateCodec.Encode, predicted);
+            byte[] hex = Encoding.ASCII.GetBytes(string.Concat(flate.Select(b => b.ToString("X2"))) + ">");
+
+            var predictor = new PdfDictionaryImpl();
+            predictor.AddNumber("Predictor", 12);
+            predictor.AddNumber("Columns", 3);
+            var dct = new PdfDictionaryImpl();
+            dct.AddNumber("ColorTransform", 0);
+
+            using (var document = new PdfDocumentImpl(PdfConfigurationOptions.Create()))
+            {
+                var decoder = new StreamDecoder(document, new MemoryStream(hex));
+                decoder.Filters = new List<PdfNameImpl>
+                {
+                    PdfNameImpl.CreateFromName("AHx"),
+                    PdfNameImpl.CreateFromName("FlateDecode"),
+                    PdfNameImpl.CreateFromName("DCTDecode"),
+                };
+                decoder.DecodeParams = new List<PdfObjectImpl> { new PdfNullImpl(), predictor, dct };
+                decoder.Decode();
+
+                var decoded = new MemoryStream();
+                decoder.Stream.CopyTo(decoded);
+                Assert.Equal(new byte[] { 1, 2, 3, 2, 3, 4 }, decoded.ToArray());
+                Assert.Equal("DCTDecode", Assert.Single(decoder.Filters).Value);
+                Assert.Same(dct, Assert.Single(decoder.DecodeParams));
+            }
+        }
+
+        /// <summary>
+        /// A plain LZW encoder: codes start at 9 bits, 256 clears the table, 257 ends the data.
+        /// The decoder adds each entry one code later than the encoder, hence "next - 1".
+        /// </summary>
+        private static byte[] lzwEncode(byte[] data, int earlyChange)
+        {
+            var table = new Dictionary<string, int>();
+            var output = new List<byte>();
+            int next = 258, bits = 0, bitCount = 0, width = 9;
+            void put(int code)
+            {
+                bits = (bits << width) | code;
+                for (bitCount += width; bitCount >= 8; bitCount -= 8)
+                    output.Add((byte)(bits >> (bitCount - 8)));
+
+                bits &= (1 << bitCount) - 1;
+            }
+            int widthFor(int count) => count >= 2048 ? 12 : count >= 1024 ? 11 : count >= 512 ? 10 : 9;
+            int codeOf(string s) => s.Length == 1 ? s[0] : table[s];
+
+            put(256);
+            string w = "";
+            foreach (byte b in data)
+            {
+                string wc = w + (char)b;
+                if (wc.Length == 1 || table.ContainsKey(wc))
+                {
+                    w = wc;
+                    continue;
+                }
+
+                put(codeOf(w));
+                table[wc] = next++;
+                w = ((char)b).ToString();
+                width = widthFor(next - 1 + earlyChange);
+            }
+
+            put(codeOf(w));
+            width = widthFor(next + earlyChange);
+            put(257);
+            if (bitCount > 0)
+                output.Add((byte)(bits << (8 - bitCount)));
+
+            return output.ToArray();
+        }
+    }
+}

@@ -1,0 +1,237 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using BitMiracle.Quaralix.Pdf;
+using Xunit;
+
+namespace Quaralix.Tests
+{
+    public class WriterTests
+    {
+        // Three pages that inherit their media box and fonts from the page tree; pages 2 and 3
+        // have equal content streams (8 and 10); object 11 is not reachable; the document opens
+        // with its outline shown.
+        private const string Source =
+            "%PDF-1.4\n" +
+            "1 0 obj << /Type /Catalog /Pages 2 0 R /Outlines 9 0 R /PageMode /UseOutlines >> endobj\n" +
+            "2 0 obj << /Type /Pages /Kids [3 0 R 4 0 R 5 0 R] /Count 3 /MediaBox [0 0 200 200]" +
+            " /Resources << /Font << /F1 6 0 R >> >> >> endobj\n" +
+            "3 0 obj << /Type /Page /Parent 2 0 R /Contents 7 0 R >> endobj\n" +
+            "4 0 obj << /Type /Page /Parent 2 0 R /Contents 8 0 R >> endobj\n" +
+            "5 0 obj << /Type /Page /Parent 2 0 R /Contents 10 0 R >> endobj\n" +
+            "6 0 obj << /Type /Font /Subtype /Type1 /BaseFont /Helvetica >> endobj\n" +
+            "7 0 obj << /Length 39 >> stream\nBT /F1 24 Tf 20 100 Td (Page one) Tj ET\nendstream endobj\n" +
+            "8 0 obj << /Length 40 >> stream\nBT /F1 24 Tf 20 100 Td (Same page) Tj ET\nendstream endobj\n" +
+            "9 0 obj << /Type /Outlines /First 12 0 R /Last 12 0 R /Count 1 >> endobj\n" +
+            "10 0 obj << /Length 40 >> stream\nBT /F1 24 Tf 20 100 Td (Same page) Tj ET\nendstream endobj\n" +
+            "11 0 obj << /Unused true >> endobj\n" +
+            "12 0 obj << /Title (One) /Parent 9 0 R /Dest [3 0 R /Fit] >> endobj\n" +
+            "13 0 obj << /Title (Writer) >> endobj\n" +
+            "trailer << /Root 1 0 R /Info 13 0 R /Size 14 >>\n%%EOF\n";
+
+        private static string tempPath(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "quaralix-writer-tests");
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, name);
+        }
+
+        /// <summary>
+        /// Runs qpdf and returns its exit code (0 ok, 2 errors, 3 warnings) and output.
+        /// </summary>
+        private static int qpdf(string args, out string output)
+        {
+            var info = new ProcessStartInfo("qpdf", args)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+
+            Process process;
+            try
+            {
+                process = Process.Start(info);
+            }
+            catch (Exception e)
+            {
+                throw new InvalidOperationException("These tests need qpdf on the PATH (Debian package qpdf).", e);
+            }
+
+            output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+            process.WaitForExit();
+            return process.ExitCode;
+        }
+
+        private static void assertQpdfAccepts(string args)
+        {
+            string output;
+            Assert.True(qpdf(args, out output) == 0, "qpdf " + args + ": " + output);
+        }
+
+        /// <summary>
+        /// Writes the source with a cross-reference table.
+        /// </summary>
+        private static string makeSource()
+        {
+            string[] lines = Source.Split('\n');
+            var text = new StringBuilder();
+            var offsets = new StringBuilder();
+            int count = 0;
+            foreach (string line in lines)
+            {
+                if (line.StartsWith("trailer", StringComparison.Ordinal))
+                {
+                    long xref = text.Length;
+                    text.Append("xref\n0 " + (count + 1) + "\n0000000000 65535 f \n").Append(offsets);
+                    text.Append(line + "\nstartxref\n" + xref + "\n%%EOF\n");
+                    break;
+                }
+
+                if (line.Contains(" 0 obj "))
+                {
+                    offsets.Append(text.Length.ToString("D10") + " 00000 n \n");
+                    count++;
+                }
+
+                text.Append(line + "\n");
+            }
+
+            string result = tempPath("source.pdf");
+            File.WriteAllBytes(result, Encoding.ASCII.GetBytes(text.ToString()));
+            return result;
+        }
+
+        private static string save(string name, Action<PdfSaveOptions> setOptions)
+        {
+            string output = tempPath(name);
+            using (var doc = new PdfDocument(makeSource()))
+            {
+                setOptions(doc.SaveOptions);
+                doc.Save(output);
+            }
+
+            assertQpdfAccepts("--check \"" + output + "\"");
+            return output;
+        }
+
+        private static string saveWith(string name, PdfSaveOptions options)
+        {
+            string output = tempPath(name);
+            using (var doc = new PdfDocument(makeSource()))
+            using (var stream = File.Create(output))
+                doc.Save(stream, options);
+
+            return output;
+        }
+
+        private static string latin1(string path)
+        {
+            return Encoding.GetEncoding(28591).GetString(File.ReadAllBytes(path));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ObjectStreamsGiveCrossReferenceStream(bool useObjectStreams)
+        {
+            string output = save("objstm-" + useObjectStreams + ".pdf", o => o.UseObjectStreams = useObjectStreams);
+
+            string xref;
+            qpdf("--show-xref \"" + output + "\"", out xref);
+            Assert.Equal(useObjectStreams, xref.Contains(": compressed"));
+            Assert.Equal(useObjectStreams, latin1(output).Contains("/Type/XRef"));
+            Assert.Equal(!useObjectStreams, latin1(output).Contains("\ntrailer\n"));
+        }
+
+        [Fact]
+        public void UnusedObjectsAreDroppedAndEqualObjectsMerged()
+        {
+            string optimized = latin1(save("optimized.pdf", o => o.Compression = PdfCompression.None));
+            Assert.DoesNotContain("/Unused", optimized);
+            Assert.Equal(1, countOf(optimized, "(Same page)"));
+
+            string kept = latin1(save("kept.pdf", o =>
+            {
+                o.Compression = PdfCompression.None;
+                o.RemoveUnusedObjects = false;
+                o.OptimizeIndirectObjects = false;
+            }));
+            Assert.Contains("/Unused", kept);
+            Assert.Equal(2, countOf(kept, "(Same page)"));
+        }
+
+        private static int countOf(string text, string value)
+        {
+            int count = 0;
+            for (int i = text.IndexOf(value, StringComparison.Ordinal); i >= 0; i = text.IndexOf(value, i + 1, StringComparison.Ordinal))
+                count++;
+
+            return count;
+        }
+
+        [Fact]
+        public void FormattingIsWrittenOnlyWhenAsked()
+        {
+            string compact = latin1(save("compact.pdf", o => { }));
+            Assert.Contains("/Type/Catalog", compact);
+            Assert.DoesNotContain("\n/Type", compact);
+
+            string formatted = latin1(save("formatted.pdf", o => o.WriteWithoutFormatting = false));
+            Assert.Contains("\n/Type /Catalog\n", formatted);
+        }
+
+        [Fact]
+        public void FlateCompressesUncompressedStreams()
+        {
+            string output = latin1(save("flate.pdf", o => o.Compression = PdfCompression.Flate));
+            Assert.DoesNotContain("(Page one)", output);
+            Assert.Contains("/FlateDecode", output);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void LinearizedSaveIsAcceptedByQpdf(bool encrypted)
+        {
+            var options = new PdfSaveOptions { Linearize = true, UseObjectStreams = true };
+            if (encrypted)
+                options.EncryptionHandler = new PdfEncryptionHandler("owner", "user");
+
+            string output = saveWith("linearized-" + encrypted + ".pdf", options);
+            string password = encrypted ? "--password=user " : "";
+
+            string check;
+            Assert.True(qpdf(password + "--check-linearization \"" + output + "\"", out check) == 0, check);
+            Assert.Contains("no linearization errors", check);
+            assertQpdfAccepts(password + "--check \"" + output + "\"");
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void EncryptedSaveOpensOnlyWithPassword(bool useObjectStreams)
+        {
+            string output = saveWith("encrypted-" + useObjectStreams + ".pdf", new PdfSaveOptions
+            {
+                EncryptionHandler = new PdfEncryptionHandler("owner", "user"),
+                Compression = PdfCompression.None,
+                UseObjectStreams = useObjectStreams,
+            });
+
+            string check;
+            Assert.NotEqual(0, qpdf("--check \"" + output + "\"", out check));
+            Assert.Contains("invalid password", check);
+            assertQpdfAccepts("--password=user --check \"" + output + "\"");
+            Assert.DoesNotContain("(Page one)", latin1(output));
+
+            Assert.Throws<IncorrectPasswordException>(() => new PdfDocument(output));
+            using (var doc = new PdfDocument(output, "user"))
+            {
+                Assert.Equal("Writer", doc.Info.Title);
+                Assert.Equal(3, doc.PageCount);
+            }
+        }
+    }
+}
