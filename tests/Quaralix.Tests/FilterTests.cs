@@ -120,6 +120,17 @@ namespace Quaralix.Tests
             }
         }
 
+        [Theory]
+        [InlineData(8, new byte[] { 10, 5, 3, 250, 1, 2 }, new byte[] { 10, 15, 18, 250, 251, 253 })]
+        [InlineData(16, new byte[] { 1, 0, 0, 1, 0, 2, 0, 255, 255, 255, 0, 1 }, new byte[] { 1, 0, 1, 1, 1, 3, 0, 255, 0, 254, 0, 255 })]
+        public void TiffPredictorAddsEachSampleToTheOneBeforeItInItsRow(int bitsPerComponent, byte[] predicted, byte[] expected)
+        {
+            // Two rows of 3 one-component samples; 16-bit samples are big-endian before and after.
+            var decoded = new MemoryStream();
+            new TiffPredictorDecoder(1, bitsPerComponent, 3).Decode(new MemoryStream(predicted), decoded);
+            Assert.Equal(expected, decoded.ToArray());
+        }
+
         /// <summary>
         /// A plain LZW encoder: codes start at 9 bits, 256 clears the table, 257 ends the data.
         /// The decoder adds each entry one code later than the encoder, hence "next - 1".

@@ -3,48 +3,20 @@ using System;
 namespace BitMiracle.Quaralix.Pdf.Internal
 {
     /// <summary>
-    /// Matrix arithmetic in the PDF convention: [a b c d e f] = M11 M12 M21 M22 OffsetX OffsetY,
-    /// a point maps to (a·x + c·y + e, b·x + d·y + f), and a matrix written with cm applies
-    /// before the current one.
+    /// Matrix helpers beyond PdfMatrix: boxes through a matrix, and the GDI+ form of a matrix.
     /// </summary>
     internal static partial class MatrixUtils
     {
-        public static PdfMatrix Identity
-        {
-            get { return new PdfMatrix(1, 0, 0, 1, 0, 0); }
-        }
-
-        /// <summary>
-        /// The matrix that applies first, then then. For cm: Concat(operand, ctm).
-        /// </summary>
-        public static PdfMatrix Concat(PdfMatrix first, PdfMatrix then)
-        {
-            return new PdfMatrix(
-                first.M11 * then.M11 + first.M12 * then.M21,
-                first.M11 * then.M12 + first.M12 * then.M22,
-                first.M21 * then.M11 + first.M22 * then.M21,
-                first.M21 * then.M12 + first.M22 * then.M22,
-                first.OffsetX * then.M11 + first.OffsetY * then.M21 + then.OffsetX,
-                first.OffsetX * then.M12 + first.OffsetY * then.M22 + then.OffsetY);
-        }
-
-        public static PdfPoint TransformPoint(PdfMatrix matrix, double x, double y)
-        {
-            return new PdfPoint(
-                matrix.M11 * x + matrix.M21 * y + matrix.OffsetX,
-                matrix.M12 * x + matrix.M22 * y + matrix.OffsetY);
-        }
-
         /// <summary>
         /// The smallest upright rectangle holding the given rectangle mapped through the matrix.
         /// X and Y are the lower-left corner in the target space.
         /// </summary>
         public static PdfRectangle TransformBounds(PdfMatrix matrix, double x, double y, double width, double height)
         {
-            PdfPoint p1 = TransformPoint(matrix, x, y);
-            PdfPoint p2 = TransformPoint(matrix, x + width, y);
-            PdfPoint p3 = TransformPoint(matrix, x, y + height);
-            PdfPoint p4 = TransformPoint(matrix, x + width, y + height);
+            PdfPoint p1 = matrix.Transform(x, y);
+            PdfPoint p2 = matrix.Transform(x + width, y);
+            PdfPoint p3 = matrix.Transform(x, y + height);
+            PdfPoint p4 = matrix.Transform(x + width, y + height);
 
             double left = Math.Min(Math.Min(p1.X, p2.X), Math.Min(p3.X, p4.X));
             double right = Math.Max(Math.Max(p1.X, p2.X), Math.Max(p3.X, p4.X));

@@ -170,11 +170,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             Stream result = m_provider.CreateStream(0);
             if (predictor == 2)
             {
-                bool applied = false;
-                applyTiffPredictor(data, result, colors, bitsPerComponent, columns, ref applied);
-                if (!applied)
-                    throw new NotSupportedException("The TIFF predictor is not available.");
-
+                new TiffPredictorDecoder(colors, bitsPerComponent, columns).Decode(data, result);
                 data.Dispose();
                 return result;
             }
@@ -194,12 +190,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             data.Dispose();
             return result;
         }
-
-        /// <summary>
-        /// Undoes the TIFF predictor 2 (horizontal differencing) from <paramref name="data"/>
-        /// into <paramref name="result"/> and sets <paramref name="applied"/>.
-        /// </summary>
-        partial void applyTiffPredictor(Stream data, Stream result, int colors, int bitsPerComponent, int columns, ref bool applied);
 
         private PdfDictionaryImpl getParameters(int index)
         {

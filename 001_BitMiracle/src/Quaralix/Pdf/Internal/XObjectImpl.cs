@@ -29,11 +29,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
                 m_resources = new ResourceDictionary(stream, stream, resources);
         }
 
-        public PdfStreamImpl Stream
-        {
-            get { return m_stream; }
-        }
-
         public ResourceDictionary Resources
         {
             get { return m_resources; }
@@ -45,15 +40,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             {
                 PdfArrayImpl matrix = m_document.GetArray(m_stream["Matrix"]);
                 if (matrix == null || matrix.Count != 6)
-                    return MatrixUtils.Identity;
+                    return PdfMatrix.Identity;
 
                 return matrix.ToMatrix(m_document);
             }
-        }
-
-        public PdfArrayImpl BBox
-        {
-            get { return m_document.GetArray(m_stream["BBox"]); }
         }
 
         public IList<PageOperation> GetOperations()

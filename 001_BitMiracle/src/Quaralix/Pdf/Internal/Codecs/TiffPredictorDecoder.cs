@@ -117,6 +117,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
                 // 3. Invoke the predictor function.
                 m_decode(buffer, 0, buffer.Length);
 
+                // PDF samples are big-endian: 16-bit values go back to that byte order.
+                if (m_bitsPerComponent == 16)
+                {
+                    short[] shortRow = Tiff.ByteArrayToShorts(buffer, 0, buffer.Length);
+                    Tiff.SwabArrayOfShort(shortRow, shortRow.Length);
+                    Tiff.ShortsToByteArray(shortRow, 0, shortRow.Length, buffer, 0);
+                }
+
                 // 4. Place the decoded row into the destination stream.
                 dest.Write(buffer, 0, buffer.Length);
             }

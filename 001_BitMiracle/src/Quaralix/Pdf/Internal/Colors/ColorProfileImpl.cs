@@ -11,7 +11,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
         public const string FamilyName = "ICCBased";
 
         private readonly PdfArrayImpl m_array;
-        private readonly PdfStreamImpl m_stream;
         private readonly short m_componentCount;
         private readonly ColorSpaceImpl m_alternate;
         private readonly double[] m_range;
@@ -19,17 +18,17 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
         public ColorProfileImpl(IDocument document, PdfArrayImpl colorSpaceArray)
         {
             m_array = colorSpaceArray;
-            m_stream = colorSpaceArray.Count > 1 ? document.GetStream(colorSpaceArray[1]) : null;
-            if (m_stream == null)
+            PdfStreamImpl stream = colorSpaceArray.Count > 1 ? document.GetStream(colorSpaceArray[1]) : null;
+            if (stream == null)
                 throw new PdfException("ICCBased color space has no profile stream.");
 
-            PdfNumberImpl n = document.GetNumber(m_stream["N"]);
+            PdfNumberImpl n = document.GetNumber(stream["N"]);
             if (n == null || (n.IntValue != 1 && n.IntValue != 3 && n.IntValue != 4))
                 throw new PdfException("ICCBased color space has a wrong N.");
 
             m_componentCount = (short)n.IntValue;
 
-            PdfObjectImpl alternate = m_stream["Alternate"];
+            PdfObjectImpl alternate = stream["Alternate"];
             if (alternate != null)
             {
                 ColorSpaceFactory factory = document.ColorSpaceFactory ?? new ColorSpaceFactory(document);
@@ -39,7 +38,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
             if (m_alternate == null || m_alternate.ComponentCount != m_componentCount)
                 m_alternate = createDeviceSpace(m_componentCount);
 
-            PdfArrayImpl range = document.GetArray(m_stream["Range"]);
+            PdfArrayImpl range = document.GetArray(stream["Range"]);
             if (range != null && range.Count == m_componentCount * 2)
                 m_range = range.ToDoubles(document);
         }
@@ -57,16 +56,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
         public override short ComponentCount
         {
             get { return m_componentCount; }
-        }
-
-        public ColorSpaceImpl AlternateColorSpace
-        {
-            get { return m_alternate; }
-        }
-
-        public PdfStreamImpl ProfileStream
-        {
-            get { return m_stream; }
         }
 
         public static bool Match(IDocument document, PdfArrayImpl colorSpaceArray)

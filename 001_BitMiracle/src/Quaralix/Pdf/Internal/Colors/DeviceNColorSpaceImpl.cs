@@ -39,11 +39,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
             get { return m_componentCount; }
         }
 
-        public ColorSpaceImpl AlternateColorSpace
-        {
-            get { return m_alternate; }
-        }
-
         public static bool Match(IDocument document, PdfArrayImpl colorSpaceArray)
         {
             return MatchFamily(document, colorSpaceArray, FamilyName);

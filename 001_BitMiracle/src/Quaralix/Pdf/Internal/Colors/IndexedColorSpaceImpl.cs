@@ -83,14 +83,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
 
         public override double[] ToRgb(double[] components)
         {
-            return m_base.ToRgb(GetBaseColor(components[0]));
+            return m_base.ToRgb(getBaseColor(components[0]));
         }
 
         /// <summary>
         /// The base-space colour an index stands for; table bytes are spread over the base
         /// space's decode range (0…1 for most, 0…100 and the a*/b* range for Lab).
         /// </summary>
-        public double[] GetBaseColor(double index)
+        private double[] getBaseColor(double index)
         {
             int baseCount = m_base.ComponentCount;
             int entry = (int)Math.Round(index);

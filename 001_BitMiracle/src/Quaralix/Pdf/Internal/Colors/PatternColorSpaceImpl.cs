@@ -37,11 +37,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
             get { return m_base != null ? m_base.ComponentCount : (short)0; }
         }
 
-        public ColorSpaceImpl BaseColorSpace
-        {
-            get { return m_base; }
-        }
-
         public static bool Match(PdfNameImpl colorSpaceName)
         {
             return colorSpaceName.Value == FamilyName;

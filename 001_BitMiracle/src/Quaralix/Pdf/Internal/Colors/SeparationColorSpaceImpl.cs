@@ -36,16 +36,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
             get { return 1; }
         }
 
-        public string ColorantName
-        {
-            get { return m_colorantName; }
-        }
-
-        public ColorSpaceImpl AlternateColorSpace
-        {
-            get { return m_alternate; }
-        }
-
         public static bool Match(IDocument document, PdfArrayImpl colorSpaceArray)
         {
             return MatchFamily(document, colorSpaceArray, FamilyName);

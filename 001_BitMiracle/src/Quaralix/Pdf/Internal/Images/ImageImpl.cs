@@ -48,19 +48,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             m_inlineData = inlineData;
         }
 
-        public IDocument Document
-        {
-            get { return m_document; }
-        }
-
         public PdfStreamImpl DictionaryStream
         {
             get { return m_stream; }
-        }
-
-        public bool IsInline
-        {
-            get { return m_inlineData != null; }
         }
 
         public PdfImage Public

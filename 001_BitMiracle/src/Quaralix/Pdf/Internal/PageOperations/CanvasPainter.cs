@@ -65,7 +65,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                 case OperatorNames.ConcatMatrix:
                     double[] m = operation.GetNumbers(0, 6);
                     if (m != null)
-                        state.Ctm = MatrixUtils.Concat(new PdfMatrix(m[0], m[1], m[2], m[3], m[4], m[5]), state.Ctm);
+                        state.Ctm = PdfMatrix.Multiply(new PdfMatrix(m[0], m[1], m[2], m[3], m[4], m[5]), state.Ctm);
                     break;
 
                 case OperatorNames.LineWidth:
@@ -340,7 +340,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                 XObjectImpl form = context.GetForm(document, stream);
                 context.SaveState();
                 output.SaveGraphicsState();
-                context.State.Ctm = MatrixUtils.Concat(form.Matrix, context.State.Ctm);
+                context.State.Ctm = PdfMatrix.Multiply(form.Matrix, context.State.Ctm);
 
                 ResourceDictionary formResources = form.Resources ?? resources;
                 Draw(document, formResources, form.GetOperations(), output, context);

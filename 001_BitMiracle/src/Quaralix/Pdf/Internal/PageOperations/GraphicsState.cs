@@ -12,7 +12,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
     {
         public GraphicsState()
         {
-            Ctm = MatrixUtils.Identity;
+            Ctm = PdfMatrix.Identity;
             LineWidth = 1;
             MiterLimit = 10;
             DashArray = new double[0];

@@ -25,11 +25,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
         {
         }
 
-        public PageOperationContext(PdfMatrix initialMatrix)
-        {
-            m_state.Ctm = initialMatrix;
-        }
-
         public GraphicsState State
         {
             get { return m_state; }
