@@ -34,40 +34,9 @@ namespace Quaralix.Tests
             "5 0 obj << /Type /Page /Parent 4 0 R /MediaBox [0 0 50 60] >> endobj\n" +
             "trailer << /Root 1 0 R /Size 6 >>\n%%EOF\n";
 
-        private static string tempPath(string name)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "quaralix-document-tests");
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
+        private static string tempPath(string name) => TestFiles.TempPath("document", name);
 
-        /// <summary>
-        /// Runs qpdf; exit code 3 means it succeeded with warnings (a rebuilt xref table).
-        /// </summary>
-        private static string qpdf(string args)
-        {
-            var info = new ProcessStartInfo("qpdf", args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-
-            Process process;
-            try
-            {
-                process = Process.Start(info);
-            }
-            catch (Exception e)
-            {
-                throw new InvalidOperationException("These tests need qpdf on the PATH (Debian package qpdf).", e);
-            }
-
-            string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0 || process.ExitCode == 3, "qpdf " + args + ": " + output);
-            return output;
-        }
+        private static string qpdf(string args) => TestFiles.Qpdf(args);
 
         /// <summary>
         /// Writes the objects and lets qpdf give them a proper cross-reference table.

@@ -18,39 +18,9 @@ namespace Quaralix.Tests
             "5 0 obj << /Title (Secret title) >> endobj\n" +
             "trailer << /Root 1 0 R /Info 5 0 R /Size 6 >>\n%%EOF\n";
 
-        private static string tempPath(string name)
-        {
-            // One folder per test run, since test runs may overlap.
-            string dir = Path.Combine(Path.GetTempPath(), "quaralix-encryption-tests-" + Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
+        private static string tempPath(string name) => TestFiles.TempPath("encryption", name);
 
-        private static string qpdf(string args)
-        {
-            var info = new ProcessStartInfo("qpdf", args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-
-            Process process;
-            try
-            {
-                process = Process.Start(info);
-            }
-            catch (Exception e)
-            {
-                throw new InvalidOperationException("These tests need qpdf on the PATH (Debian package qpdf).", e);
-            }
-
-            string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            // Exit code 3 means success with warnings (the source has no xref table).
-            Assert.True(process.ExitCode == 0 || process.ExitCode == 3, "qpdf " + args + ": " + output);
-            return output;
-        }
+        private static string qpdf(string args) => TestFiles.Qpdf(args);
 
         [Theory]
         [InlineData("40")]

@@ -120,6 +120,15 @@ namespace Quaralix.Tests
             }
         }
 
+        [Fact]
+        public void RunLengthDecodesLiteralAndRepeatRunsAndKeepsWhatTruncatedInputGives()
+        {
+            // 2 = copy 3 bytes, 254 = repeat the next byte 3 times, 128 = end; the tail is ignored.
+            Assert.Equal(new byte[] { 1, 2, 3, 9, 9, 9 }, run(RunLengthCodec.Decode, new byte[] { 2, 1, 2, 3, 254, 9, 128, 7 }));
+            Assert.Equal(new byte[] { 5, 6 }, run(RunLengthCodec.Decode, new byte[] { 3, 5, 6 }));
+            Assert.Equal(new byte[] { 4, 4 }, run(RunLengthCodec.Decode, new byte[] { 255, 4 }));
+        }
+
         [Theory]
         [InlineData(8, new byte[] { 10, 5, 3, 250, 1, 2 }, new byte[] { 10, 15, 18, 250, 251, 253 })]
         [InlineData(16, new byte[] { 1, 0, 0, 1, 0, 2, 0, 255, 255, 255, 0, 1 }, new byte[] { 1, 0, 1, 1, 1, 3, 0, 255, 0, 254, 0, 255 })]

@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using BitMiracle.Quaralix.Pdf;
-using BitMiracle.Quaralix.Pdf.Internal.Images;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 using BitMiracle.Quaralix.Pdf.Internal.PageOperations;
 using BitMiracle.Quaralix.Pdf.Internal.Parsing;

@@ -24,36 +24,9 @@ namespace Quaralix.Tests
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {0} {1}] >>", width, height);
         }
 
-        private static string tempPath(string name)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "quaralix-reader-tests");
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
+        private static string tempPath(string name) => TestFiles.TempPath("reader", name);
 
-        private static void qpdf(string args)
-        {
-            var info = new ProcessStartInfo("qpdf", args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-
-            Process process;
-            try
-            {
-                process = Process.Start(info);
-            }
-            catch (Exception e)
-            {
-                throw new InvalidOperationException("These tests need qpdf on the PATH (Debian package qpdf).", e);
-            }
-
-            string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0 || process.ExitCode == 3, "qpdf " + args + ": " + output);
-        }
+        private static string qpdf(string args) => TestFiles.Qpdf(args);
 
         /// <summary>
         /// Appends objects, a cross-reference table with one subsection per run of consecutive

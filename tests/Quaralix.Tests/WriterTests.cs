@@ -30,39 +30,9 @@ namespace Quaralix.Tests
             "13 0 obj << /Title (Writer) >> endobj\n" +
             "trailer << /Root 1 0 R /Info 13 0 R /Size 14 >>\n%%EOF\n";
 
-        private static string tempPath(string name)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "quaralix-writer-tests");
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
+        private static string tempPath(string name) => TestFiles.TempPath("writer", name);
 
-        /// <summary>
-        /// Runs qpdf and returns its exit code (0 ok, 2 errors, 3 warnings) and output.
-        /// </summary>
-        private static int qpdf(string args, out string output)
-        {
-            var info = new ProcessStartInfo("qpdf", args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-
-            Process process;
-            try
-            {
-                process = Process.Start(info);
-            }
-            catch (Exception e)
-            {
-                throw new InvalidOperationException("These tests need qpdf on the PATH (Debian package qpdf).", e);
-            }
-
-            output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            return process.ExitCode;
-        }
+        private static int qpdf(string args, out string output) => TestFiles.RunQpdf(args, out output);
 
         private static void assertQpdfAccepts(string args)
         {
