@@ -168,6 +168,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             if (options.EncryptionHandler != null)
                 options.EncryptionHandler.ApplyTo(this, m_file.EncryptDictionary);
 
+            prepareCanvasesToSave();
+            prepareFontsToSave();
+
             InfoImpl info = Info;
             if (options.UpdateModifiedDate)
                 info.ModificationDate = DateTime.Now;
@@ -180,6 +183,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             else
                 m_file.Save(stream);
         }
+
+        partial void prepareCanvasesToSave();
+
+        partial void prepareFontsToSave();
 
         public PdfVersion GetOutputFormat()
         {
