@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 
+using BitMiracle.Quaralix.Pdf.Internal;
+
 internal static class FontTableReader
 {
     private const int GdiError = -1;
