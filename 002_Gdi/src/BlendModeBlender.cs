@@ -3,22 +3,25 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using BitMiracle.Quaralix.Pdf;
+using BitMiracle.Quaralix.Pdf.Internal;
 
 /// <summary>
 /// Composites 32bpp ARGB bitmaps one row at a time using the separable blend formulas of PDF.
 /// </summary>
 internal static class BlendModeBlender
 {
+    private static readonly LogWrapper Log = new LogWrapper("BitmapBlender");
+
     #region Methods
 
-    public static void BlendBitmaps(Point sourceLocation, Bitmap sourceBitmap, Point destinationLocation, Bitmap destinationBitmap, PdfBlendMode pdfBlendMode, Rectangle rectangle, byte? alpha, ILayerFactory layerFactory)
+    public static void BlendBitmaps(Point sourceLocation, Bitmap sourceBitmap, Point destinationLocation, Bitmap destinationBitmap, PdfBlendMode pdfBlendMode, Rectangle rectangle, byte? alpha, IDocument layerFactory)
     {
         BlendFunction blend;
         // SoftLight is mapped to null, so it ends up here too: the mode is logged and the
         // destination is left untouched.
         if (!BlendFunctions.TryGetValue(pdfBlendMode, out blend) || blend == null)
         {
-            Log.Warn(Log.GetLogger(layerFactory, "BitmapBlender"), "Blend mode {Mode} is unknown/unsupported.", pdfBlendMode);
+            Log.Warn("Blend mode {0} is unknown/unsupported.", pdfBlendMode);
             return;
         }
 

@@ -84,6 +84,17 @@ internal static partial class CellPlacer
             }
         }
     }
+    private static bool OverlapsAny(TableCell cell, List<TableCell> placed)
+    {
+        foreach (TableCell other in placed)
+        {
+            if (cell.Overlaps(other))
+                return true;
+        }
+
+        return false;
+    }
+
     private static bool Overlaps(this TableCell cell, TableCell other)
     {
         // Half-open rectangle intersection, so cells that only share an edge do not overlap. A

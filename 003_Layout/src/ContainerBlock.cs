@@ -5,9 +5,9 @@ using BitMiracle.Quaralix.Pdf;
 /// <summary>
 /// Wraps a layout node as a single unsplittable piece of a line.
 /// </summary>
-internal class ContainerBlock : ez
+internal class ContainerBlock : LineItem
 {
-    public bool CanSplit => false;
+    public bool IsEmpty => false;
     public LayoutNode Block
     {
         get => _graphicsControl;
@@ -19,19 +19,20 @@ internal class ContainerBlock : ez
         action(Block);
     }
 
-    public fn Measure(fm placementContext)
+    public LineMeasurement Measure(fm placementContext)
     {
         LayoutResult size = Block.Measure(placementContext.bpl);
         // Returns null when the block cannot be placed in the offered space.
-        if (size.bcb())
+        if (size.RequiresMoreSpace())
         {
             return null;
         }
 
         int i = placementContext.bpk;
-        // The next index advances past this block unless the measure reports bcd.
-        int j = size.bcd() ? i : i + 1;
-        return new fn(size.bqz, -size.bra, 0, 1, i, i, j, j);
+        // A complete block ends at its own index, which ends it in the line; a block that goes on
+        // moves the next index past it.
+        int j = size.IsComplete() ? i : i + 1;
+        return new LineMeasurement(size.Width, -size.Height, 0, 1, i, i, j, j);
     }
 
     public void Draw(RenderContext renderContext)
@@ -39,10 +40,10 @@ internal class ContainerBlock : ez
         double dy = renderContext.Offset;
         // Shifts the canvas to the piece's offset and shifts it back afterwards, so later drawing
         // is unaffected.
-        renderContext.Canvas.__n9c9f2ae96c0bbc0f4f78bd46(0, dy);
+        renderContext.Canvas.Translate(0, dy);
         Block.Draw(new PdfSize(renderContext.Size.Width, -dy));
-        renderContext.Canvas.__n9c9f2ae96c0bbc0f4f78bd46(0, -dy);
+        renderContext.Canvas.Translate(0, -dy);
     }
 
-    private LayoutNode _graphicsControl = EmptyNode.blf;
+    private LayoutNode _graphicsControl = EmptyNode.Instance;
 }

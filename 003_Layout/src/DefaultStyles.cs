@@ -22,11 +22,11 @@ internal class DefaultStyles : LayoutStyle
         }
     }
 
-    public void BeginLayout()
+    public void ResetPageIndex()
     {
     }
 
-    public void EndLayout()
+    public void ResolveLinks()
     {
     }
 
@@ -34,35 +34,35 @@ internal class DefaultStyles : LayoutStyle
     {
     }
 
-    public void EndPass()
+    public void NextPage()
     {
     }
 
-    public void MoveTo(double x, double y)
+    public void Translate(double x, double y)
     {
     }
 
-    public void SetLineWidth(double width)
+    public void Rotate(double angle)
     {
     }
 
-    public void LineTo(double x, double y)
+    public void Scale(double cx, double cy)
     {
     }
 
-    public void DrawLine(PdfPoint start, PdfPoint end, double width, PdfColor color, int opacity, PdfDashPattern dashPattern)
+    public void DrawLine(PdfPoint from, PdfPoint to, double width, PdfColor color, int opacity, PdfDashPattern dashPattern)
     {
     }
 
-    public void DrawRectangle(PdfRectangle rectangle, double width, PdfColor color, int opacity)
+    public void StrokeRectangle(PdfRectangle rc, double width, PdfColor color, int opacity)
     {
     }
 
-    public void FillRectangle(PdfRectangle rectangle, PdfColor color, int opacity)
+    public void FillRectangle(PdfRectangle rc, PdfColor color, int opacity)
     {
     }
 
-    public void DrawShape(StyledTextRun run)
+    public void DrawText(StyledTextRun text)
     {
     }
 
@@ -70,19 +70,19 @@ internal class DefaultStyles : LayoutStyle
     {
     }
 
-    public void DrawImageFromUri(Uri uri, PdfSize size)
+    public void AddHyperlink(Uri destination, PdfSize size)
     {
     }
 
-    public void DrawImageFromPath(string path, PdfSize size)
+    public void AddPendingLink(string destination, PdfSize size)
     {
     }
 
-    public void DrawTextRun(string text)
+    public void AddNamedDestination(string destination)
     {
     }
 
-    public void DrawCustom(Action<PdfCanvas> draw)
+    public void Draw(Action<PdfCanvas> render)
     {
     }
     private static readonly DefaultStyles instance = new DefaultStyles();

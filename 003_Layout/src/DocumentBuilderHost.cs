@@ -12,6 +12,7 @@ partial class DocumentBuilderHost
     private readonly PdfSaveOptions saveOptions = new PdfSaveOptions { UpdateModifiedDate = false, UpdateProducer = false };
     private Action<PdfInfo> infoCallback;
     private PdfConfigurationOptions configuration = PdfConfigurationOptions.Create();
+    private readonly LazyValue<PdfDocumentBuilder> lazyBuilder;
 
     public DocumentBuilderHost()
     {
@@ -36,7 +37,7 @@ partial class DocumentBuilderHost
 
     public void SetOptionBit(bool value)
     {
-        settings.OptionBit = value;
+        settings.IsDebugEnabled = value;
     }
 
     public void SetVersion(PdfVersion version)
@@ -84,7 +85,7 @@ partial class DocumentBuilderHost
 
     public void Process(Stream stream, Action<Document> documentHandler)
     {
-        ElementBuilder.Build(stream, documentHandler, infoCallback, configuration, saveOptions, settings);
+        ElementBuilder.Render(stream, documentHandler, infoCallback, configuration, saveOptions, settings);
     }
 
     private PdfDocumentBuilder CreateBuilder()

@@ -11,6 +11,7 @@ internal partial class DocumentContext
     private List<PageItem> pages;
     private TypographyModel decorations;
     private readonly PdfMissingGlyphMapper missingGlyphMapper;
+    private readonly LazyValue<BitMiracle.Quaralix.Pdf.Layout.Document> document;
     /// <summary>
     /// The public Document is created on first access. Decorations start with a default typography
     /// model.
@@ -63,6 +64,17 @@ internal partial class DocumentContext
     }
 
     public PdfMissingGlyphMapper MissingGlyphMapper
+    {
+        get
+        {
+            return missingGlyphMapper;
+        }
+    }
+
+    /// <summary>
+    /// The mapper for characters no font has a glyph for; the one set for the document.
+    /// </summary>
+    public PdfMissingGlyphMapper SystemMissingGlyphMapper
     {
         get
         {
@@ -131,17 +143,17 @@ internal partial class DocumentContext
         Pages.Add(page.Page);
     }
 
-    public LayoutContainer BuildLayout()
+    public ContainerNode BuildLayout()
     {
         // At least one page is required before layout can be built.
         if (Pages.Count == 0)
             throw new BitMiracle.Quaralix.Pdf.Layout.LayoutException("No pages found. Use the Document.Pages to define page layout.");
-        LayoutContainer root = new LayoutContainer(this);
+        ContainerNode root = new ContainerNode(this);
         ScopedExtensions.Configure(root, new Action<ColumnSettings>(FillPages));
-        // The document-wide text style is applied first, then orientation starting from a default
-        // DrawContext at the root.
+        // The document-wide text style is applied first, then orientation starting from the default
+        // left-to-right direction at the root.
         ElementBuilder.ApplyStyle(root, Decorations.ToTextStyle());
-        ElementBuilder.ApplyOrientation(root, default(DrawContext));
+        ElementBuilder.ApplyOrientation(root, default(LayoutDirection));
         return root;
     }
 

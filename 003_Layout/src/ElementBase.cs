@@ -8,7 +8,7 @@ internal abstract class ElementBase<T> where T : class
 {
     private readonly DocumentContext document;
     private readonly Action<TextStyleModel> styleAction;
-    private readonly __nc5c1c17f1b4deaa155db23b2<T> element;
+    private readonly LazyValue<T> element;
 
     private TextStyleModel currentStyle;
 
@@ -16,30 +16,30 @@ internal abstract class ElementBase<T> where T : class
 
     protected ElementBase(DocumentContext document, Action<TextStyleModel> styleAction)
     {
-        currentStyle = TextStyleModel.brh;
+        currentStyle = TextStyleModel.Default;
         this.document = document;
         this.styleAction = styleAction;
         // The element is built on first access through CreateElement.
-        element = new __nc5c1c17f1b4deaa155db23b2<T>(CreateElement);
+        element = new LazyValue<T>(CreateElement);
     }
 
-    public T Element => element.__nbd7333b06d436e7cae2560e0;
+    public T Element => element.Value;
     public void ApplyStyle(TextStyleModel style)
     {
-        if (!style.bes(document))
+        if (!style.IsValidFor(document))
         {
             throw new ArgumentException("The specified object is from another document and can not be used in this document.", nameof(style));
         }
 
         // Merges into the accumulated style and hands the whole result on, so earlier settings
         // survive later calls.
-        currentStyle = currentStyle.ber(style);
+        currentStyle = currentStyle.MergeOverriding(style);
         styleAction(currentStyle);
     }
 
     public void ApplyStyleFrom(Func<TypographyModel, TextStyleModel> func)
     {
-        TextStyleModel style = func.Invoke(document.bqt);
+        TextStyleModel style = func.Invoke(document.Decorations);
         ApplyStyle(style);
     }
 }

@@ -29,7 +29,7 @@ internal static class ElementBuilder
     {
         DocumentContext context = new DocumentContext(pdf, settings.MissingGlyphMapper);
         buildDocument(context.Document);
-        LayoutContainer root = context.BuildLayout();
+        ContainerNode root = context.BuildLayout();
         // The debug trace wraps nodes before images are wrapped; the trace exists only when
         // debugging is enabled.
         Watermark trace = settings.IsDebugEnabled ? AttachLayers(root) : null;
@@ -42,12 +42,12 @@ internal static class ElementBuilder
         // registered.
         context.Finish();
     }
-    internal static void FitLayout<TDrawer>(AnchorRegistry anchors, TDrawer drawer, LayoutContainer root, Watermark trace) where TDrawer : LayoutStyle
+    internal static void FitLayout<TDrawer>(AnchorRegistry anchors, TDrawer drawer, ContainerNode root, Watermark trace) where TDrawer : LayoutStyle
     {
         // Each pass re-attaches the registry and drawer to every node, replacing what the previous
         // pass set.
         AttachPass(root, anchors, drawer);
-        drawer.BeginLayout();
+        drawer.ResetPageIndex();
         // Page numbers are 1-based.
         int page = 1;
         while (true)
@@ -55,11 +55,11 @@ internal static class ElementBuilder
             anchors.AdvancePage(page);
             trace?.StartPage();
             LayoutResult result = root.Measure(LayoutOptions.Default);
-            // An overflow aborts the whole pass. EndLayout runs first so the drawer is closed
+            // An overflow aborts the whole pass. ResolveLinks runs first so the drawer is closed
             // before the exception leaves.
             if (result.RequiresMoreSpace())
             {
-                drawer.EndLayout();
+                drawer.ResolveLinks();
                 ThrowOverflow("Some element require more space than available. Analyze your layout to detect this element and fix its size constraints.");
             }
             try
@@ -69,21 +69,21 @@ internal static class ElementBuilder
             }
             catch (Exception ex)
             {
-                drawer.EndLayout();
+                drawer.ResolveLinks();
                 // PdfException and LayoutException pass through unchanged. Any other exception is
                 // wrapped in a PdfException that keeps the original as its inner exception.
                 if (ex is PdfException || ex is BitMiracle.Quaralix.Pdf.Layout.LayoutException)
                     throw;
                 throw new PdfException("Unexpected exception during generation of PDF document: " + ex.Message, ex);
             }
-            drawer.EndPass();
+            drawer.NextPage();
             // The loop ends after drawing the page whose measure reports completion; otherwise the
             // next page gets the remaining content.
             if (result.IsComplete())
                 break;
             page++;
         }
-        drawer.EndLayout();
+        drawer.ResolveLinks();
 
         void ThrowOverflow(string message)
         {
@@ -101,28 +101,28 @@ internal static class ElementBuilder
         }.Attach));
     }
     /// <summary>
-    /// Orientation flows down the tree. A SpacingElement substitutes its own orientation for its
+    /// Orientation flows down the tree. A KindNode substitutes its own orientation for its
     /// child and stops the walk there, and a BorderElement records the inherited one. A null node
     /// is ignored.
     /// </summary>
-    internal static void ApplyOrientation(this LayoutNode node, DrawContext orientation)
+    internal static void ApplyOrientation(this LayoutNode node, LayoutDirection orientation)
     {
         OrientationAttacher attacher = new OrientationAttacher();
         attacher.orientation = orientation;
         if (node == null)
             return;
-        if (node is SpacingElement spacing)
+        if (node is KindNode kind)
         {
-            ApplyOrientation(spacing.Child, spacing.Orientation);
+            ApplyOrientation(kind.ChildNode, kind.Kind);
             return;
         }
         if (node is BorderElement border)
             border.Orientation = attacher.orientation;
-        node.VisitChildren(new Action<LayoutNode>(attacher.Attach));
+        node.ForEachChild(new Action<LayoutNode>(attacher.Attach));
     }
     /// <summary>
     /// A ShapeElement takes the inherited style and stops the descent. A FontElement merges it into
-    /// its own style. A StyleElement merges its style with the inherited one for everything below
+    /// its own style. A TextStyleNode merges its style with the inherited one for everything below
     /// it.
     /// </summary>
     internal static void ApplyStyle(this LayoutNode node, TextStyleModel style)
@@ -137,10 +137,10 @@ internal static class ElementBuilder
             return;
         }
         if (node is FontElement font)
-            font.Style = font.Style.Merge(attacher.style);
-        if (node is StyleElement styleElement)
-            attacher.style = styleElement.Style.Merge(attacher.style);
-        node.VisitChildren(new Action<LayoutNode>(attacher.Attach));
+            font.Style = font.Style.MergeKeepingThis(attacher.style);
+        if (node is TextStyleNode styleElement)
+            attacher.style = styleElement.Style.MergeKeepingThis(attacher.style);
+        node.ForEachChild(new Action<LayoutNode>(attacher.Attach));
     }
     /// <summary>
     /// Both write and seek access are required; a MemoryStream provides both.
@@ -157,14 +157,14 @@ internal static class ElementBuilder
         }
     }
 
-    private static void WrapImages(LayoutContainer root)
+    private static void WrapImages(ContainerNode root)
     {
         root.VisitAll(new Action<LayoutNode>(new ImageWrapper()
         {
             root = root
         }.Visit));
     }
-    private static Watermark AttachLayers(LayoutContainer root)
+    private static Watermark AttachLayers(ContainerNode root)
     {
         LayerWrapper layerWrapper = new LayerWrapper();
         layerWrapper.root = root;
@@ -181,14 +181,14 @@ internal static class ElementBuilder
         public void Attach(LayoutNode node)
         {
             node.Anchors = this.pass;
-            node.Style = this.target;
+            node.Canvas = this.target;
             node.Prepare();
         }
     }
 
     private sealed class OrientationAttacher
     {
-        public DrawContext orientation;
+        public LayoutDirection orientation;
 
         public void Attach(LayoutNode node)
         {
@@ -208,7 +208,7 @@ internal static class ElementBuilder
 
     private sealed class ImageWrapper
     {
-        public LayoutContainer root;
+        public ContainerNode root;
         public Func<LayoutNode, LayoutNode> wrapper;
 
         /// <summary>
@@ -226,13 +226,13 @@ internal static class ElementBuilder
 
         public LayoutNode Wrap(LayoutNode node)
         {
-            return new ImageScaler(this.root.Context, node);
+            return new ImageScaler(this.root.Document, node);
         }
     }
 
     private sealed class LayerWrapper
     {
-        public LayoutContainer root;
+        public ContainerNode root;
         public Watermark layer;
         public Func<LayoutNode, LayoutNode> wrapper;
 
@@ -245,7 +245,7 @@ internal static class ElementBuilder
 
         public LayoutNode Wrap(LayoutNode node)
         {
-            return new LayerRenderer(this.root.Context, this.layer, node);
+            return new LayerRenderer(this.root.Document, this.layer, node);
         }
     }
 }

@@ -9,6 +9,7 @@ abstract partial class LayoutComponentBase : LayoutNode, ILayoutContainer
     /// child.
     /// </summary>
     private LayoutNode child = EmptyNode.Instance;
+    private LazyValue<LayoutContainer> lazyContainer;
 
     protected LayoutComponentBase(DocumentContext documentHandler)
     { 
@@ -48,6 +49,11 @@ abstract partial class LayoutComponentBase : LayoutNode, ILayoutContainer
             
             return lazyContainer.Value;
         }
+    }
+
+    DocumentContext ILayoutContainer.Context
+    {
+        get { return Document; }
     }
 
     public override void ForEachChild(Action<LayoutNode> handler)

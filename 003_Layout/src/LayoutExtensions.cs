@@ -139,7 +139,7 @@ static class LayoutExtensions
     public static ILayoutContainer WithTextStyle(this ILayoutContainer self, TextStyleModel textStyle)
     {
         // A style from another document context is rejected before anything is attached.
-        if (!textStyle.BelongsTo(self.Context))
+        if (!textStyle.IsValidFor(self.Context))
             throw new ArgumentException("The specified object is from another document and can not be used in this document.", nameof(textStyle));
 
         return self.AttachChild(new TextStyleNode(self.Context, textStyle));
@@ -150,8 +150,8 @@ static class LayoutExtensions
         DocumentContext context = self.Context;
         // The style is taken from this document's typography, and checked anyway because the
         // handler may return any style.
-        TextStyleModel textStyle = handler(context.Typography);
-        if (!textStyle.BelongsTo(context))
+        TextStyleModel textStyle = handler(context.Decorations);
+        if (!textStyle.IsValidFor(context))
             throw new ArgumentException("The specified object is from another document and can not be used in this document.", nameof(handler));
 
         return self.AttachChild(new TextStyleNode(context, textStyle));

@@ -21,10 +21,10 @@ abstract class LayoutNode : ILayoutVisitable
         set { anchors = value; }
     }
 
-    public LayoutStyle Style
+    public LayoutStyle Canvas
     {
-        get { return style; }
-        set { style = value; }
+        get { return canvas; }
+        set { canvas = value; }
     }
 
     public virtual void Prepare()
@@ -67,5 +67,5 @@ abstract class LayoutNode : ILayoutVisitable
     /// Each node starts with its own registry; callers that want a shared one must assign it.
     /// </summary>
     private AnchorRegistry anchors = new AnchorRegistry();
-    private LayoutStyle style = DefaultStyles.Default;
+    private LayoutStyle canvas = DefaultStyles.Instance;
 }

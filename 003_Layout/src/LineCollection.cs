@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 /// </summary>
 internal class LineCollection
 {
-    private readonly fl[] _elements;
+    private readonly TextLineElement[] _elements;
     private readonly double _maxAscent;
     private readonly double _maxLineHeight;
     private readonly double _minCenter;
@@ -14,21 +14,21 @@ internal class LineCollection
     private readonly double _totalHeight;
 
     [SuppressMessage("Performance", "CA1819:Properties should not return arrays")]
-    public fl[] Lines => _elements;
+    public TextLineElement[] Lines => _elements;
     public double Left => _maxAscent;
     public double Right => _maxLineHeight;
     public double Bottom => _minCenter;
     public double Top => _maxCenter;
     public double Height => _totalHeight;
-    public LineCollection(fl[] elements)
+    public LineCollection(TextLineElement[] elements)
     {
         _elements = elements;
         double minCenter = double.MaxValue;
         double maxCenter = double.MinValue;
 
-        foreach (fl element in elements)
+        foreach (TextLineElement element in elements)
         {
-            fn m = element.bph;
+            LineMeasurement m = element.Measurement;
             _maxAscent = Math.Max(_maxAscent, m.bpp);
             // Line height is the bpp value times the bps factor.
             _maxLineHeight = Math.Max(_maxLineHeight, m.bpp * m.bps);

@@ -12,17 +12,17 @@ internal class LinkSpan : TextRunSpan
     {
         _url = url;
         // Starts from the typography's link style; a later Style assignment replaces it.
-        base.Style = document.bqt.bry;
+        base.Style = document.Decorations.bry;
     }
 
     public Uri Uri => _url;
     public override void Draw(RenderContext renderContext)
     {
         double dy = renderContext.Offset;
-        renderContext.Canvas.__n9c9f2ae96c0bbc0f4f78bd46(0, dy);
+        renderContext.Canvas.Translate(0, dy);
         // The link area covers the whole piece size at the shifted origin.
-        renderContext.Canvas.__nbc4142b606ddbf000b649052(Uri, renderContext.Size);
-        renderContext.Canvas.__n9c9f2ae96c0bbc0f4f78bd46(0, -dy);
+        renderContext.Canvas.AddHyperlink(Uri, renderContext.Size);
+        renderContext.Canvas.Translate(0, -dy);
         base.Draw(renderContext);
     }
 }

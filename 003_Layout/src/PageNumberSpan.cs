@@ -25,7 +25,7 @@ internal class PageNumberSpan : TextRunSpan
     /// time.
     /// </summary>
     protected override bool CacheLayout => false;
-    public override fn Measure(fm placementContext)
+    public override LineMeasurement Measure(fm placementContext)
     {
         UpdateText(placementContext.bpj);
         return base.Measure(placementContext);

@@ -50,7 +50,7 @@ internal class PdfPageDrawer : LayoutStyle
                 // A target that was never registered stops resolution with a LayoutException
                 // naming it, and links already placed on earlier pages stay in place.
                 if (!namedDestinations.TryGetValue(name, out action))
-                    throw new LayoutException(Guard.km(name));
+                    throw new LayoutException(Guard.FormatMissingAnchor(name));
 
                 page.AddActionArea(link.Area, action);
             }

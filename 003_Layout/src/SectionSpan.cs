@@ -20,10 +20,10 @@ internal class SectionSpan : TextRunSpan
     public override void Draw(RenderContext renderContext)
     {
         double dy = renderContext.Offset;
-        renderContext.Canvas.__n9c9f2ae96c0bbc0f4f78bd46(0, dy);
+        renderContext.Canvas.Translate(0, dy);
         // The section marker is placed at the shifted origin with the piece's size.
-        renderContext.Canvas.__n31f3e944208936b5ff53cfaf(SectionName, renderContext.Size);
-        renderContext.Canvas.__n9c9f2ae96c0bbc0f4f78bd46(0, -dy);
+        renderContext.Canvas.AddPendingLink(SectionName, renderContext.Size);
+        renderContext.Canvas.Translate(0, -dy);
         base.Draw(renderContext);
     }
 }

@@ -8,6 +8,7 @@ internal partial class TableModel
     private readonly TableSection header;
     private readonly TableSection body;
     private readonly TableSection footer;
+    private readonly LazyValue<BitMiracle.Quaralix.Pdf.Layout.Table> table;
     internal TableModel(DocumentContext context)
     {
         this.header = new TableSection();
@@ -84,7 +85,7 @@ internal partial class TableModel
     /// </summary>
     internal LayoutNode Build()
     {
-        LayoutContainer container = new LayoutContainer(this.context);
+        ContainerNode container = new ContainerNode(this.context);
         ValidateSection(this.header);
         ValidateSection(this.body);
         ValidateSection(this.footer);

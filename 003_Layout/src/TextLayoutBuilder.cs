@@ -15,7 +15,7 @@ internal sealed class TextLayoutBuilder
     private const string NewLine = "\n";
     private readonly DocumentContext document;
     private readonly List<eh> lines;
-    private readonly __nc5c1c17f1b4deaa155db23b2<TextContainer> container;
+    private readonly LazyValue<TextContainer> container;
 
     private TextStyleModel textStyle;
     private double indent;
@@ -24,13 +24,13 @@ internal sealed class TextLayoutBuilder
     public TextLayoutBuilder(DocumentContext document)
     {
         lines = new List<eh>();
-        textStyle = TextStyleModel.brh;
+        textStyle = TextStyleModel.Default;
         this.document = document;
         // The container is created on first access through CreateContainer.
-        container = new __nc5c1c17f1b4deaa155db23b2<TextContainer>(CreateContainer);
+        container = new LazyValue<TextContainer>(CreateContainer);
     }
 
-    public TextContainer Container => container.__nbd7333b06d436e7cae2560e0;
+    public TextContainer Container => container.Value;
     public PdfTextAlign? Alignment
     {
         get => alignment;
@@ -41,19 +41,19 @@ internal sealed class TextLayoutBuilder
     {
         // Styles are checked against this document before merging, so a style from another
         // document is rejected with ArgumentException.
-        if (!style.bes(document))
+        if (!style.IsValidFor(document))
         {
             throw new ArgumentException("The specified object is from another document and can not be used in this document.", nameof(style));
         }
 
         // Styles accumulate: each call merges the new style over the current one instead of
         // replacing it.
-        textStyle = textStyle.ber(style);
+        textStyle = textStyle.MergeOverriding(style);
     }
 
     public void ApplyStyleFrom(Func<TypographyModel, TextStyleModel> func)
     {
-        TextStyleModel style = func.Invoke(document.bqt);
+        TextStyleModel style = func.Invoke(document.Decorations);
         ApplyStyle(style);
     }
 
@@ -135,7 +135,7 @@ internal sealed class TextLayoutBuilder
 
     public ILayoutContainer ToContainer()
     {
-        ch node = new ch(document);
+        ContainerNode node = new ContainerNode(document);
         // The block is appended to the current line, not placed on a new line.
         AddElement(new ContainerBlock { Block = node }, false);
 
@@ -186,10 +186,10 @@ internal sealed class TextLayoutBuilder
         AddElement(array[0], false);
         for (int i = 1; i < array.Length; i++)
         {
-            ez element = array[i];
+            LineItem element = array[i];
             // Only the last piece gets this treatment, so empty pieces in the middle still become
             // empty lines that keep their height.
-            if (element.boj && i == array.Length - 1)
+            if (element.IsEmpty && i == array.Length - 1)
             {
                 StartNewLine();
             }
@@ -211,7 +211,7 @@ internal sealed class TextLayoutBuilder
         return span;
     }
 
-    private void AddElement(ez element, bool newLine)
+    private void AddElement(LineItem element, bool newLine)
     {
         // The first element ever added opens a line even when newLine is false.
         if (newLine || lines.Count == 0)
@@ -220,7 +220,7 @@ internal sealed class TextLayoutBuilder
         }
         else
         {
-            lines[^1].akz(element);
+            lines[lines.Count - 1].akz(element);
         }
     }
 
@@ -243,10 +243,10 @@ internal sealed class TextLayoutBuilder
 
     private void LayoutColumns(ColumnSettings containerBlock)
     {
-        containerBlock.bkg = indent;
+        containerBlock.VerticalSpacing = indent;
         foreach (eh line in lines.Where(l => !l.bob))
         {
-            LayoutExtensions.AttachChild(containerBlock.vq(), line);
+            LayoutExtensions.AttachChild(containerBlock.Content(), line);
         }
     }
 }

@@ -6,13 +6,13 @@ using BitMiracle.Quaralix.Pdf;
 /// Plain text piece: lays out glyphs once, finds line breaks and draws background, underline and
 /// strike-through.
 /// </summary>
-internal class TextRunSpan : ez
+internal class TextRunSpan : LineItem
 {
     private const string Space = " ";
     private readonly DocumentContext document;
     private TextRun run;
     private string text;
-    private TextStyleModel style = TextStyleModel.brh;
+    private TextStyleModel style = TextStyleModel.Default;
 
     public TextRunSpan(DocumentContext document, string text)
     {
@@ -40,7 +40,7 @@ internal class TextRunSpan : ez
     {
     }
 
-    public virtual fn Measure(fm placementContext)
+    public virtual LineMeasurement Measure(fm placementContext)
     {
         if (!CacheLayout)
         {
@@ -49,22 +49,22 @@ internal class TextRunSpan : ez
 
         if (run == null)
         {
-            PdfFont font = Style.bep();
-            double fontSize = Style.bef();
-            TextDirection direction = Style.bel();
+            PdfFont font = Style.GetFont();
+            double fontSize = Style.GetScaledFontSize();
+            TextDirection direction = Style.GetAlignment();
             // Spacing scales by the font size, using 16 when none is set; for example 0.1 times 16
             // gives 1.6.
-            double spacing = Style.bej() * Style.brj.GetValueOrDefault(16);
+            double spacing = Style.GetCharacterSpacing() * Style.FontSize.GetValueOrDefault(16);
             run = TextLayoutHelper.LayoutText(Text, font, fontSize, direction, spacing, document);
         }
 
-        GetAscentDescent(Style.bdx(), out double ascent, out double descent);
+        GetAscentDescent(Style.WithNormalScript(), out double ascent, out double descent);
 
         int start = placementContext.bpk;
         // Leading spaces are skipped only when bpn is set and bpm is not.
         if (!placementContext.bpm && placementContext.bpn)
         {
-            while (start < run.Count && run[start].biu == Space)
+            while (start < run.Count && run[start].Text == Space)
             {
                 start++;
             }
@@ -74,7 +74,7 @@ internal class TextRunSpan : ez
         {
             // An empty or all-space remainder still reports the line's ascent and descent with
             // zero width.
-            return new fn(0, ascent, descent, Style.bei());
+            return new LineMeasurement(0, ascent, descent, Style.GetLineSpacing());
         }
 
         int end = run.IndexAtOffset(start, placementContext.bpl.Width);
@@ -90,20 +90,20 @@ internal class TextRunSpan : ez
             return null;
         }
 
-        return new fn(run.MeasureSpan(start, breakRange.Value.last), ascent, descent, Style.bei(),
+        return new LineMeasurement(run.MeasureSpan(start, breakRange.Value.last), ascent, descent, Style.GetLineSpacing(),
             start, breakRange.Value.last, breakRange.Value.next, run.Count - 1);
     }
 
     public virtual void Draw(RenderContext renderContext)
     {
-        PdfColor background = Style.beh(out int backgroundOpacity);
+        PdfColor background = Style.GetStrokeColor(out int backgroundOpacity);
         // The background is drawn only when its opacity is non-zero, and before the text so it
         // stays beneath.
         if (backgroundOpacity != 0)
         {
             var origin = new PdfPoint(0, renderContext.Offset);
             var rect = new PdfRectangle(origin, renderContext.Size);
-            renderContext.Canvas.__n42a0be5f7b8fe531de3052a9(rect, background, backgroundOpacity);
+            renderContext.Canvas.FillRectangle(rect, background, backgroundOpacity);
         }
 
         // Draw relies on a run built by an earlier Measure call.
@@ -116,23 +116,23 @@ internal class TextRunSpan : ez
         StyledTextRun styledRun = CreateStyledRun(run, renderContext.StartIndex, renderContext.EndIndex, Style, baselineOffset);
         if (styledRun != null)
         {
-            renderContext.Canvas.__n50a0f223bb57b1cd177bbcc7(styledRun);
+            renderContext.Canvas.DrawText(styledRun);
         }
 
-        if (Style.bem())
+        if (Style.IsUnderline())
         {
-            GetUnderlineMetrics(Style.bdx(), out double position, out double thickness);
+            GetUnderlineMetrics(Style.WithNormalScript(), out double position, out double thickness);
             // Superscript underlines stay on the main baseline rather than following the raised
             // text.
-            double shift = Style.bek() == ab.Superscript ? 0 : baselineOffset;
+            double shift = Style.GetScriptPosition() == ScriptPosition.Superscript ? 0 : baselineOffset;
             DrawLine(renderContext, position + shift, thickness);
         }
 
-        if (Style.ben())
+        if (Style.IsStrikeout())
         {
-            GetStrikeMetrics(Style.bdx(), out double position, out double thickness);
+            GetStrikeMetrics(Style.WithNormalScript(), out double position, out double thickness);
             // Strike-through is thinned to 62.5% for subscript and superscript text.
-            thickness *= Style.bek() == ab.Normal ? 1 : 0.625;
+            thickness *= Style.GetScriptPosition() == ScriptPosition.Normal ? 1 : 0.625;
             DrawLine(renderContext, position + baselineOffset, thickness);
         }
     }
@@ -141,21 +141,21 @@ internal class TextRunSpan : ez
     {
         // Uses 12 when no font size is set: superscript raises by 12 times 0.35, that is 4.2, and
         // subscript lowers by 1.2.
-        double fontSize = style.brj.GetValueOrDefault(12);
-        ab position = style.bek();
+        double fontSize = style.FontSize.GetValueOrDefault(12);
+        ScriptPosition position = style.GetScriptPosition();
 
         double factor;
         switch (position)
         {
-            case ab.Normal:
+            case ScriptPosition.Normal:
                 factor = 0;
                 break;
 
-            case ab.Subscript:
+            case ScriptPosition.Subscript:
                 factor = 0.1;
                 break;
 
-            case ab.Superscript:
+            case ScriptPosition.Superscript:
                 factor = -0.35;
                 break;
 
@@ -174,9 +174,9 @@ internal class TextRunSpan : ez
 
     private static void GetAscentDescent(TextStyleModel style, out double ascent, out double descent)
     {
-        PdfFont font = style.bep();
+        PdfFont font = style.GetFont();
         PdfBox bounds = __naff3b5bd8255039886215236.__n216a6bbd2653609466e44d1a(font);
-        double fontSize = style.bef();
+        double fontSize = style.GetScaledFontSize();
         PdfMatrix matrix = font.TransformationMatrix;
         // Takes the larger of the font ascent and the bounding box top, and the smaller descent,
         // so tall glyphs are not clipped.
@@ -197,8 +197,8 @@ internal class TextRunSpan : ez
     private static void GetLineMetrics(TextStyleModel style, MetricsGetter getter, Func<double, double> defaultPosition,
         out double position, out double thickness)
     {
-        PdfFont font = style.bep();
-        double fontSize = style.bef();
+        PdfFont font = style.GetFont();
+        double fontSize = style.GetScaledFontSize();
         // Defaults apply when the font gives no metrics: underline at a tenth of the size, strike
         // at a third, thickness 5%; at size 12 that is 1.2, 4 and 0.6.
         position = -defaultPosition.Invoke(fontSize);
@@ -235,16 +235,16 @@ internal class TextRunSpan : ez
         var glyphs = new (string, double)[end - start + 1];
         for (int i = start; i <= end; i++)
         {
-            glyphs[i - start] = (run[i].biu, run[i].biw);
+            glyphs[i - start] = (run[i].Text, run[i].Offset);
         }
 
-        PdfFont font = style.bep();
-        double fontSize = style.bef();
-        PdfColor color = style.beg(out int opacity);
+        PdfFont font = style.GetFont();
+        double fontSize = style.GetScaledFontSize();
+        PdfColor color = style.GetFillColor(out int opacity);
         int anchor = run.IsForward ? start : end;
         // The origin shifts by the first drawn glyph's offset in reading direction, so the piece
         // starts at zero.
-        var origin = new PdfPoint(-run[anchor].biw, baselineOffset);
+        var origin = new PdfPoint(-run[anchor].Offset, baselineOffset);
         return new StyledTextRun(glyphs, font, fontSize, origin, color, opacity);
     }
 
@@ -256,14 +256,14 @@ internal class TextRunSpan : ez
             return (end, end);
         }
 
-        // With beo set, breaks may fall at any glyph.
-        if (Style.beo())
+        // With kerning set, breaks may fall at any glyph.
+        if (Style.IsKerning())
         {
             return (end, end + 1);
         }
 
         // When the fitting glyph is followed by a space, the break skips that space.
-        if (run[end].biu != Space && run[end + 1].biu == Space)
+        if (run[end].Text != Space && run[end + 1].Text == Space)
         {
             return (end, end + 2);
         }
@@ -271,7 +271,7 @@ internal class TextRunSpan : ez
         int i = end;
         for (; i >= start; i--)
         {
-            if (run[i].biu == Space)
+            if (run[i].Text == Space)
             {
                 break;
             }
@@ -295,8 +295,8 @@ internal class TextRunSpan : ez
     private void DrawLine(RenderContext renderContext, double position, double thickness)
     {
         var rect = new PdfRectangle(0, position, renderContext.Size.Width, thickness);
-        PdfColor color = Style.beg(out int opacity);
-        renderContext.Canvas.__n42a0be5f7b8fe531de3052a9(rect, color, opacity);
+        PdfColor color = Style.GetFillColor(out int opacity);
+        renderContext.Canvas.FillRectangle(rect, color, opacity);
     }
 
     private delegate void MetricsGetter(PdfFont font, out double? position, out double? thickness);

@@ -57,6 +57,14 @@ internal sealed class TextStyleModel : IEquatable<TextStyleModel>
         private set { fontSize = value; }
     }
 
+    /// <summary>
+    /// True when the style sets a font.
+    /// </summary>
+    public bool HasFont
+    {
+        get { return font != null; }
+    }
+
     public TextStyleModel? FallbackStyle
     {
         get { return fallbackStyle; }
@@ -82,7 +90,7 @@ internal sealed class TextStyleModel : IEquatable<TextStyleModel>
             underline = false,
             strikeout = false,
             kerning = false,
-            alignment = TextDirection.Left,
+            alignment = TextDirection.Auto,
             FallbackStyle = null
         };
     }
@@ -158,17 +166,17 @@ internal sealed class TextStyleModel : IEquatable<TextStyleModel>
 
     public TextStyleModel WithLeftAlignment()
     {
-        return WithAlignment(TextDirection.Left);
+        return WithAlignment(TextDirection.Auto);
     }
 
     public TextStyleModel WithCenterAlignment()
     {
-        return WithAlignment(TextDirection.Center);
+        return WithAlignment(TextDirection.LtR);
     }
 
     public TextStyleModel WithRightAlignment()
     {
-        return WithAlignment(TextDirection.Right);
+        return WithAlignment(TextDirection.RtL);
     }
 
     public TextStyleModel WithKerning(bool enabled = true)

@@ -1,6 +1,7 @@
-// Stand-in for the TIFF library's Tiff class (namespace BitMiracle.LibTiff.Classic): only the array
-// helpers that the library's TIFF predictor decoder calls. Values are in the machine's byte order
-// (little-endian on the platforms this runs on), as the TIFF library keeps them.
+// Stand-in for the TIFF library's Tiff class (namespace BitMiracle.LibTiff.Classic): the array
+// helpers that the library's TIFF predictor decoder calls (the rest of the class is in
+// TiffClient.cs and TiffFields.cs). Values are in the machine's byte order (little-endian on the
+// platforms this runs on), as the TIFF library keeps them.
 namespace BitMiracle.LibTiff.Classic
 {
     public partial class Tiff

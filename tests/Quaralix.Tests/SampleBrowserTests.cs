@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Quaralix.Tests
 {
+    [Collection("Samples")]
     public class SampleBrowserTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
@@ -67,5 +68,14 @@ namespace Quaralix.Tests
             Assert.NotEmpty(errors[0].ErrorText);
             Assert.False(File.Exists(Path.Combine(m_folder, "out.txt")));
         }
+    }
+
+    /// <summary>
+    /// Tests that run samples, which change the working folder of the process, run one at a
+    /// time.
+    /// </summary>
+    [CollectionDefinition("Samples")]
+    public class SamplesCollection
+    {
     }
 }

@@ -356,13 +356,13 @@ namespace BitMiracle.FreeType.Classic
         public static int FT_Matrix_Invert(FT_Matrix matrix)
         {
             if (matrix == null)
-                return (int)FreeTypeError.ft_err_invalid_argument;
+                return (int)FT_Error.FT_Err_Invalid_Argument;
 
             /* compute discriminant */
             int delta = Calc.FT_MulFix(matrix.XX, matrix.YY) - Calc.FT_MulFix(matrix.XY, matrix.YX);
 
             if (delta == 0)
-                return (int)FreeTypeError.ft_err_invalid_argument;
+                return (int)FT_Error.FT_Err_Invalid_Argument;
 
             matrix.XY = -Calc.FT_DivFix(matrix.XY, delta);
             matrix.YX = -Calc.FT_DivFix(matrix.YX, delta);
@@ -375,7 +375,7 @@ namespace BitMiracle.FreeType.Classic
             matrix.XX = Calc.FT_DivFix(yy, delta);
             matrix.YY = Calc.FT_DivFix(xx, delta);
 
-            return (int)FreeTypeError.ft_err_ok;
+            return (int)FT_Error.FT_Err_Ok;
         }
 
         /// <summary>

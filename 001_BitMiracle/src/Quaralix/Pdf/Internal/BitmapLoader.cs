@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using BitMiracle.Quaralix.Pdf.Internal.Images.Tif;
+using BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated;
 
 namespace BitMiracle.Quaralix.Pdf.Internal
 {

@@ -208,7 +208,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
 
         public CharacterEncodingManager GetEncodingsManager()
         {
-            throw new NotSupportedException();
+            return GetFontsManager().EncodingsManager;
         }
 
         public FontImpl GetUniversalFont()
@@ -243,7 +243,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
 
         public ImageFramesImpl OpenStreamWithImage(Stream stream)
         {
-            throw new NotSupportedException();
+            return ImageFramesImpl.Open(this, stream);
         }
 
         public int GetPageIndex(PageImpl page)

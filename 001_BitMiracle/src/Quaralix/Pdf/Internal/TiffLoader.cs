@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 using BitMiracle.Quaralix.Pdf.Internal.Colors;
 using BitMiracle.Quaralix.Pdf.Internal.Images;
-using BitMiracle.Quaralix.Pdf.Internal.Images.Tif;
+using BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated;
 using BitMiracle.LibTiff.Classic;
 
 namespace BitMiracle.Quaralix.Pdf.Internal
@@ -23,7 +23,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             // The stream may already have been read, so reading starts from the beginning; a
             // stream that cannot seek throws here.
             stream.Position = 0;
-            using (Tiff tif = Tiff.ClientOpen("input", "r", null, new TiffAlwaysOpenStream(stream), new LibTiffErrorHandler()))
+            using (Tiff tif = Tiff.ClientOpen("input", "r", null, new TiffAlwaysOpenStream(stream), new LibTiffErrorHandler(new DocumentProblems())))
             {
                 // A null handle means LibTiff rejected the data, and its error handler has already
                 // been called.
@@ -190,7 +190,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
 
                 // The scanline holds every sample for the row, which is 4 bytes per pixel, or 5
                 // when alpha is present.
-                byte[] scanline = new byte[tif.newScanlineSize()];
+                byte[] scanline = new byte[tif.ScanlineSize()];
                 byte[] converted = null;
                 for (int row = 0; row < result.Height; row++)
                 {
@@ -248,7 +248,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
                 int tileVertCount = (int)Math.Ceiling((double)height / tileHeight);
                 int tileHorzCount = (int)Math.Ceiling((double)width / tileWidth);
 
-                int scanlineSize = tif.newScanlineSize();
+                int scanlineSize = tif.ScanlineSize();
                 // Each scanline buffer must hold a full image row, because every tile in a tile
                 // row copies its slice into it.
                 if (scanlineSize < checked(width * samplesPerPixel))

@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+
 namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
 {
     /// <summary>
-    /// A named single-byte encoding. PDFDocEncoding, the encoding of text strings that do not
-    /// start with a UTF-16 byte order mark, is the one the library uses.
+    /// A named single-byte encoding: PDFDocEncoding, the encoding of text strings that do not
+    /// start with a UTF-16 byte order mark, or an encoding of a simple font (StandardEncoding,
+    /// WinAnsiEncoding, MacRomanEncoding, the built-in encodings of Symbol and ZapfDingbats),
+    /// possibly changed by a /Differences array.
     /// </summary>
     internal partial class CharacterEncoding : ICharacterEncoding
     {
@@ -35,31 +39,104 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
         private static readonly byte[] PdfDocUndefined = new byte[] { 0x7F, 0x9F, 0xAD };
 
         private readonly string m_name;
-        private readonly char[] m_toUnicode = new char[256];
+        private readonly string[] m_toUnicode = new string[256];
+        private readonly string[] m_glyphNames;
+        private readonly bool[] m_differences;
         private readonly Dictionary<char, byte> m_fromUnicode = new Dictionary<char, byte>();
 
         public CharacterEncoding(string name)
         {
-            if (name != "PDFDocEncoding")
+            m_name = name;
+            if (name == "PDFDocEncoding")
+            {
+                for (int i = 0; i < 256; i++)
+                    m_toUnicode[i] = ((char)i).ToString();
+
+                foreach (KeyValuePair<byte, char> difference in PdfDocDifferences)
+                    m_toUnicode[difference.Key] = difference.Value.ToString();
+
+                for (int i = 0; i < 256; i++)
+                {
+                    if (Array.IndexOf(PdfDocUndefined, (byte)i) < 0)
+                        m_fromUnicode[m_toUnicode[i][0]] = (byte)i;
+                }
+
+                return;
+            }
+
+            string[] names = getTable(name);
+            if (names == null)
                 throw new ArgumentException("Unsupported character encoding: " + name, "name");
 
-            m_name = name;
-            for (int i = 0; i < 256; i++)
-                m_toUnicode[i] = (char)i;
+            m_glyphNames = (string[])names.Clone();
+            update();
+        }
 
-            foreach (KeyValuePair<byte, char> difference in PdfDocDifferences)
-                m_toUnicode[difference.Key] = difference.Value;
+        /// <summary>
+        /// The encoding <paramref name="baseEncoding"/> with the glyph names of a /Differences
+        /// array: a code followed by the names of that code and the next ones.
+        /// </summary>
+        public CharacterEncoding(CharacterEncoding baseEncoding, PdfArrayImpl differences, ICore provider)
+        {
+            m_name = baseEncoding.m_name;
+            m_glyphNames = baseEncoding.m_glyphNames != null ? (string[])baseEncoding.m_glyphNames.Clone() : new string[256];
+            m_differences = new bool[256];
 
-            for (int i = 0; i < 256; i++)
+            int code = 0;
+            for (int i = 0; i < differences.Count; i++)
             {
-                if (Array.IndexOf(PdfDocUndefined, (byte)i) < 0)
-                    m_fromUnicode[m_toUnicode[i]] = (byte)i;
+                PdfObjectImpl item = provider.GetDirectObject(differences[i]);
+                if (item == null)
+                    continue;
+
+                if (item.IsNumber)
+                {
+                    code = (int)((PdfNumberImpl)item).IntValue;
+                }
+                else if (item.IsName)
+                {
+                    if (code >= 0 && code < 256)
+                    {
+                        m_glyphNames[code] = ((PdfNameImpl)item).Value;
+                        m_differences[code] = true;
+                    }
+
+                    code++;
+                }
             }
+
+            update();
+        }
+
+        /// <summary>
+        /// The names a font's /Encoding or /BaseEncoding may give, plus the built-in encodings
+        /// of the Symbol and ZapfDingbats fonts.
+        /// </summary>
+        public static bool IsKnown(string name)
+        {
+            return name == "PDFDocEncoding" || getTable(name) != null;
         }
 
         public string Name
         {
             get { return m_name; }
+        }
+
+        /// <summary>
+        /// The glyph name of a code, or null where the encoding gives none (always null for
+        /// PDFDocEncoding).
+        /// </summary>
+        public string GetGlyphName(byte code)
+        {
+            return m_glyphNames != null ? m_glyphNames[code] : null;
+        }
+
+        /// <summary>
+        /// True when a /Differences array gave the glyph name of the code.
+        /// </summary>
+        public bool IsDifference(byte code)
+        {
+            return m_differences != null && m_differences[code];
         }
 
         public string GetString(byte[] bytes)
@@ -103,6 +180,42 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Fills the Unicode text of each code from the glyph names; a code without a known
+        /// name stands for its Latin-1 character.
+        /// </summary>
+        private void update()
+        {
+            for (int i = 255; i >= 0; i--)
+            {
+                string text = GlyphNames.ToUnicode(m_glyphNames[i]);
+                m_toUnicode[i] = text ?? ((char)i).ToString();
+                if (text != null && text.Length == 1)
+                    m_fromUnicode[text[0]] = (byte)i;
+            }
+        }
+
+        private static string[] getTable(string name)
+        {
+            switch (name)
+            {
+                case "StandardEncoding":
+                    return EncodingTables.Standard;
+                case "WinAnsiEncoding":
+                    return EncodingTables.WinAnsi;
+                case "MacRomanEncoding":
+                    return EncodingTables.MacRoman;
+                case "Symbol":
+                case "SymbolEncoding":
+                    return EncodingTables.Symbol;
+                case "ZapfDingbats":
+                case "ZapfDingbatsEncoding":
+                    return EncodingTables.ZapfDingbats;
+                default:
+                    return null;
+            }
         }
 
         private static KeyValuePair<byte, char> pair(byte code, char ch)

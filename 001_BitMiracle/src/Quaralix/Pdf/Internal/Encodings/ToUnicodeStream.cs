@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
 {
@@ -8,6 +9,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
     internal partial class ToUnicodeStream
     {
         private readonly Dictionary<int, string> m_map = new Dictionary<int, string>();
+
+        /// <summary>
+        /// Reads the bfchar and bfrange mappings of a ToUnicode CMap program.
+        /// </summary>
+        public static ToUnicodeStream Parse(Stream stream)
+        {
+            return CMap.Parse(stream).Unicode;
+        }
 
         public int Count
         {

@@ -7,7 +7,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Enumeration
 {
     /// <summary>
     /// Calls onFont once per font of every page resource dictionary, with the fonts dictionary that
-    /// holds it, and descends into XObjects.
+    /// holds it, and descends into XObjects and the appearance streams of the pages' annotations.
     /// </summary>
     internal sealed class FontEnumerator
     {
@@ -31,7 +31,47 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Enumeration
         {
             FontEnumerator instance = new FontEnumerator(doc, onFont);
             foreach (PdfDictionaryImpl page in doc.GetPageDictionaries())
+            {
                 instance.enumerateFontsInResources(page);
+                instance.enumerateFontsInAnnotations(page);
+            }
+        }
+
+        private void enumerateFontsInAnnotations(PdfDictionaryImpl page)
+        {
+            PdfArrayImpl annotations = page.GetArray("Annots", m_doc);
+            if (annotations == null)
+                return;
+
+            foreach (PdfObjectImpl item in annotations)
+            {
+                PdfDictionaryImpl annotation = m_doc.GetDictionary(item);
+                PdfDictionaryImpl appearances = annotation != null ? annotation.GetDictionary("AP", m_doc) : null;
+                if (appearances == null)
+                    continue;
+
+                // Each of /N, /R and /D is a form or a dictionary of forms by state.
+                foreach (PdfObjectImpl value in appearances.Values)
+                {
+                    PdfObjectImpl appearance = m_doc.GetDirectObject(value);
+                    if (appearance is PdfStreamImpl)
+                    {
+                        enumerateFontsInResources((PdfStreamImpl)appearance);
+                        continue;
+                    }
+
+                    PdfDictionaryImpl states = appearance as PdfDictionaryImpl;
+                    if (states == null)
+                        continue;
+
+                    foreach (PdfObjectImpl state in states.Values)
+                    {
+                        PdfStreamImpl form = m_doc.GetStream(state);
+                        if (form != null)
+                            enumerateFontsInResources(form);
+                    }
+                }
+            }
         }
 
         private void enumerateFontsInResources(PdfDictionaryImpl dict)

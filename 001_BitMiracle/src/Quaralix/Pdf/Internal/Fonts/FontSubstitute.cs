@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+
 namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 {
 	/// <summary>
@@ -30,5 +33,90 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 		/// Keep this last and equal to the number of substitutes.
 		/// </summary>
 		LastSubstitute = 16
+	}
+
+	/// <summary>
+	/// The substitute fonts: the Liberation fonts of the system (metric-compatible with Times,
+	/// Helvetica/Arial and Courier), found by file name under the system font folders.
+	/// </summary>
+	static partial class FontSubstitutes
+	{
+		private static readonly string[] FontFolders = new string[]
+		{
+			"/usr/share/fonts/truetype/liberation",
+			"/usr/share/fonts/truetype/liberation2",
+			"/usr/share/fonts",
+			"/usr/local/share/fonts",
+		};
+
+		private static readonly Dictionary<string, byte[]> m_loaded = new Dictionary<string, byte[]>();
+
+		public static FontSubstitute Select(bool serif, bool bold, bool italic)
+		{
+			int style = bold && italic ? 0 : bold ? 1 : italic ? 2 : 3;
+			FontSubstitute family = serif ? FontSubstitute.LiberationSerif_BoldItalic : FontSubstitute.LiberationSans_BoldItalic;
+			return (FontSubstitute)((int)family + style);
+		}
+
+		/// <summary>
+		/// The bytes of the substitute's font file (Liberation Mono in the same style when
+		/// <paramref name="fixedPitch"/>), or null when the file is not found.
+		/// </summary>
+		public static byte[] Load(FontSubstitute substitute, bool fixedPitch)
+		{
+			string fileName = GetFileName(substitute, fixedPitch);
+			lock (m_loaded)
+			{
+				byte[] bytes;
+				if (m_loaded.TryGetValue(fileName, out bytes))
+					return bytes;
+
+				string path = find(fileName);
+				bytes = path != null ? File.ReadAllBytes(path) : null;
+				m_loaded[fileName] = bytes;
+				return bytes;
+			}
+		}
+
+		public static string GetFileName(FontSubstitute substitute, bool fixedPitch)
+		{
+			int value = (int)substitute;
+			string family = fixedPitch ? "LiberationMono" : ((value / 4) % 2 == 0 ? "LiberationSerif" : "LiberationSans");
+			string[] styles = new string[] { "BoldItalic", "Bold", "Italic", "Regular" };
+			return family + "-" + styles[value % 4] + ".ttf";
+		}
+
+		private static string find(string fileName)
+		{
+			foreach (string folder in FontFolders)
+			{
+				if (!Directory.Exists(folder))
+					continue;
+
+				string direct = Path.Combine(folder, fileName);
+				if (File.Exists(direct))
+					return direct;
+			}
+
+			foreach (string folder in FontFolders)
+			{
+				if (!Directory.Exists(folder))
+					continue;
+
+				try
+				{
+					foreach (string file in Directory.EnumerateFiles(folder, fileName, SearchOption.AllDirectories))
+						return file;
+				}
+				catch (IOException)
+				{
+				}
+				catch (System.UnauthorizedAccessException)
+				{
+				}
+			}
+
+			return null;
+		}
 	}
 }

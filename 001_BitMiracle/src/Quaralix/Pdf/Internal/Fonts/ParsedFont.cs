@@ -2,7 +2,6 @@ using System;
 
 using BitMiracle.Quaralix.Pdf.Internal.Encodings;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
-using BitMiracle.Quaralix.Pdf.Internal.Text;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 {
@@ -81,19 +80,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             return null;
         }
 
-        public override TextWidth GetTextWidth(string text)
+        internal override double GetTextWidth(string text)
         {
-            TextWidth tw = new TextWidth();
-            // Empty text yields an empty TextWidth. Each character is measured separately, with
-            // spaces flagged for later spacing adjustments.
+            // Each character is measured separately, as a character code of the font.
+            double width = 0;
             for (int i = 0; i < text.Length; i++)
-            {
-                int width = GetMainDictionary().GetCharWidth(text[i]);
-                bool isSpace = StringUtils.IsSpace(text[i]);
-                tw.AddCharacterWidth(width, isSpace);
-            }
+                width += GetMainDictionary().GetCharWidth(text[i]);
 
-            return tw;
+            return width;
         }
 
         private FontDictionary createFontDictionary()

@@ -5,7 +5,6 @@ using System.Globalization;
 using BitMiracle.FreeType.Classic;
 using BitMiracle.Quaralix.Pdf.Internal.Core;
 using BitMiracle.Quaralix.Pdf.Internal.Encodings;
-using BitMiracle.Quaralix.Pdf.Internal.Fonts.BuiltIn;
 using BitMiracle.Quaralix.Pdf.Internal.Fonts.Simple;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 using BitMiracle.Quaralix.Pdf.Internal.Text;

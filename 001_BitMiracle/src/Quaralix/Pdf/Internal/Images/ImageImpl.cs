@@ -24,6 +24,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
         private ImageImpl m_maskImage;
         private ImageImpl m_softMaskImage;
         private PdfImage m_public;
+        private int m_componentCount;
 
         public ImageImpl(IDocument document, PdfStreamImpl stream)
             : this(document, stream, null)
@@ -67,11 +68,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
         public int Width
         {
             get { return getInt("Width", 0); }
+            set { m_stream.AddNumber(KnownNames.Width, value); }
         }
 
         public int Height
         {
             get { return getInt("Height", 0); }
+            set { m_stream.AddNumber(KnownNames.Height, value); }
         }
 
         /// <summary>
@@ -98,11 +101,16 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
 
                 return getInt("BitsPerComponent", 0);
             }
+            set
+            {
+                m_stream.AddNumber(KnownNames.BitsPerComponent, value);
+            }
         }
 
         /// <summary>
         /// 1 for a stencil mask, the colour space's count otherwise; 0 when the image has no
-        /// colour space it can be read from.
+        /// colour space it can be read from. An image being built that has no colour space yet
+        /// gives the count it was set to.
         /// </summary>
         public int ComponentCount
         {
@@ -112,7 +120,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                     return 1;
 
                 ColorSpaceImpl colorSpace = GetColorSpace();
-                return colorSpace != null ? colorSpace.ComponentCount : 0;
+                return colorSpace != null ? colorSpace.ComponentCount : m_componentCount;
+            }
+            set
+            {
+                m_componentCount = value;
             }
         }
 
@@ -128,6 +140,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
 
                 return m_maskImage;
             }
+            set
+            {
+                m_maskImage = value;
+                if (value == null)
+                    m_stream.RemoveItem(KnownNames.Mask);
+                else
+                    m_stream.Add(KnownNames.Mask, value.DictionaryStream);
+            }
         }
 
         /// <summary>
@@ -142,27 +162,32 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
 
                 return m_softMaskImage;
             }
+            set
+            {
+                m_softMaskImage = value;
+                if (value == null)
+                    m_stream.RemoveItem(KnownNames.SMask);
+                else
+                    m_stream.Add(KnownNames.SMask, value.DictionaryStream);
+            }
         }
 
         /// <summary>
         /// The colour-key mask (/Mask as an array of ranges), or null.
         /// </summary>
-        public int[] MaskColor
+        public PdfArrayImpl MaskColor
         {
             get
             {
-                PdfArrayImpl mask = m_document.GetArray(m_stream["Mask"]);
-                if (mask == null)
-                    return null;
-
-                int[] result = new int[mask.Count];
-                for (int i = 0; i < result.Length; i++)
-                {
-                    PdfNumberImpl number = m_document.GetNumber(mask[i]);
-                    result[i] = number != null ? (int)number.IntValue : 0;
-                }
-
-                return result;
+                return m_document.GetArray(m_stream["Mask"]);
+            }
+            set
+            {
+                m_maskImage = null;
+                if (value == null)
+                    m_stream.RemoveItem(KnownNames.Mask);
+                else
+                    m_stream.Add(KnownNames.Mask, value);
             }
         }
 
@@ -175,7 +200,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             get
             {
                 int count = ComponentCount;
-                double[] decode = DecodeArray.Parse(m_document.GetArray(m_stream["Decode"]), m_document);
+                double[] decode = Images.DecodeArray.Parse(m_document.GetArray(m_stream["Decode"]), m_document);
                 if (decode != null && decode.Length == count * 2)
                     return decode;
 
@@ -240,7 +265,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
         }
 
         /// <summary>
-        /// The parameters of the image filter (the last one of the chain), or null.
+        /// The parameters of the image filter (the last one of the chain), or null. Set on an
+        /// image with one filter.
         /// </summary>
         public PdfDictionaryImpl DecodeParams
         {
@@ -250,6 +276,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 List<PdfObjectImpl> parms = GetDecodeParams();
                 int index = Math.Max(0, filters.Count - 1);
                 return index < parms.Count ? parms[index] as PdfDictionaryImpl : null;
+            }
+            set
+            {
+                m_stream.RemoveItem("DP");
+                if (value == null)
+                    m_stream.RemoveItem(KnownNames.DecodeParms);
+                else
+                    m_stream.Add(KnownNames.DecodeParms, value);
             }
         }
 
@@ -371,23 +405,39 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
 
         /// <summary>
         /// The samples of the image: Height rows of Width × ComponentCount × BitsPerComponent
-        /// bits, each row starting on a byte. Throws UnsupportedImageException when the data is
-        /// still encoded by an image codec.
+        /// bits, each row starting on a byte. DCT, CCITT fax and JPX data is decoded; throws
+        /// UnsupportedImageException for the other image codecs (JBIG2).
         /// </summary>
         public byte[] GetSamples()
         {
             List<PdfNameImpl> remaining;
             Stream data = GetDecodedData(out remaining);
+            byte[] samples;
             if (remaining.Count != 0)
-                throw new UnsupportedImageException("Decoding " + remaining[0].Value + " images is not supported.");
+            {
+                // The image codecs (DCT, CCITT fax, JPX) are undone here, the last filter of
+                // the chain.
+                Filter codec = KnownFilters.FromString(remaining[0].Value);
+                if (remaining.Count != 1 || !ImageCodecs.CanDecode(codec))
+                    throw new UnsupportedImageException("Decoding " + remaining[0].Value + " images is not supported.");
 
-            data.Position = 0;
-            MemoryStream copy = new MemoryStream();
-            data.CopyTo(copy);
+                // JPX data gives its own size and depth, which the dictionary may leave out.
+                if (codec == Filter.JPXDecode)
+                    return decodeJpxRaster().Data;
+
+                data.Position = 0;
+                samples = ImageCodecs.DecodeSamples(m_document, this, data, codec);
+            }
+            else
+            {
+                data.Position = 0;
+                MemoryStream copy = new MemoryStream();
+                data.CopyTo(copy);
+                samples = copy.ToArray();
+            }
 
             int rowLength = (Width * ComponentCount * BitsPerComponent + 7) / 8;
             long expected = (long)rowLength * Height;
-            byte[] samples = copy.ToArray();
             if (samples.Length != expected)
             {
                 // Short data is padded with zeros and long data cut, as viewers show such files.
@@ -410,11 +460,30 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             int bpc = BitsPerComponent;
             int count = ComponentCount;
             ColorSpaceImpl colorSpace = GetColorSpace();
-            if (bpc == 0 || count == 0 || (colorSpace == null && !IsMask))
-                throw new UnsupportedImageException("The image has no colour space or bit depth to decode with.");
+            byte[] samples;
+            double[] decode;
+            if (getImageCodec() == Filter.JPXDecode && !IsMask)
+            {
+                // JPX samples are read in the colour space they come with, without a decode
+                // array.
+                ImageRaster raster = decodeJpxRaster();
+                width = raster.Width;
+                height = raster.Height;
+                bpc = 8;
+                count = raster.ComponentCount;
+                colorSpace = (m_document.ColorSpaceFactory ?? new ColorSpaceFactory(m_document)).CreateColorSpace(raster.ColorSpace);
+                samples = raster.Data;
+                decode = colorSpace.GetDefaultDecode(bpc);
+            }
+            else
+            {
+                if (bpc == 0 || count == 0 || (colorSpace == null && !IsMask))
+                    throw new UnsupportedImageException("The image has no colour space or bit depth to decode with.");
 
-            byte[] samples = GetSamples();
-            double[] decode = Decode;
+                samples = GetSamples();
+                decode = Decode;
+            }
+
             int maxValue = (1 << bpc) - 1;
             int rowLength = (width * count * bpc + 7) / 8;
 

@@ -49,6 +49,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             PageOperation operation, IDrawOutput output, PageOperationContext context, int baseDepth)
         {
             GraphicsState state = context.State;
+            if (skipHidden(operation, context))
+                return;
+
             switch (operation.Operator)
             {
                 case OperatorNames.SaveState:
@@ -133,6 +136,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                     if (inline != null)
                         paintInlineImage(document, resources, inline, output, context);
                     break;
+
+                default:
+                    runMarks(document, resources, operation, output, context);
+                    break;
             }
         }
 
@@ -199,7 +206,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
 
             PdfObjectImpl softMask = gs["SMask"];
             if (softMask != null)
+            {
                 state.SoftMask = document.GetDirectObject(softMask);
+                state.SoftMaskMatrix = state.Ctm;
+            }
         }
 
         private static void setColorSpace(IDocument document, ResourceDictionary resources,
@@ -314,12 +324,12 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
 
             PdfNameImpl subtype = document.GetName(stream["Subtype"]);
             string kind = subtype != null ? subtype.Value : null;
-            if (kind == "Image")
+            if (kind == "Image" && !IsHiddenByOptionalContent(document, stream["OC"], context.HiddenGroups))
             {
                 ImageImpl image = context.GetImage(document, stream);
                 output.DrawImage(image, context);
             }
-            else if (kind == "Form")
+            else if (kind == "Form" && !IsHiddenByOptionalContent(document, stream["OC"], context.HiddenGroups))
             {
                 paintForm(document, resources, stream, output, context);
             }
@@ -338,15 +348,25 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             try
             {
                 XObjectImpl form = context.GetForm(document, stream);
+                bool group = beginFormGroup(document, stream, output, context);
                 context.SaveState();
                 output.SaveGraphicsState();
+                if (group)
+                    context.State.ResetTransparency();
+
                 context.State.Ctm = PdfMatrix.Multiply(form.Matrix, context.State.Ctm);
+                PdfMatrix patternMatrix = context.PatternMatrix;
+                context.PatternMatrix = context.State.Ctm;
+                clipToFormBox(document, stream, output, context);
 
                 ResourceDictionary formResources = form.Resources ?? resources;
                 Draw(document, formResources, form.GetOperations(), output, context);
 
+                context.PatternMatrix = patternMatrix;
                 context.RestoreState();
                 output.RestoreGraphicsState();
+                if (group)
+                    endFormGroup(output, context);
             }
             finally
             {

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 
+using BitMiracle.Quaralix.Pdf.Internal;
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+
 namespace BitMiracle.Quaralix.Pdf.Gdi
 {
     /// <summary>
@@ -23,47 +26,43 @@ namespace BitMiracle.Quaralix.Pdf.Gdi
             if (g == null)
                 throw new ArgumentNullException(nameof(g));
 
-            ImageSource graphicsProvider = page.Document.ImageSource;
+            IDocument graphicsProvider = page.InternalPage.Document;
             
             // The scan for transparency features runs once, before the canvas exists, because its
             // result is passed into the canvas constructor.
-            bool supported = IsBlendModeSupported(graphicsProvider, page.Contents);
+            bool supported = IsBlendModeSupported(graphicsProvider, page.InternalPage);
             using (GdiCanvas canvas = new GdiCanvas(graphicsProvider, g, null, supported))
             {
-                // The DPI scale is applied before the resolutions are read from the surface, and
-                // those resolutions then go into the draw options.
-                GraphicsHelper.ApplyDpiScale(g);
+                // The resolutions of the surface go into the draw options, which scale the page
+                // from points to pixels.
                 PdfDrawOptions options = PdfDrawOptions.Create();
                 options.HorizontalResolution = g.DpiX;
                 options.VerticalResolution = g.DpiY;
 
-                // The dictionary is disposed after the page is drawn, which releases whatever
-                // items the canvas collected under the pushed state.
-                using (DisposableDictionary<int> items = new DisposableDictionary<int>())
-                {
-                    canvas.PushState(items);
-                    page.Draw(canvas, options);
-                    return;
-                }
+                canvas.PushState();
+                page.Draw(canvas, options);
             }
         }
 
         [SuppressMessage("StyleCop.CSharp.NamingRules", "SA1300:Element should begin with upper-case letter")]
         [SuppressMessage("Style", "IDE1006:Naming Styles")]
-        private static bool IsBlendModeSupported(ImageSource g, PageObject contents)
+        private static bool IsBlendModeSupported(IDocument g, PageImpl contents)
         {
             // A single visited set is shared by the page and all its annotations, so a node that
             // has already been scanned is skipped when it comes up again.
-            HashSet<PdfObjectRef> visited = new HashSet<PdfObjectRef>();
-            if (IsBlendModeSupportedRecursive(g, ((PageDictionary)contents).Dictionary.Node, false, visited))
+            HashSet<PdfObjectImpl> visited = new HashSet<PdfObjectImpl>();
+            if (IsBlendModeSupportedRecursive(g, contents.Dictionary, false, visited))
                 return true;
 
             // Annotation appearance streams are scanned as well, because they can also use blend
             // modes or soft masks.
-            foreach (AnnotationEntry annot in ((PageDictionary)contents).GetAnnotations())
+            PdfArrayImpl annots = g.GetArray(contents.Dictionary["Annots"]);
+            for (int i = 0; annots != null && i < annots.Count; i++)
             {
-                ResourceRef ap = annot.Appearance;
-                if (ap != null && IsBlendModeSupportedRecursive(g, ap.Target.Node, false, visited))
+                PdfDictionaryImpl annot = g.GetDictionary(annots[i]);
+                PdfDictionaryImpl appearances = annot != null ? g.GetDictionary(annot["AP"]) : null;
+                PdfDictionaryImpl ap = appearances != null ? g.GetDictionary(appearances["N"]) : null;
+                if (ap != null && IsBlendModeSupportedRecursive(g, ap, false, visited))
                     return true;
             }
 
@@ -73,46 +72,47 @@ namespace BitMiracle.Quaralix.Pdf.Gdi
         [SuppressMessage("StyleCop.CSharp.NamingRules", "SA1300:Element should begin with upper-case letter")]
         [SuppressMessage("Style", "IDE1006:Naming Styles")]
         private static bool IsBlendModeSupportedRecursive(
-            ImageSource g, PdfObjectNode obj, bool isGroup, HashSet<PdfObjectRef> visited)
+            IDocument g, PdfDictionaryImpl obj, bool isGroup, HashSet<PdfObjectImpl> visited)
         {
-            PdfObjectRef path = ((PdfObjectWrapper)obj).GetReference();
-            // Only cyclic nodes that have already been visited are cut short, which keeps the
-            // recursion from looping forever through Parent or XObject references.
-            if (((PdfObjectWrapper)obj).IsCyclic && visited.Contains(path))
+            // Nodes that have already been visited are cut short, which keeps the recursion from
+            // looping forever through Parent or XObject references.
+            if (!visited.Add(obj))
                 return false; // no problems here
-
-            visited.Add(path);
 
             // Inherited resources are reached through the Parent chain, so it is checked before
             // the node's own resources.
-            PdfObjectNode parent = obj.TryGetElement("Parent", g);
+            PdfDictionaryImpl parent = g.GetDictionary(obj["Parent"]);
             if (parent != null && IsBlendModeSupportedRecursive(g, parent, isGroup, visited))
                 return true;
 
             // A form XObject that carries a Group dictionary counts as a transparency group, and
             // that alone is enough to turn blending support on.
-            if (isGroup && obj.TryGetElement("Group", g) != null)
+            if (isGroup && obj["Group"] != null)
                 return true;
 
-            PdfObjectNode resources = obj.TryGetElement("Resources", g);
+            PdfDictionaryImpl resources = g.GetDictionary(obj["Resources"]);
             if (resources == null)
                 return false;
 
-            ResourceWalker resourceDictionary = new ResourceWalker(obj, obj, resources, g);
-            foreach (PdfObjectNode extGStateDict in resourceDictionary.ExtGState.Values())
+            ResourceDictionary resourceDictionary = new ResourceDictionary(obj, obj, resources);
+            foreach (PdfDictionaryImpl extGStateDict in resourceDictionary.EnumerateExtGStates(g))
             {
-                GraphicsParameters parameters = new GraphicsParameters();
-                parameters.Load(g, extGStateDict);
                 // Any blend mode other than Normal, or any soft mask, means the canvas needs
                 // blending support.
-                if (parameters.BlendMode != null && parameters.BlendMode != PdfBlendMode.Normal)
+                PdfObjectImpl blend = g.GetDirectObject(extGStateDict["BM"]);
+                PdfArrayImpl blendArray = blend as PdfArrayImpl;
+                if (blendArray != null && blendArray.Count > 0)
+                    blend = g.GetDirectObject(blendArray[0]);
+
+                PdfNameImpl blendName = blend as PdfNameImpl;
+                if (blendName != null && blendName.Value != "Normal" && blendName.Value != "Compatible")
                     return true;
 
-                if (parameters.SoftMask != null)
+                if (g.GetDictionary(extGStateDict["SMask"]) != null)
                     return true;
             }
 
-            foreach (XObjectEntry stream in resourceDictionary.XObject.Values())
+            foreach (PdfStreamImpl stream in resourceDictionary.EnumerateXObjects(g))
             {
                 // XObjects recurse with isGroup set, so their Group entries are detected. Patterns
                 // recurse without it.
@@ -120,7 +120,7 @@ namespace BitMiracle.Quaralix.Pdf.Gdi
                     return true;
             }
 
-            foreach (PdfObjectNode stream in resourceDictionary.Pattern.Values())
+            foreach (PdfDictionaryImpl stream in resourceDictionary.EnumeratePatterns(g))
             {
                 if (IsBlendModeSupportedRecursive(g, stream, false, visited))
                     return true;

@@ -62,7 +62,7 @@ public sealed class Border
     public Border Left(double thickness)
     {
         // Only the left side changes; a later Thickness call overwrites it.
-        _appearance.BorderLeftThickness = thickness;
+        _appearance.Left = thickness;
         return this;
     }
 
@@ -73,7 +73,7 @@ public sealed class Border
     /// <returns>This <see cref="Border"/> object.</returns>
     public Border Right(double thickness)
     {
-        _appearance.BorderRightThickness = thickness;
+        _appearance.Right = thickness;
         return this;
     }
 
@@ -84,7 +84,7 @@ public sealed class Border
     /// <returns>This <see cref="Border"/> object.</returns>
     public Border Top(double thickness)
     {
-        _appearance.BorderTopThickness = thickness;
+        _appearance.Top = thickness;
         return this;
     }
 
@@ -95,7 +95,7 @@ public sealed class Border
     /// <returns>This <see cref="Border"/> object.</returns>
     public Border Bottom(double thickness)
     {
-        _appearance.BorderBottomThickness = thickness;
+        _appearance.Bottom = thickness;
         return this;
     }
 }

@@ -28,7 +28,7 @@ public sealed class Column
     {
         // Each call asks the settings for a header and returns its container, so the content goes
         // wherever the settings place headers.
-        return _element.CreateHeader().Container;
+        return _element.Header().Container;
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ public sealed class Column
     public LayoutContainer Footer()
     {
         // Each call asks the settings for a footer and returns its container.
-        return _element.CreateFooter().Container;
+        return _element.Footer().Container;
     }
 
     /// <summary>
@@ -59,6 +59,6 @@ public sealed class Column
     {
         // Each call creates a new content item, so items appear in the order this method is
         // called.
-        return _element.CreateContent().Container;
+        return _element.Content().Container;
     }
 }

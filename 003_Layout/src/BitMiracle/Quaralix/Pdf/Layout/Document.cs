@@ -36,10 +36,10 @@ public sealed class Document
         Guard.NotNull(font, nameof(font));
         // Only the font name is passed on, so the SystemFont instance itself is not kept by the
         // document.
-        var result = DocumentModel.RegisterFont(font.Name, embedMode);
+        var result = DocumentModel.AddFont(font.Name, embedMode);
         // A new TextStyleModel is built on every call, so two calls with the same font give two
         // distinct TextStyle objects.
-        return new TextStyleModel(result).TextStyle;
+        return new TextStyleModel(result).LayoutStyle;
     }
 
     /// <summary>
@@ -53,8 +53,8 @@ public sealed class Document
         Guard.NotNull(file, nameof(file));
         // The font is registered on the document before the style is returned, so the style can
         // only be used with this document.
-        var result = DocumentModel.RegisterFont(file, embedMode);
-        return new TextStyleModel(result).TextStyle;
+        var result = DocumentModel.AddFontFromFile(file, embedMode);
+        return new TextStyleModel(result).LayoutStyle;
     }
 
     /// <summary>
@@ -68,8 +68,8 @@ public sealed class Document
         Guard.NotNull(stream, nameof(stream));
         // The stream is handed to the document model; the caller should not dispose it before the
         // document has read it.
-        var result = DocumentModel.RegisterFont(stream, embedMode);
-        return new TextStyleModel(result).TextStyle;
+        var result = DocumentModel.AddFontFromStream(stream, embedMode);
+        return new TextStyleModel(result).LayoutStyle;
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ public sealed class Document
         Guard.NotNull(file, nameof(file));
         // Registration happens now, so a file that cannot be read should fail here rather than
         // during layout.
-        var result = DocumentModel.RegisterImage(file);
+        var result = DocumentModel.AddImageFromFile(file);
         return new Image(result);
     }
 
@@ -98,7 +98,7 @@ public sealed class Document
         Guard.NotNull(stream, nameof(stream));
         // The stream is handed to the document model; keep it open for as long as that model may
         // still read it.
-        var result = DocumentModel.RegisterImage(stream);
+        var result = DocumentModel.AddImageFromStream(stream);
         return new Image(result);
     }
 
@@ -112,7 +112,7 @@ public sealed class Document
         Guard.NotNull(typography, nameof(typography));
         // This replaces the whole root typography, so changes made earlier through the handler
         // overload are lost.
-        DocumentModel.RootTypography = typography.Typo;
+        DocumentModel.Decorations = typography.Typo;
         return this;
     }
 
@@ -126,7 +126,7 @@ public sealed class Document
         Guard.NotNull(handler, nameof(handler));
         // This changes the current root typography in place rather than replacing it, so it builds
         // on any earlier settings.
-        handler.Invoke(DocumentModel.RootTypography.RawTypography);
+        handler.Invoke(DocumentModel.Decorations.RawTypography);
         return this;
     }
 
@@ -139,7 +139,7 @@ public sealed class Document
     {
         Guard.NotNull(handler, nameof(handler));
         // The handler runs through the document model, which builds the page layout from it.
-        DocumentModel.RootLayout(handler);
+        DocumentModel.AddPage(handler);
         return this;
     }
 }

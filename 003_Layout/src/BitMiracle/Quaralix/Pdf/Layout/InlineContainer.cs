@@ -81,7 +81,7 @@ public sealed class InlineContainer
     /// <returns>This <see cref="InlineContainer"/> object.</returns>
     public InlineContainer AlignMiddle()
     {
-        return AlignVertically(PdfVerticalAlign.Middle);
+        return AlignVertically(PdfVerticalAlign.Center);
     }
 
     /// <summary>

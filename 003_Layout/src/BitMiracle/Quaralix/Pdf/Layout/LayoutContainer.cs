@@ -240,7 +240,7 @@ public class LayoutContainer
     {
         Guard.NotNull(textStyle, nameof(textStyle));
         // The style applies to descendant containers through the new node.
-        return LayoutExtensions.WithTextStyle(layoutRoot, textStyle.RawStyle).Container;
+        return LayoutExtensions.WithTextStyle(layoutRoot, textStyle.State).Container;
     }
 
     /// <summary>
@@ -253,7 +253,7 @@ public class LayoutContainer
         Guard.NotNull(provider, nameof(provider));
         // The provider receives the current typography while the layout runs, so it can build its
         // style from that typography.
-        return LayoutExtensions.WithTextStyleFrom(layoutRoot, (t) => provider(t.RawTypography).RawStyle).Container;
+        return LayoutExtensions.WithTextStyleFrom(layoutRoot, (t) => provider(t.RawTypography).State).Container;
     }
 
     /// <summary>
@@ -731,7 +731,7 @@ public class LayoutContainer
         Guard.NotNull(text, nameof(text));
         // The returned span lets the caller style just this run of text.
         var result = TextOps.AddSpan(layoutRoot, text);
-        return result.TextSpan;
+        return result.Element;
     }
 
     /// <summary>

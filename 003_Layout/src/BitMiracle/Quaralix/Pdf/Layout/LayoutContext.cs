@@ -20,7 +20,7 @@ public class LayoutContext
     private readonly AnchorRegistry _feedback;
     private readonly LayoutStyle _layoutSignal;
     private readonly TextStyleModel _textStyle;
-    private readonly DrawContext _drawingHelper;
+    private readonly LayoutDirection _drawingHelper;
 
     [SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1600:Elements should be documented", Justification = "Reviewed.")]
     internal LayoutContext(
@@ -28,7 +28,7 @@ public class LayoutContext
         AnchorRegistry feedback,
         LayoutStyle layoutSignal,
         TextStyleModel textStyle,
-        DrawContext drawingHelper,
+        LayoutDirection drawingHelper,
         PdfSize availableSize)
     {
         _document = document;
@@ -45,7 +45,7 @@ public class LayoutContext
     /// Gets the document.
     /// </summary>
     /// <value>The document.</value>
-    public Document Document => _document.Facade;
+    public Document Document => _document.Document;
 
     /// <summary>
     /// Gets a value indicating whether the layout completed all its logic.
@@ -87,7 +87,7 @@ public class LayoutContext
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     [SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1600:Elements should be documented", Justification = "Reviewed.")]
-    internal DrawContext DrawContext => _drawingHelper;
+    internal LayoutDirection DrawContext => _drawingHelper;
 
     /// <summary>
     /// Creates an element conforming to the layout settings of its parent.
@@ -103,12 +103,12 @@ public class LayoutContext
         content(((ILayoutContainer)el).Container);
 
         // The parent's text style is inherited so the new element matches the surrounding text.
-        ElementBuilder.InheritTextStyle(el, DefaultTextStyle);
+        ElementBuilder.ApplyStyle(el, DefaultTextStyle);
 
-        ElementBuilder.InheritDrawContext(el, DrawContext);
+        ElementBuilder.ApplyOrientation(el, DrawContext);
 
         // Sharing the layout state lets the new element answer page-number and section queries.
-        ElementBuilder.InheritLayoutState(el, LayoutState, RenderState);
+        ElementBuilder.AttachPass(el, LayoutState, RenderState);
 
         return el.LayoutElement;
     }

@@ -76,7 +76,7 @@ public sealed class TextStyle
     {
         // A null color is rejected before any new style is built. Opacity is passed through
         // unchanged.
-        Guard.CheckArg(color, nameof(color));
+        Guard.NotNull(color, nameof(color));
         // The current instance is left as it is. The changed model supplies a new TextStyle, which
         // the caller must use.
         return State.WithStrokeColor(color, opacity).LayoutStyle;
@@ -93,7 +93,7 @@ public sealed class TextStyle
     {
         // A null color is rejected before any new style is built. Opacity is passed through
         // unchanged.
-        Guard.CheckArg(color, nameof(color));
+        Guard.NotNull(color, nameof(color));
         return State.WithFillColor(color, opacity).LayoutStyle;
     }
 
@@ -120,7 +120,7 @@ public sealed class TextStyle
     /// <summary>
     /// Sets the letter spacing for the text.
     /// </summary>
-    /// <param name="letterSpacing">The letter spacing in points.</param>
+    /// <param name="letterSpacing">The space added after each character, as a fraction of the font size; 0.1 at 12 points adds 1.2 points.</param>
     /// <returns>New style based on the current style with specified letter spacing.</returns>
     public TextStyle LetterSpacing(double letterSpacing)
     {
@@ -134,7 +134,7 @@ public sealed class TextStyle
     /// <returns>New style based on the current style with specified strikethrough.</returns>
     public TextStyle Strikethrough(bool strikethrough = true)
     {
-        return State.WithUnderline(strikethrough).LayoutStyle;
+        return State.WithStrikeout(strikethrough).LayoutStyle;
     }
 
     /// <summary>
@@ -144,7 +144,7 @@ public sealed class TextStyle
     /// <returns>New style based on the current style with specified underline.</returns>
     public TextStyle Underline(bool underline = true)
     {
-        return State.WithStrikeout(underline).LayoutStyle;
+        return State.WithUnderline(underline).LayoutStyle;
     }
 
     /// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using BitMiracle.LibJpeg.Classic;
 using BitMiracle.LibTiff.Classic;
+using BitMiracle.Quaralix.Pdf.Internal.Images.JpegRelated;
+using BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
 {
@@ -34,7 +36,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
             m_buffer = new byte[cinfo.Output_width * cinfo.Output_components];
             m_curOutputRow = 0;
 
-            Tif.LibTiffErrorHandler tiffErrorHandler = new Tif.LibTiffErrorHandler();
+            LibTiffErrorHandler tiffErrorHandler = new LibTiffErrorHandler(new DocumentProblems());
             m_tif = Tiff.ClientOpen("inMemory", "w", null, output, tiffErrorHandler);
             setTiffProperties(cinfo, compression);
         }

@@ -1,3 +1,5 @@
+using BitMiracle.Quaralix.Pdf.Internal.Images.JpegRelated;
+
 namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
 {
     internal class JpegDestinationManager : IJpegDestinationManager

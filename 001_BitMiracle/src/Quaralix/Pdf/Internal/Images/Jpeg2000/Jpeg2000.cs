@@ -152,7 +152,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg2000
 
                 case J_COLOR_SPACE.JCS_CMYK:
                     output_channels = 4;
-                    jpcolorspace = OPJ_COLOR_SPACE.OPJ_CLRSPC_SRGB;
+                    jpcolorspace = OPJ_COLOR_SPACE.OPJ_CLRSPC_CMYK;
                     numc = 4;
                     break;
                 

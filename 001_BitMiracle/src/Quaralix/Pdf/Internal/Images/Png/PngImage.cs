@@ -474,7 +474,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
                 indexed.Add(getColorSpaceObject());
 
                 indexed.AddNumber(m_palette.Length / 3 - 1);
-                indexed.AddString(paletteToString(m_palette));
+                indexed.Add(PdfStringImpl.CreateHexString(m_palette));
 
                 ActiveFrame.Image.ColorSpace = indexed;
             }
@@ -563,8 +563,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
             wp.AddNumber(1);
             wp.AddNumber(1);
 
-            dic.AddReal(DictionaryNames.Gamma, m_gamma);
-            dic.Add(DictionaryNames.WhitePoint, wp);
+            dic.AddReal(KnownNames.Gamma, m_gamma);
+            dic.Add(KnownNames.WhitePoint, wp);
 
             array.AddName("CalGray");
             array.Add(dic);
@@ -584,7 +584,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
                 g.AddReal(m_gamma);
                 g.AddReal(m_gamma);
 
-                dic.Add(DictionaryNames.Gamma, g);
+                dic.Add(KnownNames.Gamma, g);
             }
 
             PdfArrayImpl wp = new PdfArrayImpl();
@@ -635,7 +635,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
                 wp.AddNumber(1);
             }
 
-            dic.Add(DictionaryNames.WhitePoint, wp);
+            dic.Add(KnownNames.WhitePoint, wp);
 
             array.AddName("CalRGB");
             array.Add(dic);
@@ -903,15 +903,15 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
                 ActiveFrame.Image.DictionaryStream.SetStream(m_document, packedData, Filter.FlateDecode);
 
                 PdfDictionaryImpl parms = new PdfDictionaryImpl();
-                parms.AddNumber(DictionaryNames.BitsPerComponent, ActiveFrame.Image.BitsPerComponent);
-                parms.AddNumber(DictionaryNames.Predictor, 15);
-                parms.AddNumber(DictionaryNames.Columns, ActiveFrame.Image.Width);
+                parms.AddNumber(KnownNames.BitsPerComponent, ActiveFrame.Image.BitsPerComponent);
+                parms.AddNumber(KnownNames.Predictor, 15);
+                parms.AddNumber(KnownNames.Columns, ActiveFrame.Image.Width);
 
                 int colors = 3;
                 if (m_colorType == PngColorType.Indexed || ((m_colorType & PngColorType.Rgb) == 0))
                     colors = 1;
 
-                parms.AddNumber(DictionaryNames.Colors, colors);
+                parms.AddNumber(KnownNames.Colors, colors);
 
                 ActiveFrame.Image.DecodeParams = parms;
                 ActiveFrame.Image.ComponentCount = colors;

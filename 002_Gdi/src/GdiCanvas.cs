@@ -1,0 +1,630 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+
+using BitMiracle.Quaralix.Pdf;
+using BitMiracle.Quaralix.Pdf.Internal;
+using BitMiracle.Quaralix.Pdf.Internal.Images;
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+using BitMiracle.Quaralix.Pdf.Internal.PageOperations;
+
+using PdfGraphicsState = BitMiracle.Quaralix.Pdf.Internal.PageOperations.GraphicsState;
+
+/// <summary>
+/// The GDI+ device the content painter draws a page on. Everything is drawn in device pixels:
+/// the CTM of a mark (whose page space the draw options scale to pixels) is followed by the
+/// transform of the Graphics. The clip is a Region in device pixels. Marks with a
+/// blend mode or a soft mask, and transparency groups, are drawn on ARGB layers and then
+/// composited (BlendModeBlender) onto the layer below; when the page needs that, the whole page
+/// is drawn on a white layer that goes to the Graphics at the end.
+/// </summary>
+internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
+{
+    private static readonly LogWrapper Log = new LogWrapper("GraphicsOutput");
+
+    private readonly IDocument m_document;
+    private readonly Graphics m_graphics;
+    private readonly bool m_needsBlending;
+    private readonly System.Drawing.Drawing2D.GraphicsState m_savedGraphics;
+    private readonly Stack<Region> m_savedClips = new Stack<Region>();
+    private readonly Stack<CanvasLayer> m_layers = new Stack<CanvasLayer>();
+
+    private PdfMatrix m_outer = PdfMatrix.Identity;
+    private Rectangle m_deviceBounds;
+    private Region m_clip;
+    private CanvasLayer m_pageLayer;
+
+    public GdiCanvas(IDocument document, Graphics g, Bitmap page, bool needsBlending)
+    {
+        if (g == null)
+            throw new ArgumentNullException("g");
+
+        m_document = document;
+        m_graphics = g;
+        m_needsBlending = needsBlending;
+        m_savedGraphics = g.Save();
+    }
+
+    public float DpiX
+    {
+        get { return m_graphics.DpiX; }
+    }
+
+    public float DpiY
+    {
+        get { return m_graphics.DpiY; }
+    }
+
+    public bool PaintsMarks
+    {
+        get { return true; }
+    }
+
+    /// <summary>
+    /// Takes the Graphics as the page is to be drawn on it (its transform and visible area).
+    /// </summary>
+    public void PushState()
+    {
+        // The page comes in pixels (the draw options scale it); the transform of the Graphics
+        // follows.
+        using (Matrix transform = m_graphics.Transform)
+            m_outer = MatrixConverter.ToPdfMatrix(transform);
+
+        m_graphics.ResetTransform();
+        m_graphics.PageUnit = GraphicsUnit.Pixel;
+        RectangleF visible = m_graphics.VisibleClipBounds;
+        m_deviceBounds = Rectangle.FromLTRB((int)Math.Floor(visible.Left), (int)Math.Floor(visible.Top),
+            (int)Math.Ceiling(visible.Right), (int)Math.Ceiling(visible.Bottom));
+
+        if (m_needsBlending)
+        {
+            m_pageLayer = new CanvasLayer(m_deviceBounds);
+            m_pageLayer.Graphics.Clear(Color.White);
+            m_layers.Push(m_pageLayer);
+        }
+    }
+
+    public void Dispose()
+    {
+        if (m_pageLayer != null)
+        {
+            // The page drawn on its layer goes to the Graphics.
+            m_layers.Clear();
+            m_graphics.ResetClip();
+            m_graphics.ResetTransform();
+            m_graphics.PageUnit = GraphicsUnit.Pixel;
+            m_graphics.CompositingMode = CompositingMode.SourceOver;
+            m_graphics.DrawImage(m_pageLayer.Bitmap, m_deviceBounds,
+                0, 0, m_deviceBounds.Width, m_deviceBounds.Height, GraphicsUnit.Pixel);
+            m_pageLayer.Dispose();
+            m_pageLayer = null;
+        }
+
+        if (m_clip != null)
+        {
+            m_clip.Dispose();
+            m_clip = null;
+        }
+
+        m_graphics.Restore(m_savedGraphics);
+    }
+
+    public void SaveGraphicsState()
+    {
+        m_savedClips.Push(m_clip != null ? m_clip.Clone() : null);
+    }
+
+    public void RestoreGraphicsState()
+    {
+        if (m_savedClips.Count == 0)
+            return;
+
+        if (m_clip != null)
+            m_clip.Dispose();
+
+        m_clip = m_savedClips.Pop();
+    }
+
+    public void SaveEssentialState()
+    {
+        SaveGraphicsState();
+    }
+
+    public void RestoreEssentialState()
+    {
+        RestoreGraphicsState();
+    }
+
+    public void FillPath(PagePath path, bool evenOdd, PageOperationContext context)
+    {
+        PdfGraphicsState state = context.State;
+        using (GraphicsPath gp = toGraphicsPath(path, evenOdd))
+        using (Matrix m = MatrixConverter.ToDrawingMatrix(deviceMatrix(state.Ctm)))
+        using (Brush brush = new SolidBrush(toColor(state.GetRgb(false), state.FillAlpha)))
+        {
+            gp.Transform(m);
+            paint(context, delegate(Graphics g)
+            {
+                g.FillPath(brush, gp);
+            });
+        }
+    }
+
+    public void StrokePath(PagePath path, PageOperationContext context)
+    {
+        PdfGraphicsState state = context.State;
+        PdfMatrix device = deviceMatrix(state.Ctm);
+        using (GraphicsPath gp = toGraphicsPath(path, false))
+        using (Pen pen = createPen(state, device, toColor(state.GetRgb(true), state.StrokeAlpha)))
+        using (Matrix m = MatrixConverter.ToDrawingMatrix(device))
+        {
+            paint(context, delegate(Graphics g)
+            {
+                using (Matrix previous = g.Transform)
+                {
+                    g.MultiplyTransform(m, MatrixOrder.Prepend);
+                    g.DrawPath(pen, gp);
+                    g.Transform = previous;
+                }
+            });
+        }
+    }
+
+    public void ClipPath(PagePath path, bool evenOdd, bool stroke, PageOperationContext context)
+    {
+        PdfGraphicsState state = context.State;
+        PdfMatrix device = deviceMatrix(state.Ctm);
+        using (GraphicsPath gp = toGraphicsPath(path, evenOdd))
+        using (Matrix m = MatrixConverter.ToDrawingMatrix(device))
+        {
+            if (stroke)
+            {
+                using (Pen pen = createPen(state, device, Color.Black))
+                    gp.Widen(pen);
+            }
+
+            gp.Transform(m);
+            if (m_clip == null)
+                m_clip = new Region(gp);
+            else
+                m_clip.Intersect(gp);
+        }
+    }
+
+    public bool GetClipBounds(PdfMatrix matrix, out PdfRectangle bounds)
+    {
+        bounds = null;
+        Rectangle visible = getVisibleRectangle();
+        if (visible.Width <= 0 || visible.Height <= 0)
+            return false;
+
+        PdfMatrix inverse = deviceMatrix(matrix);
+        try
+        {
+            inverse.Invert();
+        }
+        catch (InvalidOperationException)
+        {
+            return false;
+        }
+
+        double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
+        for (int i = 0; i < 4; i++)
+        {
+            PdfPoint p = inverse.Transform((i & 1) == 0 ? visible.Left : visible.Right, (i & 2) == 0 ? visible.Top : visible.Bottom);
+            minX = Math.Min(minX, p.X);
+            minY = Math.Min(minY, p.Y);
+            maxX = Math.Max(maxX, p.X);
+            maxY = Math.Max(maxY, p.Y);
+        }
+
+        bounds = new PdfRectangle(minX, minY, maxX - minX, maxY - minY);
+        return true;
+    }
+
+    public void PaintShading(ShadingImpl shading, PageOperationContext context)
+    {
+        PdfRectangle box = shading.BBox;
+        if (box != null)
+        {
+            SaveGraphicsState();
+            PagePath boxPath = new PagePath();
+            boxPath.Rectangle(box.X, box.Y, box.Width, box.Height);
+            ClipPath(boxPath, false, false, context);
+        }
+
+        try
+        {
+            Rectangle area = getVisibleRectangle();
+            if (area.Width <= 0 || area.Height <= 0)
+                return;
+
+            int[] pixels = shading.Render(deviceMatrix(context.State.Ctm), area.Left, area.Top, area.Width, area.Height);
+            using (Bitmap bitmap = new Bitmap(area.Width, area.Height, PixelFormat.Format32bppArgb))
+            {
+                BitmapData data = bitmap.LockBits(new Rectangle(0, 0, area.Width, area.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                for (int y = 0; y < area.Height; y++)
+                    Marshal.Copy(pixels, y * area.Width, data.Scan0 + y * data.Stride, area.Width);
+
+                bitmap.UnlockBits(data);
+                using (ImageAttributes attributes = alphaAttributes(context.State.FillAlpha))
+                {
+                    paint(context, delegate(Graphics g)
+                    {
+                        g.DrawImage(bitmap, area, 0, 0, area.Width, area.Height, GraphicsUnit.Pixel, attributes);
+                    });
+                }
+            }
+        }
+        finally
+        {
+            if (box != null)
+                RestoreGraphicsState();
+        }
+    }
+
+    public void DrawImage(ImageImpl image, PageOperationContext context)
+    {
+        PdfGraphicsState state = context.State;
+        Bitmap bitmap;
+        try
+        {
+            bitmap = GdiImageConverter.ToBitmap(image, state.GetRgb(false));
+        }
+        catch (PdfException e)
+        {
+            Log.Warn("Image not drawn: {0}", e.Message);
+            return;
+        }
+
+        using (bitmap)
+        using (ImageAttributes attributes = alphaAttributes(state.FillAlpha))
+        using (Matrix m = MatrixConverter.ToDrawingMatrix(deviceMatrix(state.Ctm)))
+        {
+            PdfMatrix device = deviceMatrix(state.Ctm);
+            double pixelWidth = Math.Sqrt(device.M11 * device.M11 + device.M12 * device.M12) / bitmap.Width;
+            double pixelHeight = Math.Sqrt(device.M21 * device.M21 + device.M22 * device.M22) / bitmap.Height;
+            bool enlarged = pixelWidth >= 1 && pixelHeight >= 1;
+
+            // The unit square, with the first image row at its top.
+            PointF[] corners = { new PointF(0, 1), new PointF(1, 1), new PointF(0, 0) };
+            paint(context, delegate(Graphics g)
+            {
+                using (Matrix previous = g.Transform)
+                {
+                    g.MultiplyTransform(m, MatrixOrder.Prepend);
+                    g.InterpolationMode = enlarged ? InterpolationMode.NearestNeighbor : InterpolationMode.HighQualityBilinear;
+                    g.DrawImage(bitmap, corners, new RectangleF(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel, attributes);
+                    g.Transform = previous;
+                }
+            });
+        }
+    }
+
+    public void BeginGroup(bool isolated, bool knockout, PageOperationContext context)
+    {
+        m_layers.Push(new CanvasLayer(m_deviceBounds));
+    }
+
+    public void EndGroup(PageOperationContext context)
+    {
+        if (m_layers.Count == 0 || m_layers.Peek() == m_pageLayer)
+            return;
+
+        using (CanvasLayer group = m_layers.Pop())
+            composite(group, context, context.State.FillAlpha);
+    }
+
+    /// <summary>
+    /// Runs a drawing on the Graphics of the current layer (or the page), clipped, in device
+    /// pixels; with a blend mode or a soft mask, on a layer of its own that is then composited.
+    /// </summary>
+    private void paint(PageOperationContext context, Action<Graphics> draw)
+    {
+        PdfGraphicsState state = context.State;
+        bool direct = (state.BlendMode == null || state.BlendMode == "Normal") && !state.HasSoftMask;
+        if (direct)
+        {
+            Graphics target = currentGraphics();
+            prepare(target, m_layers.Count != 0 ? m_layers.Peek() : null);
+            draw(target);
+            return;
+        }
+
+        using (CanvasLayer layer = new CanvasLayer(m_deviceBounds))
+        {
+            prepare(layer.Graphics, layer);
+            draw(layer.Graphics);
+            composite(layer, context, 1);
+        }
+    }
+
+    private Graphics currentGraphics()
+    {
+        return m_layers.Count != 0 ? m_layers.Peek().Graphics : m_graphics;
+    }
+
+    private void prepare(Graphics g, CanvasLayer layer)
+    {
+        g.PageUnit = GraphicsUnit.Pixel;
+        g.ResetTransform();
+        if (layer != null)
+            g.TranslateTransform(-layer.Bounds.Left, -layer.Bounds.Top);
+
+        g.SmoothingMode = SmoothingMode.AntiAlias;
+        g.PixelOffsetMode = PixelOffsetMode.Half;
+        if (m_clip != null)
+            g.Clip = m_clip;
+        else
+            g.ResetClip();
+    }
+
+    /// <summary>
+    /// Puts a layer onto the one below (or the Graphics) with the alpha, the soft mask and the
+    /// blend mode of the state.
+    /// </summary>
+    private void composite(CanvasLayer layer, PageOperationContext context, double alpha)
+    {
+        PdfGraphicsState state = context.State;
+        if (state.HasSoftMask)
+            applySoftMask(layer, context);
+
+        PdfBlendMode mode = parseBlendMode(state.BlendMode);
+        byte? groupAlpha = alpha < 1 ? (byte?)(byte)Math.Round(Math.Max(0, alpha) * 255) : null;
+        if (m_layers.Count != 0)
+        {
+            CanvasLayer target = m_layers.Peek();
+            if (m_clip != null)
+                clearOutsideClip(layer);
+
+            BlendModeBlender.BlendBitmaps(layer.Bounds.Location, layer.Bitmap, target.Bounds.Location, target.Bitmap,
+                mode, layer.Bounds, groupAlpha, m_document);
+            return;
+        }
+
+        // Without a layer below, the blend mode cannot be had: the layer is drawn over.
+        using (ImageAttributes attributes = alphaAttributes(alpha))
+        {
+            prepare(m_graphics, null);
+            m_graphics.DrawImage(layer.Bitmap, layer.Bounds, 0, 0, layer.Bounds.Width, layer.Bounds.Height,
+                GraphicsUnit.Pixel, attributes);
+        }
+    }
+
+    private void clearOutsideClip(CanvasLayer layer)
+    {
+        using (Region outside = new Region(layer.Bounds))
+        {
+            outside.Exclude(m_clip);
+            layer.Graphics.ResetTransform();
+            layer.Graphics.TranslateTransform(-layer.Bounds.Left, -layer.Bounds.Top);
+            layer.Graphics.Clip = outside;
+            layer.Graphics.CompositingMode = CompositingMode.SourceCopy;
+            layer.Graphics.Clear(Color.Transparent);
+            layer.Graphics.CompositingMode = CompositingMode.SourceOver;
+            layer.Graphics.ResetClip();
+        }
+    }
+
+    private static PdfBlendMode parseBlendMode(string name)
+    {
+        PdfBlendMode mode;
+        if (name != null && Enum.TryParse(name, out mode))
+            return mode;
+
+        return PdfBlendMode.Normal;
+    }
+
+    /// <summary>
+    /// Multiplies the alpha of the layer by the soft mask of the state: the luminosity (or the
+    /// alpha) of its group drawn over the backdrop colour.
+    /// </summary>
+    private void applySoftMask(CanvasLayer layer, PageOperationContext context)
+    {
+        PdfGraphicsState state = context.State;
+        PdfDictionaryImpl mask = (PdfDictionaryImpl)state.SoftMask;
+        PdfStreamImpl group = m_document.GetStream(mask["G"]);
+        if (group == null)
+            return;
+
+        PdfNameImpl type = m_document.GetName(mask["S"]);
+        bool luminosity = type == null || type.Value != "Alpha";
+
+        using (CanvasLayer maskLayer = new CanvasLayer(layer.Bounds))
+        {
+            if (luminosity)
+                maskLayer.Graphics.Clear(backdropColor(mask, group));
+
+            Region clip = m_clip;
+            m_clip = null;
+            m_layers.Push(maskLayer);
+            try
+            {
+                CanvasPainter.DrawForm(m_document, group, state.SoftMaskMatrix, this, context);
+            }
+            finally
+            {
+                m_layers.Pop();
+                m_clip = clip;
+            }
+
+            int width = layer.Bounds.Width;
+            int height = layer.Bounds.Height;
+            int[] maskPixels = maskLayer.ReadPixels();
+            int[] pixels = layer.ReadPixels();
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                int m = maskPixels[i];
+                int value;
+                if (luminosity)
+                {
+                    int r = (m >> 16) & 0xFF, g = (m >> 8) & 0xFF, b = m & 0xFF;
+                    value = (int)Math.Round(0.3 * r + 0.59 * g + 0.11 * b);
+                }
+                else
+                {
+                    value = (m >> 24) & 0xFF;
+                }
+
+                int a = (pixels[i] >> 24) & 0xFF;
+                a = ByteMath.MultiplyByte(a, value);
+                pixels[i] = (pixels[i] & 0x00FFFFFF) | (a << 24);
+            }
+
+            layer.WritePixels(pixels);
+        }
+    }
+
+    private Color backdropColor(PdfDictionaryImpl mask, PdfStreamImpl group)
+    {
+        PdfArrayImpl bc = m_document.GetArray(mask["BC"]);
+        if (bc == null)
+            return Color.Black;
+
+        PdfDictionaryImpl groupDictionary = m_document.GetDictionary(group["Group"]);
+        BitMiracle.Quaralix.Pdf.Internal.Colors.ColorSpaceImpl colorSpace = groupDictionary != null
+            ? CanvasPainter.ResolveColorSpace(m_document, null, groupDictionary["CS"]) : null;
+        double[] components = bc.ToDoubles(m_document);
+        if (colorSpace == null || components.Length < colorSpace.ComponentCount)
+            return Color.Black;
+
+        return toColor(colorSpace.ToRgb(components), 1);
+    }
+
+    private Rectangle getVisibleRectangle()
+    {
+        Rectangle visible = m_deviceBounds;
+        if (m_clip != null)
+        {
+            using (Bitmap unit = new Bitmap(1, 1))
+            using (Graphics measure = Graphics.FromImage(unit))
+            {
+                RectangleF clip = m_clip.GetBounds(measure);
+                visible.Intersect(Rectangle.FromLTRB((int)Math.Floor(clip.Left), (int)Math.Floor(clip.Top),
+                    (int)Math.Ceiling(clip.Right), (int)Math.Ceiling(clip.Bottom)));
+            }
+        }
+
+        return visible;
+    }
+
+    private PdfMatrix deviceMatrix(PdfMatrix ctm)
+    {
+        return PdfMatrix.Multiply(ctm, m_outer);
+    }
+
+    private static Color toColor(double[] rgb, double alpha)
+    {
+        return Color.FromArgb(toByte(alpha), toByte(rgb[0]), toByte(rgb[1]), toByte(rgb[2]));
+    }
+
+    private static int toByte(double value)
+    {
+        return (int)Math.Round(Math.Max(0, Math.Min(1, value)) * 255);
+    }
+
+    private static ImageAttributes alphaAttributes(double alpha)
+    {
+        ImageAttributes attributes = new ImageAttributes();
+        if (alpha < 1)
+        {
+            ColorMatrix matrix = new ColorMatrix();
+            matrix.Matrix33 = (float)Math.Max(0, alpha);
+            attributes.SetColorMatrix(matrix);
+        }
+
+        return attributes;
+    }
+
+    /// <summary>
+    /// A pen in user space: width, caps, joins, miter limit and dashes of the state. A line
+    /// thinner than a device pixel is drawn one pixel wide.
+    /// </summary>
+    private static Pen createPen(PdfGraphicsState state, PdfMatrix device, Color color)
+    {
+        double scale = Math.Sqrt(Math.Abs(device.Determinant));
+        double width = state.LineWidth;
+        if (scale > 0 && width * scale < 1)
+            width = 1 / scale;
+
+        Pen pen = new Pen(color, (float)width);
+        LineCap cap = state.LineCap == 1 ? LineCap.Round : (state.LineCap == 2 ? LineCap.Square : LineCap.Flat);
+        pen.SetLineCap(cap, cap, state.LineCap == 1 ? DashCap.Round : DashCap.Flat);
+        pen.LineJoin = state.LineJoin == 1 ? LineJoin.Round : (state.LineJoin == 2 ? LineJoin.Bevel : LineJoin.MiterClipped);
+        pen.MiterLimit = (float)Math.Max(1, state.MiterLimit);
+
+        double[] dashes = state.DashArray;
+        if (dashes != null && dashes.Length != 0)
+        {
+            double total = 0;
+            foreach (double d in dashes)
+                total += d;
+
+            if (total > 0)
+            {
+                // GDI+ measures dashes in line widths; an odd count repeats once more.
+                int count = dashes.Length % 2 == 0 ? dashes.Length : dashes.Length * 2;
+                float[] pattern = new float[count];
+                for (int i = 0; i < count; i++)
+                    pattern[i] = (float)Math.Max(dashes[i % dashes.Length] / width, 0.001);
+
+                pen.DashPattern = pattern;
+                pen.DashOffset = (float)(state.DashPhase / width);
+            }
+        }
+
+        return pen;
+    }
+
+    private static GraphicsPath toGraphicsPath(PagePath path, bool evenOdd)
+    {
+        GraphicsPath gp = new GraphicsPath(evenOdd ? FillMode.Alternate : FillMode.Winding);
+        List<PdfPoint> points = path.Points;
+        int index = 0;
+        PointF current = PointF.Empty;
+        bool open = false;
+        foreach (PagePathSegment segment in path.Segments)
+        {
+            switch (segment)
+            {
+                case PagePathSegment.MoveTo:
+                    gp.StartFigure();
+                    current = toPoint(points[index++]);
+                    open = false;
+                    break;
+
+                case PagePathSegment.LineTo:
+                    PointF to = toPoint(points[index++]);
+                    gp.AddLine(current, to);
+                    current = to;
+                    open = true;
+                    break;
+
+                case PagePathSegment.CurveTo:
+                    PointF c1 = toPoint(points[index++]);
+                    PointF c2 = toPoint(points[index++]);
+                    PointF end = toPoint(points[index++]);
+                    gp.AddBezier(current, c1, c2, end);
+                    current = end;
+                    open = true;
+                    break;
+
+                case PagePathSegment.Close:
+                    if (open)
+                        gp.CloseFigure();
+                    open = false;
+                    break;
+            }
+        }
+
+        return gp;
+    }
+
+    private static PointF toPoint(PdfPoint point)
+    {
+        return new PointF((float)point.X, (float)point.Y);
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+
+using BitMiracle.Quaralix.Pdf.Internal.Images;
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+
+/// <summary>
+/// Turns a PDF image into an ARGB bitmap: its RGB pixels with the alpha of its stencil mask,
+/// /Mask image, colour-key /Mask or /SMask. A stencil mask paints the given colour.
+/// </summary>
+internal static partial class GdiImageConverter
+{
+    public static Bitmap ToBitmap(ImageImpl image, double[] stencilColor)
+    {
+        int width = image.Width;
+        int height = image.Height;
+        byte[] rgb = image.GetRgbPixels();
+        if (rgb.Length < width * height * 3)
+        {
+            // JPX data may give its own size.
+            int pixels = rgb.Length / 3;
+            if (height > 0 && pixels % height == 0)
+                width = pixels / height;
+        }
+
+        int[] argb = new int[width * height];
+        if (image.IsMask)
+        {
+            int color = (toByte(stencilColor[0]) << 16) | (toByte(stencilColor[1]) << 8) | toByte(stencilColor[2]);
+            for (int i = 0; i < argb.Length; i++)
+                argb[i] = rgb[i * 3] == 0 ? unchecked((int)0xFF000000) | color : 0;
+        }
+        else
+        {
+            for (int i = 0; i < argb.Length; i++)
+                argb[i] = unchecked((int)0xFF000000) | (rgb[i * 3] << 16) | (rgb[i * 3 + 1] << 8) | rgb[i * 3 + 2];
+
+            ImageImpl mask = image.SoftMaskImage;
+            if (mask != null)
+            {
+                applyMask(argb, width, height, mask, false);
+            }
+            else if ((mask = image.MaskImage) != null)
+            {
+                applyMask(argb, width, height, mask, true);
+            }
+            else if (image.MaskColor != null)
+            {
+                applyColorKey(argb, image);
+            }
+        }
+
+        Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+        BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+        for (int y = 0; y < height; y++)
+            Marshal.Copy(argb, y * width, data.Scan0 + y * data.Stride, width);
+
+        bitmap.UnlockBits(data);
+        return bitmap;
+    }
+
+    private static int toByte(double value)
+    {
+        return (int)Math.Round(Math.Max(0, Math.Min(1, value)) * 255);
+    }
+
+    /// <summary>
+    /// The mask's grey (of a soft mask) or its painted samples (of a stencil mask) as alpha,
+    /// scaled to the image size by nearest sample.
+    /// </summary>
+    private static void applyMask(int[] argb, int width, int height, ImageImpl mask, bool stencil)
+    {
+        int maskWidth = mask.Width;
+        int maskHeight = mask.Height;
+        byte[] maskRgb = mask.GetRgbPixels();
+        if (maskWidth <= 0 || maskHeight <= 0 || maskRgb.Length < maskWidth * maskHeight * 3)
+            return;
+
+        for (int y = 0; y < height; y++)
+        {
+            int my = Math.Min(maskHeight - 1, y * maskHeight / height);
+            for (int x = 0; x < width; x++)
+            {
+                int mx = Math.Min(maskWidth - 1, x * maskWidth / width);
+                int value = maskRgb[(my * maskWidth + mx) * 3];
+                int alpha = stencil ? (value == 0 ? 255 : 0) : value;
+                int i = y * width + x;
+                argb[i] = (argb[i] & 0x00FFFFFF) | (alpha << 24);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Colour-key masking: pixels whose every sample lies in its range of /Mask are not painted.
+    /// </summary>
+    private static void applyColorKey(int[] argb, ImageImpl image)
+    {
+        PdfArrayImpl ranges = image.MaskColor;
+        int count = image.ComponentCount;
+        int bpc = image.BitsPerComponent;
+        if (ranges.Count < count * 2 || bpc == 0)
+            return;
+
+        long[] limits = new long[count * 2];
+        for (int i = 0; i < limits.Length; i++)
+        {
+            PdfNumberImpl number = ranges[i] as PdfNumberImpl;
+            limits[i] = number != null ? number.IntValue : 0;
+        }
+
+        byte[] samples = image.GetSamples();
+        int width = image.Width;
+        int rowLength = (width * count * bpc + 7) / 8;
+        for (int y = 0; y < image.Height; y++)
+        {
+            long bit = (long)y * rowLength * 8;
+            for (int x = 0; x < width; x++)
+            {
+                bool inside = true;
+                for (int c = 0; c < count; c++)
+                {
+                    long value = 0;
+                    for (int b = 0; b < bpc; b++, bit++)
+                        value = (value << 1) | (long)((samples[bit >> 3] >> (7 - (int)(bit & 7))) & 1);
+
+                    if (value < limits[c * 2] || value > limits[c * 2 + 1])
+                        inside = false;
+                }
+
+                int i = y * width + x;
+                if (inside && i < argb.Length)
+                    argb[i] &= 0x00FFFFFF;
+            }
+        }
+    }
+}

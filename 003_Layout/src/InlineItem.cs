@@ -1,0 +1,10 @@
+/// <summary>
+/// One item of an inline container.
+/// </summary>
+internal sealed class InlineItem : LayoutComponentBase
+{
+    public InlineItem(DocumentContext context)
+        : base(context)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The direction in which rows, inline items and alignment place content.
+/// </summary>
+internal enum LayoutDirection
+{
+    LeftToRight,
+    RightToLeft,
+}

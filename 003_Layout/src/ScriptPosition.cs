@@ -1,0 +1,9 @@
+/// <summary>
+/// Vertical position of text relative to the baseline.
+/// </summary>
+internal enum ScriptPosition
+{
+    Normal,
+    Subscript,
+    Superscript,
+}

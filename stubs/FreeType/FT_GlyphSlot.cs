@@ -1,0 +1,105 @@
+// Stand-in for the managed FreeType port's FT_GlyphSlot and FT_Glyph_Metrics (namespace
+// BitMiracle.FreeType.Classic): the glyph slot of a libfreetype6 face, read live from FreeType's
+// FT_GlyphSlotRec, so it always shows the glyph loaded last.
+using System;
+
+namespace BitMiracle.FreeType.Classic
+{
+    public partial class FT_GlyphSlot
+    {
+        private readonly FT_Face m_face;
+        private readonly IntPtr m_handle;
+        private readonly FT_Outline m_outline;
+
+        internal FT_GlyphSlot(FT_Face face, IntPtr handle)
+        {
+            m_face = face;
+            m_handle = handle;
+            m_outline = new FT_Outline(face, handle);
+        }
+
+        private unsafe NativeGlyphSlotRec* Rec
+        {
+            get
+            {
+                m_face.checkOpen();
+                return (NativeGlyphSlotRec*)m_handle;
+            }
+        }
+
+        /// <summary>
+        /// The advance of the loaded glyph: 26.6 pixels, or font units after FT_LOAD_NO_SCALE.
+        /// </summary>
+        public unsafe FT_Vector Advance
+        {
+            get
+            {
+                NativeGlyphSlotRec* rec = Rec;
+                return new FT_Vector((int)rec->advance.x, (int)rec->advance.y);
+            }
+        }
+
+        /// <summary>
+        /// The metrics of the loaded glyph, copied at the time of the call.
+        /// </summary>
+        public unsafe FT_Glyph_Metrics Metrics
+        {
+            get
+            {
+                NativeGlyphSlotRec* rec = Rec;
+                FT_Glyph_Metrics metrics = new FT_Glyph_Metrics();
+                metrics.HoriAdvance = (int)rec->metrics.horiAdvance;
+                return metrics;
+            }
+        }
+
+        /// <summary>
+        /// Renders the loaded glyph into the slot's bitmap (see Bitmap, BitmapLeft, BitmapTop).
+        /// </summary>
+        public static int FT_Render_Glyph(FT_GlyphSlot slot, FT_Render_Mode renderMode)
+        {
+            slot.m_face.checkOpen();
+            return FreeTypeNative.FT_Render_Glyph(slot.m_handle, (int)renderMode);
+        }
+
+        /// <summary>
+        /// The bitmap of the glyph rendered last, copied at the time of the call.
+        /// </summary>
+        public unsafe FT_Bitmap Bitmap
+        {
+            get { return new FT_Bitmap(Rec->bitmap); }
+        }
+
+        /// <summary>
+        /// The pixels from the glyph origin to the left edge of the bitmap.
+        /// </summary>
+        public unsafe int BitmapLeft
+        {
+            get { return Rec->bitmap_left; }
+        }
+
+        /// <summary>
+        /// The pixels from the glyph origin up to the top row of the bitmap.
+        /// </summary>
+        public unsafe int BitmapTop
+        {
+            get { return Rec->bitmap_top; }
+        }
+
+        /// <summary>
+        /// The outline of the loaded glyph.
+        /// </summary>
+        public FT_Outline Outline
+        {
+            get { return m_outline; }
+        }
+    }
+
+    public partial class FT_Glyph_Metrics
+    {
+        /// <summary>
+        /// The horizontal advance: 26.6 pixels, or font units after FT_LOAD_NO_SCALE.
+        /// </summary>
+        public int HoriAdvance { get; set; }
+    }
+}

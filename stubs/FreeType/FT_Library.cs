@@ -1,0 +1,54 @@
+// Stand-in for the managed FreeType port's FT_Library (namespace BitMiracle.FreeType.Classic): a
+// FreeType library instance of Debian's libfreetype6, which owns the faces made with it.
+using System;
+
+namespace BitMiracle.FreeType.Classic
+{
+    /// <summary>
+    /// A FreeType library instance. Faces are made and freed under a lock on the instance, because
+    /// FreeType does not allow two threads to do that at once on one library.
+    /// </summary>
+    public partial class FT_Library
+    {
+        internal IntPtr m_handle;
+        internal bool m_done;
+
+        private FT_Library(IntPtr handle)
+        {
+            m_handle = handle;
+        }
+
+        /// <summary>
+        /// Makes a new library instance with the default modules. Returns 0 on success, else the
+        /// FreeType error code, and library is then null.
+        /// </summary>
+        public static int FT_Init_FreeType(out FT_Library library)
+        {
+            library = null;
+            IntPtr handle;
+            int error = FreeTypeNative.FT_Init_FreeType(out handle);
+            if (error == 0)
+                library = new FT_Library(handle);
+
+            return error;
+        }
+
+        /// <summary>
+        /// Frees the instance and every face still open on it.
+        /// </summary>
+        public static int FT_Done_FreeType(FT_Library library)
+        {
+            if (library == null)
+                return (int)FT_Error.FT_Err_Invalid_Library_Handle;
+
+            lock (library)
+            {
+                if (library.m_done)
+                    return (int)FT_Error.FT_Err_Ok;
+
+                library.m_done = true;
+                return FreeTypeNative.FT_Done_FreeType(library.m_handle);
+            }
+        }
+    }
+}

@@ -1,0 +1,198 @@
+// Stand-in for the JPEG library's jpeg_compress_struct (namespace BitMiracle.LibJpeg.Classic):
+// compresses greyscale, RGB or CMYK rows into a baseline JPEG written to a
+// jpeg_destination_mgr. The rows are gathered here; Debian's libturbojpeg0 ("libturbojpeg.so.0":
+// tjCompress2) compresses them at jpeg_finish_compress. As libjpeg does by default, RGB is stored
+// as YCbCr with 2x2 chroma subsampling and greyscale as one component; CMYK is stored as YCCK
+// with an Adobe marker (transform 2) since TurboJPEG writes no plain CMYK, which decodes back to
+// the same CMYK values.
+using System;
+
+namespace BitMiracle.LibJpeg.Classic
+{
+    public partial class jpeg_compress_struct
+    {
+        private readonly jpeg_error_mgr m_err;
+
+        private int m_quality = 75;
+        private byte[] m_pixels;
+        private int m_rowBytes;
+        private int m_nextScanline;
+
+        public jpeg_compress_struct(jpeg_error_mgr errorManager)
+        {
+            m_err = errorManager;
+        }
+
+        /// <summary>
+        /// Where the compressed data goes.
+        /// </summary>
+        public jpeg_destination_mgr Dest { get; set; }
+
+        public int Image_width { get; set; }
+
+        public int Image_height { get; set; }
+
+        /// <summary>
+        /// Samples per pixel of the rows given: 1 (greyscale), 3 (RGB) or 4 (CMYK).
+        /// </summary>
+        public int Input_components { get; set; }
+
+        /// <summary>
+        /// The colour space of the rows given: greyscale, RGB or CMYK.
+        /// </summary>
+        public J_COLOR_SPACE In_color_space { get; set; }
+
+        /// <summary>
+        /// The colour space stored, set by <see cref="jpeg_set_defaults"/> or
+        /// <see cref="jpeg_set_colorspace"/>.
+        /// </summary>
+        public J_COLOR_SPACE Jpeg_color_space { get; private set; }
+
+        /// <summary>
+        /// Quality 75 and the stored colour space that suits <see cref="In_color_space"/>
+        /// (greyscale, YCbCr for RGB, CMYK); In_color_space must be set first.
+        /// </summary>
+        public void jpeg_set_defaults()
+        {
+            m_quality = 75;
+            switch (In_color_space)
+            {
+                case J_COLOR_SPACE.JCS_GRAYSCALE:
+                    jpeg_set_colorspace(J_COLOR_SPACE.JCS_GRAYSCALE);
+                    break;
+
+                case J_COLOR_SPACE.JCS_RGB:
+                case J_COLOR_SPACE.JCS_YCbCr:
+                    jpeg_set_colorspace(J_COLOR_SPACE.JCS_YCbCr);
+                    break;
+
+                case J_COLOR_SPACE.JCS_CMYK:
+                    jpeg_set_colorspace(J_COLOR_SPACE.JCS_CMYK);
+                    break;
+
+                case J_COLOR_SPACE.JCS_YCCK:
+                    jpeg_set_colorspace(J_COLOR_SPACE.JCS_YCCK);
+                    break;
+
+                default:
+                    m_err.Fail("Bogus input colorspace");
+                    break;
+            }
+        }
+
+        public void jpeg_set_colorspace(J_COLOR_SPACE colorspace)
+        {
+            Jpeg_color_space = colorspace;
+        }
+
+        /// <summary>
+        /// The quality, 1 (worst) to 100 (best). The output is always baseline.
+        /// </summary>
+        public void jpeg_set_quality(int quality, bool force_baseline)
+        {
+            m_quality = Math.Min(Math.Max(quality, 1), 100);
+        }
+
+        public void jpeg_start_compress(bool write_all_tables)
+        {
+            if (Image_width <= 0 || Image_height <= 0 || Input_components <= 0)
+                m_err.Fail("Empty JPEG image (DNL not supported)");
+
+            int expectedComponents = In_color_space == J_COLOR_SPACE.JCS_GRAYSCALE ? 1 :
+                In_color_space == J_COLOR_SPACE.JCS_RGB ? 3 :
+                In_color_space == J_COLOR_SPACE.JCS_CMYK ? 4 : 0;
+            if (Input_components != expectedComponents)
+                m_err.Fail("Bogus input colorspace");
+
+            m_rowBytes = Image_width * Input_components;
+            m_pixels = new byte[(long)m_rowBytes * Image_height];
+            m_nextScanline = 0;
+            Dest.init_destination();
+        }
+
+        /// <summary>
+        /// Takes the next <paramref name="num_lines"/> rows; returns how many were taken.
+        /// </summary>
+        public int jpeg_write_scanlines(byte[][] scanlines, int num_lines)
+        {
+            int count = Math.Min(num_lines, Image_height - m_nextScanline);
+            for (int i = 0; i < count; i++)
+            {
+                Buffer.BlockCopy(scanlines[i], 0, m_pixels, (int)((long)m_nextScanline * m_rowBytes), m_rowBytes);
+                m_nextScanline++;
+            }
+
+            return count;
+        }
+
+        /// <summary>
+        /// Compresses the rows and writes the JPEG data to <see cref="Dest"/>.
+        /// </summary>
+        public void jpeg_finish_compress()
+        {
+            if (m_nextScanline < Image_height)
+                m_err.Fail("Application transferred too few scanlines");
+
+            int pixelFormat;
+            int subsampling;
+            if (In_color_space == J_COLOR_SPACE.JCS_GRAYSCALE && Jpeg_color_space == J_COLOR_SPACE.JCS_GRAYSCALE)
+            {
+                pixelFormat = TurboJpegNative.TJPF_GRAY;
+                subsampling = TurboJpegNative.TJSAMP_GRAY;
+            }
+            else if (In_color_space == J_COLOR_SPACE.JCS_RGB && Jpeg_color_space == J_COLOR_SPACE.JCS_GRAYSCALE)
+            {
+                pixelFormat = TurboJpegNative.TJPF_RGB;
+                subsampling = TurboJpegNative.TJSAMP_GRAY;
+            }
+            else if (In_color_space == J_COLOR_SPACE.JCS_RGB &&
+                (Jpeg_color_space == J_COLOR_SPACE.JCS_YCbCr || Jpeg_color_space == J_COLOR_SPACE.JCS_RGB))
+            {
+                pixelFormat = TurboJpegNative.TJPF_RGB;
+                subsampling = TurboJpegNative.TJSAMP_420;
+            }
+            else if (In_color_space == J_COLOR_SPACE.JCS_CMYK && Jpeg_color_space == J_COLOR_SPACE.JCS_CMYK)
+            {
+                pixelFormat = TurboJpegNative.TJPF_CMYK;
+                subsampling = TurboJpegNative.TJSAMP_444;
+            }
+            else if (In_color_space == J_COLOR_SPACE.JCS_CMYK && Jpeg_color_space == J_COLOR_SPACE.JCS_YCCK)
+            {
+                pixelFormat = TurboJpegNative.TJPF_CMYK;
+                subsampling = TurboJpegNative.TJSAMP_420;
+            }
+            else
+            {
+                m_err.Fail("Unsupported color conversion request");
+                return;
+            }
+
+            IntPtr handle = TurboJpegNative.tjInitCompress();
+            IntPtr jpeg = IntPtr.Zero;
+            try
+            {
+                UIntPtr size = UIntPtr.Zero;
+                if (TurboJpegNative.tjCompress2(handle, m_pixels, Image_width, m_rowBytes, Image_height, pixelFormat,
+                    ref jpeg, ref size, subsampling, m_quality, 0) != 0)
+                {
+                    m_err.Fail(TurboJpegNative.GetError(handle));
+                }
+
+                var bytes = new byte[(int)size.ToUInt64()];
+                System.Runtime.InteropServices.Marshal.Copy(jpeg, bytes, 0, bytes.Length);
+                if (!Dest.Emit(bytes, bytes.Length))
+                    m_err.Fail("Suspending data destinations are not supported");
+            }
+            finally
+            {
+                if (jpeg != IntPtr.Zero)
+                    TurboJpegNative.tjFree(jpeg);
+
+                TurboJpegNative.tjDestroy(handle);
+            }
+
+            Dest.term_destination();
+            m_pixels = null;
+        }
+    }
+}

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text.RegularExpressions;
+using BitMiracle.Quaralix.Pdf;
+using Xunit;
+
+namespace Quaralix.Tests
+{
+    /// <summary>
+    /// Drawing on pages through PdfCanvas: the PDFs are checked with qpdf, rendered with
+    /// pdftoppm and read back with pdftotext.
+    /// </summary>
+    public class CanvasTests
+    {
+        [Fact]
+        public void ShapesAreDrawnFromTheTopLeftCorner()
+        {
+            string path = save("shapes", doc =>
+            {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
+                canvas.Pen.Width = 4;
+                canvas.Pen.Color = new PdfRgbColor(255, 0, 0);
+                canvas.CurrentPosition = new PdfPoint(10, 10);
+                canvas.DrawLineTo(new PdfPoint(190, 10));
+
+                canvas.Pen.DashPattern = new PdfDashPattern(new double[] { 6, 3 }, 0);
+                canvas.DrawRectangle(new PdfRectangle(10, 30, 80, 40), 0, PdfDrawMode.Stroke);
+
+                canvas.Brush.Color = new PdfRgbColor(0, 0, 255);
+                canvas.DrawRectangle(new PdfRectangle(110, 30, 80, 40), 0, PdfDrawMode.Fill);
+
+                // A rounded corner leaves the page's corner of its box unpainted.
+                canvas.DrawRectangle(new PdfRectangle(10, 100, 80, 80), 30, PdfDrawMode.Fill);
+            });
+
+            using (Bitmap page = render(path))
+            {
+                assertColor(Color.Red, page.GetPixel(100, 10));
+                assertColor(Color.Blue, page.GetPixel(150, 50));
+                assertColor(Color.White, page.GetPixel(150, 90));
+                assertColor(Color.Blue, page.GetPixel(50, 140));
+                assertColor(Color.White, page.GetPixel(13, 103));
+            }
+
+            Assert.Contains("[6 3] 0 d", content(path));
+        }
+
+        [Fact]
+        public void OpacityGoesThroughAnExtGState()
+        {
+            string path = save("opacity", doc =>
+            {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
+                canvas.Brush.Color = new PdfRgbColor(0, 0, 255);
+                canvas.Brush.Opacity = 50;
+                canvas.DrawRectangle(new PdfRectangle(0, 0, 100, 100), 0, PdfDrawMode.Fill);
+            });
+
+            using (Bitmap page = render(path))
+            {
+                Color c = page.GetPixel(50, 50);
+                Assert.InRange(c.R, 110, 145);
+                Assert.Equal(255, c.B);
+            }
+
+            string json = TestFiles.Qpdf("--json " + path);
+            Assert.Matches("\"/ca\":\\s*0\\.5", json);
+            Assert.Contains("%PDF-1.4", File.ReadAllText(path).Substring(0, 8));
+        }
+
+        [Fact]
+        public void RestoreStateBringsBackTheSavedSettings()
+        {
+            using (var doc = new PdfDocument())
+            {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
+                Assert.Throws<InvalidOperationException>(() => canvas.RestoreState());
+
+                canvas.Pen.Width = 2;
+                canvas.SaveState();
+                canvas.Pen.Width = 5;
+                canvas.Pen.Color = new PdfRgbColor(1, 2, 3);
+                canvas.TranslateTransform(10, 20);
+                canvas.RestoreState();
+
+                Assert.Equal(2, canvas.Pen.Width);
+                Assert.Equal(PdfDefaults.DefaultColor, canvas.Pen.Color);
+                Assert.True(canvas.TransformationMatrix.IsIdentity);
+            }
+        }
+
+        [Fact]
+        public void ImageIsTurnedAboutItsTopLeftCorner()
+        {
+            string image = TestFiles.TempPath("canvas", "image.png");
+            using (var bitmap = new Bitmap(4, 2))
+                bitmap.Save(image, ImageFormat.Png);
+
+            string path = save("image", doc =>
+            {
+                PdfPage page = doc.Pages[0];
+                page.Width = 300;
+                page.Height = 200;
+                page.Canvas.TranslateTransform(5, 5);
+                page.Canvas.DrawImage(doc.AddImage(image), 95, 45, 80, 40, 90);
+            });
+
+            using (var doc = new PdfDocument(path))
+            {
+                // Turned clockwise on the page, the image hangs to the left of its corner
+                // (100, 50 from the top left), which is (100, 150) in PDF space.
+                PdfRectangle bounds = doc.Pages[0].GetPaintedImages()[0].Bounds;
+                Assert.Equal(60, bounds.X, 3);
+                Assert.Equal(70, bounds.Y, 3);
+                Assert.Equal(40, bounds.Width, 3);
+                Assert.Equal(80, bounds.Height, 3);
+            }
+        }
+
+        [Fact]
+        public void LinksPointWhereAsked()
+        {
+            string path = save("links", doc =>
+            {
+                PdfPage first = doc.Pages[0];
+                first.Width = 400;
+                first.Height = 300;
+                first.AddHyperlink(new PdfRectangle(10, 30, 100, 50), new Uri("https://example.com/a"));
+
+                PdfPage second = doc.AddPage();
+                first.AddActionArea(new PdfRectangle(130, 30, 100, -50), doc.CreateGoToPageAction(1, 100));
+            });
+
+            string json = Regex.Replace(TestFiles.Qpdf("--json " + path), "\\s+", "");
+            Assert.Contains("\"/Rect\":[10,220,110,270]", json);
+            Assert.Contains("\"/URI\":\"u:https://example.com/a\"", json);
+            Assert.Contains("\"/Rect\":[130,270,230,320]", json);
+
+            // The destination is the second page, with y = 100 from its top (300 high) at the top.
+            Match second = Regex.Match(json, "\"/Kids\":\\[\"[0-9]+0R\",\"([0-9]+0R)\"\\]");
+            Assert.True(second.Success, json);
+            Assert.Contains("\"/D\":[\"" + second.Groups[1].Value + "\",\"/XYZ\",null,200,null]", json);
+        }
+
+        [Fact]
+        public void DrawingOnAReadPageKeepsItsContent()
+        {
+            byte[] first;
+            using (var doc = new PdfDocument())
+            {
+                doc.Pages[0].Canvas.TranslateTransform(0, 10);
+                doc.Pages[0].Canvas.DrawRectangle(new PdfRectangle(0, 0, 50, 50), 0, PdfDrawMode.Fill);
+                var stream = new MemoryStream();
+                doc.Save(stream);
+                first = stream.ToArray();
+            }
+
+            string path = save("existing", doc => { }, first, canvas =>
+            {
+                canvas.Brush.Color = new PdfRgbColor(255, 0, 0);
+                canvas.DrawRectangle(new PdfRectangle(100, 0, 50, 50), 0, PdfDrawMode.Fill);
+            });
+
+            using (Bitmap page = render(path))
+            {
+                // The translation of the read content does not reach the new drawing.
+                assertColor(Color.Black, page.GetPixel(25, 35));
+                assertColor(Color.Red, page.GetPixel(125, 5));
+                assertColor(Color.White, page.GetPixel(125, 55));
+            }
+        }
+
+        private static string save(string name, Action<PdfDocument> draw, byte[] source = null, Action<PdfCanvas> drawOnRead = null)
+        {
+            string path = TestFiles.TempPath("canvas", name + ".pdf");
+            using (var doc = source != null ? new PdfDocument(new MemoryStream(source)) : new PdfDocument())
+            {
+                draw(doc);
+                if (drawOnRead != null)
+                    drawOnRead(doc.Pages[0].Canvas);
+
+                doc.Save(path);
+            }
+
+            TestFiles.Qpdf("--check " + path);
+            return path;
+        }
+
+        /// <summary>
+        /// The page content of the file, uncompressed.
+        /// </summary>
+        private static string content(string path)
+        {
+            string qdf = path + ".qdf";
+            TestFiles.Qpdf("--qdf --object-streams=disable " + path + " " + qdf);
+            return File.ReadAllText(qdf);
+        }
+
+        private static string run(string program, string args)
+        {
+            var info = new ProcessStartInfo(program, args)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, program + " " + args + ": " + output);
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// The first page at 72 dpi: one pixel per point, y going down.
+        /// </summary>
+        private static Bitmap render(string path)
+        {
+            string prefix = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path));
+            run("pdftoppm", "-png -r 72 -singlefile -f 1 -l 1 " + path + " " + prefix);
+            using (var stream = new MemoryStream(File.ReadAllBytes(prefix + ".png")))
+                return new Bitmap(stream);
+        }
+
+        private static void assertColor(Color expected, Color actual)
+        {
+            Assert.True(Math.Abs(expected.R - actual.R) < 8 && Math.Abs(expected.G - actual.G) < 8 && Math.Abs(expected.B - actual.B) < 8,
+                "expected " + expected + ", got " + actual);
+        }
+    }
+}
