@@ -15,8 +15,8 @@ using PdfGraphicsState = BitMiracle.Quaralix.Pdf.Internal.PageOperations.Graphic
 
 /// <summary>
 /// The GDI+ device the content painter draws a page on. Everything is drawn in device pixels:
-/// the CTM of a mark (whose page space the draw options scale to pixels) is followed by the
-/// transform of the Graphics. The clip is a Region in device pixels. Marks with a
+/// the CTM of a mark (whose page space the draw options scale to pixels) is followed by the DPI
+/// scale (one unit a point) and the transform of the Graphics. The clip is a Region in device pixels. Marks with a
 /// blend mode or a soft mask, and transparency groups, are drawn on ARGB layers and then
 /// composited (BlendModeBlender) onto the layer below; when the page needs that, the whole page
 /// is drawn on a white layer that goes to the Graphics at the end.
@@ -29,12 +29,12 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private readonly Graphics m_graphics;
     private readonly bool m_needsBlending;
     private readonly System.Drawing.Drawing2D.GraphicsState m_savedGraphics;
-    private readonly Stack<Region> m_savedClips = new Stack<Region>();
+    private readonly Stack<CanvasClip> m_savedClips = new Stack<CanvasClip>();
     private readonly Stack<CanvasLayer> m_layers = new Stack<CanvasLayer>();
 
     private PdfMatrix m_outer = PdfMatrix.Identity;
     private Rectangle m_deviceBounds;
-    private Region m_clip;
+    private CanvasClip m_clip = new CanvasClip(new RectangleF(-1e7f, -1e7f, 2e7f, 2e7f));
     private CanvasLayer m_pageLayer;
 
     public GdiCanvas(IDocument document, Graphics g, Bitmap page, bool needsBlending)
@@ -68,10 +68,13 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     /// </summary>
     public void PushState()
     {
-        // The page comes in pixels (the draw options scale it); the transform of the Graphics
-        // follows.
+        // The page comes in pixels of the resolution of the Graphics (the draw options scale
+        // it); the DPI scale takes it back to one unit a point, so a page drawn on an
+        // untransformed Graphics takes as many pixels as it has points, and the transform of
+        // the Graphics follows.
+        PdfMatrix dpiScale = new PdfMatrix(72.0 / m_graphics.DpiX, 0, 0, 72.0 / m_graphics.DpiY, 0, 0);
         using (Matrix transform = m_graphics.Transform)
-            m_outer = MatrixConverter.ToPdfMatrix(transform);
+            m_outer = PdfMatrix.Multiply(dpiScale, MatrixConverter.ToPdfMatrix(transform));
 
         m_graphics.ResetTransform();
         m_graphics.PageUnit = GraphicsUnit.Pixel;
@@ -103,18 +106,13 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             m_pageLayer = null;
         }
 
-        if (m_clip != null)
-        {
-            m_clip.Dispose();
-            m_clip = null;
-        }
-
+        m_clip.Dispose();
         m_graphics.Restore(m_savedGraphics);
     }
 
     public void SaveGraphicsState()
     {
-        m_savedClips.Push(m_clip != null ? m_clip.Clone() : null);
+        m_savedClips.Push(m_clip.Clone());
     }
 
     public void RestoreGraphicsState()
@@ -122,9 +120,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         if (m_savedClips.Count == 0)
             return;
 
-        if (m_clip != null)
-            m_clip.Dispose();
-
+        m_clip.Dispose();
         m_clip = m_savedClips.Pop();
     }
 
@@ -148,7 +144,10 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             gp.Transform(m);
             paint(context, delegate(Graphics g)
             {
-                g.FillPath(brush, gp);
+                // Filled inside a clip to the path: GDI+ fills a path itself one pixel too far
+                // to the right and bottom.
+                m_clip.Fill(g, brush, gp);
+                m_clip.Apply(g);
             });
         }
     }
@@ -187,10 +186,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             }
 
             gp.Transform(m);
-            if (m_clip == null)
-                m_clip = new Region(gp);
-            else
-                m_clip.Intersect(gp);
+            m_clip.Intersect(gp);
         }
     }
 
@@ -280,27 +276,29 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             return;
         }
 
-        using (bitmap)
         using (ImageAttributes attributes = alphaAttributes(state.FillAlpha))
-        using (Matrix m = MatrixConverter.ToDrawingMatrix(deviceMatrix(state.Ctm)))
         {
             PdfMatrix device = deviceMatrix(state.Ctm);
             double pixelWidth = Math.Sqrt(device.M11 * device.M11 + device.M12 * device.M12) / bitmap.Width;
             double pixelHeight = Math.Sqrt(device.M21 * device.M21 + device.M22 * device.M22) / bitmap.Height;
             bool enlarged = pixelWidth >= 1 && pixelHeight >= 1;
+            if (enlarged && (pixelWidth >= 2 || pixelHeight >= 2))
+            {
+                // Each sample becomes a block of pixels, so that the filter blurs only the
+                // block edges, as sample boxes are drawn.
+                Bitmap blocks = GdiImageConverter.Enlarge(bitmap, (int)Math.Ceiling(pixelWidth), (int)Math.Ceiling(pixelHeight));
+                bitmap.Dispose();
+                bitmap = blocks;
+            }
 
-            // The unit square, with the first image row at its top.
-            PointF[] corners = { new PointF(0, 1), new PointF(1, 1), new PointF(0, 0) };
+            // The unit square, with the first image row at its top, in device pixels.
+            PointF[] corners = { toPoint(device.Transform(0, 1)), toPoint(device.Transform(1, 1)), toPoint(device.Transform(0, 0)) };
             paint(context, delegate(Graphics g)
             {
-                using (Matrix previous = g.Transform)
-                {
-                    g.MultiplyTransform(m, MatrixOrder.Prepend);
-                    g.InterpolationMode = enlarged ? InterpolationMode.NearestNeighbor : InterpolationMode.HighQualityBilinear;
-                    g.DrawImage(bitmap, corners, new RectangleF(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel, attributes);
-                    g.Transform = previous;
-                }
+                g.InterpolationMode = enlarged ? InterpolationMode.NearestNeighbor : InterpolationMode.HighQualityBilinear;
+                g.DrawImage(bitmap, corners, new RectangleF(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel, attributes);
             });
+            bitmap.Dispose();
         }
     }
 
@@ -355,11 +353,8 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             g.TranslateTransform(-layer.Bounds.Left, -layer.Bounds.Top);
 
         g.SmoothingMode = SmoothingMode.AntiAlias;
-        g.PixelOffsetMode = PixelOffsetMode.Half;
-        if (m_clip != null)
-            g.Clip = m_clip;
-        else
-            g.ResetClip();
+        g.PixelOffsetMode = PixelOffsetMode.None;
+        m_clip.Apply(g);
     }
 
     /// <summary>
@@ -377,8 +372,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         if (m_layers.Count != 0)
         {
             CanvasLayer target = m_layers.Peek();
-            if (m_clip != null)
-                clearOutsideClip(layer);
+            clearOutsideClip(layer);
 
             BlendModeBlender.BlendBitmaps(layer.Bounds.Location, layer.Bitmap, target.Bounds.Location, target.Bitmap,
                 mode, layer.Bounds, groupAlpha, m_document);
@@ -398,21 +392,27 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     {
         using (Region outside = new Region(layer.Bounds))
         {
-            outside.Exclude(m_clip);
-            layer.Graphics.ResetTransform();
-            layer.Graphics.TranslateTransform(-layer.Bounds.Left, -layer.Bounds.Top);
-            layer.Graphics.Clip = outside;
-            layer.Graphics.CompositingMode = CompositingMode.SourceCopy;
-            layer.Graphics.Clear(Color.Transparent);
-            layer.Graphics.CompositingMode = CompositingMode.SourceOver;
-            layer.Graphics.ResetClip();
+            Graphics g = layer.Graphics;
+            g.ResetTransform();
+            g.TranslateTransform(-layer.Bounds.Left, -layer.Bounds.Top);
+            m_clip.Apply(g);
+            outside.Exclude(g.Clip);
+            g.Clip = outside;
+            g.CompositingMode = CompositingMode.SourceCopy;
+            g.Clear(Color.Transparent);
+            g.CompositingMode = CompositingMode.SourceOver;
+            g.ResetClip();
         }
     }
 
+    /// <summary>
+    /// The blend mode of a /BM name; the modes the blender does not have (SoftLight and the
+    /// non-separable ones) paint as Normal.
+    /// </summary>
     private static PdfBlendMode parseBlendMode(string name)
     {
         PdfBlendMode mode;
-        if (name != null && Enum.TryParse(name, out mode))
+        if (name != null && Enum.TryParse(name, out mode) && mode != PdfBlendMode.SoftLight)
             return mode;
 
         return PdfBlendMode.Normal;
@@ -438,8 +438,8 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             if (luminosity)
                 maskLayer.Graphics.Clear(backdropColor(mask, group));
 
-            Region clip = m_clip;
-            m_clip = null;
+            CanvasClip clip = m_clip;
+            m_clip = new CanvasClip(new RectangleF(-1e7f, -1e7f, 2e7f, 2e7f));
             m_layers.Push(maskLayer);
             try
             {
@@ -448,6 +448,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             finally
             {
                 m_layers.Pop();
+                m_clip.Dispose();
                 m_clip = clip;
             }
 
@@ -497,17 +498,9 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private Rectangle getVisibleRectangle()
     {
         Rectangle visible = m_deviceBounds;
-        if (m_clip != null)
-        {
-            using (Bitmap unit = new Bitmap(1, 1))
-            using (Graphics measure = Graphics.FromImage(unit))
-            {
-                RectangleF clip = m_clip.GetBounds(measure);
-                visible.Intersect(Rectangle.FromLTRB((int)Math.Floor(clip.Left), (int)Math.Floor(clip.Top),
-                    (int)Math.Ceiling(clip.Right), (int)Math.Ceiling(clip.Bottom)));
-            }
-        }
-
+        RectangleF clip = m_clip.GetBounds();
+        visible.Intersect(Rectangle.FromLTRB((int)Math.Floor(Math.Max(clip.Left, -1e6f)), (int)Math.Floor(Math.Max(clip.Top, -1e6f)),
+            (int)Math.Ceiling(Math.Min(clip.Right, 1e6f)), (int)Math.Ceiling(Math.Min(clip.Bottom, 1e6f))));
         return visible;
     }
 
@@ -528,7 +521,9 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 
     private static ImageAttributes alphaAttributes(double alpha)
     {
+        // Edge pixels are filtered against their mirror images, not against nothing.
         ImageAttributes attributes = new ImageAttributes();
+        attributes.SetWrapMode(WrapMode.TileFlipXY);
         if (alpha < 1)
         {
             ColorMatrix matrix = new ColorMatrix();

@@ -135,4 +135,40 @@ internal static partial class GdiImageConverter
             }
         }
     }
+
+    /// <summary>
+    /// The bitmap with each pixel repeated into a block of the given size (both sides limited
+    /// to 8000 pixels).
+    /// </summary>
+    public static Bitmap Enlarge(Bitmap bitmap, int factorX, int factorY)
+    {
+        int width = bitmap.Width;
+        int height = bitmap.Height;
+        factorX = Math.Max(1, Math.Min(factorX, 8000 / Math.Max(1, width)));
+        factorY = Math.Max(1, Math.Min(factorY, 8000 / Math.Max(1, height)));
+
+        int[] source = new int[width * height];
+        BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+        for (int y = 0; y < height; y++)
+            Marshal.Copy(data.Scan0 + y * data.Stride, source, y * width, width);
+
+        bitmap.UnlockBits(data);
+
+        int newWidth = width * factorX;
+        int newHeight = height * factorY;
+        Bitmap result = new Bitmap(newWidth, newHeight, PixelFormat.Format32bppArgb);
+        int[] row = new int[newWidth];
+        data = result.LockBits(new Rectangle(0, 0, newWidth, newHeight), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+        for (int y = 0; y < newHeight; y++)
+        {
+            int sourceRow = (y / factorY) * width;
+            for (int x = 0; x < newWidth; x++)
+                row[x] = source[sourceRow + x / factorX];
+
+            Marshal.Copy(row, 0, data.Scan0 + y * data.Stride, newWidth);
+        }
+
+        result.UnlockBits(data);
+        return result;
+    }
 }

@@ -523,25 +523,24 @@ namespace BitMiracle.LibTiff.Classic
 
         private static int errorProc(IntPtr tifHandle, IntPtr self, IntPtr module, IntPtr format, IntPtr argumentList)
         {
-            Tiff tif = fromHandle(self);
-            try
-            {
-                tif.m_errorHandler.ErrorHandler(tif, Marshal.PtrToStringAnsi(module), "{0}", formatMessage(format, argumentList));
-            }
-            catch (Exception e)
-            {
-                tif.keep(e);
-            }
-
-            return 1;
+            return report(self, module, format, argumentList, false);
         }
 
         private static int warningProc(IntPtr tifHandle, IntPtr self, IntPtr module, IntPtr format, IntPtr argumentList)
         {
+            return report(self, module, format, argumentList, true);
+        }
+
+        private static int report(IntPtr self, IntPtr module, IntPtr format, IntPtr argumentList, bool warning)
+        {
             Tiff tif = fromHandle(self);
             try
             {
-                tif.m_errorHandler.WarningHandler(tif, Marshal.PtrToStringAnsi(module), "{0}", formatMessage(format, argumentList));
+                string text = formatMessage(format, argumentList);
+                if (warning)
+                    tif.m_errorHandler.WarningHandler(tif, Marshal.PtrToStringAnsi(module), "{0}", text);
+                else
+                    tif.m_errorHandler.ErrorHandler(tif, Marshal.PtrToStringAnsi(module), "{0}", text);
             }
             catch (Exception e)
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -171,6 +170,63 @@ namespace Quaralix.Tests
                 assertColor(Color.Black, page.GetPixel(25, 35));
                 assertColor(Color.Red, page.GetPixel(125, 5));
                 assertColor(Color.White, page.GetPixel(125, 55));
+            }
+        }
+
+        [Fact]
+        public void TextIsDrawnBelowItsPositionInBuiltInAndEmbeddedFonts()
+        {
+            string path = save("text", doc =>
+            {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
+                canvas.Font = doc.AddFont(PdfBuiltInFont.Helvetica);
+                canvas.FontSize = 100;
+                canvas.TextPosition = new PdfPoint(0, 0);
+                canvas.DrawString("H", null);
+
+                canvas.FontSize = 12;
+                canvas.TextPosition = new PdfPoint(10, 200);
+                canvas.DrawString("Built-in", null);
+                canvas.DrawString(" text", null);
+
+                canvas.Font = doc.AddFontFromFile("/usr/share/fonts/truetype/liberation/LiberationSerif-Regular.ttf");
+                canvas.Brush.Opacity = 50;
+                canvas.TextPosition = new PdfPoint(10, 250);
+                canvas.DrawString("Embedded \u0416", null);
+            });
+
+            // The text position is the top-left corner of the text, not its baseline.
+            using (Bitmap page = render(path))
+                assertColor(Color.Black, page.GetPixel(12, 40));
+
+            string text = run("pdftotext", path + " -");
+            Assert.Contains("Built-in text", text);
+            Assert.Contains("Embedded \u0416", text);
+        }
+
+        [Fact]
+        public void MissingGlyphsAreMappedOrLeftOut()
+        {
+            string path = save("missing", doc =>
+            {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
+                canvas.Font = doc.AddFont(PdfBuiltInFont.Helvetica);
+                canvas.TextPosition = new PdfPoint(10, 10);
+                canvas.DrawString("left\u4e2dout", new PdfStringDrawingOptions());
+                canvas.TextPosition = new PdfPoint(10, 50);
+                canvas.DrawString("mapped\u4e2d", new PdfStringDrawingOptions { MissingGlyphHandler = new QuestionMarkMapper() });
+            });
+
+            string text = run("pdftotext", path + " -");
+            Assert.Contains("leftout", text);
+            Assert.Contains("mapped?", text);
+        }
+
+        private sealed class QuestionMarkMapper : PdfMissingGlyphMapper
+        {
+            public override string Map(PdfFont font, string character)
+            {
+                return "?";
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using BitMiracle.Quaralix.Pdf;
@@ -130,24 +129,22 @@ namespace Quaralix.Tests
             }
 
             TestFiles.Qpdf("--check " + path);
-            string fonts = run("pdffonts", path);
+            string fonts = TestFiles.Tool("pdffonts", path);
             Assert.Matches(@"[A-Z]{6}\+LiberationSans\s+CID TrueType\s+Identity-H\s+yes yes yes", fonts);
             Assert.Matches(@"Times-Bold\s+Type 1\s+WinAnsi\s+no\s+no", fonts);
 
-            string text = run("pdftotext", "-layout " + path + " -");
+            string text = TestFiles.Tool("pdftotext", "-layout " + path + " -");
             Assert.Contains("Hello", text);
             Assert.Contains("W\u00F6rld", text);
 
             Assert.Equal(usedGlyphs, glyphsWithOutlines(path));
 
-            string prefix = TestFiles.TempPath("CreatedFontTests", "subset");
-            run("pdftoppm", "-png -r 72 -singlefile " + path + " " + prefix);
-            using (var page = new Bitmap(prefix + ".png"))
+            using (Bitmap page = TestFiles.Render(path))
             {
                 // The 40-point text lies between y 20 and 60 from the top of the page.
-                Assert.True(darkPixels(page, 20, 20, 100, 40) > 100);
-                Assert.True(darkPixels(page, 20, 100, 100, 40) > 100);
-                Assert.Equal(0, darkPixels(page, 20, 200, 200, 100));
+                Assert.True(TestFiles.DarkPixels(page, 20, 20, 100, 40) > 100);
+                Assert.True(TestFiles.DarkPixels(page, 20, 100, 100, 40) > 100);
+                Assert.Equal(0, TestFiles.DarkPixels(page, 20, 200, 200, 100));
             }
         }
 
@@ -181,39 +178,6 @@ namespace Quaralix.Tests
             }
 
             throw new InvalidOperationException("No embedded TrueType program.");
-        }
-
-        private static int darkPixels(Bitmap page, int x, int y, int width, int height)
-        {
-            int count = 0;
-            for (int j = y; j < y + height; j++)
-            {
-                for (int i = x; i < x + width; i++)
-                {
-                    if (page.GetPixel(i, j).GetBrightness() < 0.5f)
-                        count++;
-                }
-            }
-
-            return count;
-        }
-
-        private static string run(string program, string args)
-        {
-            var info = new ProcessStartInfo(program, args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, program + " " + args + ": " + output);
-                return output;
-            }
         }
 
         private sealed class FileLoader : IFontLoader

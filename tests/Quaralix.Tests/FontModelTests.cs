@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Internal.Fonts;
@@ -14,51 +13,15 @@ namespace Quaralix.Tests
 {
     public class FontModelTests
     {
-        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
         private const string LiberationSans = "/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf";
 
         /// <summary>
-        /// A one-page PDF with a correct xref table. Object 1 is the catalog, 2 the page tree,
-        /// 3 the page (with the given /Font resources, content and extra page entries), 4 the
-        /// content stream; the extra objects are numbered from 5.
+        /// A one-page 400 x 300 PDF (<see cref="TestFiles.OnePagePdf"/>) with the given /Font
+        /// resources, content and extra page entries; the extra objects are numbered from 5.
         /// </summary>
         private static byte[] pdf(string fonts, string content, string pageEntries, params string[] objects)
         {
-            return pdfWithResources("<< /Font " + fonts + " >>", content, pageEntries, objects);
-        }
-
-        internal static byte[] pdfWithResources(string resources, string content, string pageEntries, params string[] objects)
-        {
-            var bodies = new List<string>
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 400 300] >>",
-                "<< /Type /Page /Parent 2 0 R /Resources " + resources + " /Contents 4 0 R " + pageEntries + " >>",
-                stream("", Latin1.GetBytes(content)),
-            };
-            bodies.AddRange(objects);
-
-            var output = new StringBuilder("%PDF-1.7\n");
-            var offsets = new List<int>();
-            for (int i = 0; i < bodies.Count; i++)
-            {
-                offsets.Add(output.Length);
-                output.Append(i + 1).Append(" 0 obj\n").Append(bodies[i]).Append("\nendobj\n");
-            }
-
-            int xref = output.Length;
-            output.Append("xref\n0 ").Append(bodies.Count + 1).Append("\n0000000000 65535 f \n");
-            foreach (int offset in offsets)
-                output.Append(offset.ToString("D10")).Append(" 00000 n \n");
-
-            output.Append("trailer\n<< /Size ").Append(bodies.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n")
-                .Append(xref).Append("\n%%EOF\n");
-            return Latin1.GetBytes(output.ToString());
-        }
-
-        internal static string stream(string dictionary, byte[] data)
-        {
-            return "<< " + dictionary + " /Length " + data.Length + " >>\nstream\n" + Latin1.GetString(data) + "\nendstream";
+            return TestFiles.OnePagePdf(400, 300, "<< /Font " + fonts + " >>", content, pageEntries, objects);
         }
 
         /// <summary>
@@ -73,7 +36,7 @@ namespace Quaralix.Tests
                     string.Join(" ", Enumerable.Repeat("556", 95)) + "] /Encoding /WinAnsiEncoding /FontDescriptor " + (first + 1) + " 0 R >>",
                 "<< /Type /FontDescriptor /FontName /" + baseFont + " /Flags 32 /FontBBox [-200 -200 1000 900] /ItalicAngle 0 " +
                     "/Ascent 905 /Descent -212 /CapHeight 700 /StemV 80 /FontFile2 " + (first + 2) + " 0 R >>",
-                stream("/Length1 " + program.Length, program),
+                TestFiles.Stream("/Length1 " + program.Length, program),
             };
         }
 
@@ -88,12 +51,12 @@ namespace Quaralix.Tests
             objects.AddRange(trueTypeFont(5, "ABCDEF+LiberationSans", program));
             objects.AddRange(trueTypeFont(8, "ABCDEF+LiberationSans", secondProgram ?? program));
             objects.AddRange(trueTypeFont(11, "Arial", program));
-            objects.Add(stream("/Type /XObject /Subtype /Form /BBox [0 0 400 300] /Resources << /Font << /F2 8 0 R >> >>",
-                Latin1.GetBytes("BT /F2 20 Tf 20 150 Td (Form) Tj ET")));
-            objects.Add(stream("/Type /XObject /Subtype /Form /BBox [0 0 200 40] /Resources << /Font << /FA 11 0 R >> >>",
-                Latin1.GetBytes("BT /FA 20 Tf 5 10 Td (Note) Tj ET")));
+            objects.Add(TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 400 300] /Resources << /Font << /F2 8 0 R >> >>",
+                TestFiles.Latin1.GetBytes("BT /F2 20 Tf 20 150 Td (Form) Tj ET")));
+            objects.Add(TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 200 40] /Resources << /Font << /FA 11 0 R >> >>",
+                TestFiles.Latin1.GetBytes("BT /FA 20 Tf 5 10 Td (Note) Tj ET")));
             objects.Add("<< /Type /Annot /Subtype /FreeText /Rect [20 20 220 60] /DA (/FA 20 Tf 0 g) /Contents (Note) /AP << /N 15 0 R >> >>");
-            return pdfWithResources("<< /Font << /F1 5 0 R >> /XObject << /X1 14 0 R >> >>",
+            return TestFiles.OnePagePdf(400, 300, "<< /Font << /F1 5 0 R >> /XObject << /X1 14 0 R >> >>",
                 "BT /F1 24 Tf 20 250 Td (Hello) Tj ET /X1 Do", "/Annots [16 0 R]", objects.ToArray());
         }
 
@@ -137,7 +100,7 @@ namespace Quaralix.Tests
             TestFiles.Qpdf("--check " + output);
             string qdf = TestFiles.TempPath("FontModelTests", "merged-qdf.pdf");
             TestFiles.Qpdf("--qdf --object-streams=disable " + output + " " + qdf);
-            string text = Latin1.GetString(File.ReadAllBytes(qdf));
+            string text = TestFiles.Latin1.GetString(File.ReadAllBytes(qdf));
             Assert.Single(Regex.Matches(text, "/FontFile2 "));
             Assert.True(new FileInfo(output).Length < new FileInfo(source).Length / 2);
 
@@ -170,7 +133,7 @@ namespace Quaralix.Tests
                 "<< /Type /Font /Subtype /Type0 /BaseFont /ABCDEF+LiberationSans /Encoding /Identity-H /DescendantFonts [6 0 R] >>",
                 "<< /Type /Font /Subtype /CIDFontType2 /BaseFont /ABCDEF+LiberationSans /CIDSystemInfo << /Registry (Adobe) /Ordering (Identity) /Supplement 0 >> /FontDescriptor 7 0 R /DW 1000 >>",
                 "<< /Type /FontDescriptor /FontName /ABCDEF+LiberationSans /Flags 32 /FontBBox [0 0 1000 1000] /ItalicAngle 0 /Ascent 900 /Descent -200 /CapHeight 700 /StemV 80 /FontFile2 8 0 R >>",
-                stream("/Length1 " + program.Length, program));
+                TestFiles.Stream("/Length1 " + program.Length, program));
             using (var doc = new PdfDocument(new MemoryStream(file)))
             {
                 PdfFont font = fonts(doc).Single();
@@ -190,7 +153,7 @@ namespace Quaralix.Tests
             byte[] file = pdf("<< /F1 5 0 R >>", "BT /F1 24 Tf 20 250 Td (AB) Tj ET", "",
                 "<< /Type /Font /Subtype /TrueType /BaseFont /LiberationSans /FirstChar 65 /LastChar 66 /Widths [500 0] /Encoding /WinAnsiEncoding /FontDescriptor 6 0 R >>",
                 "<< /Type /FontDescriptor /FontName /LiberationSans /Flags 32 /FontBBox [0 0 1000 1000] /ItalicAngle 0 /Ascent 900 /Descent -200 /CapHeight 700 /StemV 80 /MissingWidth 250 /FontFile2 7 0 R >>",
-                stream("/Length1 " + program.Length, program));
+                TestFiles.Stream("/Length1 " + program.Length, program));
             using (var doc = new PdfDocument(new MemoryStream(file)))
             {
                 FontDictionary font = fonts(doc).Single().Impl.GetMainDictionary();
@@ -198,7 +161,7 @@ namespace Quaralix.Tests
                 // a zero in /Widths is measured in the font program: 1366 / 2048 units per em
                 Assert.Equal(666, font.GetCharWidth('B'));
                 Assert.Equal(250, font.GetCharWidth('C'));
-                Assert.Equal(new[] { 500.0, 666.0 }, font.PdfStringToText(new PdfStringImpl(Latin1.GetBytes("AB"))).Glyphs().Select(g => g.Width));
+                Assert.Equal(new[] { 500.0, 666.0 }, font.PdfStringToText(new PdfStringImpl(TestFiles.Latin1.GetBytes("AB"))).Glyphs().Select(g => g.Width));
             }
         }
 
@@ -241,7 +204,7 @@ namespace Quaralix.Tests
             byte[] file = pdf("<< /F1 5 0 R >>", "", "",
                 "<< /Type /Font /Subtype /Type0 /BaseFont /Test /Encoding /Identity-H /DescendantFonts [6 0 R] /ToUnicode 7 0 R >>",
                 "<< /Type /Font /Subtype /CIDFontType2 /BaseFont /Test >>",
-                stream("", Latin1.GetBytes(toUnicode)));
+                TestFiles.Stream("", TestFiles.Latin1.GetBytes(toUnicode)));
             using (var doc = new PdfDocument(new MemoryStream(file)))
             {
                 FontDictionary font = fonts(doc).Single().Impl.GetMainDictionary();
@@ -262,7 +225,7 @@ namespace Quaralix.Tests
             byte[] file = pdf("<< /F1 5 0 R >>", "", "",
                 "<< /Type /Font /Subtype /Type0 /BaseFont /Test /Encoding 7 0 R /DescendantFonts [6 0 R] >>",
                 "<< /Type /Font /Subtype /CIDFontType0 /BaseFont /Test /W [34 [400] 101 [800]] >>",
-                stream("/Type /CMap /CMapName /Test", Latin1.GetBytes(cmap)));
+                TestFiles.Stream("/Type /CMap /CMapName /Test", TestFiles.Latin1.GetBytes(cmap)));
             using (var doc = new PdfDocument(new MemoryStream(file)))
             {
                 var font = (Type0FontDictionary)fonts(doc).Single().Impl.GetMainDictionary();

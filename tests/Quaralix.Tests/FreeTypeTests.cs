@@ -120,26 +120,11 @@ namespace Quaralix.Tests
                 // tall, from x = 10 and up from y = 50.
                 GraphicsContext.DrawFromBaseline(text, 36, graphics, 10, 50, Brushes.Black);
 
-                Assert.True(darkPixels(bitmap, 10, 15, 80, 50) > 500);
-                Assert.Equal(0, darkPixels(bitmap, 0, 0, 200, 15));
-                Assert.Equal(0, darkPixels(bitmap, 0, 51, 200, 60));
-                Assert.Equal(0, darkPixels(bitmap, 85, 0, 200, 60));
+                Assert.True(TestFiles.DarkPixels(bitmap, 10, 15, 70, 35) > 500);
+                Assert.Equal(0, TestFiles.DarkPixels(bitmap, 0, 0, 200, 15));
+                Assert.Equal(0, TestFiles.DarkPixels(bitmap, 0, 51, 200, 9));
+                Assert.Equal(0, TestFiles.DarkPixels(bitmap, 85, 0, 115, 60));
             }
-        }
-
-        private static int darkPixels(Bitmap bitmap, int left, int top, int right, int bottom)
-        {
-            int count = 0;
-            for (int y = top; y < bottom; y++)
-            {
-                for (int x = left; x < right; x++)
-                {
-                    if (bitmap.GetPixel(x, y).R < 128)
-                        count++;
-                }
-            }
-
-            return count;
         }
     }
 }

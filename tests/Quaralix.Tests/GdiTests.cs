@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -56,10 +55,10 @@ namespace Quaralix.Tests
             }
 
             TestFiles.Qpdf("--check " + path);
-            string fonts = run("pdffonts", path);
+            string fonts = TestFiles.Tool("pdffonts", path);
             Assert.Contains("LiberationSerif-Bold", fonts);
             Assert.Contains("LiberationSans-Italic", fonts);
-            string text = run("pdftotext", path + " -");
+            string text = TestFiles.Tool("pdftotext", path + " -");
             Assert.Contains("Bold serif", text);
             Assert.Contains("Italic sans", text);
         }
@@ -82,7 +81,7 @@ namespace Quaralix.Tests
             }
 
             TestFiles.Qpdf("--check " + path);
-            using (Bitmap page = render(path))
+            using (Bitmap page = TestFiles.Render(path))
             {
                 Assert.Equal(Color.FromArgb(255, 0, 0), page.GetPixel(25, 50));
                 Assert.Equal(Color.FromArgb(0, 0, 255), page.GetPixel(75, 50));
@@ -152,33 +151,9 @@ namespace Quaralix.Tests
             return bitmap;
         }
 
-        internal static Bitmap render(string pdf)
-        {
-            string prefix = Path.ChangeExtension(pdf, null);
-            run("pdftoppm", "-png -r 72 -singlefile " + pdf + " " + prefix);
-            using (var file = new Bitmap(prefix + ".png"))
-                return new Bitmap(file);
-        }
-
-        internal static string run(string tool, string args)
-        {
-            var info = new ProcessStartInfo(tool, args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-            };
-
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
-        }
-
         private static string fontconfigFile(string pattern)
         {
-            return run("fc-match", "-f %{file} \"" + pattern + "\"");
+            return TestFiles.Tool("fc-match", "-f %{file} \"" + pattern + "\"");
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.CodeDom.Compiler;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -285,19 +284,7 @@ namespace Quaralix.Tests
 
         private static string pdfTool(string tool, string args, string path)
         {
-            var info = new ProcessStartInfo(tool, args + " \"" + path + "\"" + (tool == "pdftotext" ? " -" : string.Empty))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                StandardOutputEncoding = System.Text.Encoding.UTF8,
-            };
-
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
+            return TestFiles.Tool(tool, args + " \"" + path + "\"" + (tool == "pdftotext" ? " -" : string.Empty));
         }
 
         private sealed class CountingProvider : IPdfStreamProvider

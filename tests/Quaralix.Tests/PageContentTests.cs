@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 using BitMiracle.Quaralix.Pdf.Internal.PageOperations;
@@ -14,48 +12,16 @@ namespace Quaralix.Tests
 {
     public class PageContentTests
     {
-        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
-
         // A 2 x 2 grey image (samples 0, 85, 170, 255), not compressed.
-        private static readonly string GrayImage = stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceGray /BitsPerComponent 8", new byte[] { 0, 85, 170, 255 });
+        private static readonly string GrayImage = TestFiles.Stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceGray /BitsPerComponent 8", new byte[] { 0, 85, 170, 255 });
 
         /// <summary>
-        /// A one-page PDF with a correct xref table. Object 1 is the catalog, 2 the page tree,
-        /// 3 the page (with the given resources and content), 4 the content stream; the extra
-        /// objects are numbered from 5.
+        /// A one-page 600 x 800 PDF (<see cref="TestFiles.OnePagePdf"/>) with the given resources
+        /// and content; the extra objects are numbered from 5.
         /// </summary>
         private static byte[] pdf(string resources, string content, params string[] objects)
         {
-            var bodies = new List<string>
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 600 800] >>",
-                "<< /Type /Page /Parent 2 0 R /Resources " + resources + " /Contents 4 0 R >>",
-                stream("", Latin1.GetBytes(content)),
-            };
-            bodies.AddRange(objects);
-
-            var output = new StringBuilder("%PDF-1.7\n");
-            var offsets = new List<int>();
-            for (int i = 0; i < bodies.Count; i++)
-            {
-                offsets.Add(output.Length);
-                output.Append(i + 1).Append(" 0 obj\n").Append(bodies[i]).Append("\nendobj\n");
-            }
-
-            int xref = output.Length;
-            output.Append("xref\n0 ").Append(bodies.Count + 1).Append("\n0000000000 65535 f \n");
-            foreach (int offset in offsets)
-                output.Append(offset.ToString("D10")).Append(" 00000 n \n");
-
-            output.Append("trailer\n<< /Size ").Append(bodies.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n")
-                .Append(xref).Append("\n%%EOF\n");
-            return Latin1.GetBytes(output.ToString());
-        }
-
-        private static string stream(string dictionary, byte[] data)
-        {
-            return "<< " + dictionary + " /Length " + data.Length + " >>\nstream\n" + Latin1.GetString(data) + "\nendstream";
+            return TestFiles.OnePagePdf(600, 800, resources, content, "", objects);
         }
 
         /// <summary>
@@ -77,30 +43,10 @@ namespace Quaralix.Tests
             Assert.Equal(height, bounds.Height, 6);
         }
 
-        private static byte[] zlib(byte[] data)
-        {
-            var output = new MemoryStream();
-            output.WriteByte(0x78);
-            output.WriteByte(0x9C);
-            using (var deflate = new DeflateStream(output, CompressionMode.Compress, true))
-                deflate.Write(data, 0, data.Length);
-
-            uint a = 1, b = 0;
-            foreach (byte value in data)
-            {
-                a = (a + value) % 65521;
-                b = (b + a) % 65521;
-            }
-
-            uint adler = (b << 16) | a;
-            output.Write(new[] { (byte)(adler >> 24), (byte)(adler >> 16), (byte)(adler >> 8), (byte)adler }, 0, 4);
-            return output.ToArray();
-        }
-
         [Fact]
         public void OperatorsAreReadWithTheirOperands()
         {
-            byte[] content = Latin1.GetBytes("q 1 0 0 1 5 5 cm [3 1] 0 d % note\n/F1 12 Tf [(a\\)b) -20 <41>] TJ /P << /MCID 0 >> BDC EMC Q");
+            byte[] content = TestFiles.Latin1.GetBytes("q 1 0 0 1 5 5 cm [3 1] 0 d % note\n/F1 12 Tf [(a\\)b) -20 <41>] TJ /P << /MCID 0 >> BDC EMC Q");
 
             List<PageOperation> operations = ContentStreamParser.Parse(new MemoryStream(content), false, message => Assert.Fail(message));
             Assert.Equal(new[] { "q", "cm", "d", "Tf", "TJ", "BDC", "EMC", "Q" }, operations.Select(o => o.Operator));
@@ -118,13 +64,13 @@ namespace Quaralix.Tests
         {
             // Unfiltered data holding "EI" is read by its computed length; filtered data ends
             // at the EI token after whitespace.
-            byte[] content = Latin1.GetBytes("BI /W 2 /H 2 /CS /G /BPC 8 ID \u0000EI\u00ff EI q BI /W 1 /H 1 /CS /RGB /BPC 8 /F /AHx ID 0a0b0c> EI Q");
+            byte[] content = TestFiles.Latin1.GetBytes("BI /W 2 /H 2 /CS /G /BPC 8 ID \u0000EI\u00ff EI q BI /W 1 /H 1 /CS /RGB /BPC 8 /F /AHx ID 0a0b0c> EI Q");
 
             List<PageOperation> operations = ContentStreamParser.Parse(new MemoryStream(content), false, message => Assert.Fail(message));
             Assert.Equal(new[] { "BI", "q", "BI", "Q" }, operations.Select(o => o.Operator));
             var first = (InlineImageOperation)operations[0];
             Assert.Equal(new byte[] { 0, (byte)'E', (byte)'I', 255 }, first.Data);
-            Assert.Equal("0a0b0c>", Latin1.GetString(((InlineImageOperation)operations[2]).Data));
+            Assert.Equal("0a0b0c>", TestFiles.Latin1.GetString(((InlineImageOperation)operations[2]).Data));
         }
 
         [Fact]
@@ -151,12 +97,12 @@ namespace Quaralix.Tests
             // Page → form 5 (matrix scales by 2, own resources) → form 6 (moves by 10, no
             // resources: uses form 5's) → image 7. Form 6 ends with an unbalanced Q, which must
             // not undo the state of form 5; form 8 draws itself and stops.
-            string outer = stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Matrix [2 0 0 2 0 0] /Resources << /XObject << /Inner 6 0 R /Im 7 0 R >> >>",
-                Latin1.GetBytes("/Inner Do 30 0 0 30 0 0 cm /Im Do"));
-            string inner = stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Matrix [1 0 0 1 10 0]",
-                Latin1.GetBytes("Q 20 0 0 10 0 0 cm /Im Do"));
-            string loop = stream("/Type /XObject /Subtype /Form /BBox [0 0 1 1] /Resources << /XObject << /Self 8 0 R >> >>",
-                Latin1.GetBytes("/Self Do"));
+            string outer = TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Matrix [2 0 0 2 0 0] /Resources << /XObject << /Inner 6 0 R /Im 7 0 R >> >>",
+                TestFiles.Latin1.GetBytes("/Inner Do 30 0 0 30 0 0 cm /Im Do"));
+            string inner = TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Matrix [1 0 0 1 10 0]",
+                TestFiles.Latin1.GetBytes("Q 20 0 0 10 0 0 cm /Im Do"));
+            string loop = TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 1 1] /Resources << /XObject << /Self 8 0 R >> >>",
+                TestFiles.Latin1.GetBytes("/Self Do"));
 
             withPaintedImages(pdf("<< /XObject << /Outer 5 0 R /Loop 8 0 R >> >>",
                 "q 1 0 0 1 100 100 cm /Outer Do Q /Loop Do", outer, inner, GrayImage, loop), images =>
@@ -201,7 +147,7 @@ namespace Quaralix.Tests
             string content = string.Join(" ", filters.Select((f, i) => "/I" + i + " Do"));
 
             withPaintedImages(pdf("<< /XObject << " + xobjects + " >> >>", content,
-                filters.Select(f => stream(dict + f, new byte[1])).ToArray()), images =>
+                filters.Select(f => TestFiles.Stream(dict + f, new byte[1])).ToArray()), images =>
             {
                 Assert.Equal(new[]
                 {
@@ -219,7 +165,7 @@ namespace Quaralix.Tests
             yield return new object[]
             {
                 "/Width 3 /Height 2 /ColorSpace /DeviceRGB /Filter /FlateDecode /DecodeParms << /Predictor 12 /Colors 3 /Columns 3 >>",
-                zlib(predicted),
+                TestFiles.Zlib(predicted),
                 new byte[] { 10, 20, 30, 40, 50, 60, 70, 80, 90, 11, 21, 31, 42, 52, 62, 73, 83, 93 },
             };
 
@@ -244,7 +190,7 @@ namespace Quaralix.Tests
         [MemberData(nameof(EncodedSamples))]
         public void ImageSamplesDecodeThroughTheFilters(string dictionary, byte[] data, byte[] expected)
         {
-            string image = stream("/Type /XObject /Subtype /Image /BitsPerComponent 8 " + dictionary, data);
+            string image = TestFiles.Stream("/Type /XObject /Subtype /Image /BitsPerComponent 8 " + dictionary, data);
             withPaintedImages(pdf("<< /XObject << /Im 5 0 R >> >>", "/Im Do", image),
                 images => Assert.Equal(expected, Assert.Single(images).Image.InternalImage.GetSamples()));
         }
@@ -264,10 +210,10 @@ namespace Quaralix.Tests
         {
             byte[] data = hex(samples);
             int width = expected.Length / 6;
-            string image = stream("/Type /XObject /Subtype /Image /Width " + width + " /Height 1 /ColorSpace " + colorSpace +
+            string image = TestFiles.Stream("/Type /XObject /Subtype /Image /Width " + width + " /Height 1 /ColorSpace " + colorSpace +
                 " /BitsPerComponent " + bitsPerComponent, data);
-            string profile = stream("/N 3 /Alternate /DeviceRGB", new byte[0]);
-            string tintTransform = stream("/FunctionType 4 /Domain [0 1 0 1] /Range [0 1]", Latin1.GetBytes("{ exch pop }"));
+            string profile = TestFiles.Stream("/N 3 /Alternate /DeviceRGB", new byte[0]);
+            string tintTransform = TestFiles.Stream("/FunctionType 4 /Domain [0 1 0 1] /Range [0 1]", TestFiles.Latin1.GetBytes("{ exch pop }"));
 
             withPaintedImages(pdf("<< /XObject << /Im 5 0 R >> >>", "/Im Do", image, profile, tintTransform),
                 images => Assert.Equal(hex(expected), Assert.Single(images).Image.InternalImage.GetRgbPixels()));
@@ -277,9 +223,9 @@ namespace Quaralix.Tests
         public void MasksAndDecodeArrays()
         {
             // A 4 x 1 image with a stencil mask whose Decode array is inverted.
-            string image = stream("/Type /XObject /Subtype /Image /Width 4 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 2 /Decode [1 0] /Mask 6 0 R",
+            string image = TestFiles.Stream("/Type /XObject /Subtype /Image /Width 4 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 2 /Decode [1 0] /Mask 6 0 R",
                 new byte[] { 0x1B });
-            string mask = stream("/Type /XObject /Subtype /Image /Width 4 /Height 1 /ImageMask true /Decode [1 0]", new byte[] { 0x50 });
+            string mask = TestFiles.Stream("/Type /XObject /Subtype /Image /Width 4 /Height 1 /ImageMask true /Decode [1 0]", new byte[] { 0x50 });
 
             withPaintedImages(pdf("<< /XObject << /Im 5 0 R >> >>", "/Im Do", image, mask), images =>
             {

@@ -1,6 +1,5 @@
 using System;
 using System.CodeDom.Compiler;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -75,7 +74,7 @@ namespace Quaralix.Tests
 
             TestFiles.Qpdf("--check " + result);
             Assert.True(new FileInfo(result).Length < new FileInfo(source).Length);
-            string[] images = GdiTests.run("pdfimages", "-list " + result).Split('\n').Skip(2)
+            string[] images = TestFiles.Tool("pdfimages", "-list " + result).Split('\n').Skip(2)
                 .Where(line => line.Trim().Length > 0)
                 .Select(line => string.Join(" ", line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(3).Take(7)))
                 .ToArray();
@@ -90,12 +89,12 @@ namespace Quaralix.Tests
                 "6 6 rgb 3 8 image no",
             }, images);
 
-            string fonts = GdiTests.run("pdffonts", result);
+            string fonts = TestFiles.Tool("pdffonts", result);
             Assert.Equal(1, countLines(fonts, "LiberationSans"));
             Assert.Contains("Arial", fonts);
             Assert.DoesNotContain("yes yes", fonts.Split('\n').First(line => line.StartsWith("Arial")));
-            Assert.Contains("Optimizer test", GdiTests.run("pdfinfo", result));
-            using (Bitmap page = GdiTests.render(result))
+            Assert.Contains("Optimizer test", TestFiles.Tool("pdfinfo", result));
+            using (Bitmap page = TestFiles.Render(result))
             {
                 Assert.Equal(Color.FromArgb(0, 0, 0), page.GetPixel(5, 5));
                 Assert.Equal(Color.FromArgb(255, 255, 255), page.GetPixel(20, 5));
@@ -109,7 +108,7 @@ namespace Quaralix.Tests
         private static byte[] sourceDocument()
         {
             byte[] program = File.ReadAllBytes("/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf");
-            byte[] fontPage = FontModelTests.pdfWithResources("<< /Font << /F1 5 0 R /F2 8 0 R /F3 11 0 R >> >>",
+            byte[] fontPage = TestFiles.OnePagePdf(400, 300, "<< /Font << /F1 5 0 R /F2 8 0 R /F3 11 0 R >> >>",
                 "BT /F1 12 Tf 20 300 Td (One) Tj /F2 12 Tf (Two) Tj /F3 12 Tf (Three) Tj ET", "",
                 FontModelTests.trueTypeFont(5, "ABCDEF+LiberationSans", program)
                     .Concat(FontModelTests.trueTypeFont(8, "ABCDEF+LiberationSans", program))
@@ -198,20 +197,10 @@ namespace Quaralix.Tests
         private static string runPdftool(string args, out int exitCode)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pdftool.exe");
-            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                exitCode = process.ExitCode;
-                return output;
-            }
+            string output;
+            string errors;
+            exitCode = TestFiles.RunProgram("mono", "\"" + exe + "\" " + args, out output, out errors);
+            return output + errors;
         }
     }
 }

@@ -13,8 +13,6 @@ namespace Quaralix.Tests
 {
     public class ReaderTests
     {
-        private static readonly Encoding Latin1 = Encoding.GetEncoding("ISO-8859-1");
-
         private const string Catalog = "<< /Type /Catalog /Pages 2 0 R >>";
         private const string Pages = "<< /Type /Pages /Kids [3 0 R] /Count 1 >>";
 
@@ -28,50 +26,17 @@ namespace Quaralix.Tests
 
         private static string qpdf(string args) => TestFiles.Qpdf(args);
 
-        /// <summary>
-        /// Appends objects, a cross-reference table with one subsection per run of consecutive
-        /// numbers, a trailer and startxref. Returns the offset of the table.
-        /// </summary>
-        private static long appendSection(StringBuilder pdf, SortedDictionary<int, string> objects, string trailer)
-        {
-            var offsets = new SortedDictionary<int, long>();
-            foreach (KeyValuePair<int, string> obj in objects)
-            {
-                offsets[obj.Key] = pdf.Length;
-                pdf.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 obj\n{1}\nendobj\n", obj.Key, obj.Value);
-            }
-
-            long xref = pdf.Length;
-            pdf.Append("xref\n0 1\n0000000000 65535 f \n");
-            var numbers = new List<int>(offsets.Keys);
-            for (int i = 0; i < numbers.Count;)
-            {
-                int run = 1;
-                while (i + run < numbers.Count && numbers[i + run] == numbers[i] + run)
-                    run++;
-
-                pdf.AppendFormat(CultureInfo.InvariantCulture, "{0} {1}\n", numbers[i], run);
-                for (int j = i; j < i + run; j++)
-                    pdf.AppendFormat(CultureInfo.InvariantCulture, "{0:D10} 00000 n \n", offsets[numbers[j]]);
-
-                i += run;
-            }
-
-            pdf.AppendFormat(CultureInfo.InvariantCulture, "trailer\n{0}\nstartxref\n{1}\n%%EOF\n", trailer, xref);
-            return xref;
-        }
-
         private static string writeFile(string name, StringBuilder pdf)
         {
             string path = tempPath(name);
-            File.WriteAllBytes(path, Latin1.GetBytes(pdf.ToString()));
+            File.WriteAllBytes(path, TestFiles.Latin1.GetBytes(pdf.ToString()));
             return path;
         }
 
         private static string makeSimplePdf(string name, string title)
         {
             var pdf = new StringBuilder("%PDF-1.4\n");
-            appendSection(pdf, new SortedDictionary<int, string>
+            TestFiles.AppendSection(pdf, new SortedDictionary<int, string>
             {
                 { 1, Catalog }, { 2, Pages }, { 3, page(200, 300) }, { 4, "<< /Title (" + title + ") >>" },
             }, "<< /Size 5 /Root 1 0 R /Info 4 0 R >>");
@@ -82,14 +47,14 @@ namespace Quaralix.Tests
         public void IncrementalUpdateWinsOverTheOlderSection()
         {
             var pdf = new StringBuilder("%PDF-1.4\n");
-            long first = appendSection(pdf, new SortedDictionary<int, string>
+            long first = TestFiles.AppendSection(pdf, new SortedDictionary<int, string>
             {
                 { 1, Catalog }, { 2, Pages }, { 3, page(200, 300) }, { 4, "<< /Title (Old) >>" },
             }, "<< /Size 5 /Root 1 0 R /Info 4 0 R >>");
 
             // The update replaces the page and the info dictionary; its table has the subsections
             // "0 1" and "3 2", and its trailer leaves /Root to the older one.
-            appendSection(pdf, new SortedDictionary<int, string>
+            TestFiles.AppendSection(pdf, new SortedDictionary<int, string>
             {
                 { 3, page(400, 500) }, { 4, "<< /Title (New) >>" },
             }, "<< /Size 5 /Info 4 0 R /Prev " + first + " >>");
@@ -108,7 +73,7 @@ namespace Quaralix.Tests
         {
             string compressed = tempPath("objstm.pdf");
             qpdf("--object-streams=generate \"" + makeSimplePdf("objstm-source.pdf", "Packed") + "\" \"" + compressed + "\"");
-            Assert.DoesNotContain("\nxref", File.ReadAllText(compressed, Latin1));
+            Assert.DoesNotContain("\nxref", File.ReadAllText(compressed, TestFiles.Latin1));
 
             using (var doc = new PdfDocument(compressed))
             {
@@ -181,7 +146,7 @@ namespace Quaralix.Tests
         {
             // Stream 4 has a /Length past its data; stream 5 takes its /Length from object 6.
             var pdf = new StringBuilder("%PDF-1.4\n");
-            appendSection(pdf, new SortedDictionary<int, string>
+            TestFiles.AppendSection(pdf, new SortedDictionary<int, string>
             {
                 { 1, Catalog }, { 2, Pages }, { 3, page(200, 300) },
                 { 4, "<< /Length 99 >>\nstream\nHello\r\nendstream" },
@@ -189,14 +154,14 @@ namespace Quaralix.Tests
                 { 6, "16" },
             }, "<< /Size 7 /Root 1 0 R >>");
 
-            using (var stream = new MemoryStream(Latin1.GetBytes(pdf.ToString())))
+            using (var stream = new MemoryStream(TestFiles.Latin1.GetBytes(pdf.ToString())))
             using (var provider = new ObjectProvider(null, null, stream))
             {
                 var wrongLength = (PdfStreamImpl)provider.GetObject(4);
-                Assert.Equal("Hello", Latin1.GetString(((MemoryStream)wrongLength.GetDecodedStream(provider)).ToArray()));
+                Assert.Equal("Hello", TestFiles.Latin1.GetString(((MemoryStream)wrongLength.GetDecodedStream(provider)).ToArray()));
 
                 var indirectLength = (PdfStreamImpl)provider.GetObject(5);
-                Assert.Equal("endstream inside", Latin1.GetString(((MemoryStream)indirectLength.GetDecodedStream(provider)).ToArray()));
+                Assert.Equal("endstream inside", TestFiles.Latin1.GetString(((MemoryStream)indirectLength.GetDecodedStream(provider)).ToArray()));
             }
         }
 
@@ -205,7 +170,7 @@ namespace Quaralix.Tests
         [InlineData("startxref")]
         public void DamagedCrossReferenceIsRebuiltByScanning(string damage)
         {
-            string text = File.ReadAllText(makeSimplePdf("damaged-source.pdf", "Scanned"), Latin1);
+            string text = File.ReadAllText(makeSimplePdf("damaged-source.pdf", "Scanned"), TestFiles.Latin1);
             if (damage == "offsets")
             {
                 // Every in-use entry points 3 bytes too far.
@@ -229,7 +194,7 @@ namespace Quaralix.Tests
             }
 
             string path = tempPath("damaged-" + damage + ".pdf");
-            File.WriteAllBytes(path, Latin1.GetBytes(text));
+            File.WriteAllBytes(path, TestFiles.Latin1.GetBytes(text));
             using (var doc = new PdfDocument(path))
             {
                 Assert.Equal(1, doc.PageCount);

@@ -1,15 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.IO.Compression;
+using System.Text;
 using Xunit;
 
 namespace Quaralix.Tests
 {
     /// <summary>
-    /// Temporary files of the tests and qpdf, the tool that makes and checks their PDFs.
+    /// Temporary files of the tests, qpdf, the tool that makes and checks their PDFs, the other
+    /// command-line tools that read them, and small PDFs written by hand.
     /// </summary>
     internal static class TestFiles
     {
+        /// <summary>
+        /// ISO 8859-1: one character per byte, for PDF text written and read by hand.
+        /// </summary>
+        public static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
+
         /// <summary>
         /// A path in a folder of the given test class, one set of folders per test run, since
         /// test runs may overlap.
@@ -26,26 +37,19 @@ namespace Quaralix.Tests
         /// </summary>
         public static int RunQpdf(string args, out string output)
         {
-            var info = new ProcessStartInfo("qpdf", args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-
-            Process process;
+            string errors;
+            int exitCode;
             try
             {
-                process = Process.Start(info);
+                exitCode = RunProgram("qpdf", args, out output, out errors);
             }
             catch (Exception e)
             {
                 throw new InvalidOperationException("These tests need qpdf on the PATH (Debian package qpdf).", e);
             }
 
-            output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            return process.ExitCode;
+            output += errors;
+            return exitCode;
         }
 
         /// <summary>
@@ -58,6 +62,158 @@ namespace Quaralix.Tests
             int exitCode = RunQpdf(args, out output);
             Assert.True(exitCode == 0 || exitCode == 3, "qpdf " + args + ": " + output);
             return output;
+        }
+
+        /// <summary>
+        /// Runs a program and returns its exit code, its standard output (read as UTF-8) and its
+        /// error output.
+        /// </summary>
+        public static int RunProgram(string program, string args, out string output, out string errors)
+        {
+            var info = new ProcessStartInfo(program, args)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                StandardOutputEncoding = Encoding.UTF8,
+            };
+
+            using (Process process = Process.Start(info))
+            {
+                output = process.StandardOutput.ReadToEnd();
+                errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        /// <summary>
+        /// Runs a command-line tool (pdftoppm, pdftotext, pdfimages, pdffonts, …), which must
+        /// succeed, and returns its standard output.
+        /// </summary>
+        public static string Tool(string program, string args)
+        {
+            string output;
+            string errors;
+            int exitCode = RunProgram(program, args, out output, out errors);
+            Assert.True(exitCode == 0, program + " " + args + ": " + output + errors);
+            return output;
+        }
+
+        /// <summary>
+        /// The first page of the PDF rendered by pdftoppm at 72 dpi (a pixel a point), saved as a
+        /// PNG beside it.
+        /// </summary>
+        public static Bitmap Render(string path)
+        {
+            string prefix = Path.ChangeExtension(path, null);
+            Tool("pdftoppm", "-png -r 72 -singlefile " + path + " " + prefix);
+            using (var file = new Bitmap(prefix + ".png"))
+                return new Bitmap(file);
+        }
+
+        /// <summary>
+        /// The number of dark pixels (brightness below one half) in the rectangle of the picture.
+        /// </summary>
+        public static int DarkPixels(Bitmap picture, int x, int y, int width, int height)
+        {
+            int count = 0;
+            for (int j = y; j < y + height; j++)
+            {
+                for (int i = x; i < x + width; i++)
+                {
+                    if (picture.GetPixel(i, j).GetBrightness() < 0.5f)
+                        count++;
+                }
+            }
+
+            return count;
+        }
+
+        /// <summary>
+        /// A stream object with the given dictionary entries and data.
+        /// </summary>
+        public static string Stream(string dictionary, byte[] data)
+        {
+            return "<< " + dictionary + " /Length " + data.Length + " >>\nstream\n" + Latin1.GetString(data) + "\nendstream";
+        }
+
+        /// <summary>
+        /// The data in the zlib format of FlateDecode, made without the library's own codec.
+        /// </summary>
+        public static byte[] Zlib(byte[] data)
+        {
+            var output = new MemoryStream();
+            output.WriteByte(0x78);
+            output.WriteByte(0x9C);
+            using (var deflate = new DeflateStream(output, CompressionMode.Compress, true))
+                deflate.Write(data, 0, data.Length);
+
+            uint a = 1, b = 0;
+            foreach (byte value in data)
+            {
+                a = (a + value) % 65521;
+                b = (b + a) % 65521;
+            }
+
+            uint adler = (b << 16) | a;
+            output.Write(new[] { (byte)(adler >> 24), (byte)(adler >> 16), (byte)(adler >> 8), (byte)adler }, 0, 4);
+            return output.ToArray();
+        }
+
+        /// <summary>
+        /// Appends objects, a cross-reference table with one subsection per run of consecutive
+        /// numbers, a trailer and startxref. Returns the offset of the table.
+        /// </summary>
+        public static long AppendSection(StringBuilder pdf, SortedDictionary<int, string> objects, string trailer)
+        {
+            var offsets = new SortedDictionary<int, long>();
+            foreach (KeyValuePair<int, string> obj in objects)
+            {
+                offsets[obj.Key] = pdf.Length;
+                pdf.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 obj\n{1}\nendobj\n", obj.Key, obj.Value);
+            }
+
+            long xref = pdf.Length;
+            pdf.Append("xref\n0 1\n0000000000 65535 f \n");
+            var numbers = new List<int>(offsets.Keys);
+            for (int i = 0; i < numbers.Count;)
+            {
+                int run = 1;
+                while (i + run < numbers.Count && numbers[i + run] == numbers[i] + run)
+                    run++;
+
+                pdf.AppendFormat(CultureInfo.InvariantCulture, "{0} {1}\n", numbers[i], run);
+                for (int j = i; j < i + run; j++)
+                    pdf.AppendFormat(CultureInfo.InvariantCulture, "{0:D10} 00000 n \n", offsets[numbers[j]]);
+
+                i += run;
+            }
+
+            pdf.AppendFormat(CultureInfo.InvariantCulture, "trailer\n{0}\nstartxref\n{1}\n%%EOF\n", trailer, xref);
+            return xref;
+        }
+
+        /// <summary>
+        /// A one-page PDF with a correct xref table. Object 1 is the catalog, 2 the page tree
+        /// (with a media box of the given size), 3 the page (with the given resources, content
+        /// and extra page entries), 4 the content stream; the extra objects are numbered from 5.
+        /// </summary>
+        public static byte[] OnePagePdf(int width, int height, string resources, string content, string pageEntries, params string[] objects)
+        {
+            var bodies = new SortedDictionary<int, string>
+            {
+                { 1, "<< /Type /Catalog /Pages 2 0 R >>" },
+                { 2, "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 " + width + " " + height + "] >>" },
+                { 3, "<< /Type /Page /Parent 2 0 R /Resources " + resources + " /Contents 4 0 R " + pageEntries + " >>" },
+                { 4, Stream("", Latin1.GetBytes(content)) },
+            };
+            for (int i = 0; i < objects.Length; i++)
+                bodies.Add(5 + i, objects[i]);
+
+            var pdf = new StringBuilder("%PDF-1.7\n");
+            AppendSection(pdf, bodies, "<< /Size " + (bodies.Count + 1) + " /Root 1 0 R >>");
+            return Latin1.GetBytes(pdf.ToString());
         }
     }
 }

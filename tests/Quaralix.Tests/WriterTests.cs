@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using BitMiracle.Quaralix.Pdf;
 using Xunit;
 
@@ -41,33 +43,16 @@ namespace Quaralix.Tests
         }
 
         /// <summary>
-        /// Writes the source with a cross-reference table.
+        /// Writes the objects and trailer of the source with a cross-reference table.
         /// </summary>
         private static string makeSource()
         {
-            string[] lines = Source.Split('\n');
-            var text = new StringBuilder();
-            var offsets = new StringBuilder();
-            int count = 0;
-            foreach (string line in lines)
-            {
-                if (line.StartsWith("trailer", StringComparison.Ordinal))
-                {
-                    long xref = text.Length;
-                    text.Append("xref\n0 " + (count + 1) + "\n0000000000 65535 f \n").Append(offsets);
-                    text.Append(line + "\nstartxref\n" + xref + "\n%%EOF\n");
-                    break;
-                }
+            var objects = new SortedDictionary<int, string>();
+            foreach (Match obj in Regex.Matches(Source, @"^(\d+) 0 obj (.*?) endobj$", RegexOptions.Multiline | RegexOptions.Singleline))
+                objects.Add(int.Parse(obj.Groups[1].Value), obj.Groups[2].Value);
 
-                if (line.Contains(" 0 obj "))
-                {
-                    offsets.Append(text.Length.ToString("D10") + " 00000 n \n");
-                    count++;
-                }
-
-                text.Append(line + "\n");
-            }
-
+            var text = new StringBuilder(Source.Substring(0, Source.IndexOf('\n') + 1));
+            TestFiles.AppendSection(text, objects, Regex.Match(Source, "trailer (.*)\n").Groups[1].Value);
             string result = tempPath("source.pdf");
             File.WriteAllBytes(result, Encoding.ASCII.GetBytes(text.ToString()));
             return result;
@@ -98,7 +83,7 @@ namespace Quaralix.Tests
 
         private static string latin1(string path)
         {
-            return Encoding.GetEncoding(28591).GetString(File.ReadAllBytes(path));
+            return TestFiles.Latin1.GetString(File.ReadAllBytes(path));
         }
 
         [Theory]

@@ -60,4 +60,13 @@ namespace BitMiracle.Quaralix
             }
         }
     }
+
+    /// <summary>
+    /// The units a <see cref="SizeAttribute"/> takes its width and height in.
+    /// </summary>
+    internal enum SizeUnit
+    {
+        Millimeter,
+        Inch
+    }
 }

@@ -323,10 +323,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Attachments
         {
             PdfDictionaryImpl dict = m_provider.GetDictionary(m_stream["Params"]);
             if (dict == null)
-                dict = m_stream.Add<PdfDictionaryImpl>("Params", new PdfDictionaryImpl());
+                m_stream.Add("Params", dict = new PdfDictionaryImpl());
 
             // Add is called even when the key exists, so any old value is expected to be replaced.
-            dict.Add<PdfObjectImpl>(key, value);
+            dict.Add(key, value);
         }
 
         private void removeParameter(string key)

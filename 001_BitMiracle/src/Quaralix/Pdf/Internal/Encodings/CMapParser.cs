@@ -3,6 +3,9 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 
+using BitMiracle.Quaralix.Pdf.Internal.Core;
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+
 namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
 {
     /// <summary>
@@ -196,7 +199,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
             while (pos < data.Length)
             {
                 byte b = data[pos];
-                if (isWhitespace(b))
+                if (PdfParserImpl.IsWhitespace(b))
                 {
                     pos++;
                 }
@@ -220,7 +223,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
                     int high = -1;
                     while (pos < data.Length && data[pos] != '>')
                     {
-                        int digit = hexValue(data[pos++]);
+                        int digit = PdfStringImpl.HexValue(data[pos++]);
                         if (digit < 0)
                             continue;
 
@@ -274,7 +277,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
                     if (b == '/')
                         pos++;
 
-                    while (pos < data.Length && !isWhitespace(data[pos]) && !isDelimiter(data[pos]))
+                    while (pos < data.Length && !PdfParserImpl.IsWhitespace(data[pos]) && !PdfParserImpl.IsDelimiter(data[pos]))
                         pos++;
 
                     if (b == '/')
@@ -294,30 +297,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
             }
 
             return tokens;
-        }
-
-        private static bool isWhitespace(byte b)
-        {
-            return b == ' ' || b == '\n' || b == '\r' || b == '\t' || b == '\f' || b == 0;
-        }
-
-        private static bool isDelimiter(byte b)
-        {
-            return b == '(' || b == ')' || b == '<' || b == '>' || b == '[' || b == ']' || b == '{' || b == '}' || b == '/' || b == '%';
-        }
-
-        private static int hexValue(byte b)
-        {
-            if (b >= '0' && b <= '9')
-                return b - '0';
-
-            if (b >= 'a' && b <= 'f')
-                return b - 'a' + 10;
-
-            if (b >= 'A' && b <= 'F')
-                return b - 'A' + 10;
-
-            return -1;
         }
     }
 }

@@ -21,6 +21,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         private FontDescriptor m_descriptor;
         private ToUnicodeStream m_toUnicode;
         private bool m_toUnicodeParsed;
+        private CharacterEncoding m_encoding;
+        private bool m_encodingRead;
 
         protected FontDictionary(ICore provider, FontImpl owner, PdfDictionaryImpl fontDictionary)
         {
@@ -116,6 +118,32 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
                 return m_toUnicode;
             }
+        }
+
+        /// <summary>
+        /// The encoding of a simple font, read once: the /Encoding entry over the encoding named
+        /// by <see cref="builtInEncodingName"/>.
+        /// </summary>
+        internal CharacterEncoding FontEncoding
+        {
+            get
+            {
+                if (!m_encodingRead)
+                {
+                    m_encodingRead = true;
+                    m_encoding = m_owner.Document.GetEncodingsManager().GetFontEncoding(m_provider, m_dictionary["Encoding"], builtInEncodingName());
+                }
+
+                return m_encoding;
+            }
+        }
+
+        /// <summary>
+        /// The encoding that the /Encoding entry builds on; null for none (the font's own codes).
+        /// </summary>
+        protected virtual string builtInEncodingName()
+        {
+            return null;
         }
 
         /// <summary>

@@ -12,9 +12,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     {
         private const int SymbolicFlag = 4;
 
-        private CharacterEncoding m_encoding;
-        private bool m_encodingRead;
-
         public TrueTypeFontDictionary(ICore provider, ParsedFont owner, PdfDictionaryImpl fontDictionary)
             : base(provider, owner, fontDictionary)
         {
@@ -34,19 +31,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             get { return FontEncoding; }
         }
 
-        internal CharacterEncoding FontEncoding
+        protected override string builtInEncodingName()
         {
-            get
-            {
-                if (!m_encodingRead)
-                {
-                    m_encodingRead = true;
-                    string builtIn = Dictionary["Encoding"] == null && (FontDescriptor.Flags & SymbolicFlag) != 0 ? null : "StandardEncoding";
-                    m_encoding = m_owner.Document.GetEncodingsManager().GetFontEncoding(m_provider, Dictionary["Encoding"], builtIn);
-                }
-
-                return m_encoding;
-            }
+            return Dictionary["Encoding"] == null && (FontDescriptor.Flags & SymbolicFlag) != 0 ? null : "StandardEncoding";
         }
 
         /// <summary>

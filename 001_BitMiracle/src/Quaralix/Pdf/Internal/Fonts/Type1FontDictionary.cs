@@ -11,9 +11,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     /// </summary>
     internal partial class Type1FontDictionary : SimpleFontDictionary
     {
-        private CharacterEncoding m_encoding;
-        private bool m_encodingRead;
-
         public Type1FontDictionary(ICore provider, ParsedFont owner, PdfDictionaryImpl fontDictionary)
             : base(provider, owner, fontDictionary)
         {
@@ -31,20 +28,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         internal override ICharacterEncoding Encoding
         {
             get { return FontEncoding; }
-        }
-
-        internal CharacterEncoding FontEncoding
-        {
-            get
-            {
-                if (!m_encodingRead)
-                {
-                    m_encodingRead = true;
-                    m_encoding = m_owner.Document.GetEncodingsManager().GetFontEncoding(m_provider, Dictionary["Encoding"], builtInEncodingName());
-                }
-
-                return m_encoding;
-            }
         }
 
         /// <summary>
@@ -92,7 +75,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             return dictionary != null && dictionary["BaseEncoding"] == null;
         }
 
-        private string builtInEncodingName()
+        protected override string builtInEncodingName()
         {
             string name = FontImpl.RemoveSubsetTag(BaseFont);
             if (name == "Symbol")

@@ -14,8 +14,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     /// </summary>
     internal partial class Type3FontDictionary : SimpleFontDictionary
     {
-        private CharacterEncoding m_encoding;
-        private bool m_encodingRead;
         private Dictionary<char, int> m_type3Widths;
 
         public Type3FontDictionary(ICore provider, ParsedFont owner, PdfDictionaryImpl fontDictionary)
@@ -30,16 +28,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
         internal override ICharacterEncoding Encoding
         {
-            get
-            {
-                if (!m_encodingRead)
-                {
-                    m_encodingRead = true;
-                    m_encoding = m_owner.Document.GetEncodingsManager().GetFontEncoding(m_provider, Dictionary["Encoding"], null);
-                }
-
-                return m_encoding;
-            }
+            get { return FontEncoding; }
         }
 
         /// <summary>

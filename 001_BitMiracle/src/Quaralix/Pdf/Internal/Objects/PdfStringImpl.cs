@@ -343,7 +343,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             int high = -1;
             foreach (byte b in digits)
             {
-                int value = hexValue(b);
+                int value = HexValue(b);
                 if (value < 0)
                     continue;
 
@@ -369,7 +369,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             return trimmed;
         }
 
-        private static int hexValue(byte b)
+        /// <summary>
+        /// The value of a hexadecimal digit, or -1 for any other byte.
+        /// </summary>
+        public static int HexValue(byte b)
         {
             if (b >= '0' && b <= '9')
                 return b - '0';

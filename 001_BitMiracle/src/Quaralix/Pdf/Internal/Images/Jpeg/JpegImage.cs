@@ -221,8 +221,17 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
                 ActiveFrame.Image.DpiY = m_exif.YResolution / m_exif.ResolutionUnit;
             }
 
-            // An EXIF colour space tag (sRGB, Adobe RGB) carries no profile data, so such an image
-            // keeps its device colour space.
+            if (m_iccBytes == null && (m_exif.IsStandardRgb || m_exif.IsAdobeRgb))
+            {
+                Stream cs;
+                if (m_exif.IsStandardRgb)
+                    cs = m_document.CreateStream(Resources.sRGB_Color_Space_Profile);
+                else
+                    cs = m_document.CreateStream(Resources.AdobeRGB1998);
+
+                ColorProfileImpl p = new ColorProfileImpl(m_document, cs);
+                ActiveFrame.Image.ColorSpace = p.GetColorSpaceObject();
+            }
         }
 
         private void constructProfile()

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text;
+using BitMiracle.Quaralix.Pdf;
+using BitMiracle.Quaralix.Pdf.Gdi;
+using Xunit;
+
+namespace Quaralix.Tests
+{
+    public class RenderTests
+    {
+        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
+
+        /// <summary>
+        /// A one-page PDF, 100 × 100 points: object 1 the catalog (with the given extra entries),
+        /// 2 the page tree, 3 the page, 4 the content; the extra objects are numbered from 5.
+        /// </summary>
+        private static byte[] pdfWith(string catalogEntries, string pageEntries, string resources, string content, params string[] objects)
+        {
+            var bodies = new List<string>
+            {
+                "<< /Type /Catalog /Pages 2 0 R " + catalogEntries + " >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 100 100] >>",
+                "<< /Type /Page /Parent 2 0 R /Resources " + resources + " /Contents 4 0 R " + pageEntries + " >>",
+                stream("", content),
+            };
+            bodies.AddRange(objects);
+
+            var output = new StringBuilder("%PDF-1.7\n");
+            var offsets = new List<int>();
+            for (int i = 0; i < bodies.Count; i++)
+            {
+                offsets.Add(output.Length);
+                output.Append(i + 1).Append(" 0 obj\n").Append(bodies[i]).Append("\nendobj\n");
+            }
+
+            int xref = output.Length;
+            output.Append("xref\n0 ").Append(bodies.Count + 1).Append("\n0000000000 65535 f \n");
+            foreach (int offset in offsets)
+                output.Append(offset.ToString("D10")).Append(" 00000 n \n");
+
+            output.Append("trailer\n<< /Size ").Append(bodies.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n")
+                .Append(xref).Append("\n%%EOF\n");
+            return Latin1.GetBytes(output.ToString());
+        }
+
+        private static byte[] pdf(string resources, string content, params string[] objects)
+        {
+            return pdfWith("", "", resources, content, objects);
+        }
+
+        private static string stream(string dictionary, string data)
+        {
+            return "<< " + dictionary + " /Length " + data.Length + " >>\nstream\n" + data + "\nendstream";
+        }
+
+        /// <summary>
+        /// Draws the page on a white bitmap of the page size at the resolution (a point of the page
+        /// is a unit of the Graphics, scaled to the resolution) and gives the colours at the
+        /// points (in points from the top left of the page).
+        /// </summary>
+        private static Color[] render(byte[] file, int dpi, params int[] points)
+        {
+            using (var doc = new PdfDocument(new MemoryStream(file)))
+            {
+                int size = (int)Math.Round(100.0 * dpi / 72);
+                using (var bitmap = new Bitmap(size, size, PixelFormat.Format32bppArgb))
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                    {
+                        g.Clear(Color.White);
+                        g.ScaleTransform(dpi / 72f, dpi / 72f);
+                        doc.Pages[0].Draw(g);
+                    }
+
+                    var colors = new Color[points.Length / 2];
+                    for (int i = 0; i < colors.Length; i++)
+                        colors[i] = bitmap.GetPixel(points[i * 2] * dpi / 72, points[i * 2 + 1] * dpi / 72);
+
+                    return colors;
+                }
+            }
+        }
+
+        private static void assertColor(int r, int g, int b, Color actual)
+        {
+            const int tolerance = 10;
+            Assert.True(Math.Abs(actual.R - r) <= tolerance && Math.Abs(actual.G - g) <= tolerance && Math.Abs(actual.B - b) <= tolerance,
+                string.Format("expected ({0}, {1}, {2}), got {3}", r, g, b, actual));
+        }
+
+        [Theory]
+        [InlineData(72)]
+        [InlineData(150)]
+        public void PathsAreFilledAndStrokedInTheirColours(int dpi)
+        {
+            // Red, grey and CMYK-black fills, an even-odd ring, and a thick blue stroke.
+            byte[] file = pdf("<< >>",
+                "1 0 0 rg 0 50 50 50 re f 0.5 g 50 50 50 50 re f 0 0 0 1 k 0 0 20 20 re f " +
+                "0 1 0 rg 30 0 40 40 re 40 10 20 20 re f* 0 0 1 RG 6 w 80 0 m 80 40 l S");
+            Color[] c = render(file, dpi, 25, 25, 75, 25, 10, 90, 35, 65, 50, 80, 80, 80, 90, 80);
+            assertColor(255, 0, 0, c[0]);
+            assertColor(128, 128, 128, c[1]);
+            assertColor(0, 0, 0, c[2]);
+            assertColor(0, 255, 0, c[3]);
+            assertColor(255, 255, 255, c[4]);
+            assertColor(0, 0, 255, c[5]);
+            assertColor(255, 255, 255, c[6]);
+        }
+
+        [Fact]
+        public void ClipsDashesAndCapsLimitWhatIsPainted()
+        {
+            // A clip to the left half; a dashed line [10 10] with square caps on y = 20 from 10.
+            byte[] file = pdf("<< >>",
+                "q 0 50 50 50 re W n 1 0 0 rg 0 50 100 50 re f Q " +
+                "0 0 1 RG 4 w 2 J [10 10] 0 d 10 20 m 90 20 l S");
+            Color[] c = render(file, 72, 25, 25, 75, 25, 15, 80, 25, 80, 8, 80);
+            assertColor(255, 0, 0, c[0]);
+            assertColor(255, 255, 255, c[1]);
+            assertColor(0, 0, 255, c[2]);
+            assertColor(255, 255, 255, c[3]);
+            assertColor(0, 0, 255, c[4]);
+        }
+
+        [Theory]
+        [InlineData(72)]
+        [InlineData(150)]
+        public void ImagesAreDrawnWithTheirSoftMasksAndDecodeArrays(int dpi)
+        {
+            // A 2 × 2 RGB image whose soft mask hides its bottom right, and a grey image with an
+            // inverted decode array; a stencil mask paints the fill colour.
+            string rgb = Latin1.GetString(new byte[] { 255, 0, 0, 0, 255, 0, 0, 0, 255, 255, 255, 0 });
+            string mask = Latin1.GetString(new byte[] { 255, 255, 255, 0 });
+            string gray = Latin1.GetString(new byte[] { 0, 255 });
+            byte[] file = pdf("<< /XObject << /A 5 0 R /B 7 0 R >> >>",
+                "q 50 0 0 50 0 50 cm /A Do Q q 50 0 0 50 50 50 cm /B Do Q " +
+                "0 0 1 rg q 50 0 0 50 0 0 cm BI /W 2 /H 1 /IM true /BPC 1 ID \u0080 EI Q",
+                stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceRGB /BitsPerComponent 8 /SMask 6 0 R", rgb),
+                stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceGray /BitsPerComponent 8", mask),
+                stream("/Type /XObject /Subtype /Image /Width 2 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 8 /Decode [1 0]", gray));
+            Color[] c = render(file, dpi, 12, 12, 37, 12, 12, 37, 37, 37, 62, 25, 87, 25, 12, 75, 37, 75);
+            assertColor(255, 0, 0, c[0]);
+            assertColor(0, 255, 0, c[1]);
+            assertColor(0, 0, 255, c[2]);
+            assertColor(255, 255, 255, c[3]);
+            assertColor(255, 255, 255, c[4]);
+            assertColor(0, 0, 0, c[5]);
+            assertColor(255, 255, 255, c[6]);
+            assertColor(0, 0, 255, c[7]);
+        }
+
+        [Fact]
+        public void TextIsFilledFromTheGlyphOutlinesAndClipsInClipModes()
+        {
+            // A big filled I of Helvetica; then text in mode 7 clips a green fill to its glyphs.
+            byte[] file = pdf("<< /Font << /F 5 0 R >> >>",
+                "BT /F 80 Tf 10 30 Td 1 0 0 rg (I) Tj ET " +
+                "BT /F 80 Tf 7 Tr 50 30 Td (I) Tj ET 0 1 0 rg 0 0 100 100 re f",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>");
+            Color[] c = render(file, 72, 19, 50, 40, 50, 59, 50, 75, 20, 45, 50);
+            assertColor(255, 0, 0, c[0]);
+            assertColor(255, 255, 255, c[1]);
+            assertColor(0, 255, 0, c[2]);
+            assertColor(255, 255, 255, c[3]);
+            assertColor(255, 255, 255, c[4]);
+        }
+
+        [Fact]
+        public void ShadingsOfEveryKindAreRendered()
+        {
+            // Axial red to blue across the top left square; radial, not extended, in the top
+            // right; a free-form triangle (type 4) in the bottom half.
+            string triangle = Latin1.GetString(new byte[]
+            {
+                0, 0, 0, 0, 0, 255, 0, 0,
+                0, 255, 255, 0, 0, 0, 255, 0,
+                0, 0, 0, 127, 255, 0, 0, 255,
+            });
+            byte[] file = pdf("<< /Shading << /A 5 0 R /R 6 0 R /M 7 0 R >> >>",
+                "q 0 50 50 50 re W n /A sh Q q 50 50 50 50 re W n /R sh Q q 0 0 100 50 re W n /M sh Q",
+                "<< /ShadingType 2 /ColorSpace /DeviceRGB /Coords [0 0 50 0] /Function 8 0 R >>",
+                "<< /ShadingType 3 /ColorSpace /DeviceRGB /Coords [75 75 0 75 75 20] /Function 8 0 R >>",
+                stream("/ShadingType 4 /ColorSpace /DeviceRGB /BitsPerCoordinate 16 /BitsPerComponent 8 /BitsPerFlag 8 /Decode [0 100 0 100 0 1 0 1 0 1]", triangle),
+                "<< /FunctionType 2 /Domain [0 1] /C0 [1 0 0] /C1 [0 0 1] /N 1 >>");
+            Color[] c = render(file, 72, 2, 25, 25, 25, 48, 25, 75, 25, 75, 35, 95, 45, 2, 98, 20, 80);
+            assertColor(250, 0, 5, c[0]);
+            assertColor(128, 0, 127, c[1]);
+            assertColor(5, 0, 250, c[2]);
+            assertColor(255, 0, 0, c[3]);
+            assertColor(128, 0, 127, c[4]);
+            assertColor(255, 255, 255, c[5]);
+            assertColor(241, 6, 8, c[6]);
+            assertColor(102, 51, 102, c[7]);
+        }
+
+        [Fact]
+        public void TilingAndShadingPatternsFillPaths()
+        {
+            // A 20 × 20 cell with a red square in its lower left corner fills the top half; a
+            // grey axial shading pattern fills the bottom half.
+            byte[] file = pdf("<< /Pattern << /T 5 0 R /S 6 0 R >> >>",
+                "/Pattern cs /T scn 0 50 100 50 re f /S scn 0 0 100 50 re f",
+                stream("/PatternType 1 /PaintType 1 /TilingType 1 /BBox [0 0 20 20] /XStep 20 /YStep 20 /Resources << >>", "1 0 0 rg 0 0 10 10 re f"),
+                "<< /PatternType 2 /Shading << /ShadingType 2 /ColorSpace /DeviceGray /Coords [0 0 100 0] /Function << /FunctionType 2 /Domain [0 1] /C0 [0] /C1 [1] /N 1 >> /Extend [true true] >> >>");
+            Color[] c = render(file, 72, 5, 35, 15, 35, 5, 45, 45, 15, 25, 75, 75, 75);
+            assertColor(255, 0, 0, c[0]);
+            assertColor(255, 255, 255, c[1]);
+            assertColor(255, 255, 255, c[2]);
+            assertColor(255, 0, 0, c[3]);
+            assertColor(64, 64, 64, c[4]);
+            assertColor(191, 191, 191, c[5]);
+        }
+
+        [Theory]
+        [InlineData(72)]
+        [InlineData(150)]
+        public void TransparencyAlphaBlendModesGroupsAndSoftMasks(int dpi)
+        {
+            // Red below; blue at alpha 0.5; green multiplied; a group at alpha 0.5; a soft mask
+            // whose luminosity is white only on the left of its area.
+            byte[] file = pdf("<< /ExtGState << /H 5 0 R /M 6 0 R /S 7 0 R >> /XObject << /G 8 0 R >> >>",
+                "1 0 0 rg 0 0 100 100 re f " +
+                "q /H gs 0 0 1 rg 0 50 50 50 re f Q " +
+                "q /M gs 0 1 0 rg 50 50 50 50 re f Q " +
+                "q /H gs /G Do Q " +
+                "q /S gs 0 0 1 rg 50 0 50 50 re f Q",
+                "<< /ca 0.5 >>",
+                "<< /BM /Multiply >>",
+                "<< /SMask << /S /Luminosity /G 9 0 R >> >>",
+                stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency >>", "1 1 1 rg 0 0 50 50 re f"),
+                stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /CS /DeviceGray >>", "1 g 50 0 25 50 re f"));
+            Color[] c = render(file, dpi, 25, 25, 75, 25, 25, 75, 60, 75, 90, 75);
+            assertColor(128, 0, 127, c[0]);
+            assertColor(0, 0, 0, c[1]);
+            assertColor(255, 128, 128, c[2]);
+            assertColor(0, 0, 255, c[3]);
+            assertColor(255, 0, 0, c[4]);
+        }
+
+        [Fact]
+        public void AnnotationAppearancesAreDrawnAndHiddenOptionalContentIsNot()
+        {
+            // A red appearance fitted onto the annotation's rectangle; a blue square in a
+            // section of a layer the default configuration turns off, and a green one in a layer
+            // left on.
+            byte[] file = pdfWith("/OCProperties << /OCGs [6 0 R 7 0 R] /D << /OFF [6 0 R] >> >>",
+                "/Annots [5 0 R]",
+                "<< /Properties << /Off 6 0 R /On 7 0 R >> >>",
+                "/OC /Off BDC 0 0 1 rg 0 0 50 50 re f EMC /OC /On BDC 0 1 0 rg 50 0 50 50 re f EMC",
+                "<< /Type /Annot /Subtype /Square /Rect [50 50 100 100] /AP << /N 8 0 R >> >>",
+                "<< /Type /OCG /Name (Off) >>",
+                "<< /Type /OCG /Name (On) >>",
+                stream("/Type /XObject /Subtype /Form /BBox [0 0 10 10]", "1 0 0 rg 0 0 10 10 re f"));
+            Color[] c = render(file, 72, 75, 25, 25, 25, 25, 75, 75, 75);
+            assertColor(255, 0, 0, c[0]);
+            assertColor(255, 255, 255, c[1]);
+            assertColor(255, 255, 255, c[2]);
+            assertColor(0, 255, 0, c[3]);
+        }
+
+        [Fact]
+        public void RotatedAndCroppedPagesAreTurned()
+        {
+            // The crop box is the left half; the page turns by 90 degrees, so its top (red)
+            // comes to the right.
+            byte[] file = pdfWith("", "/CropBox [0 0 50 100] /Rotate 90",
+                "<< >>", "1 0 0 rg 0 75 50 25 re f 0 0 1 rg 50 0 50 100 re f");
+            Color[] c = render(file, 72, 90, 10, 10, 10, 60, 45);
+            assertColor(255, 0, 0, c[0]);
+            assertColor(255, 255, 255, c[1]);
+            assertColor(255, 255, 255, c[2]);
+        }
+    }
+}
