@@ -16,6 +16,8 @@ internal sealed partial class CanvasClip : IDisposable
 
     private RectangleF m_rectangle;
     private Region m_region;
+    private byte[] m_mask;
+    private Rectangle m_maskBounds;
 
     public CanvasClip(RectangleF rectangle)
     {
@@ -33,7 +35,81 @@ internal sealed partial class CanvasClip : IDisposable
         if (m_region != null)
             copy.m_region = m_region.Clone();
 
+        // A mask is replaced, never changed in place, so copies share it.
+        copy.m_mask = m_mask;
+        copy.m_maskBounds = m_maskBounds;
         return copy;
+    }
+
+    /// <summary>
+    /// True when the clip has a coverage mask (the area of a stroke), which only a layer can
+    /// apply.
+    /// </summary>
+    public bool HasMask
+    {
+        get { return m_mask != null; }
+    }
+
+    /// <summary>
+    /// Intersects the clip with the alpha of ARGB pixels over the device rectangle.
+    /// </summary>
+    public void IntersectMask(int[] pixels, Rectangle bounds)
+    {
+        byte[] mask = new byte[pixels.Length];
+        for (int i = 0; i < pixels.Length; i++)
+        {
+            int alpha = (pixels[i] >> 24) & 0xFF;
+            mask[i] = (byte)(m_mask != null ? ByteMath.MultiplyByte(alpha, m_mask[i]) : alpha);
+        }
+
+        m_mask = mask;
+        m_maskBounds = bounds;
+
+        // Nothing outside the covered pixels gets through.
+        int left = int.MaxValue, top = int.MaxValue, right = int.MinValue, bottom = int.MinValue;
+        for (int i = 0; i < mask.Length; i++)
+        {
+            if (mask[i] == 0)
+                continue;
+
+            int x = i % bounds.Width, y = i / bounds.Width;
+            left = Math.Min(left, x);
+            right = Math.Max(right, x);
+            top = Math.Min(top, y);
+            bottom = Math.Max(bottom, y);
+        }
+
+        if (left > right)
+            m_rectangle = RectangleF.Empty;
+        else
+            m_rectangle.Intersect(RectangleF.FromLTRB(bounds.Left + left, bounds.Top + top, bounds.Left + right + 1, bounds.Top + bottom + 1));
+    }
+
+    /// <summary>
+    /// Multiplies the alpha of a layer over the same device rectangle by the mask.
+    /// </summary>
+    public void ApplyMask(CanvasLayer layer)
+    {
+        if (m_mask == null)
+            return;
+
+        Rectangle bounds = layer.Bounds;
+        int[] pixels = layer.ReadPixels();
+        for (int y = 0; y < bounds.Height; y++)
+        {
+            int maskY = bounds.Top + y - m_maskBounds.Top;
+            for (int x = 0; x < bounds.Width; x++)
+            {
+                int maskX = bounds.Left + x - m_maskBounds.Left;
+                int coverage = maskX >= 0 && maskY >= 0 && maskX < m_maskBounds.Width && maskY < m_maskBounds.Height
+                    ? m_mask[maskY * m_maskBounds.Width + maskX] : 0;
+                int i = y * bounds.Width + x;
+                int alpha = ByteMath.MultiplyByte((pixels[i] >> 24) & 0xFF, coverage);
+                pixels[i] = (pixels[i] & 0x00FFFFFF) | (alpha << 24);
+            }
+        }
+
+        layer.WritePixels(pixels);
     }
 
     /// <summary>

@@ -38,26 +38,43 @@ internal sealed partial class CanvasLayer : IDisposable
     public int[] ReadPixels()
     {
         m_graphics.Flush();
-        int width = m_bitmap.Width;
-        int height = m_bitmap.Height;
-        int[] pixels = new int[width * height];
-        BitmapData data = m_bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-        for (int y = 0; y < height; y++)
-            Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * width, width);
-
-        m_bitmap.UnlockBits(data);
-        return pixels;
+        return ReadPixels(m_bitmap);
     }
 
     public void WritePixels(int[] pixels)
     {
-        int width = m_bitmap.Width;
-        int height = m_bitmap.Height;
-        BitmapData data = m_bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-        for (int y = 0; y < height; y++)
-            Marshal.Copy(pixels, y * width, data.Scan0 + y * data.Stride, width);
+        WritePixels(m_bitmap, pixels);
+    }
 
-        m_bitmap.UnlockBits(data);
+    /// <summary>
+    /// The pixels of a bitmap as ARGB values, row by row.
+    /// </summary>
+    public static int[] ReadPixels(Bitmap bitmap)
+    {
+        int width = bitmap.Width;
+        int height = bitmap.Height;
+        int[] pixels = new int[width * height];
+        using (BitmapLock locked = new BitmapLock(bitmap, new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb))
+        {
+            for (int y = 0; y < height; y++)
+                Marshal.Copy(locked.Data.Scan0 + y * locked.Data.Stride, pixels, y * width, width);
+        }
+
+        return pixels;
+    }
+
+    /// <summary>
+    /// Sets the pixels of a bitmap from ARGB values, row by row.
+    /// </summary>
+    public static void WritePixels(Bitmap bitmap, int[] pixels)
+    {
+        int width = bitmap.Width;
+        int height = bitmap.Height;
+        using (BitmapLock locked = new BitmapLock(bitmap, new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb))
+        {
+            for (int y = 0; y < height; y++)
+                Marshal.Copy(pixels, y * width, locked.Data.Scan0 + y * locked.Data.Stride, width);
+        }
     }
 
     public void Dispose()

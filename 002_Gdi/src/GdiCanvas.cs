@@ -16,10 +16,11 @@ using PdfGraphicsState = BitMiracle.Quaralix.Pdf.Internal.PageOperations.Graphic
 /// <summary>
 /// The GDI+ device the content painter draws a page on. Everything is drawn in device pixels:
 /// the CTM of a mark (whose page space the draw options scale to pixels) is followed by the DPI
-/// scale (one unit a point) and the transform of the Graphics. The clip is a Region in device pixels. Marks with a
-/// blend mode or a soft mask, and transparency groups, are drawn on ARGB layers and then
-/// composited (BlendModeBlender) onto the layer below; when the page needs that, the whole page
-/// is drawn on a white layer that goes to the Graphics at the end.
+/// scale (one unit a point) and the transform of the Graphics. The clip (CanvasClip) is kept in
+/// device pixels. Marks with a blend mode, a soft mask or a stroke clip, and transparency
+/// groups, are drawn on ARGB layers and then composited (BlendModeBlender) onto the layer below;
+/// when the page needs that, the whole page is drawn on a white layer that goes to the Graphics
+/// at the end.
 /// </summary>
 internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 {
@@ -31,6 +32,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private readonly System.Drawing.Drawing2D.GraphicsState m_savedGraphics;
     private readonly Stack<CanvasClip> m_savedClips = new Stack<CanvasClip>();
     private readonly Stack<CanvasLayer> m_layers = new Stack<CanvasLayer>();
+    private readonly Dictionary<SoftMaskKey, byte[]> m_softMasks = new Dictionary<SoftMaskKey, byte[]>();
 
     private PdfMatrix m_outer = PdfMatrix.Identity;
     private Rectangle m_deviceBounds;
@@ -81,6 +83,10 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         RectangleF visible = m_graphics.VisibleClipBounds;
         m_deviceBounds = Rectangle.FromLTRB((int)Math.Floor(visible.Left), (int)Math.Floor(visible.Top),
             (int)Math.Ceiling(visible.Right), (int)Math.Ceiling(visible.Bottom));
+
+        // Nothing is drawn outside what the Graphics shows.
+        m_clip.Dispose();
+        m_clip = new CanvasClip(visible);
 
         if (m_needsBlending)
         {
@@ -181,8 +187,19 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         {
             if (stroke)
             {
+                // The area of a stroke (GDI+ here cannot widen a path) is a mask of the stroke
+                // drawn on a layer.
+                using (CanvasLayer layer = new CanvasLayer(m_deviceBounds))
                 using (Pen pen = createPen(state, device, Color.Black))
-                    gp.Widen(pen);
+                {
+                    prepare(layer.Graphics, layer);
+                    layer.Graphics.ResetClip();
+                    layer.Graphics.MultiplyTransform(m, MatrixOrder.Prepend);
+                    layer.Graphics.DrawPath(pen, gp);
+                    m_clip.IntersectMask(layer.ReadPixels(), m_deviceBounds);
+                }
+
+                return;
             }
 
             gp.Transform(m);
@@ -241,11 +258,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             int[] pixels = shading.Render(deviceMatrix(context.State.Ctm), area.Left, area.Top, area.Width, area.Height);
             using (Bitmap bitmap = new Bitmap(area.Width, area.Height, PixelFormat.Format32bppArgb))
             {
-                BitmapData data = bitmap.LockBits(new Rectangle(0, 0, area.Width, area.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-                for (int y = 0; y < area.Height; y++)
-                    Marshal.Copy(pixels, y * area.Width, data.Scan0 + y * data.Stride, area.Width);
-
-                bitmap.UnlockBits(data);
+                CanvasLayer.WritePixels(bitmap, pixels);
                 using (ImageAttributes attributes = alphaAttributes(context.State.FillAlpha))
                 {
                     paint(context, delegate(Graphics g)
@@ -290,6 +303,15 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
                 bitmap.Dispose();
                 bitmap = blocks;
             }
+            else if (pixelWidth < 1 || pixelHeight < 1)
+            {
+                // Samples are averaged over the device pixels they fall in, as a box filter.
+                int width = Math.Max(1, (int)Math.Ceiling(bitmap.Width * Math.Min(1, pixelWidth)));
+                int height = Math.Max(1, (int)Math.Ceiling(bitmap.Height * Math.Min(1, pixelHeight)));
+                Bitmap reduced = GdiImageConverter.Reduce(bitmap, width, height);
+                bitmap.Dispose();
+                bitmap = reduced;
+            }
 
             // The unit square, with the first image row at its top, in device pixels.
             PointF[] corners = { toPoint(device.Transform(0, 1)), toPoint(device.Transform(1, 1)), toPoint(device.Transform(0, 0)) };
@@ -323,7 +345,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private void paint(PageOperationContext context, Action<Graphics> draw)
     {
         PdfGraphicsState state = context.State;
-        bool direct = (state.BlendMode == null || state.BlendMode == "Normal") && !state.HasSoftMask;
+        bool direct = (state.BlendMode == null || state.BlendMode == "Normal") && !state.HasSoftMask && !m_clip.HasMask;
         if (direct)
         {
             Graphics target = currentGraphics();
@@ -332,10 +354,17 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             return;
         }
 
-        using (CanvasLayer layer = new CanvasLayer(m_deviceBounds))
+        Rectangle area = getVisibleRectangle();
+        if (area.Width <= 0 || area.Height <= 0)
+            return;
+
+        using (CanvasLayer layer = new CanvasLayer(area))
         {
             prepare(layer.Graphics, layer);
             draw(layer.Graphics);
+            if (m_clip.HasMask)
+                m_clip.ApplyMask(layer);
+
             composite(layer, context, 1);
         }
     }
@@ -424,22 +453,57 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     /// </summary>
     private void applySoftMask(CanvasLayer layer, PageOperationContext context)
     {
+        byte[] mask = getSoftMask(context);
+        if (mask == null)
+            return;
+
+        Rectangle bounds = layer.Bounds;
+        int[] pixels = layer.ReadPixels();
+        for (int y = 0; y < bounds.Height; y++)
+        {
+            int maskY = bounds.Top + y - m_deviceBounds.Top;
+            for (int x = 0; x < bounds.Width; x++)
+            {
+                int maskX = bounds.Left + x - m_deviceBounds.Left;
+                int value = maskX >= 0 && maskY >= 0 && maskX < m_deviceBounds.Width && maskY < m_deviceBounds.Height
+                    ? mask[maskY * m_deviceBounds.Width + maskX] : 0;
+                int i = y * bounds.Width + x;
+                int a = ByteMath.MultiplyByte((pixels[i] >> 24) & 0xFF, value);
+                pixels[i] = (pixels[i] & 0x00FFFFFF) | (a << 24);
+            }
+        }
+
+        layer.WritePixels(pixels);
+    }
+
+    /// <summary>
+    /// The soft mask of the state over the device: its group drawn on a layer (over the
+    /// backdrop colour for a luminosity mask), as luminosity or alpha values. A mask is made once
+    /// for each mask dictionary and matrix.
+    /// </summary>
+    private byte[] getSoftMask(PageOperationContext context)
+    {
         PdfGraphicsState state = context.State;
         PdfDictionaryImpl mask = (PdfDictionaryImpl)state.SoftMask;
+        SoftMaskKey key = new SoftMaskKey(mask, state.SoftMaskMatrix);
+        byte[] values;
+        if (m_softMasks.TryGetValue(key, out values))
+            return values;
+
         PdfStreamImpl group = m_document.GetStream(mask["G"]);
         if (group == null)
-            return;
+            return null;
 
         PdfNameImpl type = m_document.GetName(mask["S"]);
         bool luminosity = type == null || type.Value != "Alpha";
 
-        using (CanvasLayer maskLayer = new CanvasLayer(layer.Bounds))
+        using (CanvasLayer maskLayer = new CanvasLayer(m_deviceBounds))
         {
             if (luminosity)
                 maskLayer.Graphics.Clear(backdropColor(mask, group));
 
             CanvasClip clip = m_clip;
-            m_clip = new CanvasClip(new RectangleF(-1e7f, -1e7f, 2e7f, 2e7f));
+            m_clip = new CanvasClip(m_deviceBounds);
             m_layers.Push(maskLayer);
             try
             {
@@ -452,31 +516,25 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
                 m_clip = clip;
             }
 
-            int width = layer.Bounds.Width;
-            int height = layer.Bounds.Height;
             int[] maskPixels = maskLayer.ReadPixels();
-            int[] pixels = layer.ReadPixels();
-            for (int i = 0; i < pixels.Length; i++)
+            values = new byte[maskPixels.Length];
+            for (int i = 0; i < maskPixels.Length; i++)
             {
                 int m = maskPixels[i];
-                int value;
                 if (luminosity)
                 {
                     int r = (m >> 16) & 0xFF, g = (m >> 8) & 0xFF, b = m & 0xFF;
-                    value = (int)Math.Round(0.3 * r + 0.59 * g + 0.11 * b);
+                    values[i] = (byte)Math.Round(0.3 * r + 0.59 * g + 0.11 * b);
                 }
                 else
                 {
-                    value = (m >> 24) & 0xFF;
+                    values[i] = (byte)((m >> 24) & 0xFF);
                 }
-
-                int a = (pixels[i] >> 24) & 0xFF;
-                a = ByteMath.MultiplyByte(a, value);
-                pixels[i] = (pixels[i] & 0x00FFFFFF) | (a << 24);
             }
-
-            layer.WritePixels(pixels);
         }
+
+        m_softMasks[key] = values;
+        return values;
     }
 
     private Color backdropColor(PdfDictionaryImpl mask, PdfStreamImpl group)
@@ -580,6 +638,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         List<PdfPoint> points = path.Points;
         int index = 0;
         PointF current = PointF.Empty;
+        PointF start = PointF.Empty;
         bool open = false;
         foreach (PagePathSegment segment in path.Segments)
         {
@@ -588,6 +647,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
                 case PagePathSegment.MoveTo:
                     gp.StartFigure();
                     current = toPoint(points[index++]);
+                    start = current;
                     open = false;
                     break;
 
@@ -610,6 +670,10 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
                 case PagePathSegment.Close:
                     if (open)
                         gp.CloseFigure();
+
+                    // A segment after the close starts at the start of the closed subpath.
+                    gp.StartFigure();
+                    current = start;
                     open = false;
                     break;
             }
@@ -621,5 +685,35 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private static PointF toPoint(PdfPoint point)
     {
         return new PointF((float)point.X, (float)point.Y);
+    }
+
+    /// <summary>
+    /// A soft mask dictionary with the CTM it was set under.
+    /// </summary>
+    private struct SoftMaskKey : IEquatable<SoftMaskKey>
+    {
+        private readonly PdfDictionaryImpl m_mask;
+        private readonly PdfMatrix m_matrix;
+
+        public SoftMaskKey(PdfDictionaryImpl mask, PdfMatrix matrix)
+        {
+            m_mask = mask;
+            m_matrix = matrix;
+        }
+
+        public bool Equals(SoftMaskKey other)
+        {
+            return ReferenceEquals(m_mask, other.m_mask) && m_matrix.Equals(other.m_matrix);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is SoftMaskKey && Equals((SoftMaskKey)obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(m_mask) ^ m_matrix.GetHashCode();
+        }
     }
 }

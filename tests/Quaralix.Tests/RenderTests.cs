@@ -12,49 +12,14 @@ namespace Quaralix.Tests
 {
     public class RenderTests
     {
-        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
-
-        /// <summary>
-        /// A one-page PDF, 100 × 100 points: object 1 the catalog (with the given extra entries),
-        /// 2 the page tree, 3 the page, 4 the content; the extra objects are numbered from 5.
-        /// </summary>
-        private static byte[] pdfWith(string catalogEntries, string pageEntries, string resources, string content, params string[] objects)
-        {
-            var bodies = new List<string>
-            {
-                "<< /Type /Catalog /Pages 2 0 R " + catalogEntries + " >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 100 100] >>",
-                "<< /Type /Page /Parent 2 0 R /Resources " + resources + " /Contents 4 0 R " + pageEntries + " >>",
-                stream("", content),
-            };
-            bodies.AddRange(objects);
-
-            var output = new StringBuilder("%PDF-1.7\n");
-            var offsets = new List<int>();
-            for (int i = 0; i < bodies.Count; i++)
-            {
-                offsets.Add(output.Length);
-                output.Append(i + 1).Append(" 0 obj\n").Append(bodies[i]).Append("\nendobj\n");
-            }
-
-            int xref = output.Length;
-            output.Append("xref\n0 ").Append(bodies.Count + 1).Append("\n0000000000 65535 f \n");
-            foreach (int offset in offsets)
-                output.Append(offset.ToString("D10")).Append(" 00000 n \n");
-
-            output.Append("trailer\n<< /Size ").Append(bodies.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n")
-                .Append(xref).Append("\n%%EOF\n");
-            return Latin1.GetBytes(output.ToString());
-        }
-
         private static byte[] pdf(string resources, string content, params string[] objects)
         {
-            return pdfWith("", "", resources, content, objects);
+            return TestFiles.OnePagePdf(100, 100, resources, content, "", objects);
         }
 
         private static string stream(string dictionary, string data)
         {
-            return "<< " + dictionary + " /Length " + data.Length + " >>\nstream\n" + data + "\nendstream";
+            return TestFiles.Stream(dictionary, TestFiles.Latin1.GetBytes(data));
         }
 
         /// <summary>
@@ -133,9 +98,9 @@ namespace Quaralix.Tests
         {
             // A 2 × 2 RGB image whose soft mask hides its bottom right, and a grey image with an
             // inverted decode array; a stencil mask paints the fill colour.
-            string rgb = Latin1.GetString(new byte[] { 255, 0, 0, 0, 255, 0, 0, 0, 255, 255, 255, 0 });
-            string mask = Latin1.GetString(new byte[] { 255, 255, 255, 0 });
-            string gray = Latin1.GetString(new byte[] { 0, 255 });
+            string rgb = TestFiles.Latin1.GetString(new byte[] { 255, 0, 0, 0, 255, 0, 0, 0, 255, 255, 255, 0 });
+            string mask = TestFiles.Latin1.GetString(new byte[] { 255, 255, 255, 0 });
+            string gray = TestFiles.Latin1.GetString(new byte[] { 0, 255 });
             byte[] file = pdf("<< /XObject << /A 5 0 R /B 7 0 R >> >>",
                 "q 50 0 0 50 0 50 cm /A Do Q q 50 0 0 50 50 50 cm /B Do Q " +
                 "0 0 1 rg q 50 0 0 50 0 0 cm BI /W 2 /H 1 /IM true /BPC 1 ID \u0080 EI Q",
@@ -154,19 +119,25 @@ namespace Quaralix.Tests
         }
 
         [Fact]
-        public void TextIsFilledFromTheGlyphOutlinesAndClipsInClipModes()
+        public void TextIsFilledFromGlyphOutlinesOrType3ProceduresAndClipsInClipModes()
         {
-            // A big filled I of Helvetica; then text in mode 7 clips a green fill to its glyphs.
-            byte[] file = pdf("<< /Font << /F 5 0 R >> >>",
-                "BT /F 80 Tf 10 30 Td 1 0 0 rg (I) Tj ET " +
+            // A big filled I of Helvetica; a Type 3 glyph (a square of half the em) in blue;
+            // then text in mode 7 clips a green fill to its glyphs.
+            byte[] file = pdf("<< /Font << /F 5 0 R /T 6 0 R >> >>",
+                "BT /F 80 Tf 10 30 Td 1 0 0 rg (I) Tj ET BT /T 20 Tf 80 80 Td 0 0 1 rg (a) Tj ET " +
                 "BT /F 80 Tf 7 Tr 50 30 Td (I) Tj ET 0 1 0 rg 0 0 100 100 re f",
-                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>");
-            Color[] c = render(file, 72, 19, 50, 40, 50, 59, 50, 75, 20, 45, 50);
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Type /Font /Subtype /Type3 /FontBBox [0 0 1000 1000] /FontMatrix [0.001 0 0 0.001 0 0] /FirstChar 97 /LastChar 97 " +
+                "/Widths [1000] /Encoding << /Differences [97 /square] >> /CharProcs << /square 7 0 R >> >>",
+                stream("", "1000 0 d0 0 0 500 500 re f"));
+            Color[] c = render(file, 72, 19, 50, 40, 50, 59, 50, 75, 20, 45, 50, 85, 15, 95, 15);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
             assertColor(0, 255, 0, c[2]);
             assertColor(255, 255, 255, c[3]);
             assertColor(255, 255, 255, c[4]);
+            assertColor(0, 0, 255, c[5]);
+            assertColor(255, 255, 255, c[6]);
         }
 
         [Fact]
@@ -174,7 +145,7 @@ namespace Quaralix.Tests
         {
             // Axial red to blue across the top left square; radial, not extended, in the top
             // right; a free-form triangle (type 4) in the bottom half.
-            string triangle = Latin1.GetString(new byte[]
+            string triangle = TestFiles.Latin1.GetString(new byte[]
             {
                 0, 0, 0, 0, 0, 255, 0, 0,
                 0, 255, 255, 0, 0, 0, 255, 0,
@@ -201,18 +172,20 @@ namespace Quaralix.Tests
         public void TilingAndShadingPatternsFillPaths()
         {
             // A 20 × 20 cell with a red square in its lower left corner fills the top half; a
-            // grey axial shading pattern fills the bottom half.
+            // grey axial shading pattern fills the bottom quarter and strokes a line above it.
             byte[] file = pdf("<< /Pattern << /T 5 0 R /S 6 0 R >> >>",
-                "/Pattern cs /T scn 0 50 100 50 re f /S scn 0 0 100 50 re f",
+                "/Pattern cs /T scn 0 50 100 50 re f /S scn 0 0 100 25 re f /Pattern CS /S SCN 10 w 0 37 m 100 37 l S",
                 stream("/PatternType 1 /PaintType 1 /TilingType 1 /BBox [0 0 20 20] /XStep 20 /YStep 20 /Resources << >>", "1 0 0 rg 0 0 10 10 re f"),
                 "<< /PatternType 2 /Shading << /ShadingType 2 /ColorSpace /DeviceGray /Coords [0 0 100 0] /Function << /FunctionType 2 /Domain [0 1] /C0 [0] /C1 [1] /N 1 >> /Extend [true true] >> >>");
-            Color[] c = render(file, 72, 5, 35, 15, 35, 5, 45, 45, 15, 25, 75, 75, 75);
+            Color[] c = render(file, 72, 5, 35, 15, 35, 5, 45, 45, 15, 25, 85, 75, 85, 75, 63, 75, 55);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
             assertColor(255, 255, 255, c[2]);
             assertColor(255, 0, 0, c[3]);
             assertColor(64, 64, 64, c[4]);
             assertColor(191, 191, 191, c[5]);
+            assertColor(191, 191, 191, c[6]);
+            assertColor(255, 255, 255, c[7]);
         }
 
         [Theory]
@@ -247,14 +220,20 @@ namespace Quaralix.Tests
             // A red appearance fitted onto the annotation's rectangle; a blue square in a
             // section of a layer the default configuration turns off, and a green one in a layer
             // left on.
-            byte[] file = pdfWith("/OCProperties << /OCGs [6 0 R 7 0 R] /D << /OFF [6 0 R] >> >>",
-                "/Annots [5 0 R]",
-                "<< /Properties << /Off 6 0 R /On 7 0 R >> >>",
-                "/OC /Off BDC 0 0 1 rg 0 0 50 50 re f EMC /OC /On BDC 0 1 0 rg 50 0 50 50 re f EMC",
-                "<< /Type /Annot /Subtype /Square /Rect [50 50 100 100] /AP << /N 8 0 R >> >>",
-                "<< /Type /OCG /Name (Off) >>",
-                "<< /Type /OCG /Name (On) >>",
-                stream("/Type /XObject /Subtype /Form /BBox [0 0 10 10]", "1 0 0 rg 0 0 10 10 re f"));
+            var objects = new SortedDictionary<int, string>
+            {
+                { 1, "<< /Type /Catalog /Pages 2 0 R /OCProperties << /OCGs [6 0 R 7 0 R] /D << /OFF [6 0 R] >> >> >>" },
+                { 2, "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 100 100] >>" },
+                { 3, "<< /Type /Page /Parent 2 0 R /Resources << /Properties << /Off 6 0 R /On 7 0 R >> >> /Contents 4 0 R /Annots [5 0 R] >>" },
+                { 4, stream("", "/OC /Off BDC 0 0 1 rg 0 0 50 50 re f EMC /OC /On BDC 0 1 0 rg 50 0 50 50 re f EMC") },
+                { 5, "<< /Type /Annot /Subtype /Square /Rect [50 50 100 100] /AP << /N 8 0 R >> >>" },
+                { 6, "<< /Type /OCG /Name (Off) >>" },
+                { 7, "<< /Type /OCG /Name (On) >>" },
+                { 8, stream("/Type /XObject /Subtype /Form /BBox [0 0 10 10]", "1 0 0 rg 0 0 10 10 re f") },
+            };
+            var text = new StringBuilder("%PDF-1.7\n");
+            TestFiles.AppendSection(text, objects, "<< /Size 9 /Root 1 0 R >>");
+            byte[] file = TestFiles.Latin1.GetBytes(text.ToString());
             Color[] c = render(file, 72, 75, 25, 25, 25, 25, 75, 75, 75);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
@@ -267,8 +246,8 @@ namespace Quaralix.Tests
         {
             // The crop box is the left half; the page turns by 90 degrees, so its top (red)
             // comes to the right.
-            byte[] file = pdfWith("", "/CropBox [0 0 50 100] /Rotate 90",
-                "<< >>", "1 0 0 rg 0 75 50 25 re f 0 0 1 rg 50 0 50 100 re f");
+            byte[] file = TestFiles.OnePagePdf(100, 100, "<< >>", "1 0 0 rg 0 75 50 25 re f 0 0 1 rg 50 0 50 100 re f",
+                "/CropBox [0 0 50 100] /Rotate 90");
             Color[] c = render(file, 72, 90, 10, 10, 10, 60, 45);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);

@@ -117,6 +117,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             get { return m_state.StrokeOpacity; }
             set
             {
+                // An unchanged opacity needs no graphics state (nor PDF 1.4).
+                if (clampFraction(value) == m_state.StrokeOpacity)
+                    return;
+
                 m_state.StrokeOpacity = clampFraction(value);
                 setOpacity("CA", m_state.StrokeOpacity);
             }
@@ -130,6 +134,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             get { return m_state.FillOpacity; }
             set
             {
+                // An unchanged opacity needs no graphics state (nor PDF 1.4).
+                if (clampFraction(value) == m_state.FillOpacity)
+                    return;
+
                 m_state.FillOpacity = clampFraction(value);
                 setOpacity("ca", m_state.FillOpacity);
             }
@@ -283,7 +291,27 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             appendLine("ET");
 
             double width = font.GetTextWidth(text) * size / 1000;
+            CreatedFont created = font as CreatedFont;
+            double linePosition;
+            double lineThickness;
+            if (created != null && created.Underline && created.GetUnderlineMetrics(out linePosition, out lineThickness))
+                drawTextLine(position.X, baseline, width, linePosition, lineThickness, size);
+
+            if (created != null && created.Strikeout && created.GetStrikeoutMetrics(out linePosition, out lineThickness))
+                drawTextLine(position.X, baseline, width, linePosition, lineThickness, size);
+
             m_state.TextPosition = new PdfPoint(position.X + width, position.Y);
+        }
+
+        /// <summary>
+        /// Fills the underline or strikeout of text: a bar of the text's width centred on the
+        /// position (in glyph space, above the baseline when positive).
+        /// </summary>
+        private void drawTextLine(double x, double baseline, double width, double position, double thickness, double fontSize)
+        {
+            double top = baseline - (position + thickness / 2) * fontSize / 1000;
+            append(format(x), format(top), format(width), format(thickness * fontSize / 1000), "re");
+            appendLine("f");
         }
 
         /// <summary>

@@ -125,8 +125,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
                 first = false;
             }
 
-            // For pairs "12 0 15 40" the header is 10 bytes long, so First is 10 and object data
-            // starts at byte 10.
+            // A space ends the header, so an object that starts with a digit is not read as part
+            // of the last offset: for pairs "12 0 15 40" First is 11.
+            stream.WriteByte((byte)' ');
             m_offsetForFirstObject = (int)stream.Position;
 
             StreamUtils.WriteTo(provider.GetCopyBuffer(), m_intermediateStream, stream);

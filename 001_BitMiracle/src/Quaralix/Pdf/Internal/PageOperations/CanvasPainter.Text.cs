@@ -170,7 +170,19 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             double scale = state.HorizontalScaling / 100;
             int mode = state.RenderingMode;
             Type3FontDictionary type3 = font as Type3FontDictionary;
-            FT_Face face = type3 == null ? font.Face : null;
+            FT_Face face = null;
+            if (type3 == null)
+            {
+                try
+                {
+                    face = font.Face;
+                }
+                catch (FreeTypeException e)
+                {
+                    Log.Warn(string.Format("Font {0} cannot be read: {1}", font.BaseFont, e.Message));
+                }
+            }
+
             PagePath glyphs = new PagePath();
 
             for (int i = 0; i < chunk.Length; i++)

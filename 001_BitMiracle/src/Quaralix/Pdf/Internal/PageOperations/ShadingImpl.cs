@@ -26,6 +26,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
         private readonly bool m_extendStart;
         private readonly bool m_extendEnd;
         private readonly PdfMatrix m_functionMatrix = PdfMatrix.Identity;
+        private PdfMatrix m_functionInverse = PdfMatrix.Identity;
         private int[] m_lookup;
         private List<MeshVertex[]> m_triangles;
 
@@ -119,9 +120,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                 return pixels;
             }
 
+            // A matrix that cannot be inverted paints nothing.
             PdfMatrix inverse = shadingToDevice;
-            inverse.Invert();
-            double[] rgb = new double[3];
+            PdfMatrix functionInverse = m_functionMatrix;
+            if (!tryInvert(ref inverse) || !tryInvert(ref functionInverse))
+                return pixels;
+
+            m_functionInverse = functionInverse;
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
@@ -132,6 +137,16 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             }
 
             return pixels;
+        }
+
+        private static bool tryInvert(ref PdfMatrix matrix)
+        {
+            double det = matrix.Determinant;
+            if (det == 0 || double.IsNaN(det) || double.IsInfinity(det))
+                return false;
+
+            matrix.Invert();
+            return true;
         }
 
         private void addFunction(PdfObjectImpl functionObject)
@@ -183,9 +198,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
         {
             if (m_type == 1)
             {
-                PdfMatrix inverse = m_functionMatrix;
-                inverse.Invert();
-                PdfPoint p = inverse.Transform(x, y);
+                PdfPoint p = m_functionInverse.Transform(x, y);
                 if (p.X < m_domain[0] || p.X > m_domain[1] || p.Y < m_domain[2] || p.Y > m_domain[3])
                     return 0;
 

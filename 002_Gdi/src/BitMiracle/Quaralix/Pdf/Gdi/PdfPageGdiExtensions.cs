@@ -14,7 +14,8 @@ namespace BitMiracle.Quaralix.Pdf.Gdi
     public static class PdfPageGdiExtensions
     {
         /// <summary>
-        /// Draws a page on the specified drawing surface.
+        /// Draws a page on the specified drawing surface: a point of the page is a unit of the
+        /// surface's transform (on an untransformed bitmap, a pixel).
         /// </summary>
         /// <param name="page">The page to draw.</param>
         /// <param name="g">The drawing surface.</param>
@@ -34,7 +35,8 @@ namespace BitMiracle.Quaralix.Pdf.Gdi
             using (GdiCanvas canvas = new GdiCanvas(graphicsProvider, g, null, supported))
             {
                 // The resolutions of the surface go into the draw options, which scale the page
-                // from points to pixels.
+                // from points to pixels; the canvas applies the DPI scale back, so a point of the
+                // page is a unit of the Graphics.
                 PdfDrawOptions options = PdfDrawOptions.Create();
                 options.HorizontalResolution = g.DpiX;
                 options.VerticalResolution = g.DpiY;

@@ -1,0 +1,55 @@
+using System.Drawing;
+using System.IO;
+using BitMiracle.Quaralix.Pdf;
+using BitMiracle.Quaralix.Pdf.Gdi;
+using BitMiracle.Quaralix.Pdf.Layout;
+using Xunit;
+
+namespace Quaralix.Tests
+{
+    /// <summary>
+    /// Faults once seen in drawing on pages, in the layout add-on and in the GDI+ add-on.
+    /// </summary>
+    public class DrawingAndLayoutFaultTests
+    {
+        [Fact]
+        public void OpaqueDrawingKeepsTheVersionAsked()
+        {
+            // The layout sets the opacity of each text run, 100 by default; an opacity that does
+            // not change needs no transparency, so the document stays at PDF 1.3.
+            string path = TestFiles.TempPath("DrawingAndLayoutFaultTests", "version.pdf");
+            PdfDocumentBuilder.Create().Version(PdfVersion.Pdf13).Generate(path, document =>
+                document.Pages(page => page.Content().Border(b => b.Thickness(1)).Text("Opaque")));
+
+            Assert.Contains("PDF Version: 1.3", TestFiles.Qpdf("--check " + path));
+        }
+
+        [Fact]
+        public void UnderlineAndStrikeoutFontsDrawTheirLines()
+        {
+            string path = TestFiles.TempPath("DrawingAndLayoutFaultTests", "lines.pdf");
+            using (var doc = new PdfDocument())
+            {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
+                canvas.FontSize = 40;
+                canvas.Font = doc.AddFont("Liberation Sans", FontStyle.Underline);
+                canvas.TextPosition = new PdfPoint(10, 10);
+                canvas.DrawString("x      x", null);
+                canvas.Font = doc.AddFont("Liberation Sans", FontStyle.Strikeout);
+                canvas.TextPosition = new PdfPoint(10, 100);
+                canvas.DrawString("x      x", null);
+                doc.Save(path);
+            }
+
+            // Between the letters there are only spaces: what is dark there is the line, below
+            // the baseline for the underline and across the middle for the strikeout.
+            using (Bitmap page = TestFiles.Render(path))
+            {
+                Assert.True(TestFiles.DarkPixels(page, 40, 48, 40, 10) > 0);
+                Assert.Equal(0, TestFiles.DarkPixels(page, 40, 10, 40, 36));
+                Assert.True(TestFiles.DarkPixels(page, 40, 115, 40, 20) > 0);
+                Assert.Equal(0, TestFiles.DarkPixels(page, 40, 138, 40, 12));
+            }
+        }
+    }
+}
