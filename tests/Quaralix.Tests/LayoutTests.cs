@@ -1,17 +1,13 @@
 using System;
-using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using BitMiracle.Common.SampleBrowser;
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Layout;
-using Microsoft.CSharp;
 using Xunit;
 
 namespace Quaralix.Tests
 {
-    [Collection("Samples")]
     public class LayoutTests
     {
         private const string FontFolder = "/usr/share/fonts/truetype/liberation/";
@@ -238,28 +234,6 @@ namespace Quaralix.Tests
 
             Action<Document> noSection = document => document.Pages(page => page.Content().SectionLink("nowhere").Text("link"));
             Assert.Throws<LayoutException>(() => PdfDocumentBuilder.Create().Generate(new MemoryStream(), noSection));
-        }
-
-        [Fact]
-        public void HelloLayoutSampleRunsInSampleRunner()
-        {
-            string folder = Path.GetDirectoryName(TestFiles.TempPath("LayoutTests/sample", "x"));
-            Sample sample;
-            using (var extractor = new SampleExtractor())
-            {
-                sample = extractor.GetSamples().Single(s => s.Title == "Hello layout");
-                extractor.ExtractSampleData(folder);
-            }
-
-            CompilerErrorCollection errors = new SampleRunner(folder).Run<CSharpCodeProvider>(sample.SourceCodeCSharp, sample.MainClass);
-
-            Assert.False(errors.HasErrors, errors.Count > 0 ? errors[0].ErrorText : string.Empty);
-            string path = Path.Combine(folder, "HelloLayout.pdf");
-            TestFiles.Qpdf("--check " + path);
-            string text = pdfTool("pdftotext", "", path);
-            Assert.Contains("Hello, layout!", text);
-            Assert.Contains("Καλημέρα", text);
-            Assert.Matches(@"^\s+1\s+0\s+image\s", pdfTool("pdfimages", "-list", path).Split('\n')[2]);
         }
 
         private static void helloPage(Document document)

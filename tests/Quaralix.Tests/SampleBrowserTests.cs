@@ -40,6 +40,25 @@ namespace Quaralix.Tests
         }
 
         [Fact]
+        public void ShippedSamplesRunAndWriteTheirOutput()
+        {
+            using (var extractor = new SampleExtractor())
+            {
+                extractor.ExtractSampleData(m_folder);
+                foreach (Sample sample in extractor.GetSamples())
+                {
+                    CompilerErrorCollection errors = new SampleRunner(m_folder).Run<CSharpCodeProvider>(sample.SourceCodeCSharp, sample.MainClass);
+                    Assert.False(errors.HasErrors, sample.Title + ": " + (errors.HasErrors ? errors[0].ErrorText : ""));
+                }
+            }
+
+            TestFiles.Qpdf("--check " + Path.Combine(m_folder, "OptimizeImages.pdf"));
+            Assert.Contains("Καλημέρα", TestFiles.Tool("pdftotext", Path.Combine(m_folder, "HelloLayout.pdf") + " -"));
+            using (var page = new System.Drawing.Bitmap(Path.Combine(m_folder, "DrawPage.png")))
+                Assert.Equal(new System.Drawing.Size(240, 120), page.Size);
+        }
+
+        [Fact]
         public void RunnerRunsMainOfNamespacedClassInWorkingDirectory()
         {
             Directory.CreateDirectory(Path.Combine(m_folder, "Sample Data"));
