@@ -166,6 +166,20 @@ namespace Quaralix.Tests
         }
 
         [Fact]
+        public void StandardFontWithoutWidthsIsMeasuredInItsSubstitute()
+        {
+            // Liberation Serif names no glyph "space"; its Unicode cmap has the character.
+            byte[] file = pdf("<< /F1 5 0 R >>", "BT /F1 24 Tf 20 250 Td (a b) Tj ET", "",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Times-Bold /Encoding /WinAnsiEncoding >>");
+            using (var doc = new PdfDocument(new MemoryStream(file)))
+            {
+                FontDictionary font = fonts(doc).Single().Impl.GetMainDictionary();
+                Assert.Equal(250, font.GetCharWidth(' '));
+                Assert.Equal(500, font.GetCharWidth('a'));
+            }
+        }
+
+        [Fact]
         public void CompositeFontWidthsComeFromWThenDW()
         {
             byte[] file = pdf("<< /F1 5 0 R >>", "", "",

@@ -267,7 +267,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             Glyph glyph = GetGlyph((byte)ch);
 
             long glyphIndex = glyph.Index;
-            if (glyph.Named)
+            if (glyph.Named && glyphIndex == 0)
                 glyphIndex = FT_Face.FT_Get_Name_Index(Face, glyph.Name);
 
             // If the glyph index is invalid width is set as zero (missing.notdef in PDF reference, Type 1 Font)

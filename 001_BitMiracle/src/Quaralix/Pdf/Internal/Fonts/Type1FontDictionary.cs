@@ -55,7 +55,16 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             }
 
             if (name != null)
-                return new Glyph(name, FT_Face.FT_Get_Name_Index(face, name));
+            {
+                // A substitute program may lack the name (Liberation has no "space"), but its
+                // Unicode cmap still has the character.
+                int index = FT_Face.FT_Get_Name_Index(face, name);
+                string unicode = index == 0 ? GlyphNames.ToUnicode(name) : null;
+                if (unicode != null && unicode.Length == 1 && FT_Face.FT_Select_Charmap(face, FT_Encoding.FT_ENCODING_UNICODE) == 0)
+                    index = FT_Face.FT_Get_Char_Index(face, unicode[0]);
+
+                return new Glyph(name, index);
+            }
 
             return new Glyph(".notdef", 0);
         }

@@ -230,7 +230,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             Glyph g = glyph.Glyph;
             if (g != null)
             {
-                if (g.Named)
+                if (g.Named && g.Index == 0)
                     index = FT_Face.FT_Get_Name_Index(face, g.Name);
                 else
                     index = g.Index;
