@@ -25,6 +25,24 @@ namespace Quaralix.Tests
         }
 
         [Fact]
+        public void RoundedRectangleOfNegativeSizeIsRounded()
+        {
+            string path = TestFiles.TempPath("DrawingAndLayoutFaultTests", "rounded.pdf");
+            using (var doc = new PdfDocument())
+            {
+                doc.Pages[0].Canvas.DrawRectangle(new PdfRectangle(100, 100, -50, -50), 10, PdfDrawMode.Fill);
+                doc.Save(path);
+            }
+
+            using (Bitmap page = TestFiles.Render(path))
+            {
+                Assert.Equal(0, TestFiles.DarkPixels(page, 50, 50, 2, 2));
+                Assert.Equal(0, TestFiles.DarkPixels(page, 44, 44, 4, 4));
+                Assert.Equal(4, TestFiles.DarkPixels(page, 74, 74, 2, 2));
+            }
+        }
+
+        [Fact]
         public void UnderlineAndStrikeoutFontsDrawTheirLines()
         {
             string path = TestFiles.TempPath("DrawingAndLayoutFaultTests", "lines.pdf");

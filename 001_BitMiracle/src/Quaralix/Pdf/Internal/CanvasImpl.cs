@@ -230,10 +230,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             if (rect == null)
                 throw new ArgumentNullException("rect");
 
-            double x = rect.X;
-            double y = rect.Y;
-            double w = rect.Width;
-            double h = rect.Height;
+            // A negative width or height counts from the other edge.
+            double x = Math.Min(rect.X, rect.X + rect.Width);
+            double y = Math.Min(rect.Y, rect.Y + rect.Height);
+            double w = Math.Abs(rect.Width);
+            double h = Math.Abs(rect.Height);
             double r = Math.Min(radius, Math.Min(Math.Abs(w), Math.Abs(h)) / 2);
             if (r <= 0)
             {
