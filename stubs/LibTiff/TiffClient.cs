@@ -1,7 +1,8 @@
 // Stand-in for the TIFF library's Tiff class (namespace BitMiracle.LibTiff.Classic): opening a TIFF
 // over a TiffStream, directories, and scanline, strip, tile and RGBA reading and writing. Each call
 // hands on to Debian's libtiff6: TIFFClientOpenExt with managed read/write/seek/close/size
-// procedures over the TiffStream, and per-handle error and warning handlers that pass libtiff's
+// procedures over the TiffStream (a file opened for reading is mapped as a copy of the whole
+// stream), and per-handle error and warning handlers that pass libtiff's
 // formatted messages to the TiffErrorHandler given to ClientOpen. An exception thrown by that
 // handler (or by the stream) is kept while libtiff unwinds and rethrown when the call returns.
 using System;
@@ -513,12 +514,38 @@ namespace BitMiracle.LibTiff.Classic
 
         private static int mapProc(IntPtr self, IntPtr basePointer, IntPtr size)
         {
-            // No memory mapping: libtiff reads through readProc.
-            return 0;
+            // libtiff reads a file opened for reading from a copy of the whole stream: read
+            // through readProc, uncompressed tiles of less than a few kilobytes fail in libtiff.
+            Tiff tif = fromHandle(self);
+            try
+            {
+                int length = checked((int)tif.m_stream.Size(tif.m_clientData));
+                byte[] data = new byte[length];
+                tif.m_stream.Seek(tif.m_clientData, 0, SeekOrigin.Begin);
+                int total = 0;
+                int read = 1;
+                while (total < length && read > 0)
+                {
+                    read = tif.m_stream.Read(tif.m_clientData, data, total, length - total);
+                    total += Math.Max(read, 0);
+                }
+
+                IntPtr memory = Marshal.AllocHGlobal(Math.Max(total, 1));
+                Marshal.Copy(data, 0, memory, total);
+                Marshal.WriteIntPtr(basePointer, memory);
+                Marshal.WriteInt64(size, total);
+                return 1;
+            }
+            catch (Exception e)
+            {
+                tif.keep(e);
+                return 0;
+            }
         }
 
         private static void unmapProc(IntPtr self, IntPtr basePointer, ulong size)
         {
+            Marshal.FreeHGlobal(basePointer);
         }
 
         private static int errorProc(IntPtr tifHandle, IntPtr self, IntPtr module, IntPtr format, IntPtr argumentList)
