@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Internal;
+using BitMiracle.Quaralix.Pdf.Internal.Images;
 
 /// <summary>
 /// Composites 32bpp ARGB bitmaps one row at a time using the separable blend formulas of PDF.
@@ -69,23 +70,23 @@ internal static class BlendModeBlender
 
             // Each row is locked as Format32bppArgb, so the byte order is always B, G, R, A and a
             // row is Width * 4 bytes long.
-            using (BitmapLock data = new BitmapLock(sourceBitmap, original, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb))
+            using (BitmapLocker data = new BitmapLocker(sourceBitmap, original, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb))
             {
                 if (source == null)
                     source = new byte[rectangle.Width * 4];
 
-                Marshal.Copy(data.Data.Scan0, source, 0, source.Length);
+                Marshal.Copy(data.ImageData.Scan0, source, 0, source.Length);
 
-                using (BitmapLock data1 = new BitmapLock(destinationBitmap, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
+                using (BitmapLocker data1 = new BitmapLocker(destinationBitmap, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
                 {
                     if (destination == null)
                         destination = new byte[source.Length];
 
-                    Marshal.Copy(data1.Data.Scan0, destination, 0, destination.Length);
+                    Marshal.Copy(data1.ImageData.Scan0, destination, 0, destination.Length);
                     action(source, destination, destination.Length);
                     // The changed row is copied back while the destination lock is still held, and
                     // the lock's dispose call commits it.
-                    Marshal.Copy(destination, 0, data1.Data.Scan0, destination.Length);
+                    Marshal.Copy(destination, 0, data1.ImageData.Scan0, destination.Length);
                 }
             }
         }

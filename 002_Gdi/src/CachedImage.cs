@@ -1,40 +1,24 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
-using System.IO;
 
 [SuppressMessage("Major Code Smell", "S3881:\"IDisposable\" should be implemented correctly")]
 internal class CachedImage : IDisposable
 {
-    private readonly Stream stream;
     private readonly Bitmap bitmap;
 
     /// <summary>
-    /// Takes ownership of the stream. If decoding fails, the stream is disposed before the
-    /// exception is rethrown.
+    /// Takes ownership of the bitmap decoded from an image.
     /// </summary>
-    public CachedImage(Stream s, bool canDrawStream, bool isRGB, ILayerFactory log)
+    public CachedImage(Bitmap bitmap)
     {
-        stream = s;
-
-        try
-        {
-            bitmap = ImageDecoder.Decode(s, canDrawStream, isRGB, log);
-        }
-        catch
-        {
-            Dispose();
-            throw;
-        }
+        this.bitmap = bitmap;
     }
 
     public Bitmap Bitmap { get => bitmap; }
 
     public void Dispose()
     {
-        // The null check is needed because Dispose can run from the constructor before the bitmap
-        // has been assigned.
-        bitmap?.Dispose();
-        stream.Dispose();
+        bitmap.Dispose();
     }
 }

@@ -3,21 +3,31 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
+using BitMiracle.Quaralix.Pdf.Internal;
+using BitMiracle.Quaralix.Pdf.Internal.Images;
+
 /// <summary>
-/// A transparent ARGB bitmap over a rectangle of device pixels, with its Graphics.
+/// A transparent ARGB bitmap over a rectangle of device pixels, with its Graphics. The bitmap
+/// has 72 dpi, so the offset of the layer, the top left of the rectangle, is in pixels.
 /// </summary>
-internal sealed partial class CanvasLayer : IDisposable
+internal sealed partial class CanvasLayer : LayerGraphics, IDisposable
 {
+    private const double Dpi = 72;
+
     private readonly Rectangle m_bounds;
     private readonly Bitmap m_bitmap;
-    private readonly Graphics m_graphics;
 
-    public CanvasLayer(Rectangle bounds)
+    public CanvasLayer(Rectangle bounds, IDocument document)
+        : this(bounds, GraphicsHelper.CreateBitmap(new Size(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height)), Dpi, Dpi, document))
+    {
+    }
+
+    private CanvasLayer(Rectangle bounds, Bitmap bitmap)
+        : base(Graphics.FromImage(bitmap), bounds.Location, bounds.Location)
     {
         m_bounds = bounds;
-        m_bitmap = new Bitmap(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height), PixelFormat.Format32bppArgb);
-        m_graphics = Graphics.FromImage(m_bitmap);
-        m_graphics.Clear(Color.Transparent);
+        m_bitmap = bitmap;
+        ClearCanvas();
     }
 
     public Rectangle Bounds
@@ -30,14 +40,9 @@ internal sealed partial class CanvasLayer : IDisposable
         get { return m_bitmap; }
     }
 
-    public Graphics Graphics
-    {
-        get { return m_graphics; }
-    }
-
     public int[] ReadPixels()
     {
-        m_graphics.Flush();
+        Canvas.Flush();
         return ReadPixels(m_bitmap);
     }
 
@@ -54,10 +59,10 @@ internal sealed partial class CanvasLayer : IDisposable
         int width = bitmap.Width;
         int height = bitmap.Height;
         int[] pixels = new int[width * height];
-        using (BitmapLock locked = new BitmapLock(bitmap, new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb))
+        using (BitmapLocker locked = new BitmapLocker(bitmap, new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb))
         {
             for (int y = 0; y < height; y++)
-                Marshal.Copy(locked.Data.Scan0 + y * locked.Data.Stride, pixels, y * width, width);
+                Marshal.Copy(locked.ImageData.Scan0 + y * locked.ImageData.Stride, pixels, y * width, width);
         }
 
         return pixels;
@@ -70,16 +75,16 @@ internal sealed partial class CanvasLayer : IDisposable
     {
         int width = bitmap.Width;
         int height = bitmap.Height;
-        using (BitmapLock locked = new BitmapLock(bitmap, new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb))
+        using (BitmapLocker locked = new BitmapLocker(bitmap, new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb))
         {
             for (int y = 0; y < height; y++)
-                Marshal.Copy(pixels, y * width, locked.Data.Scan0 + y * locked.Data.Stride, width);
+                Marshal.Copy(pixels, y * width, locked.ImageData.Scan0 + y * locked.ImageData.Stride, width);
         }
     }
 
     public void Dispose()
     {
-        m_graphics.Dispose();
+        Canvas.Dispose();
         m_bitmap.Dispose();
     }
 }

@@ -29,7 +29,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private readonly IDocument m_document;
     private readonly Graphics m_graphics;
     private readonly bool m_needsBlending;
-    private readonly System.Drawing.Drawing2D.GraphicsState m_savedGraphics;
+    private readonly GraphicsState4 m_savedGraphics;
     private readonly Stack<CanvasClip> m_savedClips = new Stack<CanvasClip>();
     private readonly Stack<CanvasLayer> m_layers = new Stack<CanvasLayer>();
     private readonly Dictionary<SoftMaskKey, byte[]> m_softMasks = new Dictionary<SoftMaskKey, byte[]>();
@@ -38,6 +38,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private Rectangle m_deviceBounds;
     private CanvasClip m_clip = new CanvasClip(new RectangleF(-1e7f, -1e7f, 2e7f, 2e7f));
     private CanvasLayer m_pageLayer;
+    private DisposableDictionary<int> m_images;
 
     public GdiCanvas(IDocument document, Graphics g, Bitmap page, bool needsBlending)
     {
@@ -47,7 +48,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         m_document = document;
         m_graphics = g;
         m_needsBlending = needsBlending;
-        m_savedGraphics = g.Save();
+        m_savedGraphics = new GraphicsState4(g, null);
     }
 
     public float DpiX
@@ -66,17 +67,18 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     }
 
     /// <summary>
-    /// Takes the Graphics as the page is to be drawn on it (its transform and visible area).
+    /// Takes the Graphics as the page is to be drawn on it (its transform and visible area) and
+    /// the cache that keeps the page's decoded images, by object number, until the page is drawn.
     /// </summary>
-    public void PushState()
+    public void PushState(DisposableDictionary<int> images)
     {
+        m_images = images;
+
         // The page comes in pixels of the resolution of the Graphics (the draw options scale
-        // it); the DPI scale takes it back to one unit a point, so a page drawn on an
-        // untransformed Graphics takes as many pixels as it has points, and the transform of
-        // the Graphics follows.
-        PdfMatrix dpiScale = new PdfMatrix(72.0 / m_graphics.DpiX, 0, 0, 72.0 / m_graphics.DpiY, 0, 0);
+        // it); the DPI scale applied to the Graphics takes it back to one unit a point, so a page
+        // drawn on an untransformed Graphics takes as many pixels as it has points.
         using (Matrix transform = m_graphics.Transform)
-            m_outer = PdfMatrix.Multiply(dpiScale, MatrixConverter.ToPdfMatrix(transform));
+            m_outer = MatrixConverter.ToPdfMatrix(transform);
 
         m_graphics.ResetTransform();
         m_graphics.PageUnit = GraphicsUnit.Pixel;
@@ -90,8 +92,8 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 
         if (m_needsBlending)
         {
-            m_pageLayer = new CanvasLayer(m_deviceBounds);
-            m_pageLayer.Graphics.Clear(Color.White);
+            m_pageLayer = new CanvasLayer(m_deviceBounds, m_document);
+            m_pageLayer.ClearCanvas(Color.White);
             m_layers.Push(m_pageLayer);
         }
     }
@@ -105,15 +107,17 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             m_graphics.ResetClip();
             m_graphics.ResetTransform();
             m_graphics.PageUnit = GraphicsUnit.Pixel;
+            CompositingMode compositingMode = m_graphics.CompositingMode;
             m_graphics.CompositingMode = CompositingMode.SourceOver;
             m_graphics.DrawImage(m_pageLayer.Bitmap, m_deviceBounds,
                 0, 0, m_deviceBounds.Width, m_deviceBounds.Height, GraphicsUnit.Pixel);
+            m_graphics.CompositingMode = compositingMode;
             m_pageLayer.Dispose();
             m_pageLayer = null;
         }
 
         m_clip.Dispose();
-        m_graphics.Restore(m_savedGraphics);
+        m_savedGraphics.Restore(m_graphics);
     }
 
     public void SaveGraphicsState()
@@ -189,13 +193,13 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             {
                 // The area of a stroke (GDI+ here cannot widen a path) is a mask of the stroke
                 // drawn on a layer.
-                using (CanvasLayer layer = new CanvasLayer(m_deviceBounds))
+                using (CanvasLayer layer = new CanvasLayer(m_deviceBounds, m_document))
                 using (Pen pen = createPen(state, device, Color.Black))
                 {
-                    prepare(layer.Graphics, layer);
-                    layer.Graphics.ResetClip();
-                    layer.Graphics.MultiplyTransform(m, MatrixOrder.Prepend);
-                    layer.Graphics.DrawPath(pen, gp);
+                    prepare(layer.Canvas, layer);
+                    layer.Canvas.ResetClip();
+                    layer.Canvas.MultiplyTransform(m, MatrixOrder.Prepend);
+                    layer.Canvas.DrawPath(pen, gp);
                     m_clip.IntersectMask(layer.ReadPixels(), m_deviceBounds);
                 }
 
@@ -278,10 +282,11 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     public void DrawImage(ImageImpl image, PageOperationContext context)
     {
         PdfGraphicsState state = context.State;
-        Bitmap bitmap;
+        CachedImage cached;
+        bool shared;
         try
         {
-            bitmap = GdiImageConverter.ToBitmap(image, state.GetRgb(false));
+            cached = getImage(image, state.GetRgb(false), out shared);
         }
         catch (PdfException e)
         {
@@ -289,6 +294,8 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             return;
         }
 
+        Bitmap bitmap = cached.Bitmap;
+        Bitmap scaled = null;
         using (ImageAttributes attributes = alphaAttributes(state.FillAlpha))
         {
             PdfMatrix device = deviceMatrix(state.Ctm);
@@ -299,18 +306,14 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             {
                 // Each sample becomes a block of pixels, so that the filter blurs only the
                 // block edges, as sample boxes are drawn.
-                Bitmap blocks = GdiImageConverter.Enlarge(bitmap, (int)Math.Ceiling(pixelWidth), (int)Math.Ceiling(pixelHeight));
-                bitmap.Dispose();
-                bitmap = blocks;
+                bitmap = scaled = GdiImageConverter.Enlarge(bitmap, (int)Math.Ceiling(pixelWidth), (int)Math.Ceiling(pixelHeight));
             }
             else if (pixelWidth < 1 || pixelHeight < 1)
             {
                 // Samples are averaged over the device pixels they fall in, as a box filter.
                 int width = Math.Max(1, (int)Math.Ceiling(bitmap.Width * Math.Min(1, pixelWidth)));
                 int height = Math.Max(1, (int)Math.Ceiling(bitmap.Height * Math.Min(1, pixelHeight)));
-                Bitmap reduced = GdiImageConverter.Reduce(bitmap, width, height);
-                bitmap.Dispose();
-                bitmap = reduced;
+                bitmap = scaled = GdiImageConverter.Reduce(bitmap, width, height);
             }
 
             // The unit square, with the first image row at its top, in device pixels.
@@ -320,13 +323,44 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
                 g.InterpolationMode = enlarged ? InterpolationMode.NearestNeighbor : InterpolationMode.HighQualityBilinear;
                 g.DrawImage(bitmap, corners, new RectangleF(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel, attributes);
             });
-            bitmap.Dispose();
         }
+
+        if (scaled != null)
+            scaled.Dispose();
+
+        // Cached images are shared with later draws and must not be disposed here.
+        if (!shared)
+            cached.Dispose();
+    }
+
+    /// <summary>
+    /// The decoded image: from the page cache when the image is an object of the document that
+    /// was drawn before. A stencil mask is painted in the colour of the state, so it is decoded
+    /// each time.
+    /// </summary>
+    /// <param name="shared">true if the image is part of the cache and is not to be disposed.</param>
+    private CachedImage getImage(ImageImpl image, double[] stencilColor, out bool shared)
+    {
+        int id = image.DictionaryStream.ID;
+        bool cacheable = m_images != null && image.DictionaryStream.Indirect && !image.IsMask;
+        CachedImage result;
+        if (cacheable && m_images.TryGetItem(id, out result))
+        {
+            shared = true;
+            return result;
+        }
+
+        result = GraphicsHelper.ExtractImage(image, stencilColor);
+        if (cacheable)
+            m_images.AddItem(id, result);
+
+        shared = cacheable;
+        return result;
     }
 
     public void BeginGroup(bool isolated, bool knockout, PageOperationContext context)
     {
-        m_layers.Push(new CanvasLayer(m_deviceBounds));
+        m_layers.Push(new CanvasLayer(m_deviceBounds, m_document));
     }
 
     public void EndGroup(PageOperationContext context)
@@ -358,10 +392,10 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         if (area.Width <= 0 || area.Height <= 0)
             return;
 
-        using (CanvasLayer layer = new CanvasLayer(area))
+        using (CanvasLayer layer = new CanvasLayer(area, m_document))
         {
-            prepare(layer.Graphics, layer);
-            draw(layer.Graphics);
+            prepare(layer.Canvas, layer);
+            draw(layer.Canvas);
             if (m_clip.HasMask)
                 m_clip.ApplyMask(layer);
 
@@ -371,15 +405,16 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 
     private Graphics currentGraphics()
     {
-        return m_layers.Count != 0 ? m_layers.Peek().Graphics : m_graphics;
+        return m_layers.Count != 0 ? m_layers.Peek().Canvas : m_graphics;
     }
 
     private void prepare(Graphics g, CanvasLayer layer)
     {
         g.PageUnit = GraphicsUnit.Pixel;
-        g.ResetTransform();
         if (layer != null)
-            g.TranslateTransform(-layer.Bounds.Left, -layer.Bounds.Top);
+            layer.ApplyOffsetTransform();
+        else
+            g.ResetTransform();
 
         g.SmoothingMode = SmoothingMode.AntiAlias;
         g.PixelOffsetMode = PixelOffsetMode.None;
@@ -421,9 +456,8 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     {
         using (Region outside = new Region(layer.Bounds))
         {
-            Graphics g = layer.Graphics;
-            g.ResetTransform();
-            g.TranslateTransform(-layer.Bounds.Left, -layer.Bounds.Top);
+            Graphics g = layer.Canvas;
+            layer.ApplyOffsetTransform();
             m_clip.Apply(g);
             outside.Exclude(g.Clip);
             g.Clip = outside;
@@ -497,10 +531,10 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         PdfNameImpl type = m_document.GetName(mask["S"]);
         bool luminosity = type == null || type.Value != "Alpha";
 
-        using (CanvasLayer maskLayer = new CanvasLayer(m_deviceBounds))
+        using (CanvasLayer maskLayer = new CanvasLayer(m_deviceBounds, m_document))
         {
             if (luminosity)
-                maskLayer.Graphics.Clear(backdropColor(mask, group));
+                maskLayer.ClearCanvas(backdropColor(mask, group));
 
             CanvasClip clip = m_clip;
             m_clip = new CanvasClip(m_deviceBounds);

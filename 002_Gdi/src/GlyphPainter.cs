@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using BitMiracle.Quaralix.Pdf;
+using BitMiracle.Quaralix.Pdf.Internal.Drawing;
 
 internal static partial class GlyphPainter
 {
@@ -100,10 +101,10 @@ internal static partial class GlyphPainter
         // dx/dy arguments doesn't work for outline fonts (selected by default on some systems) too.
         // so save text rendering matrix and doesn't pass dx/dy arguments.
 
-        var converter = new UnitScaler(g.PageUnit, g.DpiX, g.DpiY);
+        var converter = new GraphicsUnitConverter(g.PageUnit, g.DpiX, g.DpiY);
         float offsetX = g.Transform.OffsetX;
         float offsetY = g.Transform.OffsetY;
-        converter.ConvertToPixels(ref offsetX, ref offsetY);
+        converter.UnitsToPixels(ref offsetX, ref offsetY);
 
         float[] m = g.Transform.Elements;
         float a = m[0];

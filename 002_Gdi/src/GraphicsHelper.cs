@@ -5,10 +5,17 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using BitMiracle.Quaralix.Pdf;
+using BitMiracle.Quaralix.Pdf.Internal;
+using BitMiracle.Quaralix.Pdf.Internal.Images;
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+
+using ILayerFactory = BitMiracle.Quaralix.Pdf.Internal.IDocument;
 
 internal static class GraphicsHelper
 {
     private const double Dpi = 72.0;
+
+    private static readonly LogWrapper Log = new LogWrapper("GdiUtils");
 
     /// <summary>
     /// Despite the name, this returns 72/dpi, the factor that maps pixels to points. At 96 dpi it
@@ -80,7 +87,7 @@ internal static class GraphicsHelper
         catch (Exception e)
         {
             bitmap?.Dispose();
-            Log.Error(getLogger(log), e, "Failed to create {Width}x{Height} bitmap with {DpiX} by {DpiY} dpi.", size.Width, size.Height, dpiX, dpiY);
+            Log.Error(string.Format("Failed to create {0}x{1} bitmap with {2} by {3} dpi.", size.Width, size.Height, dpiX, dpiY), e);
             throw new PdfException(
                 "Can't create output image - size is too big. Probably resolution or zoom is very high.", e);
         }
@@ -93,64 +100,129 @@ internal static class GraphicsHelper
         return result;
     }
 
-    public static ImageFormat GetImageFormat(PdfDrawFormat format)
+    /// <summary>
+    /// Decodes a PDF image into an ARGB bitmap: its RGB pixels with the alpha of its stencil
+    /// mask, /Mask image, colour-key /Mask or /SMask. A stencil mask paints the given colour.
+    /// Ownership of the bitmap passes to the returned CachedImage.
+    /// </summary>
+    public static CachedImage ExtractImage(ImageImpl image, double[] stencilColor)
     {
-        return format switch
+        int width = image.Width;
+        int height = image.Height;
+        byte[] rgb = image.GetRgbPixels();
+        if (rgb.Length < width * height * 3)
         {
-            PdfDrawFormat.Png => ImageFormat.Png,
-            PdfDrawFormat.Jpeg => ImageFormat.Jpeg,
-            PdfDrawFormat.Tiff => ImageFormat.Tiff,
-            _ => throw new InvalidOperationException(),
-        };
+            // JPX data may give its own size.
+            int pixels = rgb.Length / 3;
+            if (height > 0 && pixels % height == 0)
+                width = pixels / height;
+        }
+
+        int[] argb = new int[width * height];
+        if (image.IsMask)
+        {
+            int color = (toByte(stencilColor[0]) << 16) | (toByte(stencilColor[1]) << 8) | toByte(stencilColor[2]);
+            for (int i = 0; i < argb.Length; i++)
+                argb[i] = rgb[i * 3] == 0 ? unchecked((int)0xFF000000) | color : 0;
+        }
+        else
+        {
+            for (int i = 0; i < argb.Length; i++)
+                argb[i] = unchecked((int)0xFF000000) | (rgb[i * 3] << 16) | (rgb[i * 3 + 1] << 8) | rgb[i * 3 + 2];
+
+            ImageImpl mask = image.SoftMaskImage;
+            if (mask != null)
+            {
+                applyMask(argb, width, height, mask, false);
+            }
+            else if ((mask = image.MaskImage) != null)
+            {
+                applyMask(argb, width, height, mask, true);
+            }
+            else if (image.MaskColor != null)
+            {
+                applyColorKey(argb, image);
+            }
+        }
+
+        Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+        CanvasLayer.WritePixels(bitmap, argb);
+        return new CachedImage(bitmap);
+    }
+
+    private static int toByte(double value)
+    {
+        return (int)Math.Round(Math.Max(0, Math.Min(1, value)) * 255);
     }
 
     /// <summary>
-    /// Ownership of the stream passes to the returned CachedImage. It is disposed here only when
-    /// extraction throws PdfException.
+    /// The mask's grey (of a soft mask) or its painted samples (of a stencil mask) as alpha,
+    /// scaled to the image size by nearest sample.
     /// </summary>
-    public static CachedImage ExtractImage(ImageSource pdfImage, ImageOptions p, bool copyRawStream = false)
+    private static void applyMask(int[] argb, int width, int height, ImageImpl mask, bool stencil)
     {
-        Stream s = pdfImage.Data.GetStream(0);
+        int maskWidth = mask.Width;
+        int maskHeight = mask.Height;
+        byte[] maskRgb = mask.GetRgbPixels();
+        if (maskWidth <= 0 || maskHeight <= 0 || maskRgb.Length < maskWidth * maskHeight * 3)
+            return;
 
-        PdfExtractedImageFormat imageFormat;
-
-        try
+        for (int y = 0; y < height; y++)
         {
-            imageFormat = ImageExtractor.GetImage(pdfImage, p, s, true, copyRawStream);
+            int my = Math.Min(maskHeight - 1, y * maskHeight / height);
+            for (int x = 0; x < width; x++)
+            {
+                int mx = Math.Min(maskWidth - 1, x * maskWidth / width);
+                int value = maskRgb[(my * maskWidth + mx) * 3];
+                int alpha = stencil ? (value == 0 ? 255 : 0) : value;
+                int i = y * width + x;
+                argb[i] = (argb[i] & 0x00FFFFFF) | (alpha << 24);
+            }
         }
-        catch (PdfException)
-        {
-            s.Dispose();
-            throw;
-        }
-
-        bool canDrawStream = imageFormat == PdfExtractedImageFormat.Jpeg;
-        bool isRGB = PdfCommon.ToBoolean(p.GetBackColor());
-        return new CachedImage(s, canDrawStream, isRGB, pdfImage.LogInternal);
     }
 
-    public static Color GetColorWithOpacity(ColorSource? clr, int percent, ILayerFactory log)
+    /// <summary>
+    /// Colour-key masking: pixels whose every sample lies in its range of /Mask are not painted.
+    /// </summary>
+    private static void applyColorKey(int[] argb, ImageImpl image)
     {
-        if (clr is null)
+        PdfArrayImpl ranges = image.MaskColor;
+        int count = image.ComponentCount;
+        int bpc = image.BitsPerComponent;
+        if (ranges.Count < count * 2 || bpc == 0)
+            return;
+
+        long[] limits = new long[count * 2];
+        for (int i = 0; i < limits.Length; i++)
         {
-            return Color.Empty;
+            PdfNumberImpl number = ranges[i] as PdfNumberImpl;
+            limits[i] = number != null ? number.IntValue : 0;
         }
 
-        int opacity = 255;
-
-        // Values from 0 to 99 are scaled, so 50 → 127. Out-of-range values are logged and treated
-        // as fully opaque.
-        if (percent < 100 && percent >= 0)
+        byte[] samples = image.GetSamples();
+        int width = image.Width;
+        int rowLength = (width * count * bpc + 7) / 8;
+        for (int y = 0; y < image.Height; y++)
         {
-            opacity = (int)(255 * percent / 100.0);
-        }
-        else if (percent != 100)
-        {
-            Log.Error(getLogger(log), "Incorrect opacity percent {Percent}. Should be >= 0 and <= 100.", percent);
-        }
+            long bit = (long)y * rowLength * 8;
+            for (int x = 0; x < width; x++)
+            {
+                bool inside = true;
+                for (int c = 0; c < count; c++)
+                {
+                    long value = 0;
+                    for (int b = 0; b < bpc; b++, bit++)
+                        value = (value << 1) | (long)((samples[bit >> 3] >> (7 - (int)(bit & 7))) & 1);
 
-        clr.GetRgb(out byte red, out byte green, out byte blue);
-        return Color.FromArgb(opacity, red, green, blue);
+                    if (value < limits[c * 2] || value > limits[c * 2 + 1])
+                        inside = false;
+                }
+
+                int i = y * width + x;
+                if (inside && i < argb.Length)
+                    argb[i] &= 0x00FFFFFF;
+            }
+        }
     }
 
     /// <summary>
@@ -159,8 +231,8 @@ internal static class GraphicsHelper
     /// </summary>
     public static void AddBitmapRectangles(Bitmap bitmap, GraphicsPath path)
     {
-        using var bitmapLocker = new BitmapLock(bitmap, ImageLockMode.ReadOnly);
-        BitmapData data = bitmapLocker.Data;
+        using var bitmapLocker = new BitmapLocker(bitmap, ImageLockMode.ReadOnly);
+        BitmapData data = bitmapLocker.ImageData;
         byte[] rawData = CopyBitmapBytes(data);
 
         byte maskColor;
@@ -204,12 +276,6 @@ internal static class GraphicsHelper
         return (m.Elements[0] * m.Elements[3]) - (m.Elements[1] * m.Elements[2]);
     }
 
-    public static bool IsEmptySize(RectangleF rect)
-    {
-        return FloatComparer.AreEqual(rect.Width, 0, 1e-4f) ||
-               FloatComparer.AreEqual(rect.Height, 0, 1e-4f);
-    }
-
     public static void ClipToPath(Graphics g, GraphicsPath path, CombineMode mode)
     {
         using var clip = new Region(path);
@@ -241,10 +307,5 @@ internal static class GraphicsHelper
 
         // Only 1-bit and 8-bit indexed formats are handled.
         throw new InvalidOperationException();
-    }
-
-    private static Logger getLogger(ILayerFactory log)
-    {
-        return Log.GetLogger(log, "GdiUtils");
     }
 }

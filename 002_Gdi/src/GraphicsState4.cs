@@ -2,8 +2,11 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 
+using LayerData = BitMiracle.Quaralix.Pdf.Internal.Objects.PdfDictionaryImpl;
+
 internal partial class GraphicsState4
 {
+    private readonly LayerData? source;
     private readonly Region? clip;
     private readonly InterpolationMode interpolationMode;
     private readonly GraphicsUnit pageUnit;

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 
+using ILayerFactory = BitMiracle.Quaralix.Pdf.Internal.IDocument;
+
 /// <summary>
 /// Class that provides lower level of GDI graphics rendering functionality
 /// </summary>
@@ -158,22 +160,6 @@ internal class LayerGraphics
         Graphics destGraphics = dest.Canvas;
         Graphics srcGraphics = Canvas;
 
-        Logger logger = Log.GetLogger(factory, "GraphicsLayer");
-        // The message is built inside a delegate so that formatting the matrices and sizes happens
-        // only when debug logging is on.
-        Log.Debug(logger, delegate ()
-        {
-            System.Nullable<System.Drawing.Size> srcSize;
-            if (this is BitmapGraphicsLayer)
-                srcSize = ((System.Nullable<System.Drawing.Size>)((BitmapGraphicsLayer)this).Size);
-            else
-                srcSize = default(System.Nullable<System.Drawing.Size>);
-            return string.Format("CopyGraphicsStateTo(src = {{{0},{1}}}, src.Transform = {2}, dest = {{{3},{4}}}, dest.Transform = {5})",
-                Offset, srcSize, MatrixConverter.ToPdfMatrix(srcGraphics.Transform), dest.Offset,
-                (dest as BitmapGraphicsLayer) == null ? default(System.Nullable<System.Drawing.Size>) : ((System.Nullable<System.Drawing.Size>)((BitmapGraphicsLayer)dest).Size), MatrixConverter.ToPdfMatrix(destGraphics.Transform));
-        }
-        );
-
         // Order matters: the destination is reset and shifted by its own offset first, then the
         // source offset is added back, and only then the source transform is multiplied in, so
         // source drawing lands relative to the destination's bounding box.
@@ -184,8 +170,6 @@ internal class LayerGraphics
         // Multiplied after the translations, so the source transform is applied in the shifted
         // space and does not replace the offset.
         destGraphics.MultiplyTransform(srcGraphics.Transform);
-
-        Log.Debug(logger, delegate () { return string.Format("dest.Transform (after) = {0}", MatrixConverter.ToPdfMatrix(destGraphics.Transform)); });
 
         // PageUnit is copied after the transform is built. The offset translations were scaled
         // from the DPI alone, without reference to the page unit of either surface.

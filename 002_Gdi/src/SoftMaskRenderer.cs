@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Gdi;
+using BitMiracle.Quaralix.Pdf.Internal.Images;
 
 internal partial class SoftMaskRenderer
 {
@@ -70,12 +71,12 @@ internal partial class SoftMaskRenderer
             for (int i = 0; i < drawBitmap.Height; i++)
             {
                 var rect = new Rectangle(0, i, iw, 1);
-                using (var bitmapWrapper = new BitmapLock(drawBitmap, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
+                using (var bitmapWrapper = new BitmapLocker(drawBitmap, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
                 {
                     if (ba == null)
-                        ba = new byte[bitmapWrapper.Data.Stride];
+                        ba = new byte[bitmapWrapper.ImageData.Stride];
 
-                    Marshal.Copy(bitmapWrapper.Data.Scan0, ba, 0, ba.Length);
+                    Marshal.Copy(bitmapWrapper.ImageData.Scan0, ba, 0, ba.Length);
 
                     // Convert luminance values to mask.
                     for (int k = 0; k < iw * 4; k++)
@@ -95,7 +96,7 @@ internal partial class SoftMaskRenderer
                         ba[k] = gray;
                     }
 
-                    Marshal.Copy(ba, 0, bitmapWrapper.Data.Scan0, ba.Length);
+                    Marshal.Copy(ba, 0, bitmapWrapper.ImageData.Scan0, ba.Length);
                 }
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 using BitMiracle.Quaralix.Pdf;
+using BitMiracle.Quaralix.Pdf.Internal.Drawing;
 
 internal static class TextDrawer
 {
@@ -102,16 +103,16 @@ internal static class TextDrawer
     /// </summary>
     private static void convertToPixels(GraphicsState2 state, ref TextMatrix textMatrix)
     {
-        var converter = new UnitScaler(state.PageUnit, state.DpiX, state.DpiY);
+        var converter = new GraphicsUnitConverter(state.PageUnit, state.DpiX, state.DpiY);
         float lineWidth = (float)textMatrix.LineWidth;
         float unused = 0f;
-        converter.ConvertToPixels(ref lineWidth, ref unused);
+        converter.UnitsToPixels(ref lineWidth, ref unused);
         textMatrix.LineWidth = lineWidth;
 
         Matrix transform = state.Transform;
         float offsetX = transform.OffsetX;
         float offsetY = transform.OffsetY;
-        converter.ConvertToPixels(ref offsetX, ref offsetY);
+        converter.UnitsToPixels(ref offsetX, ref offsetY);
 
         float a = transform.Elements[0];
         float b = transform.Elements[1];

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
+using BitMiracle.Quaralix.Pdf.Internal.Images;
+
 internal static class TiffDecoder
 {
     public static Bitmap DecodeTiff(Stream tiffData, ILayerFactory layerFactory)
@@ -59,7 +61,7 @@ internal static class TiffDecoder
             for (int i = 0; i < height; i++)
             {
                 var rect = new Rectangle(0, i, width, 1);
-                using (var bitmapWrapper = new BitmapLock(result, rect, ImageLockMode.WriteOnly, PixelFormat.Format1bppIndexed))
+                using (var bitmapWrapper = new BitmapLocker(result, rect, ImageLockMode.WriteOnly, PixelFormat.Format1bppIndexed))
                 {
                     // Fetch the scanline
                     tif.GetScanline(scanLine, i);
@@ -70,7 +72,7 @@ internal static class TiffDecoder
                             scanLine[k] = (byte)~scanLine[k];
                     }
 
-                    Marshal.Copy(scanLine, 0, bitmapWrapper.Data.Scan0, scanLine.Length);
+                    Marshal.Copy(scanLine, 0, bitmapWrapper.ImageData.Scan0, scanLine.Length);
                 }
             }
         }
@@ -94,15 +96,15 @@ internal static class TiffDecoder
         {
             result = new Bitmap(width, height, PixelFormat.Format32bppArgb);
             var rect = new Rectangle(0, 0, result.Width, result.Height);
-            using (var bitmapWrapper = new BitmapLock(result, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
+            using (var bitmapWrapper = new BitmapLocker(result, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
             {
                 // We created our bitmap in Format32bppArgb and the pixel format is
                 // BGRA on little-endian architecture.
-                byte[] scanLine = new byte[bitmapWrapper.Data.Stride * bitmapWrapper.Data.Height];
+                byte[] scanLine = new byte[bitmapWrapper.ImageData.Stride * bitmapWrapper.ImageData.Height];
                 for (int i = 0; i < result.Height; i++)
                 {
                     int sourceIndex = i * result.Width;
-                    int destIndex = (result.Height - i - 1) * bitmapWrapper.Data.Stride;
+                    int destIndex = (result.Height - i - 1) * bitmapWrapper.ImageData.Stride;
                     for (int j = 0; j < result.Width; j++)
                     {
                         int rgba = raster[sourceIndex++];
@@ -113,7 +115,7 @@ internal static class TiffDecoder
                     }
                 }
 
-                Marshal.Copy(scanLine, 0, bitmapWrapper.Data.Scan0, scanLine.Length);
+                Marshal.Copy(scanLine, 0, bitmapWrapper.ImageData.Scan0, scanLine.Length);
             }
         }
         catch (Exception ex)
@@ -145,15 +147,15 @@ internal static class TiffDecoder
             for (int i = 0; i < result.Height; i++)
             {
                 var rect = new Rectangle(0, i, result.Width, 1);
-                using (var bitmapWrapper = new BitmapLock(result, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
+                using (var bitmapWrapper = new BitmapLocker(result, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
                 {
                     if (rowRgb == null)
-                        rowRgb = new byte[bitmapWrapper.Data.Stride];
+                        rowRgb = new byte[bitmapWrapper.ImageData.Stride];
 
                     tif.GetScanline(scanLine, i);
                     ConvertCmykToRgb(scanLine, rowRgb, 0, spp);
 
-                    Marshal.Copy(rowRgb, 0, bitmapWrapper.Data.Scan0, rowRgb.Length);
+                    Marshal.Copy(rowRgb, 0, bitmapWrapper.ImageData.Scan0, rowRgb.Length);
                 }
             }
         }
@@ -207,13 +209,13 @@ internal static class TiffDecoder
                 for (int k = 0; k < validHeight; k++)
                 {
                     var rect = new Rectangle(0, i * tileHeight + k, result.Width, 1);
-                    using (var bitmapWrapper = new BitmapLock(result, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
+                    using (var bitmapWrapper = new BitmapLocker(result, rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb))
                     {
                         if (rowRgb == null)
-                            rowRgb = new byte[bitmapWrapper.Data.Stride];
+                            rowRgb = new byte[bitmapWrapper.ImageData.Stride];
                         ConvertCmykToRgb(rasterRow[k], rowRgb, 0, spp);
 
-                        Marshal.Copy(rowRgb, 0, bitmapWrapper.Data.Scan0, rowRgb.Length);
+                        Marshal.Copy(rowRgb, 0, bitmapWrapper.ImageData.Scan0, rowRgb.Length);
                     }
                 }
             }

@@ -34,15 +34,23 @@ namespace BitMiracle.Quaralix.Pdf.Gdi
             bool supported = IsBlendModeSupported(graphicsProvider, page.InternalPage);
             using (GdiCanvas canvas = new GdiCanvas(graphicsProvider, g, null, supported))
             {
-                // The resolutions of the surface go into the draw options, which scale the page
-                // from points to pixels; the canvas applies the DPI scale back, so a point of the
-                // page is a unit of the Graphics.
+                // The DPI scale is applied before the resolutions are read from the surface, and
+                // those resolutions then go into the draw options, which scale the page from
+                // points to pixels; with the DPI scale, a point of the page is a unit of the
+                // Graphics.
+                GraphicsHelper.ApplyDpiScale(g);
                 PdfDrawOptions options = PdfDrawOptions.Create();
                 options.HorizontalResolution = g.DpiX;
                 options.VerticalResolution = g.DpiY;
 
-                canvas.PushState();
-                page.Draw(canvas, options);
+                // The dictionary is disposed after the page is drawn, which releases whatever
+                // items the canvas collected under the pushed state.
+                using (DisposableDictionary<int> items = new DisposableDictionary<int>())
+                {
+                    canvas.PushState(items);
+                    page.Draw(canvas, options);
+                    return;
+                }
             }
         }
 
