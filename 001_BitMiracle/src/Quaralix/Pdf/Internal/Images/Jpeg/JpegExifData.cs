@@ -13,6 +13,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
         private const int ResolutionUnitTag = 0x128; // the tag for resoltution units (inches or cm)
         private const int XResolutionTag = 0x011A; // the tag for horizontal resolution
         private const int YResolutionTag = 0x011B; // the tag for vertical resolution
+        private const int OrientationTag = 0x0112; // the tag for orientation (1 to 8, 1 is upright)
         private const int ColorspaceTag = unchecked((int)0xA001); // the tag for colorspace
         private const int ExifOffsetTag = unchecked((int)0x8769); // offset to private exif tag section
         private const int InteropOffset = unchecked((int)0xA005); // offset to interoperability exif tag section
@@ -61,6 +62,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
         private float m_resolutionX;
         private float m_resolutionY;
         private uint m_colorspace;
+        private int m_orientation;
         private string m_interoperabilityIndex;
 
         private bool m_readAsLittleEndian = true;
@@ -78,6 +80,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
         public float YResolution
         {
             get { return m_resolutionY; }
+        }
+
+        /// <summary>
+        /// Gets the EXIF orientation of the stored pixels: 1 (upright) to 8, or 0 when absent.
+        /// </summary>
+        public int Orientation
+        {
+            get { return m_orientation; }
         }
 
         public bool IsStandardRgb
@@ -277,6 +287,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
 
                 case ColorspaceTag: // colorspace type
                     m_colorspace = (uint)convertAnyFormat(valueStart, format);
+                    break;
+
+                case OrientationTag: // image orientation
+                    m_orientation = (int)convertAnyFormat(valueStart, format);
                     break;
             }
         }

@@ -91,7 +91,62 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
             ActiveFrame.Image.DecodeArray = ActiveFrame.Image.GetDefaultDecodeArray();
             ActiveFrame.Image.AddDefaultColorSpaceIfNeeded();
 
-            ActiveFrame.Image.DictionaryStream.SetStream(m_document, m_stream, Filter.DCTDecode);
+            Stream data = m_stream;
+            int orientation = m_exif != null ? m_exif.Orientation : 1;
+            if (orientation > 1 && orientation <= 8)
+                data = makeUpright(orientation);
+
+            ActiveFrame.Image.DictionaryStream.SetStream(m_document, data, Filter.DCTDecode);
+        }
+
+        /// <summary>
+        /// The image data decoded, turned and mirrored as the EXIF orientation says and encoded
+        /// again, so that the image shows upright. Orientations 5 to 8 swap width and height.
+        /// </summary>
+        private Stream makeUpright(int orientation)
+        {
+            ImageImpl image = ActiveFrame.Image;
+            int width = image.Width;
+            int height = image.Height;
+            int count = image.ComponentCount;
+            m_stream.Position = 0;
+            byte[] samples = ImageCodecs.DecodeSamples(m_document, image, m_stream, Filter.DCTDecode);
+
+            bool transpose = orientation >= 5;
+            bool mirrorX = orientation == 2 || orientation == 3 || orientation == 7 || orientation == 8;
+            bool mirrorY = orientation == 3 || orientation == 4 || orientation == 6 || orientation == 7;
+            int uprightWidth = transpose ? height : width;
+            int uprightHeight = transpose ? width : height;
+            byte[] upright = new byte[samples.Length];
+            for (int y = 0; y < uprightHeight; y++)
+            {
+                for (int x = 0; x < uprightWidth; x++)
+                {
+                    int sx = transpose ? y : x;
+                    int sy = transpose ? x : y;
+                    if (mirrorX)
+                        sx = width - 1 - sx;
+
+                    if (mirrorY)
+                        sy = height - 1 - sy;
+
+                    for (int c = 0; c < count; c++)
+                        upright[(y * uprightWidth + x) * count + c] = samples[(sy * width + sx) * count + c];
+                }
+            }
+
+            if (transpose)
+            {
+                image.Width = uprightWidth;
+                image.Height = uprightHeight;
+                float dpiX = image.DpiX;
+                image.DpiX = image.DpiY;
+                image.DpiY = dpiX;
+            }
+
+            Stream encoded = ImageCodecs.EncodeJpeg(m_document, new ImageRaster(uprightWidth, uprightHeight, count, 8, upright), 95);
+            encoded.Position = 0;
+            return encoded;
         }
 
         protected override void constructFrames()
