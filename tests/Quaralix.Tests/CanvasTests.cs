@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -36,7 +35,7 @@ namespace Quaralix.Tests
                 canvas.DrawRectangle(new PdfRectangle(10, 100, 80, 80), 30, PdfDrawMode.Fill);
             });
 
-            using (Bitmap page = render(path))
+            using (Bitmap page = TestFiles.Render(path))
             {
                 assertColor(Color.Red, page.GetPixel(100, 10));
                 assertColor(Color.Blue, page.GetPixel(150, 50));
@@ -59,7 +58,7 @@ namespace Quaralix.Tests
                 canvas.DrawRectangle(new PdfRectangle(0, 0, 100, 100), 0, PdfDrawMode.Fill);
             });
 
-            using (Bitmap page = render(path))
+            using (Bitmap page = TestFiles.Render(path))
             {
                 Color c = page.GetPixel(50, 50);
                 Assert.InRange(c.R, 110, 145);
@@ -164,7 +163,7 @@ namespace Quaralix.Tests
                 canvas.DrawRectangle(new PdfRectangle(100, 0, 50, 50), 0, PdfDrawMode.Fill);
             });
 
-            using (Bitmap page = render(path))
+            using (Bitmap page = TestFiles.Render(path))
             {
                 // The translation of the read content does not reach the new drawing.
                 assertColor(Color.Black, page.GetPixel(25, 35));
@@ -196,10 +195,10 @@ namespace Quaralix.Tests
             });
 
             // The text position is the top-left corner of the text, not its baseline.
-            using (Bitmap page = render(path))
+            using (Bitmap page = TestFiles.Render(path))
                 assertColor(Color.Black, page.GetPixel(12, 40));
 
-            string text = run("pdftotext", path + " -");
+            string text = TestFiles.Tool("pdftotext", path + " -");
             Assert.Contains("Built-in text", text);
             Assert.Contains("Embedded \u0416", text);
         }
@@ -217,7 +216,7 @@ namespace Quaralix.Tests
                 canvas.DrawString("mapped\u4e2d", new PdfStringDrawingOptions { MissingGlyphHandler = new QuestionMarkMapper() });
             });
 
-            string text = run("pdftotext", path + " -");
+            string text = TestFiles.Tool("pdftotext", path + " -");
             Assert.Contains("leftout", text);
             Assert.Contains("mapped?", text);
         }
@@ -254,35 +253,6 @@ namespace Quaralix.Tests
             string qdf = path + ".qdf";
             TestFiles.Qpdf("--qdf --object-streams=disable " + path + " " + qdf);
             return File.ReadAllText(qdf);
-        }
-
-        private static string run(string program, string args)
-        {
-            var info = new ProcessStartInfo(program, args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-
-            using (Process process = Process.Start(info))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, program + " " + args + ": " + output);
-                return output;
-            }
-        }
-
-        /// <summary>
-        /// The first page at 72 dpi: one pixel per point, y going down.
-        /// </summary>
-        private static Bitmap render(string path)
-        {
-            string prefix = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path));
-            run("pdftoppm", "-png -r 72 -singlefile -f 1 -l 1 " + path + " " + prefix);
-            using (var stream = new MemoryStream(File.ReadAllBytes(prefix + ".png")))
-                return new Bitmap(stream);
         }
 
         private static void assertColor(Color expected, Color actual)

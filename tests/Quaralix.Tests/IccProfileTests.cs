@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Text;
@@ -53,17 +52,7 @@ namespace Quaralix.Tests
             writer.Write(4);
             writer.Write(Encoding.ASCII.GetBytes(interopIndex));
             writer.Write(0);
-            byte[] segment = exif.ToArray();
-
-            var result = new MemoryStream();
-            result.Write(jpeg, 0, 2);
-            result.WriteByte(0xFF);
-            result.WriteByte(0xE1);
-            result.WriteByte((byte)((segment.Length + 2) >> 8));
-            result.WriteByte((byte)(segment.Length + 2));
-            result.Write(segment, 0, segment.Length);
-            result.Write(jpeg, 2, jpeg.Length - 2);
-            return result.ToArray();
+            return TestFiles.WithApp1(jpeg, exif.ToArray());
         }
 
         [Fact]
@@ -97,15 +86,8 @@ namespace Quaralix.Tests
             }
 
             TestFiles.Qpdf("--check " + path);
-            string prefix = Path.Combine(Path.GetDirectoryName(path), "exif");
-            using (Process pdftoppm = Process.Start(new ProcessStartInfo("pdftoppm", "-png -r 72 -singlefile " + path + " " + prefix) { UseShellExecute = false }))
-            {
-                pdftoppm.WaitForExit();
-                Assert.Equal(0, pdftoppm.ExitCode);
-            }
-
             // The canvas measures from the top left corner: the images' centres are 100 points down.
-            using (var page = new Bitmap(new MemoryStream(File.ReadAllBytes(prefix + ".png"))))
+            using (Bitmap page = TestFiles.Render(path))
             {
                 for (int i = 0; i < 2; i++)
                 {

@@ -75,14 +75,7 @@ namespace Quaralix.Tests
             writer.Write(1);
             writer.Write(orientation);
             writer.Write(0);
-            byte[] segment = exif.ToArray();
-
-            var result = new MemoryStream();
-            result.Write(jpeg, 0, 2);
-            result.Write(new byte[] { 0xFF, 0xE1, (byte)((segment.Length + 2) >> 8), (byte)(segment.Length + 2) }, 0, 4);
-            result.Write(segment, 0, segment.Length);
-            result.Write(jpeg, 2, jpeg.Length - 2);
-            return result.ToArray();
+            return TestFiles.WithApp1(jpeg, exif.ToArray());
         }
 
         /// <summary>

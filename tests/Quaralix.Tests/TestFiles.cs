@@ -139,6 +139,20 @@ namespace Quaralix.Tests
         }
 
         /// <summary>
+        /// The JPEG with an APP1 segment holding the data (an Exif segment) right after its SOI
+        /// marker.
+        /// </summary>
+        public static byte[] WithApp1(byte[] jpeg, byte[] segment)
+        {
+            var result = new MemoryStream();
+            result.Write(jpeg, 0, 2);
+            result.Write(new byte[] { 0xFF, 0xE1, (byte)((segment.Length + 2) >> 8), (byte)(segment.Length + 2) }, 0, 4);
+            result.Write(segment, 0, segment.Length);
+            result.Write(jpeg, 2, jpeg.Length - 2);
+            return result.ToArray();
+        }
+
+        /// <summary>
         /// The data in the zlib format of FlateDecode, made without the library's own codec.
         /// </summary>
         public static byte[] Zlib(byte[] data)
