@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 
 using BitMiracle.Quaralix.Pdf.Internal;
 
@@ -42,8 +43,8 @@ internal sealed partial class CanvasClip : IDisposable
     }
 
     /// <summary>
-    /// True when the clip has a coverage mask (the area of a stroke), which only a layer can
-    /// apply.
+    /// True when the clip has a coverage mask (the area of a stroke or of an even-odd path),
+    /// which only a layer can apply.
     /// </summary>
     public bool HasMask
     {
@@ -156,6 +157,52 @@ internal sealed partial class CanvasClip : IDisposable
     }
 
     /// <summary>
+    /// Intersects the clip with a path in device pixels by the even-odd rule. GDI+ here takes
+    /// clip regions by the non-zero rule, so a path that is not a rectangle is filled (which
+    /// keeps its fill mode) into a mask over the device rectangle.
+    /// </summary>
+    public void IntersectEvenOdd(GraphicsPath path, Rectangle bounds)
+    {
+        RectangleF rectangle;
+        if (isRectangle(path, out rectangle))
+        {
+            m_rectangle.Intersect(rectangle);
+            return;
+        }
+
+        using (Bitmap bitmap = new Bitmap(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height), PixelFormat.Format32bppArgb))
+        {
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.TranslateTransform(-bounds.Left, -bounds.Top);
+                g.SmoothingMode = SmoothingMode.AntiAlias;
+                g.PixelOffsetMode = PixelOffsetMode.None;
+                g.FillPath(Brushes.Black, path);
+            }
+
+            // GDI+ fills a path one pixel too far to the right and bottom: each pixel keeps the
+            // least coverage of itself and its right, lower and lower right neighbours.
+            int[] pixels = CanvasLayer.ReadPixels(bitmap);
+            int width = bitmap.Width, height = bitmap.Height;
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    int i = y * width + x;
+                    int right = x + 1 < width ? 1 : 0;
+                    int below = y + 1 < height ? width : 0;
+                    int coverage = Math.Min(Math.Min(alpha(pixels[i]), alpha(pixels[i + right])),
+                        Math.Min(alpha(pixels[i + below]), alpha(pixels[i + below + right])));
+                    pixels[i] = coverage << 24;
+                }
+            }
+
+            IntersectMask(pixels, bounds);
+        }
+    }
+
+    /// <summary>
     /// Sets the clip of the Graphics (in its current transform, device pixels).
     /// </summary>
     public void Apply(Graphics g)
@@ -204,6 +251,11 @@ internal sealed partial class CanvasClip : IDisposable
             m_region.Dispose();
             m_region = null;
         }
+    }
+
+    private static int alpha(int argb)
+    {
+        return (argb >> 24) & 0xFF;
     }
 
     private static bool isRectangle(GraphicsPath path, out RectangleF rectangle)

@@ -40,6 +40,11 @@ internal sealed partial class CanvasLayer : LayerGraphics, IDisposable
         get { return m_bitmap; }
     }
 
+    /// <summary>
+    /// True for the layer of a knockout group, whose marks replace what the group has under them.
+    /// </summary>
+    public bool Knockout { get; set; }
+
     public int[] ReadPixels()
     {
         Canvas.Flush();

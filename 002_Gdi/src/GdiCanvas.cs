@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Internal;
+using BitMiracle.Quaralix.Pdf.Internal.Functions;
 using BitMiracle.Quaralix.Pdf.Internal.Images;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 using BitMiracle.Quaralix.Pdf.Internal.PageOperations;
@@ -17,10 +18,10 @@ using PdfGraphicsState = BitMiracle.Quaralix.Pdf.Internal.PageOperations.Graphic
 /// The GDI+ device the content painter draws a page on. Everything is drawn in device pixels:
 /// the CTM of a mark (whose page space the draw options scale to pixels) is followed by the DPI
 /// scale (one unit a point) and the transform of the Graphics. The clip (CanvasClip) is kept in
-/// device pixels. Marks with a blend mode, a soft mask or a stroke clip, and transparency
-/// groups, are drawn on ARGB layers and then composited (BlendModeBlender) onto the layer below;
-/// when the page needs that, the whole page is drawn on a white layer that goes to the Graphics
-/// at the end.
+/// device pixels. Marks with a blend mode, a soft mask or a stroke or even-odd clip, marks that
+/// are not opaque in a knockout group, and transparency groups, are drawn on ARGB layers and
+/// then composited (BlendModeBlender) onto the layer below; when the page needs that, the whole
+/// page is drawn on a white layer that goes to the Graphics at the end.
 /// </summary>
 internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 {
@@ -207,7 +208,10 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             }
 
             gp.Transform(m);
-            m_clip.Intersect(gp);
+            if (evenOdd)
+                m_clip.IntersectEvenOdd(gp, m_deviceBounds);
+            else
+                m_clip.Intersect(gp);
         }
     }
 
@@ -360,7 +364,9 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 
     public void BeginGroup(bool isolated, bool knockout, PageOperationContext context)
     {
-        m_layers.Push(new CanvasLayer(m_deviceBounds, m_document));
+        CanvasLayer group = new CanvasLayer(m_deviceBounds, m_document);
+        group.Knockout = knockout;
+        m_layers.Push(group);
     }
 
     public void EndGroup(PageOperationContext context)
@@ -379,7 +385,10 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private void paint(PageOperationContext context, Action<Graphics> draw)
     {
         PdfGraphicsState state = context.State;
-        bool direct = (state.BlendMode == null || state.BlendMode == "Normal") && !state.HasSoftMask && !m_clip.HasMask;
+        // In a knockout group an opaque mark is drawn over the group as it replaces it; one that
+        // is not opaque is knocked out from a layer of its own.
+        bool knockout = m_layers.Count != 0 && m_layers.Peek().Knockout && (state.FillAlpha < 1 || state.StrokeAlpha < 1);
+        bool direct = (state.BlendMode == null || state.BlendMode == "Normal") && !state.HasSoftMask && !m_clip.HasMask && !knockout;
         if (direct)
         {
             Graphics target = currentGraphics();
@@ -437,6 +446,11 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         {
             CanvasLayer target = m_layers.Peek();
             clearOutsideClip(layer);
+            if (target.Knockout)
+            {
+                knockOut(layer, target, alpha);
+                return;
+            }
 
             BlendModeBlender.BlendBitmaps(layer.Bounds.Location, layer.Bitmap, target.Bounds.Location, target.Bitmap,
                 mode, layer.Bounds, groupAlpha, m_document);
@@ -450,6 +464,54 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             m_graphics.DrawImage(layer.Bitmap, layer.Bounds, 0, 0, layer.Bounds.Width, layer.Bounds.Height,
                 GraphicsUnit.Pixel, attributes);
         }
+    }
+
+    /// <summary>
+    /// Puts a layer into a knockout group: it is composited with the group's transparent initial
+    /// backdrop instead of the marks before it, so where it has its full shape it replaces the
+    /// group's pixels, and at its anti-aliased edges the two mix by coverage. The shape is the
+    /// alpha of the layer relative to its greatest alpha. The group's backdrop being transparent,
+    /// the blend mode changes nothing.
+    /// </summary>
+    private static void knockOut(CanvasLayer layer, CanvasLayer target, double alpha)
+    {
+        int[] source = layer.ReadPixels();
+        int greatest = 0;
+        foreach (int pixel in source)
+            greatest = Math.Max(greatest, (pixel >> 24) & 0xFF);
+
+        if (greatest == 0)
+            return;
+
+        int[] destination = target.ReadPixels();
+        Rectangle area = Rectangle.Intersect(layer.Bounds, target.Bounds);
+        for (int y = area.Top; y < area.Bottom; y++)
+        {
+            for (int x = area.Left; x < area.Right; x++)
+            {
+                int s = source[(y - layer.Bounds.Top) * layer.Bounds.Width + x - layer.Bounds.Left];
+                int sourceAlpha = (s >> 24) & 0xFF;
+                if (sourceAlpha == 0)
+                    continue;
+
+                int i = (y - target.Bounds.Top) * target.Bounds.Width + x - target.Bounds.Left;
+                int d = destination[i];
+                double a = sourceAlpha / 255.0 * alpha;
+                double kept = (1 - Math.Min(1, (double)sourceAlpha / greatest)) * (((d >> 24) & 0xFF) / 255.0);
+                double resultAlpha = a + kept;
+                int argb = 0;
+                if (resultAlpha > 0)
+                {
+                    argb = toByte(resultAlpha) << 24;
+                    for (int shift = 0; shift < 24; shift += 8)
+                        argb |= toByte((a * ((s >> shift) & 0xFF) + kept * ((d >> shift) & 0xFF)) / 255 / resultAlpha) << shift;
+                }
+
+                destination[i] = argb;
+            }
+        }
+
+        target.WritePixels(destination);
     }
 
     private void clearOutsideClip(CanvasLayer layer)
@@ -567,8 +629,31 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             }
         }
 
+        applyTransfer(mask, values);
         m_softMasks[key] = values;
         return values;
+    }
+
+    /// <summary>
+    /// Passes the mask values through the transfer function (/TR) of the mask, if it has one
+    /// (the name Identity is none).
+    /// </summary>
+    private void applyTransfer(PdfDictionaryImpl mask, byte[] values)
+    {
+        PdfDictionaryImpl transferDictionary = m_document.GetDictionary(mask["TR"]);
+        if (transferDictionary == null)
+            return;
+
+        FunctionImpl transfer = FunctionImpl.Create(transferDictionary, m_document);
+        if (transfer == null || transfer.InputCount != 1 || transfer.OutputCount < 1)
+            return;
+
+        byte[] table = new byte[256];
+        for (int i = 0; i < table.Length; i++)
+            table[i] = (byte)toByte(transfer.Calculate(i / 255.0)[0]);
+
+        for (int i = 0; i < values.Length; i++)
+            values[i] = table[values[i]];
     }
 
     private Color backdropColor(PdfDictionaryImpl mask, PdfStreamImpl group)

@@ -29,24 +29,50 @@ namespace Quaralix.Tests
         /// </summary>
         private static Color[] render(byte[] file, int dpi, params int[] points)
         {
+            using (Bitmap bitmap = draw(file, dpi))
+            {
+                var colors = new Color[points.Length / 2];
+                for (int i = 0; i < colors.Length; i++)
+                    colors[i] = bitmap.GetPixel(points[i * 2] * dpi / 72, points[i * 2 + 1] * dpi / 72);
+
+                return colors;
+            }
+        }
+
+        /// <summary>
+        /// The page drawn on a white bitmap of its size at the resolution.
+        /// </summary>
+        private static Bitmap draw(byte[] file, int dpi)
+        {
             using (var doc = new PdfDocument(new MemoryStream(file)))
             {
                 int size = (int)Math.Round(100.0 * dpi / 72);
-                using (var bitmap = new Bitmap(size, size, PixelFormat.Format32bppArgb))
+                var bitmap = new Bitmap(size, size, PixelFormat.Format32bppArgb);
+                using (Graphics g = Graphics.FromImage(bitmap))
                 {
-                    using (Graphics g = Graphics.FromImage(bitmap))
-                    {
-                        g.Clear(Color.White);
-                        g.ScaleTransform(dpi / 72f, dpi / 72f);
-                        doc.Pages[0].Draw(g);
-                    }
-
-                    var colors = new Color[points.Length / 2];
-                    for (int i = 0; i < colors.Length; i++)
-                        colors[i] = bitmap.GetPixel(points[i * 2] * dpi / 72, points[i * 2 + 1] * dpi / 72);
-
-                    return colors;
+                    g.Clear(Color.White);
+                    g.ScaleTransform(dpi / 72f, dpi / 72f);
+                    doc.Pages[0].Draw(g);
                 }
+
+                return bitmap;
+            }
+        }
+
+        /// <summary>
+        /// The colours pdftoppm gives at the points of the page drawn at 72 dpi.
+        /// </summary>
+        private static Color[] renderWithPoppler(byte[] file, string name, params int[] points)
+        {
+            string path = TestFiles.TempPath("RenderTests", name + ".pdf");
+            File.WriteAllBytes(path, file);
+            using (Bitmap page = TestFiles.Render(path))
+            {
+                var colors = new Color[points.Length / 2];
+                for (int i = 0; i < colors.Length; i++)
+                    colors[i] = page.GetPixel(points[i * 2], points[i * 2 + 1]);
+
+                return colors;
             }
         }
 
@@ -74,6 +100,21 @@ namespace Quaralix.Tests
             assertColor(255, 255, 255, c[4]);
             assertColor(0, 0, 255, c[5]);
             assertColor(255, 255, 255, c[6]);
+        }
+
+        [Fact]
+        public void EvenOddClipsLeaveTheHoleOfARing()
+        {
+            // Two squares drawn the same way round: by the even-odd rule the inner one is a hole
+            // in the clip; a red fill over the page shows the ring only.
+            byte[] file = pdf("<< >>", "10 10 80 80 re 30 30 40 40 re W* n 1 0 0 rg 0 0 100 100 re f");
+            int[] points = { 50, 50, 20, 20, 80, 50, 5, 5 };
+            Color[] expected = renderWithPoppler(file, "evenodd-clip", points);
+            Color[] c = render(file, 72, points);
+            assertColor(255, 255, 255, expected[0]);
+            assertColor(255, 0, 0, expected[1]);
+            for (int i = 0; i < c.Length; i++)
+                assertColor(expected[i].R, expected[i].G, expected[i].B, c[i]);
         }
 
         [Fact]
@@ -138,6 +179,24 @@ namespace Quaralix.Tests
             assertColor(255, 255, 255, c[4]);
             assertColor(0, 0, 255, c[5]);
             assertColor(255, 255, 255, c[6]);
+        }
+
+        [Fact]
+        public void VerticalFontsWriteDownThePage()
+        {
+            // Two glyphs of an Identity-V font from (20, 90): each hangs below its vertical
+            // origin, the second a font size (the default vertical advance) below the first.
+            byte[] file = pdf("<< /Font << /V 5 0 R >> >>", "BT /V 20 Tf 20 90 Td <00240024> Tj ET",
+                "<< /Type /Font /Subtype /Type0 /BaseFont /Arial /Encoding /Identity-V /DescendantFonts [<< /Type /Font " +
+                "/Subtype /CIDFontType2 /BaseFont /Arial /CIDSystemInfo << /Registry (Adobe) /Ordering (Identity) /Supplement 0 >> " +
+                "/FontDescriptor << /Type /FontDescriptor /FontName /Arial /Flags 32 /FontBBox [-665 -325 2000 1040] /ItalicAngle 0 " +
+                "/Ascent 905 /Descent -212 /CapHeight 716 /StemV 80 >> /DW 1000 >>] >>");
+            using (Bitmap page = draw(file, 72))
+            {
+                Assert.True(TestFiles.DarkPixels(page, 0, 10, 30, 20) > 0);
+                Assert.True(TestFiles.DarkPixels(page, 0, 30, 30, 20) > 0);
+                Assert.Equal(0, TestFiles.DarkPixels(page, 0, 0, 100, 10) + TestFiles.DarkPixels(page, 30, 0, 70, 100));
+            }
         }
 
         [Fact]
@@ -212,6 +271,35 @@ namespace Quaralix.Tests
             assertColor(255, 128, 128, c[2]);
             assertColor(0, 0, 255, c[3]);
             assertColor(255, 0, 0, c[4]);
+        }
+
+        [Fact]
+        public void SoftMaskValuesPassThroughTheirTransferFunction()
+        {
+            // The mask's group is white on the left half over a black backdrop; its transfer
+            // function inverts the luminosity, so the blue fill shows on the right half only.
+            byte[] file = pdf("<< /ExtGState << /S 5 0 R >> >>",
+                "q /S gs 0 0 1 rg 0 0 100 100 re f Q",
+                "<< /SMask << /S /Luminosity /G 6 0 R /TR << /FunctionType 2 /Domain [0 1] /C0 [1] /C1 [0] /N 1 >> >> >>",
+                stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /CS /DeviceGray >>", "1 g 0 0 50 100 re f"));
+            Color[] c = render(file, 72, 25, 50, 75, 50);
+            assertColor(255, 255, 255, c[0]);
+            assertColor(0, 0, 255, c[1]);
+        }
+
+        [Fact]
+        public void MarksOfAKnockoutGroupReplaceTheMarksBelowThem()
+        {
+            // Red, then blue over it, both at alpha 0.5 in a knockout group: where they overlap
+            // the blue is over the page alone.
+            byte[] file = pdf("<< /XObject << /G 5 0 R >> >>", "/G Do",
+                stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /I true /K true >> " +
+                    "/Resources << /ExtGState << /H << /ca 0.5 >> >> >>",
+                    "/H gs 1 0 0 rg 10 10 60 60 re f 0 0 1 rg 30 30 60 60 re f"));
+            Color[] c = render(file, 72, 20, 70, 50, 50, 80, 20);
+            assertColor(255, 128, 128, c[0]);
+            assertColor(128, 128, 255, c[1]);
+            assertColor(128, 128, 255, c[2]);
         }
 
         [Fact]

@@ -128,7 +128,12 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                     for (int i = 0; i < array.Count; i++)
                     {
                         PdfNumberImpl adjustment = array[i] as PdfNumberImpl;
-                        if (adjustment != null)
+                        if (adjustment != null && state.Font != null && state.Font.IsVertical)
+                        {
+                            double ty = -adjustment.RealValue / 1000 * state.FontSize;
+                            context.TextMatrix = PdfMatrix.Multiply(new PdfMatrix(1, 0, 0, 1, 0, ty), context.TextMatrix);
+                        }
+                        else if (adjustment != null)
                         {
                             double tx = -adjustment.RealValue / 1000 * state.FontSize * state.HorizontalScaling / 100;
                             context.TextMatrix = PdfMatrix.Multiply(new PdfMatrix(1, 0, 0, 1, tx, 0), context.TextMatrix);
@@ -150,6 +155,22 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
 
             FontImpl font = document.GetFontsManager().AddFont(fontDictionary);
             return font != null ? font.GetFontDictionary(fontDictionary) : null;
+        }
+
+        /// <summary>
+        /// The vertical metrics of a font that writes vertically, in thousandths of the font size:
+        /// the height of the vertical origin above the glyph origin and the vertical advance, from
+        /// the descendant font's /DW2 (880 and -1000 when it has none).
+        /// </summary>
+        private static double[] getVerticalMetrics(IDocument document, FontDictionary font)
+        {
+            Type0FontDictionary type0 = font as Type0FontDictionary;
+            PdfDictionaryImpl descendant = type0 != null ? type0.DescendantFont : null;
+            PdfArrayImpl dw2 = descendant != null ? document.GetArray(descendant["DW2"]) : null;
+            if (dw2 != null && dw2.Count == 2)
+                return dw2.ToDoubles(document);
+
+            return new double[] { 880, -1000 };
         }
 
         private static void moveLine(PageOperationContext context, double tx, double ty)
@@ -184,13 +205,24 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             }
 
             PagePath glyphs = new PagePath();
+            double[] vertical = font.IsVertical ? getVerticalMetrics(document, font) : null;
 
             for (int i = 0; i < chunk.Length; i++)
             {
                 ExtendedGlyph glyph = chunk.GetGlyph(i);
+                double offsetX = glyph.OffsetX;
+                double offsetY = glyph.OffsetY;
+                if (vertical != null)
+                {
+                    // The text position is the vertical origin, half the width right of and
+                    // the height of /DW2 above the glyph's origin.
+                    offsetX -= glyph.Width / 2;
+                    offsetY -= vertical[0];
+                }
+
                 PdfMatrix renderMatrix = PdfMatrix.Multiply(
                     new PdfMatrix(state.FontSize * scale, 0, 0, state.FontSize,
-                        glyph.OffsetX / 1000 * state.FontSize * scale, state.Rise + glyph.OffsetY / 1000 * state.FontSize),
+                        offsetX / 1000 * state.FontSize * scale, state.Rise + offsetY / 1000 * state.FontSize),
                     context.TextMatrix);
 
                 if (!context.IsHidden && mode != 3)
@@ -199,6 +231,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                         paintType3Glyph(document, resources, type3, glyph, renderMatrix, output, context);
                     else if (face != null)
                         addGlyphOutline(face, glyph, renderMatrix, glyphs, context);
+                }
+
+                if (vertical != null)
+                {
+                    double down = vertical[1] / 1000 * state.FontSize + state.CharSpacing + (glyph.IsSpace ? state.WordSpacing : 0);
+                    context.TextMatrix = PdfMatrix.Multiply(new PdfMatrix(1, 0, 0, 1, 0, down), context.TextMatrix);
+                    continue;
                 }
 
                 double advance = (glyph.Width / 1000 * state.FontSize + state.CharSpacing
