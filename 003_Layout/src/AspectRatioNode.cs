@@ -37,9 +37,6 @@ internal sealed class AspectRatioNode : LayoutComponentBase
 
     private PdfSize GetTargetSize(PdfSize availableSize)
     {
-        if (ratio <= 0)
-            return new PdfSize(0, 0);
-
         bool fitWidth = mode == AspectRatioMode.FitWidth ||
             (mode == AspectRatioMode.FitArea && availableSize.Width / ratio <= availableSize.Height);
         if (fitWidth)

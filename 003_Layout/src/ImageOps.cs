@@ -6,7 +6,7 @@ static class ImageOps
     public static void AddImage(this ILayoutContainer self, PdfImage image, ImageContentMode mode)
     {
         ILayoutContainer target = self;
-        double ratio = image.Height == 0 ? 0 : (double)image.Width / image.Height;
+        double ratio = (double)image.Width / image.Height;
         switch (mode)
         {
             case ImageContentMode.FitWidth:

@@ -55,9 +55,6 @@ internal sealed class LayoutComponentNode : LayoutNode, FontElement, BorderEleme
 
         LayoutContext context = new LayoutContext(document, Anchors, Canvas, Style, Orientation, availableSize);
         LayoutComponentContent content = component.GetContent(context);
-        if (content == null)
-            throw new LayoutException("A layout component returned no content.");
-
         lastContent = content;
         lastPage = Anchors.CurrentPage;
         lastSize = availableSize;

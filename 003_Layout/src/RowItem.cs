@@ -1,16 +1,13 @@
 /// <summary>
-/// One item of a row: a constant width, a share of the width left, or the width of its content.
+/// One item of a row: it takes a share of the row width.
 /// </summary>
 internal sealed class RowItem : LayoutComponentBase
 {
-    public RowItem(DocumentContext context, RowItemKind kind, double size)
+    public RowItem(DocumentContext context, double size)
         : base(context)
     {
-        Kind = kind;
         Size = size;
     }
-
-    public RowItemKind Kind { get; }
 
     public double Size { get; }
 
@@ -18,14 +15,4 @@ internal sealed class RowItem : LayoutComponentBase
     /// Set once the item is drawn completely while other items of the row go on.
     /// </summary>
     public bool IsDrawn { get; set; }
-}
-
-/// <summary>
-/// How a row item takes its width.
-/// </summary>
-internal enum RowItemKind
-{
-    Constant,
-    Relative,
-    Auto,
 }

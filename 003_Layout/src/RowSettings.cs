@@ -4,8 +4,7 @@ using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Layout;
 
 /// <summary>
-/// Items side by side with spacing between them. Constant and auto items take their width first;
-/// relative items share the rest by their sizes.
+/// Items side by side with spacing between them; the items share the width by their sizes.
 /// </summary>
 internal sealed class RowSettings : LayoutNode, BorderElement
 {
@@ -25,9 +24,9 @@ internal sealed class RowSettings : LayoutNode, BorderElement
 
     public LayoutDirection Orientation { get; set; }
 
-    public ILayoutContainer AddItem(RowItemKind kind, double size)
+    public ILayoutContainer AddItem(double size)
     {
-        RowItem item = new RowItem(context, kind, size);
+        RowItem item = new RowItem(context, size);
         items.Add(item);
         return item;
     }
@@ -115,47 +114,23 @@ internal sealed class RowSettings : LayoutNode, BorderElement
     }
 
     /// <summary>
-    /// The width of each item, or null when the constant and auto items alone are too wide.
+    /// The width of each item, or null when the spacing alone is too wide.
     /// </summary>
     private double[] GetWidths(PdfSize availableSize)
     {
-        double[] widths = new double[items.Count];
-        double used = Spacing * Math.Max(0, items.Count - 1);
-        double relative = 0;
-        for (int i = 0; i < items.Count; i++)
-        {
-            RowItem item = items[i];
-            switch (item.Kind)
-            {
-                case RowItemKind.Constant:
-                    widths[i] = item.Size;
-                    break;
-                case RowItemKind.Auto:
-                    LayoutResult result = item.Measure(new PdfSize(availableSize.Width, availableSize.Height));
-                    if (result.RequiresMoreSpace())
-                        return null;
-
-                    widths[i] = result.Width;
-                    break;
-                case RowItemKind.Relative:
-                    relative += item.Size;
-                    break;
-            }
-
-            used += widths[i];
-        }
-
-        double left = availableSize.Width - used;
+        double left = availableSize.Width - Spacing * Math.Max(0, items.Count - 1);
         if (left < -LayoutOptions.Epsilon)
             return null;
 
+        double relative = 0;
+        foreach (RowItem item in items)
+            relative += item.Size;
+
+        double[] widths = new double[items.Count];
         if (relative > 0)
         {
             for (int i = 0; i < items.Count; i++)
-            {
-                if (items[i].Kind == RowItemKind.Relative)
-                    widths[i] = Math.Max(0, left) * items[i].Size / relative;
-            }
+                widths[i] = Math.Max(0, left) * items[i].Size / relative;
         }
 
         return widths;

@@ -33,6 +33,17 @@ internal sealed class TableCell : LayoutComponentBase
     /// </summary>
     public int Order { get; set; }
 
+    /// <summary>
+    /// Sets the spans, and the row and column that are given.
+    /// </summary>
+    public void SetPosition(int? row, int? column, int rowSpan, int columnSpan)
+    {
+        rowIndex = row ?? rowIndex;
+        columnIndex = column ?? columnIndex;
+        RowSpan = rowSpan;
+        ColumnSpan = columnSpan;
+    }
+
     public bool IsRowSet()
     {
         return rowIndex.HasValue;

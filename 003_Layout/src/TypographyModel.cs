@@ -39,8 +39,7 @@ internal sealed class TypographyModel
         if (!DocumentStyle.HasFont && defaultFont == null)
             defaultFont = context.AddBuiltInFont(PdfBuiltInFont.Helvetica);
 
-        PdfFont font = DocumentStyle.HasFont ? DocumentStyle.GetFont() : defaultFont;
-        return TextStyleModel.Create(font).MergeOverriding(DocumentStyle);
+        return TextStyleModel.Create(defaultFont).MergeOverriding(DocumentStyle);
     }
 
     private Typography CreateTypography()

@@ -37,17 +37,6 @@ public sealed class PageLayout
     }
 
     /// <summary>
-    /// Sets the page size. The default is A4.
-    /// </summary>
-    /// <param name="size">The size in points.</param>
-    /// <returns>This page layout.</returns>
-    public PageLayout Size(PdfSize size)
-    {
-        _page.Size = size;
-        return this;
-    }
-
-    /// <summary>
     /// Sets all four page margins.
     /// </summary>
     /// <param name="value">The margin in points.</param>

@@ -28,31 +28,12 @@ public sealed class Row
     }
 
     /// <summary>
-    /// Adds an item with a constant width.
+    /// Adds an item that takes a share of the row width.
     /// </summary>
-    /// <param name="width">The width in points.</param>
-    /// <returns>The container for the item content.</returns>
-    public LayoutContainer ConstantItem(double width)
-    {
-        return _element.AddItem(RowItemKind.Constant, width).Container;
-    }
-
-    /// <summary>
-    /// Adds an item that takes a share of the width left by the constant and auto items.
-    /// </summary>
-    /// <param name="size">The share; items get the width left in proportion to their shares.</param>
+    /// <param name="size">The share; items get the width in proportion to their shares.</param>
     /// <returns>The container for the item content.</returns>
     public LayoutContainer RelativeItem(double size = 1)
     {
-        return _element.AddItem(RowItemKind.Relative, size).Container;
-    }
-
-    /// <summary>
-    /// Adds an item as wide as its content.
-    /// </summary>
-    /// <returns>The container for the item content.</returns>
-    public LayoutContainer AutoItem()
-    {
-        return _element.AddItem(RowItemKind.Auto, 0).Container;
+        return _element.AddItem(size).Container;
     }
 }

@@ -65,25 +65,6 @@ public sealed class Table
     /// </remarks>
     public LayoutContainer Cell(int? row = null, int? column = null, int rowSpan = 1, int columnSpan = 1)
     {
-        return _model.AddRow(cell => SetPosition(cell, row, column, rowSpan, columnSpan)).Container;
-    }
-
-    internal static TableCell CreateCell(DocumentContext document, int? row, int? column, int rowSpan, int columnSpan)
-    {
-        TableCell cell = new TableCell(document);
-        SetPosition(cell, row, column, rowSpan, columnSpan);
-        return cell;
-    }
-
-    private static void SetPosition(TableCell cell, int? row, int? column, int rowSpan, int columnSpan)
-    {
-        if (row.HasValue)
-            cell.RowIndex = row.Value;
-
-        if (column.HasValue)
-            cell.ColumnIndex = column.Value;
-
-        cell.RowSpan = rowSpan;
-        cell.ColumnSpan = columnSpan;
+        return _model.AddRow(cell => cell.SetPosition(row, column, rowSpan, columnSpan)).Container;
     }
 }

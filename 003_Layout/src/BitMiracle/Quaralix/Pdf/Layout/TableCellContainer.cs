@@ -36,7 +36,8 @@ public sealed class TableCellContainer
     /// </remarks>
     public LayoutContainer Cell(int? row = null, int? column = null, int rowSpan = 1, int columnSpan = 1)
     {
-        TableCell cell = Table.CreateCell(_document, row, column, rowSpan, columnSpan);
+        TableCell cell = new TableCell(_document);
+        cell.SetPosition(row, column, rowSpan, columnSpan);
         _cells.Add(cell);
         return ((ILayoutContainer)cell).Container;
     }
