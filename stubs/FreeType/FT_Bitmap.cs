@@ -22,7 +22,6 @@ namespace BitMiracle.FreeType.Classic
         internal FT_Bitmap(NativeBitmap bitmap)
         {
             Rows = (int)bitmap.rows;
-            Width = (int)bitmap.width;
             Pitch = bitmap.pitch;
             Buffer = new byte[Rows * Math.Abs(Pitch)];
             if (Buffer.Length != 0)
@@ -30,11 +29,6 @@ namespace BitMiracle.FreeType.Classic
         }
 
         public int Rows { get; }
-
-        /// <summary>
-        /// The width in pixels.
-        /// </summary>
-        public int Width { get; }
 
         /// <summary>
         /// The bytes from one row to the next; negative when the rows go up from the bottom.

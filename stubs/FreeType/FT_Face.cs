@@ -228,18 +228,6 @@ namespace BitMiracle.FreeType.Classic
         }
 
         /// <summary>
-        /// The current character map, or null when none is selected.
-        /// </summary>
-        public unsafe FT_CharMap CharMap
-        {
-            get
-            {
-                IntPtr charmap = rec()->charmap;
-                return charmap == IntPtr.Zero ? null : new FT_CharMap(charmap);
-            }
-        }
-
-        /// <summary>
         /// The active size, as FT_Set_Char_Size set it.
         /// </summary>
         public unsafe FT_Size Size

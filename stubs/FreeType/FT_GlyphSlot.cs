@@ -18,15 +18,6 @@ namespace BitMiracle.FreeType.Classic
             m_outline = new FT_Outline(face, handle);
         }
 
-        private unsafe NativeGlyphSlotRec* Rec
-        {
-            get
-            {
-                m_face.checkOpen();
-                return (NativeGlyphSlotRec*)m_handle;
-            }
-        }
-
         /// <summary>
         /// The advance of the loaded glyph: 26.6 pixels, or font units after FT_LOAD_NO_SCALE.
         /// </summary>
@@ -34,8 +25,8 @@ namespace BitMiracle.FreeType.Classic
         {
             get
             {
-                NativeGlyphSlotRec* rec = Rec;
-                return new FT_Vector((int)rec->advance.x, (int)rec->advance.y);
+                NativeGlyphSlotRec* slot = rec();
+                return new FT_Vector((int)slot->advance.x, (int)slot->advance.y);
             }
         }
 
@@ -46,15 +37,14 @@ namespace BitMiracle.FreeType.Classic
         {
             get
             {
-                NativeGlyphSlotRec* rec = Rec;
                 FT_Glyph_Metrics metrics = new FT_Glyph_Metrics();
-                metrics.HoriAdvance = (int)rec->metrics.horiAdvance;
+                metrics.HoriAdvance = (int)rec()->metrics.horiAdvance;
                 return metrics;
             }
         }
 
         /// <summary>
-        /// Renders the loaded glyph into the slot's bitmap (see Bitmap, BitmapLeft, BitmapTop).
+        /// Renders the loaded glyph into the slot's bitmap (see Bitmap and BitmapTop).
         /// </summary>
         public static int FT_Render_Glyph(FT_GlyphSlot slot, FT_Render_Mode renderMode)
         {
@@ -67,15 +57,7 @@ namespace BitMiracle.FreeType.Classic
         /// </summary>
         public unsafe FT_Bitmap Bitmap
         {
-            get { return new FT_Bitmap(Rec->bitmap); }
-        }
-
-        /// <summary>
-        /// The pixels from the glyph origin to the left edge of the bitmap.
-        /// </summary>
-        public unsafe int BitmapLeft
-        {
-            get { return Rec->bitmap_left; }
+            get { return new FT_Bitmap(rec()->bitmap); }
         }
 
         /// <summary>
@@ -83,7 +65,7 @@ namespace BitMiracle.FreeType.Classic
         /// </summary>
         public unsafe int BitmapTop
         {
-            get { return Rec->bitmap_top; }
+            get { return rec()->bitmap_top; }
         }
 
         /// <summary>
@@ -92,6 +74,12 @@ namespace BitMiracle.FreeType.Classic
         public FT_Outline Outline
         {
             get { return m_outline; }
+        }
+
+        private unsafe NativeGlyphSlotRec* rec()
+        {
+            m_face.checkOpen();
+            return (NativeGlyphSlotRec*)m_handle;
         }
     }
 

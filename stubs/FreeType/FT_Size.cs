@@ -14,7 +14,6 @@ namespace BitMiracle.FreeType.Classic
             NativeSizeRec* rec = (NativeSizeRec*)handle;
             m_metrics = new FT_Size_Metrics();
             m_metrics.HorizontalScale = (int)rec->metrics.x_scale;
-            m_metrics.VerticalScale = (int)rec->metrics.y_scale;
         }
 
         /// <summary>
@@ -32,10 +31,5 @@ namespace BitMiracle.FreeType.Classic
         /// The 16.16 factor from horizontal font units to 26.6 pixels.
         /// </summary>
         public int HorizontalScale { get; set; }
-
-        /// <summary>
-        /// The 16.16 factor from vertical font units to 26.6 pixels.
-        /// </summary>
-        public int VerticalScale { get; set; }
     }
 }

@@ -14,6 +14,8 @@ namespace BitMiracle.LibJpeg.Classic
         private readonly jpeg_error_mgr m_err;
 
         private int m_quality = 75;
+        private int m_pixelFormat;
+        private int m_subsampling;
         private byte[] m_pixels;
         private int m_rowBytes;
         private int m_nextScanline;
@@ -43,46 +45,11 @@ namespace BitMiracle.LibJpeg.Classic
         public J_COLOR_SPACE In_color_space { get; set; }
 
         /// <summary>
-        /// The colour space stored, set by <see cref="jpeg_set_defaults"/> or
-        /// <see cref="jpeg_set_colorspace"/>.
-        /// </summary>
-        public J_COLOR_SPACE Jpeg_color_space { get; private set; }
-
-        /// <summary>
-        /// Quality 75 and the stored colour space that suits <see cref="In_color_space"/>
-        /// (greyscale, YCbCr for RGB, CMYK); In_color_space must be set first.
+        /// Quality 75.
         /// </summary>
         public void jpeg_set_defaults()
         {
             m_quality = 75;
-            switch (In_color_space)
-            {
-                case J_COLOR_SPACE.JCS_GRAYSCALE:
-                    jpeg_set_colorspace(J_COLOR_SPACE.JCS_GRAYSCALE);
-                    break;
-
-                case J_COLOR_SPACE.JCS_RGB:
-                case J_COLOR_SPACE.JCS_YCbCr:
-                    jpeg_set_colorspace(J_COLOR_SPACE.JCS_YCbCr);
-                    break;
-
-                case J_COLOR_SPACE.JCS_CMYK:
-                    jpeg_set_colorspace(J_COLOR_SPACE.JCS_CMYK);
-                    break;
-
-                case J_COLOR_SPACE.JCS_YCCK:
-                    jpeg_set_colorspace(J_COLOR_SPACE.JCS_YCCK);
-                    break;
-
-                default:
-                    m_err.Fail("Bogus input colorspace");
-                    break;
-            }
-        }
-
-        public void jpeg_set_colorspace(J_COLOR_SPACE colorspace)
-        {
-            Jpeg_color_space = colorspace;
         }
 
         /// <summary>
@@ -98,9 +65,32 @@ namespace BitMiracle.LibJpeg.Classic
             if (Image_width <= 0 || Image_height <= 0 || Input_components <= 0)
                 m_err.Fail("Empty JPEG image (DNL not supported)");
 
-            int expectedComponents = In_color_space == J_COLOR_SPACE.JCS_GRAYSCALE ? 1 :
-                In_color_space == J_COLOR_SPACE.JCS_RGB ? 3 :
-                In_color_space == J_COLOR_SPACE.JCS_CMYK ? 4 : 0;
+            int expectedComponents;
+            switch (In_color_space)
+            {
+                case J_COLOR_SPACE.JCS_GRAYSCALE:
+                    expectedComponents = 1;
+                    m_pixelFormat = TurboJpegNative.TJPF_GRAY;
+                    m_subsampling = TurboJpegNative.TJSAMP_GRAY;
+                    break;
+
+                case J_COLOR_SPACE.JCS_RGB:
+                    expectedComponents = 3;
+                    m_pixelFormat = TurboJpegNative.TJPF_RGB;
+                    m_subsampling = TurboJpegNative.TJSAMP_420;
+                    break;
+
+                case J_COLOR_SPACE.JCS_CMYK:
+                    expectedComponents = 4;
+                    m_pixelFormat = TurboJpegNative.TJPF_CMYK;
+                    m_subsampling = TurboJpegNative.TJSAMP_444;
+                    break;
+
+                default:
+                    expectedComponents = 0;
+                    break;
+            }
+
             if (Input_components != expectedComponents)
                 m_err.Fail("Bogus input colorspace");
 
@@ -133,47 +123,13 @@ namespace BitMiracle.LibJpeg.Classic
             if (m_nextScanline < Image_height)
                 m_err.Fail("Application transferred too few scanlines");
 
-            int pixelFormat;
-            int subsampling;
-            if (In_color_space == J_COLOR_SPACE.JCS_GRAYSCALE && Jpeg_color_space == J_COLOR_SPACE.JCS_GRAYSCALE)
-            {
-                pixelFormat = TurboJpegNative.TJPF_GRAY;
-                subsampling = TurboJpegNative.TJSAMP_GRAY;
-            }
-            else if (In_color_space == J_COLOR_SPACE.JCS_RGB && Jpeg_color_space == J_COLOR_SPACE.JCS_GRAYSCALE)
-            {
-                pixelFormat = TurboJpegNative.TJPF_RGB;
-                subsampling = TurboJpegNative.TJSAMP_GRAY;
-            }
-            else if (In_color_space == J_COLOR_SPACE.JCS_RGB &&
-                (Jpeg_color_space == J_COLOR_SPACE.JCS_YCbCr || Jpeg_color_space == J_COLOR_SPACE.JCS_RGB))
-            {
-                pixelFormat = TurboJpegNative.TJPF_RGB;
-                subsampling = TurboJpegNative.TJSAMP_420;
-            }
-            else if (In_color_space == J_COLOR_SPACE.JCS_CMYK && Jpeg_color_space == J_COLOR_SPACE.JCS_CMYK)
-            {
-                pixelFormat = TurboJpegNative.TJPF_CMYK;
-                subsampling = TurboJpegNative.TJSAMP_444;
-            }
-            else if (In_color_space == J_COLOR_SPACE.JCS_CMYK && Jpeg_color_space == J_COLOR_SPACE.JCS_YCCK)
-            {
-                pixelFormat = TurboJpegNative.TJPF_CMYK;
-                subsampling = TurboJpegNative.TJSAMP_420;
-            }
-            else
-            {
-                m_err.Fail("Unsupported color conversion request");
-                return;
-            }
-
             IntPtr handle = TurboJpegNative.tjInitCompress();
             IntPtr jpeg = IntPtr.Zero;
             try
             {
                 UIntPtr size = UIntPtr.Zero;
-                if (TurboJpegNative.tjCompress2(handle, m_pixels, Image_width, m_rowBytes, Image_height, pixelFormat,
-                    ref jpeg, ref size, subsampling, m_quality, 0) != 0)
+                if (TurboJpegNative.tjCompress2(handle, m_pixels, Image_width, m_rowBytes, Image_height, m_pixelFormat,
+                    ref jpeg, ref size, m_subsampling, m_quality, 0) != 0)
                 {
                     m_err.Fail(TurboJpegNative.GetError(handle));
                 }

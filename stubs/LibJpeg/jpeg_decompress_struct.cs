@@ -184,12 +184,10 @@ namespace BitMiracle.LibJpeg.Classic
                     break;
 
                 case J_COLOR_SPACE.JCS_RGB:
-                case J_COLOR_SPACE.JCS_YCbCr:
                     Out_color_components = 3;
                     break;
 
                 case J_COLOR_SPACE.JCS_CMYK:
-                case J_COLOR_SPACE.JCS_YCCK:
                     Out_color_components = 4;
                     break;
 

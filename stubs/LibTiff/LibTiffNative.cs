@@ -108,9 +108,6 @@ namespace BitMiracle.LibTiff.Classic
         public static extern IntPtr TIFFWriteEncodedTile(IntPtr tif, uint tile, IntPtr buffer, IntPtr size);
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int TIFFReadRGBAImage(IntPtr tif, uint width, uint height, IntPtr raster, int stopOnError);
-
-        [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
         public static extern int TIFFReadRGBAImageOriented(IntPtr tif, uint width, uint height, IntPtr raster, int orientation, int stopOnError);
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
@@ -118,9 +115,6 @@ namespace BitMiracle.LibTiff.Classic
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
         public static extern int TIFFWriteDirectory(IntPtr tif);
-
-        [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int TIFFReadDirectory(IntPtr tif);
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
         public static extern int TIFFSetDirectory(IntPtr tif, uint directory);
@@ -153,9 +147,6 @@ namespace BitMiracle.LibTiff.Classic
             Marshal.WriteInt64(arguments, BitConverter.DoubleToInt64Bits(value));
 
             Architecture architecture = RuntimeInformation.ProcessArchitecture;
-            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-                return arguments;
-
             if (architecture == Architecture.X64)
             {
                 Marshal.WriteInt32(block, 0, 48);
@@ -164,7 +155,7 @@ namespace BitMiracle.LibTiff.Classic
                 return block;
             }
 
-            if (architecture == Architecture.Arm64 && !RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
+            if (architecture == Architecture.Arm64)
             {
                 Marshal.WriteIntPtr(block, 0, arguments);
                 return block;

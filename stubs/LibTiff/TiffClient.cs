@@ -15,15 +15,15 @@ namespace BitMiracle.LibTiff.Classic
 {
     public partial class Tiff : IDisposable
     {
-        private static readonly LibTiffNative.ReadWriteProc s_readProc = readProc;
-        private static readonly LibTiffNative.ReadWriteProc s_writeProc = writeProc;
-        private static readonly LibTiffNative.SeekProc s_seekProc = seekProc;
-        private static readonly LibTiffNative.CloseProc s_closeProc = closeProc;
-        private static readonly LibTiffNative.SizeProc s_sizeProc = sizeProc;
-        private static readonly LibTiffNative.MapProc s_mapProc = mapProc;
-        private static readonly LibTiffNative.UnmapProc s_unmapProc = unmapProc;
-        private static readonly LibTiffNative.ErrorHandlerExtR s_errorProc = errorProc;
-        private static readonly LibTiffNative.ErrorHandlerExtR s_warningProc = warningProc;
+        private static readonly LibTiffNative.ReadWriteProc ReadCallback = readProc;
+        private static readonly LibTiffNative.ReadWriteProc WriteCallback = writeProc;
+        private static readonly LibTiffNative.SeekProc SeekCallback = seekProc;
+        private static readonly LibTiffNative.CloseProc CloseCallback = closeProc;
+        private static readonly LibTiffNative.SizeProc SizeCallback = sizeProc;
+        private static readonly LibTiffNative.MapProc MapCallback = mapProc;
+        private static readonly LibTiffNative.UnmapProc UnmapCallback = unmapProc;
+        private static readonly LibTiffNative.ErrorHandlerExtR ErrorCallback = errorProc;
+        private static readonly LibTiffNative.ErrorHandlerExtR WarningCallback = warningProc;
 
         private IntPtr m_handle;
         private GCHandle m_self;
@@ -57,10 +57,10 @@ namespace BitMiracle.LibTiff.Classic
             IntPtr options = LibTiffNative.TIFFOpenOptionsAlloc();
             try
             {
-                LibTiffNative.TIFFOpenOptionsSetErrorHandlerExtR(options, s_errorProc, self);
-                LibTiffNative.TIFFOpenOptionsSetWarningHandlerExtR(options, s_warningProc, self);
-                tif.m_handle = LibTiffNative.TIFFClientOpenExt(name, mode, self, s_readProc, s_writeProc,
-                    s_seekProc, s_closeProc, s_sizeProc, s_mapProc, s_unmapProc, options);
+                LibTiffNative.TIFFOpenOptionsSetErrorHandlerExtR(options, ErrorCallback, self);
+                LibTiffNative.TIFFOpenOptionsSetWarningHandlerExtR(options, WarningCallback, self);
+                tif.m_handle = LibTiffNative.TIFFClientOpenExt(name, mode, self, ReadCallback, WriteCallback,
+                    SeekCallback, CloseCallback, SizeCallback, MapCallback, UnmapCallback, options);
             }
             finally
             {
@@ -267,13 +267,6 @@ namespace BitMiracle.LibTiff.Classic
             return result != 0;
         }
 
-        public bool ReadDirectory()
-        {
-            int result = LibTiffNative.TIFFReadDirectory(handle());
-            throwPending();
-            return result != 0;
-        }
-
         public bool SetDirectory(short number)
         {
             int result = LibTiffNative.TIFFSetDirectory(handle(), (uint)number);
@@ -418,6 +411,25 @@ namespace BitMiracle.LibTiff.Classic
             return m_ioBuffer;
         }
 
+        /// <summary>
+        /// Reads from the stream until <paramref name="count"/> bytes are in or it ends; returns
+        /// the number read, or -1 when the stream failed before giving any.
+        /// </summary>
+        private int readFully(byte[] data, int count)
+        {
+            int total = 0;
+            while (total < count)
+            {
+                int read = m_stream.Read(m_clientData, data, total, count - total);
+                if (read <= 0)
+                    return total == 0 && read < 0 ? -1 : total;
+
+                total += read;
+            }
+
+            return total;
+        }
+
         private static IntPtr readProc(IntPtr self, IntPtr buffer, IntPtr size)
         {
             Tiff tif = fromHandle(self);
@@ -425,22 +437,10 @@ namespace BitMiracle.LibTiff.Classic
             {
                 int count = (int)size;
                 byte[] data = tif.ioBuffer(count);
-                int total = 0;
-                while (total < count)
-                {
-                    int read = tif.m_stream.Read(tif.m_clientData, data, total, count - total);
-                    if (read <= 0)
-                    {
-                        if (total == 0 && read < 0)
-                            return (IntPtr)(-1);
+                int total = tif.readFully(data, count);
+                if (total > 0)
+                    Marshal.Copy(data, 0, buffer, total);
 
-                        break;
-                    }
-
-                    total += read;
-                }
-
-                Marshal.Copy(data, 0, buffer, total);
                 return (IntPtr)total;
             }
             catch (Exception e)
@@ -522,13 +522,7 @@ namespace BitMiracle.LibTiff.Classic
                 int length = checked((int)tif.m_stream.Size(tif.m_clientData));
                 byte[] data = new byte[length];
                 tif.m_stream.Seek(tif.m_clientData, 0, SeekOrigin.Begin);
-                int total = 0;
-                int read = 1;
-                while (total < length && read > 0)
-                {
-                    read = tif.m_stream.Read(tif.m_clientData, data, total, length - total);
-                    total += Math.Max(read, 0);
-                }
+                int total = Math.Max(tif.readFully(data, length), 0);
 
                 IntPtr memory = Marshal.AllocHGlobal(Math.Max(total, 1));
                 Marshal.Copy(data, 0, memory, total);

@@ -13,8 +13,8 @@ namespace BitMiracle.OpenJpeg.NET
         /// <summary>
         /// Encodes <paramref name="image"/> and writes the result to <paramref name="output"/>.
         /// Quality comes from <paramref name="parameters"/>: e.g. tcp_numlayers = 1,
-        /// cp_disto_alloc = 1 and tcp_rates[0] = 20 for a 20:1 ratio, or cp_fixed_quality = 1 and
-        /// tcp_distoratio[0] = 40 for 40 dB; irreversible = 1 for the lossy wavelet.
+        /// cp_disto_alloc = 1 and tcp_rates[0] = 20 for a 20:1 ratio; irreversible = 1 for the
+        /// lossy wavelet.
         /// </summary>
         public static void Encode(opj_image_t image, opj_cparameters_t parameters, OPJ_CODEC_FORMAT format, Stream output)
         {

@@ -24,11 +24,7 @@ namespace BitMiracle.OpenJpeg.NET
         public int cp_disto_alloc;
 
         private int m_cp_fixed_alloc;
-
-        /// <summary>
-        /// 1: allocate the layers by the PSNR values (dB) in <see cref="tcp_distoratio"/>.
-        /// </summary>
-        public int cp_fixed_quality;
+        private int m_cp_fixed_quality;
 
         private IntPtr m_cp_matrice;
         private IntPtr m_cp_comment;
@@ -53,11 +49,8 @@ namespace BitMiracle.OpenJpeg.NET
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 100)]
         public float[] tcp_rates = new float[100];
 
-        /// <summary>
-        /// The PSNR (dB) of each layer, increasing.
-        /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 100)]
-        public float[] tcp_distoratio = new float[100];
+        private float[] m_tcp_distoratio = new float[100];
 
         /// <summary>
         /// The number of resolutions (wavelet decomposition levels + 1); the smaller side of the

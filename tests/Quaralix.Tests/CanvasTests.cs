@@ -44,7 +44,7 @@ namespace Quaralix.Tests
                 assertColor(Color.White, page.GetPixel(13, 103));
             }
 
-            Assert.Contains("[6 3] 0 d", content(path));
+            Assert.Contains("[6 3] 0 d", TestFiles.QdfText(path));
         }
 
         [Fact]
@@ -157,11 +157,12 @@ namespace Quaralix.Tests
                 first = stream.ToArray();
             }
 
-            string path = save("existing", doc => { }, first, canvas =>
+            string path = save("existing", doc =>
             {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
                 canvas.Brush.Color = new PdfRgbColor(255, 0, 0);
                 canvas.DrawRectangle(new PdfRectangle(100, 0, 50, 50), 0, PdfDrawMode.Fill);
-            });
+            }, first);
 
             using (Bitmap page = TestFiles.Render(path))
             {
@@ -213,7 +214,7 @@ namespace Quaralix.Tests
                 canvas.TextPosition = new PdfPoint(10, 10);
                 canvas.DrawString("left\u4e2dout", new PdfStringDrawingOptions());
                 canvas.TextPosition = new PdfPoint(10, 50);
-                canvas.DrawString("mapped\u4e2d", new PdfStringDrawingOptions { MissingGlyphHandler = new QuestionMarkMapper() });
+                canvas.DrawString("mapped\u4e2d", new PdfStringDrawingOptions { MissingGlyphHandler = new TestFiles.FixedGlyphMapper("?") });
             });
 
             string text = TestFiles.Tool("pdftotext", path + " -");
@@ -221,23 +222,12 @@ namespace Quaralix.Tests
             Assert.Contains("mapped?", text);
         }
 
-        private sealed class QuestionMarkMapper : PdfMissingGlyphMapper
-        {
-            public override string Map(PdfFont font, string character)
-            {
-                return "?";
-            }
-        }
-
-        private static string save(string name, Action<PdfDocument> draw, byte[] source = null, Action<PdfCanvas> drawOnRead = null)
+        private static string save(string name, Action<PdfDocument> draw, byte[] source = null)
         {
             string path = TestFiles.TempPath("canvas", name + ".pdf");
             using (var doc = source != null ? new PdfDocument(new MemoryStream(source)) : new PdfDocument())
             {
                 draw(doc);
-                if (drawOnRead != null)
-                    drawOnRead(doc.Pages[0].Canvas);
-
                 doc.Save(path);
             }
 
@@ -245,20 +235,9 @@ namespace Quaralix.Tests
             return path;
         }
 
-        /// <summary>
-        /// The page content of the file, uncompressed.
-        /// </summary>
-        private static string content(string path)
-        {
-            string qdf = path + ".qdf";
-            TestFiles.Qpdf("--qdf --object-streams=disable " + path + " " + qdf);
-            return File.ReadAllText(qdf);
-        }
-
         private static void assertColor(Color expected, Color actual)
         {
-            Assert.True(Math.Abs(expected.R - actual.R) < 8 && Math.Abs(expected.G - actual.G) < 8 && Math.Abs(expected.B - actual.B) < 8,
-                "expected " + expected + ", got " + actual);
+            TestFiles.AssertColor(expected, actual, 7);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Quaralix.Tests
         public void FontLoaderOfTheConfigurationGivesTheData()
         {
             PdfConfigurationOptions configuration = PdfConfigurationOptions.Create();
-            configuration.FontLoader = new FileLoader(LiberationFolder + "LiberationSerif-Regular.ttf");
+            configuration.FontLoader = new TestFiles.FileFontLoader(LiberationFolder + "LiberationSerif-Regular.ttf");
             using (var doc = new PdfDocument(configuration))
             {
                 PdfFont font = doc.AddFont("Any Name", false, false, false, false);
@@ -101,7 +101,7 @@ namespace Quaralix.Tests
             {
                 PdfFont helvetica = doc.AddFont(PdfBuiltInFont.Helvetica);
                 Func<string, PdfMissingGlyphMapper, double> calculator = TextMetrics.CreateWidthCalculator(helvetica, 1000);
-                Assert.Equal(667 + 944, calculator("A\u0416", new Mapper("W")), 6);
+                Assert.Equal(667 + 944, calculator("A\u0416", new TestFiles.FixedGlyphMapper("W")), 6);
                 Assert.True(TextMetrics.IsLeftToRight("123 abc \u05D0"));
                 Assert.False(TextMetrics.IsLeftToRight("123 \u05D0 abc"));
             }
@@ -178,36 +178,6 @@ namespace Quaralix.Tests
             }
 
             throw new InvalidOperationException("No embedded TrueType program.");
-        }
-
-        private sealed class FileLoader : IFontLoader
-        {
-            private readonly string m_path;
-
-            public FileLoader(string path)
-            {
-                m_path = path;
-            }
-
-            public byte[] Load(string familyName, bool bold, bool italic)
-            {
-                return File.ReadAllBytes(m_path);
-            }
-        }
-
-        private sealed class Mapper : PdfMissingGlyphMapper
-        {
-            private readonly string m_replacement;
-
-            public Mapper(string replacement)
-            {
-                m_replacement = replacement;
-            }
-
-            public override string Map(PdfFont font, string character)
-            {
-                return m_replacement;
-            }
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 using BitMiracle.Quaralix;
@@ -36,8 +35,6 @@ namespace Quaralix.Tests
 
         private static string tempPath(string name) => TestFiles.TempPath("document", name);
 
-        private static string qpdf(string args) => TestFiles.Qpdf(args);
-
         /// <summary>
         /// Writes the objects and lets qpdf give them a proper cross-reference table.
         /// </summary>
@@ -46,7 +43,7 @@ namespace Quaralix.Tests
             string raw = tempPath(name + ".raw.pdf");
             File.WriteAllBytes(raw, Encoding.ASCII.GetBytes(objects));
             string result = tempPath(name + ".pdf");
-            qpdf("\"" + raw + "\" \"" + result + "\"");
+            TestFiles.Qpdf("\"" + raw + "\" \"" + result + "\"");
             return result;
         }
 
@@ -101,7 +98,7 @@ namespace Quaralix.Tests
                 doc.Save(output);
             }
 
-            qpdf("--check \"" + output + "\"");
+            TestFiles.Qpdf("--check \"" + output + "\"");
             using (var doc = new PdfDocument(output))
             {
                 Assert.Equal("Grüße aus Köln", doc.Info.Creator);
@@ -128,7 +125,7 @@ namespace Quaralix.Tests
                 doc.Save(output);
             }
 
-            string check = qpdf("--check \"" + output + "\"");
+            string check = TestFiles.Qpdf("--check \"" + output + "\"");
             Assert.Contains("No syntax or stream encoding errors found", check);
             using (var doc = new PdfDocument(output))
             {
@@ -137,22 +134,6 @@ namespace Quaralix.Tests
                 Assert.Equal(200, doc.Pages[1].Width);
                 Assert.Equal(100, doc.Pages[1].Height);
             }
-        }
-
-        [Fact]
-        public void EncryptedDocumentOpensWithEitherPasswordOnly()
-        {
-            string source = makePdf("plain");
-            string encrypted = tempPath("encrypted.pdf");
-            qpdf("--encrypt user owner 128 --use-aes=y -- \"" + source + "\" \"" + encrypted + "\"");
-
-            foreach (string password in new[] { "owner", "user" })
-            {
-                using (var doc = new PdfDocument(encrypted, password))
-                    Assert.Equal("Nested tree", doc.Info.Title);
-            }
-
-            Assert.Throws<IncorrectPasswordException>(() => new PdfDocument(encrypted, "wrong"));
         }
 
         [Fact]

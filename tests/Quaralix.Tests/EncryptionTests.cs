@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 using BitMiracle.Quaralix.Pdf;
@@ -20,8 +19,6 @@ namespace Quaralix.Tests
 
         private static string tempPath(string name) => TestFiles.TempPath("encryption", name);
 
-        private static string qpdf(string args) => TestFiles.Qpdf(args);
-
         [Theory]
         [InlineData("40")]
         [InlineData("128 --use-aes=n")]
@@ -33,7 +30,7 @@ namespace Quaralix.Tests
             string raw = tempPath("source.raw.pdf");
             File.WriteAllBytes(raw, Encoding.ASCII.GetBytes(Source));
             string encrypted = tempPath("qpdf-" + name + ".pdf");
-            qpdf("--allow-weak-crypto --encrypt user owner " + keyOptions + " -- \"" + raw + "\" \"" + encrypted + "\"");
+            TestFiles.Qpdf("--allow-weak-crypto --encrypt user owner " + keyOptions + " -- \"" + raw + "\" \"" + encrypted + "\"");
 
             foreach (string password in new[] { "user", "owner" })
             {
@@ -45,9 +42,7 @@ namespace Quaralix.Tests
                     doc.Save(saved);
                 }
 
-                string qdf = tempPath("decrypted-" + name + ".qdf.pdf");
-                qpdf("--qdf \"" + saved + "\" \"" + qdf + "\"");
-                Assert.Contains("(Hidden text) Tj", File.ReadAllText(qdf, Encoding.GetEncoding("ISO-8859-1")));
+                Assert.Contains("(Hidden text) Tj", TestFiles.QdfText(saved));
             }
 
             Assert.Throws<IncorrectPasswordException>(() => new PdfDocument(encrypted, "wrong"));
@@ -70,15 +65,15 @@ namespace Quaralix.Tests
                     doc.Save(stream, new PdfSaveOptions { EncryptionHandler = new PdfEncryptionHandler("owner", "user", algorithm) });
             }
 
-            string owner = qpdf("--show-encryption --password=owner \"" + output + "\"");
+            string owner = TestFiles.Qpdf("--show-encryption --password=owner \"" + output + "\"");
             Assert.Contains("R = " + revision, owner);
             Assert.Contains("Supplied password is owner password", owner);
-            Assert.Contains("Supplied password is user password", qpdf("--show-encryption --password=user \"" + output + "\""));
-            Assert.Contains("No syntax or stream encoding errors found", qpdf("--check --password=user \"" + output + "\""));
+            Assert.Contains("Supplied password is user password", TestFiles.Qpdf("--show-encryption --password=user \"" + output + "\""));
+            Assert.Contains("No syntax or stream encoding errors found", TestFiles.Qpdf("--check --password=user \"" + output + "\""));
 
             string decrypted = tempPath("saved-" + algorithm + ".qdf.pdf");
-            qpdf("--qdf --password=user \"" + output + "\" \"" + decrypted + "\"");
-            Assert.Contains("(Encrypted creator)", File.ReadAllText(decrypted, Encoding.GetEncoding("ISO-8859-1")));
+            TestFiles.Qpdf("--qdf --password=user \"" + output + "\" \"" + decrypted + "\"");
+            Assert.Contains("(Encrypted creator)", File.ReadAllText(decrypted, TestFiles.Latin1));
 
             using (var doc = new PdfDocument(output, "user"))
                 Assert.Equal("Encrypted creator", doc.Info.Creator);

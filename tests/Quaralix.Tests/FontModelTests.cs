@@ -25,22 +25,6 @@ namespace Quaralix.Tests
         }
 
         /// <summary>
-        /// The three objects of an embedded TrueType font (dictionary, descriptor, FontFile2)
-        /// numbered from <paramref name="first"/>.
-        /// </summary>
-        internal static string[] trueTypeFont(int first, string baseFont, byte[] program)
-        {
-            return new[]
-            {
-                "<< /Type /Font /Subtype /TrueType /BaseFont /" + baseFont + " /FirstChar 32 /LastChar 126 /Widths [" +
-                    string.Join(" ", Enumerable.Repeat("556", 95)) + "] /Encoding /WinAnsiEncoding /FontDescriptor " + (first + 1) + " 0 R >>",
-                "<< /Type /FontDescriptor /FontName /" + baseFont + " /Flags 32 /FontBBox [-200 -200 1000 900] /ItalicAngle 0 " +
-                    "/Ascent 905 /Descent -212 /CapHeight 700 /StemV 80 /FontFile2 " + (first + 2) + " 0 R >>",
-                TestFiles.Stream("/Length1 " + program.Length, program),
-            };
-        }
-
-        /// <summary>
         /// Two equal embedded copies of Liberation Sans (the second also shown by a form) and an
         /// embedded copy named Arial that only an annotation's appearance shows.
         /// </summary>
@@ -48,13 +32,13 @@ namespace Quaralix.Tests
         {
             byte[] program = File.ReadAllBytes(LiberationSans);
             var objects = new List<string>();
-            objects.AddRange(trueTypeFont(5, "ABCDEF+LiberationSans", program));
-            objects.AddRange(trueTypeFont(8, "ABCDEF+LiberationSans", secondProgram ?? program));
-            objects.AddRange(trueTypeFont(11, "Arial", program));
+            objects.AddRange(TestFiles.TrueTypeFont(5, "ABCDEF+LiberationSans", program));
+            objects.AddRange(TestFiles.TrueTypeFont(8, "ABCDEF+LiberationSans", secondProgram ?? program));
+            objects.AddRange(TestFiles.TrueTypeFont(11, "Arial", program));
             objects.Add(TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 400 300] /Resources << /Font << /F2 8 0 R >> >>",
-                TestFiles.Latin1.GetBytes("BT /F2 20 Tf 20 150 Td (Form) Tj ET")));
+                "BT /F2 20 Tf 20 150 Td (Form) Tj ET"));
             objects.Add(TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 200 40] /Resources << /Font << /FA 11 0 R >> >>",
-                TestFiles.Latin1.GetBytes("BT /FA 20 Tf 5 10 Td (Note) Tj ET")));
+                "BT /FA 20 Tf 5 10 Td (Note) Tj ET"));
             objects.Add("<< /Type /Annot /Subtype /FreeText /Rect [20 20 220 60] /DA (/FA 20 Tf 0 g) /Contents (Note) /AP << /N 15 0 R >> >>");
             return TestFiles.OnePagePdf(400, 300, "<< /Font << /F1 5 0 R >> /XObject << /X1 14 0 R >> >>",
                 "BT /F1 24 Tf 20 250 Td (Hello) Tj ET /X1 Do", "/Annots [16 0 R]", objects.ToArray());
@@ -98,10 +82,7 @@ namespace Quaralix.Tests
             }
 
             TestFiles.Qpdf("--check " + output);
-            string qdf = TestFiles.TempPath("FontModelTests", "merged-qdf.pdf");
-            TestFiles.Qpdf("--qdf --object-streams=disable " + output + " " + qdf);
-            string text = TestFiles.Latin1.GetString(File.ReadAllBytes(qdf));
-            Assert.Single(Regex.Matches(text, "/FontFile2 "));
+            Assert.Single(Regex.Matches(TestFiles.QdfText(output), "/FontFile2 "));
             Assert.True(new FileInfo(output).Length < new FileInfo(source).Length / 2);
 
             using (var doc = new PdfDocument(output, null))
@@ -218,7 +199,7 @@ namespace Quaralix.Tests
             byte[] file = pdf("<< /F1 5 0 R >>", "", "",
                 "<< /Type /Font /Subtype /Type0 /BaseFont /Test /Encoding /Identity-H /DescendantFonts [6 0 R] /ToUnicode 7 0 R >>",
                 "<< /Type /Font /Subtype /CIDFontType2 /BaseFont /Test >>",
-                TestFiles.Stream("", TestFiles.Latin1.GetBytes(toUnicode)));
+                TestFiles.Stream("", toUnicode));
             using (var doc = new PdfDocument(new MemoryStream(file)))
             {
                 FontDictionary font = fonts(doc).Single().Impl.GetMainDictionary();
@@ -239,7 +220,7 @@ namespace Quaralix.Tests
             byte[] file = pdf("<< /F1 5 0 R >>", "", "",
                 "<< /Type /Font /Subtype /Type0 /BaseFont /Test /Encoding 7 0 R /DescendantFonts [6 0 R] >>",
                 "<< /Type /Font /Subtype /CIDFontType0 /BaseFont /Test /W [34 [400] 101 [800]] >>",
-                TestFiles.Stream("/Type /CMap /CMapName /Test", TestFiles.Latin1.GetBytes(cmap)));
+                TestFiles.Stream("/Type /CMap /CMapName /Test", cmap));
             using (var doc = new PdfDocument(new MemoryStream(file)))
             {
                 var font = (Type0FontDictionary)fonts(doc).Single().Impl.GetMainDictionary();

@@ -108,7 +108,7 @@ namespace Quaralix.Tests
             }
         }
 
-        internal static byte[] greyTiff(params int[] widths)
+        private static byte[] greyTiff(params int[] widths)
         {
             var data = new MemoryStream();
             var writer = new BinaryWriter(data);

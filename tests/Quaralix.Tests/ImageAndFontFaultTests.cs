@@ -23,7 +23,7 @@ namespace Quaralix.Tests
                 { 2, "<< /Type /Catalog /Pages 3 0 R >>" },
                 { 3, "<< /Type /Pages /Kids [4 0 R] /Count 1 /MediaBox [0 0 200 200] >>" },
                 { 4, "<< /Type /Page /Parent 3 0 R /Rotate 1 0 R /Contents 5 0 R >>" },
-                { 5, TestFiles.Stream("", TestFiles.Latin1.GetBytes("10 10 m 190 190 l S")) },
+                { 5, TestFiles.Stream("", "10 10 m 190 190 l S") },
             };
             var source = new StringBuilder("%PDF-1.7\n");
             TestFiles.AppendSection(source, objects, "<< /Size 6 /Root 2 0 R >>");

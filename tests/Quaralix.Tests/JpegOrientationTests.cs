@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Internal.Images;
+using BitMiracle.Quaralix.Streams;
 using Xunit;
 
 namespace Quaralix.Tests
@@ -59,26 +60,6 @@ namespace Quaralix.Tests
         }
 
         /// <summary>
-        /// The JPEG with an APP1 Exif segment, right after its SOI marker, whose first directory
-        /// (little-endian) holds only the Orientation tag.
-        /// </summary>
-        private static byte[] withOrientation(byte[] jpeg, int orientation)
-        {
-            var exif = new MemoryStream();
-            var writer = new BinaryWriter(exif);
-            writer.Write(TestFiles.Latin1.GetBytes("Exif\0\0II"));
-            writer.Write((ushort)42);
-            writer.Write(8);
-            writer.Write((ushort)1);
-            writer.Write((ushort)0x112);
-            writer.Write((ushort)3);
-            writer.Write(1);
-            writer.Write(orientation);
-            writer.Write(0);
-            return TestFiles.WithApp1(jpeg, exif.ToArray());
-        }
-
-        /// <summary>
         /// The quadrant colour nearest to the colour (CMYK shows in duller colours).
         /// </summary>
         private static int nearestQuadrant(Color color)
@@ -110,11 +91,7 @@ namespace Quaralix.Tests
                 for (int orientation = 1; orientation <= 8; orientation++)
                 {
                     using (Bitmap bitmap = storedBitmap(orientation))
-                    {
-                        var jpeg = new MemoryStream();
-                        bitmap.Save(jpeg, ImageFormat.Jpeg);
-                        images[orientation - 1] = doc.AddImage(new MemoryStream(withOrientation(jpeg.ToArray(), orientation)));
-                    }
+                        images[orientation - 1] = doc.AddImage(new MemoryStream(TestFiles.WithApp1(TestFiles.Encode(bitmap, ImageFormat.Jpeg), TestFiles.Exif(0x112, (ushort)orientation))));
                 }
 
                 using (Bitmap bitmap = storedBitmap(6))
@@ -130,11 +107,8 @@ namespace Quaralix.Tests
                     }
 
                     var raster = new ImageRaster(bitmap.Width, bitmap.Height, 4, 8, cmyk);
-                    Stream encoded = ImageCodecs.EncodeJpeg(doc.InternalDocument, raster, 95);
-                    var jpeg = new MemoryStream();
-                    encoded.Position = 0;
-                    encoded.CopyTo(jpeg);
-                    images[8] = doc.AddImage(new MemoryStream(withOrientation(jpeg.ToArray(), 6)));
+                    byte[] jpeg = ImageCodecs.EncodeJpeg(doc.InternalDocument, raster, 95).ToArray();
+                    images[8] = doc.AddImage(new MemoryStream(TestFiles.WithApp1(jpeg, TestFiles.Exif(0x112, 6))));
                 }
 
                 for (int i = 0; i < images.Length; i++)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using BitMiracle.LibJpeg.Classic;
 using BitMiracle.OpenJpeg.NET;
+using BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg;
 using Xunit;
 
 namespace Quaralix.Tests
@@ -15,29 +16,6 @@ namespace Quaralix.Tests
     {
         private const int Width = 64;
         private const int Height = 48;
-
-        private class MemoryDestination : jpeg_destination_mgr
-        {
-            public readonly MemoryStream Data = new MemoryStream();
-            private readonly byte[] m_buffer = new byte[1000];
-
-            public override void init_destination()
-            {
-                initInternalBuffer(m_buffer, 0);
-            }
-
-            public override bool empty_output_buffer()
-            {
-                Data.Write(m_buffer, 0, m_buffer.Length);
-                initInternalBuffer(m_buffer, 0);
-                return true;
-            }
-
-            public override void term_destination()
-            {
-                Data.Write(m_buffer, 0, m_buffer.Length - freeInBuffer);
-            }
-        }
 
         /// <summary>
         /// Interleaved samples: gradients with a checker pattern, different per component.
@@ -73,8 +51,8 @@ namespace Quaralix.Tests
         private static byte[] compressJpeg(byte[] samples, int components, J_COLOR_SPACE colorSpace, int quality)
         {
             jpeg_compress_struct compressor = new jpeg_compress_struct(new jpeg_error_mgr());
-            MemoryDestination destination = new MemoryDestination();
-            compressor.Dest = destination;
+            MemoryStream output = new MemoryStream();
+            compressor.Dest = new VirtualStreamDestinationManager(output);
             compressor.Image_width = Width;
             compressor.Image_height = Height;
             compressor.Input_components = components;
@@ -91,7 +69,7 @@ namespace Quaralix.Tests
             }
 
             compressor.jpeg_finish_compress();
-            return destination.Data.ToArray();
+            return output.ToArray();
         }
 
         [Theory]

@@ -86,9 +86,7 @@ namespace Quaralix.Tests
             Assert.Equal(4, Regex.Matches(pdfTool("pdfimages", "-list", path), @"^\s+1\s+\d+\s+image\s", RegexOptions.Multiline).Count);
 
             // The hyperlink goes to its URI and the section link to the second page.
-            string qdf = TestFiles.TempPath("LayoutTests", "job-qdf.pdf");
-            TestFiles.Qpdf("--qdf --object-streams=disable " + path + " " + qdf);
-            string content = File.ReadAllText(qdf);
+            string content = TestFiles.QdfText(path);
             Assert.Contains("/URI (https://example.com/)", content);
             string secondPage = Regex.Match(content, @"%% Page 2\s+%% Original object ID: \d+ \d+\s+(\d+) 0 obj").Groups[1].Value;
             Assert.Matches(@"/D \[\s+" + secondPage + @" 0 R\s+/XYZ", content);
@@ -119,10 +117,10 @@ namespace Quaralix.Tests
         public void ProviderLoaderAndGlyphMapperAreUsed()
         {
             var provider = new CountingProvider();
-            var mapper = new QuestionMapper();
+            var mapper = new TestFiles.FixedGlyphMapper("?");
             var builder = PdfDocumentBuilder.Create()
                 .StreamProvider(provider)
-                .FontLoader(new FileLoader())
+                .FontLoader(new TestFiles.FileFontLoader(FontFolder + "LiberationMono-Regular.ttf"))
                 .MissingGlyphMapper(mapper);
             string path = generate("loaders.pdf", builder, document =>
             {
@@ -277,25 +275,6 @@ namespace Quaralix.Tests
 
             public void Dispose()
             {
-            }
-        }
-
-        private sealed class FileLoader : IFontLoader
-        {
-            public byte[] Load(string familyName, bool bold, bool italic)
-            {
-                return File.ReadAllBytes(FontFolder + "LiberationMono-Regular.ttf");
-            }
-        }
-
-        private sealed class QuestionMapper : PdfMissingGlyphMapper
-        {
-            public int Calls;
-
-            public override string Map(PdfFont font, string character)
-            {
-                Calls++;
-                return "?";
             }
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Internal.Core;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
@@ -14,12 +13,12 @@ namespace Quaralix.Tests
         {
             var stream = new MemoryStream();
             obj.Write(SaveContext.Create(stream, withFormatting));
-            return Encoding.GetEncoding("Latin1").GetString(stream.ToArray());
+            return TestFiles.Latin1.GetString(stream.ToArray());
         }
 
         private static PdfObjectImpl parse(string text)
         {
-            var data = new MemoryStream(Encoding.GetEncoding("Latin1").GetBytes(text));
+            var data = new MemoryStream(TestFiles.Latin1.GetBytes(text));
             return new PdfParserImpl(data, message => { }).GetNextObject();
         }
 

@@ -98,11 +98,11 @@ namespace Quaralix.Tests
             // resources: uses form 5's) → image 7. Form 6 ends with an unbalanced Q, which must
             // not undo the state of form 5; form 8 draws itself and stops.
             string outer = TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Matrix [2 0 0 2 0 0] /Resources << /XObject << /Inner 6 0 R /Im 7 0 R >> >>",
-                TestFiles.Latin1.GetBytes("/Inner Do 30 0 0 30 0 0 cm /Im Do"));
+                "/Inner Do 30 0 0 30 0 0 cm /Im Do");
             string inner = TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Matrix [1 0 0 1 10 0]",
-                TestFiles.Latin1.GetBytes("Q 20 0 0 10 0 0 cm /Im Do"));
+                "Q 20 0 0 10 0 0 cm /Im Do");
             string loop = TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 1 1] /Resources << /XObject << /Self 8 0 R >> >>",
-                TestFiles.Latin1.GetBytes("/Self Do"));
+                "/Self Do");
 
             withPaintedImages(pdf("<< /XObject << /Outer 5 0 R /Loop 8 0 R >> >>",
                 "q 1 0 0 1 100 100 cm /Outer Do Q /Loop Do", outer, inner, GrayImage, loop), images =>
@@ -213,7 +213,7 @@ namespace Quaralix.Tests
             string image = TestFiles.Stream("/Type /XObject /Subtype /Image /Width " + width + " /Height 1 /ColorSpace " + colorSpace +
                 " /BitsPerComponent " + bitsPerComponent, data);
             string profile = TestFiles.Stream("/N 3 /Alternate /DeviceRGB", new byte[0]);
-            string tintTransform = TestFiles.Stream("/FunctionType 4 /Domain [0 1 0 1] /Range [0 1]", TestFiles.Latin1.GetBytes("{ exch pop }"));
+            string tintTransform = TestFiles.Stream("/FunctionType 4 /Domain [0 1 0 1] /Range [0 1]", "{ exch pop }");
 
             withPaintedImages(pdf("<< /XObject << /Im 5 0 R >> >>", "/Im Do", image, profile, tintTransform),
                 images => Assert.Equal(hex(expected), Assert.Single(images).Image.InternalImage.GetRgbPixels()));

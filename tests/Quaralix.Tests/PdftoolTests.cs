@@ -90,7 +90,7 @@ namespace Quaralix.Tests
             }, images);
 
             string fonts = TestFiles.Tool("pdffonts", result);
-            Assert.Equal(1, countLines(fonts, "LiberationSans"));
+            Assert.Single(fonts.Split('\n'), line => line.Contains("LiberationSans"));
             Assert.Contains("Arial", fonts);
             Assert.DoesNotContain("yes yes", fonts.Split('\n').First(line => line.StartsWith("Arial")));
             Assert.Contains("Optimizer test", TestFiles.Tool("pdfinfo", result));
@@ -110,9 +110,9 @@ namespace Quaralix.Tests
             byte[] program = File.ReadAllBytes("/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf");
             byte[] fontPage = TestFiles.OnePagePdf(400, 300, "<< /Font << /F1 5 0 R /F2 8 0 R /F3 11 0 R >> >>",
                 "BT /F1 12 Tf 20 300 Td (One) Tj /F2 12 Tf (Two) Tj /F3 12 Tf (Three) Tj ET", "",
-                FontModelTests.trueTypeFont(5, "ABCDEF+LiberationSans", program)
-                    .Concat(FontModelTests.trueTypeFont(8, "ABCDEF+LiberationSans", program))
-                    .Concat(FontModelTests.trueTypeFont(11, "Arial", program)).ToArray());
+                TestFiles.TrueTypeFont(5, "ABCDEF+LiberationSans", program)
+                    .Concat(TestFiles.TrueTypeFont(8, "ABCDEF+LiberationSans", program))
+                    .Concat(TestFiles.TrueTypeFont(11, "Arial", program)).ToArray());
 
             var output = new MemoryStream();
             using (var doc = new PdfDocument(new MemoryStream(fontPage)))
@@ -181,17 +181,8 @@ namespace Quaralix.Tests
 
         private static Stream encoded(Bitmap bitmap, ImageFormat format)
         {
-            var stream = new MemoryStream();
             using (bitmap)
-                bitmap.Save(stream, format);
-
-            stream.Position = 0;
-            return stream;
-        }
-
-        private static int countLines(string text, string part)
-        {
-            return text.Split('\n').Count(line => line.Contains(part));
+                return new MemoryStream(TestFiles.Encode(bitmap, format));
         }
 
         private static string runPdftool(string args, out int exitCode)

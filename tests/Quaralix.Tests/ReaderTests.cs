@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -23,8 +22,6 @@ namespace Quaralix.Tests
         }
 
         private static string tempPath(string name) => TestFiles.TempPath("reader", name);
-
-        private static string qpdf(string args) => TestFiles.Qpdf(args);
 
         private static string writeFile(string name, StringBuilder pdf)
         {
@@ -72,7 +69,7 @@ namespace Quaralix.Tests
         public void ReadsCrossReferenceStreamAndObjectStreams()
         {
             string compressed = tempPath("objstm.pdf");
-            qpdf("--object-streams=generate \"" + makeSimplePdf("objstm-source.pdf", "Packed") + "\" \"" + compressed + "\"");
+            TestFiles.Qpdf("--object-streams=generate \"" + makeSimplePdf("objstm-source.pdf", "Packed") + "\" \"" + compressed + "\"");
             Assert.DoesNotContain("\nxref", File.ReadAllText(compressed, TestFiles.Latin1));
 
             using (var doc = new PdfDocument(compressed))
@@ -88,7 +85,7 @@ namespace Quaralix.Tests
         public void EncryptedObjectStreamsAreDecryptedAsStreams()
         {
             string encrypted = tempPath("objstm-aes.pdf");
-            qpdf("--object-streams=generate --encrypt user owner 128 --use-aes=y -- \"" +
+            TestFiles.Qpdf("--object-streams=generate --encrypt user owner 128 --use-aes=y -- \"" +
                 makeSimplePdf("objstm-aes-source.pdf", "Hidden") + "\" \"" + encrypted + "\"");
 
             using (var doc = new PdfDocument(encrypted, "user"))

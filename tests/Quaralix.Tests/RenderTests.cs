@@ -17,11 +17,6 @@ namespace Quaralix.Tests
             return TestFiles.OnePagePdf(100, 100, resources, content, "", objects);
         }
 
-        private static string stream(string dictionary, string data)
-        {
-            return TestFiles.Stream(dictionary, TestFiles.Latin1.GetBytes(data));
-        }
-
         /// <summary>
         /// Draws the page on a white bitmap of the page size at the resolution (a point of the page
         /// is a unit of the Graphics, scaled to the resolution) and gives the colours at the
@@ -78,9 +73,7 @@ namespace Quaralix.Tests
 
         private static void assertColor(int r, int g, int b, Color actual)
         {
-            const int tolerance = 10;
-            Assert.True(Math.Abs(actual.R - r) <= tolerance && Math.Abs(actual.G - g) <= tolerance && Math.Abs(actual.B - b) <= tolerance,
-                string.Format("expected ({0}, {1}, {2}), got {3}", r, g, b, actual));
+            TestFiles.AssertColor(Color.FromArgb(r, g, b), actual, 10);
         }
 
         [Theory]
@@ -114,7 +107,7 @@ namespace Quaralix.Tests
             assertColor(255, 255, 255, expected[0]);
             assertColor(255, 0, 0, expected[1]);
             for (int i = 0; i < c.Length; i++)
-                assertColor(expected[i].R, expected[i].G, expected[i].B, c[i]);
+                TestFiles.AssertColor(expected[i], c[i], 10);
         }
 
         [Fact]
@@ -139,15 +132,15 @@ namespace Quaralix.Tests
         {
             // A 2 × 2 RGB image whose soft mask hides its bottom right, and a grey image with an
             // inverted decode array; a stencil mask paints the fill colour.
-            string rgb = TestFiles.Latin1.GetString(new byte[] { 255, 0, 0, 0, 255, 0, 0, 0, 255, 255, 255, 0 });
-            string mask = TestFiles.Latin1.GetString(new byte[] { 255, 255, 255, 0 });
-            string gray = TestFiles.Latin1.GetString(new byte[] { 0, 255 });
+            byte[] rgb = { 255, 0, 0, 0, 255, 0, 0, 0, 255, 255, 255, 0 };
+            byte[] mask = { 255, 255, 255, 0 };
+            byte[] gray = { 0, 255 };
             byte[] file = pdf("<< /XObject << /A 5 0 R /B 7 0 R >> >>",
                 "q 50 0 0 50 0 50 cm /A Do Q q 50 0 0 50 50 50 cm /B Do Q " +
                 "0 0 1 rg q 50 0 0 50 0 0 cm BI /W 2 /H 1 /IM true /BPC 1 ID \u0080 EI Q",
-                stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceRGB /BitsPerComponent 8 /SMask 6 0 R", rgb),
-                stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceGray /BitsPerComponent 8", mask),
-                stream("/Type /XObject /Subtype /Image /Width 2 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 8 /Decode [1 0]", gray));
+                TestFiles.Stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceRGB /BitsPerComponent 8 /SMask 6 0 R", rgb),
+                TestFiles.Stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceGray /BitsPerComponent 8", mask),
+                TestFiles.Stream("/Type /XObject /Subtype /Image /Width 2 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 8 /Decode [1 0]", gray));
             Color[] c = render(file, dpi, 12, 12, 37, 12, 12, 37, 37, 37, 62, 25, 87, 25, 12, 75, 37, 75);
             assertColor(255, 0, 0, c[0]);
             assertColor(0, 255, 0, c[1]);
@@ -170,7 +163,7 @@ namespace Quaralix.Tests
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
                 "<< /Type /Font /Subtype /Type3 /FontBBox [0 0 1000 1000] /FontMatrix [0.001 0 0 0.001 0 0] /FirstChar 97 /LastChar 97 " +
                 "/Widths [1000] /Encoding << /Differences [97 /square] >> /CharProcs << /square 7 0 R >> >>",
-                stream("", "1000 0 d0 0 0 500 500 re f"));
+                TestFiles.Stream("", "1000 0 d0 0 0 500 500 re f"));
             Color[] c = render(file, 72, 19, 50, 40, 50, 59, 50, 75, 20, 45, 50, 85, 15, 95, 15);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
@@ -204,17 +197,17 @@ namespace Quaralix.Tests
         {
             // Axial red to blue across the top left square; radial, not extended, in the top
             // right; a free-form triangle (type 4) in the bottom half.
-            string triangle = TestFiles.Latin1.GetString(new byte[]
+            byte[] triangle =
             {
                 0, 0, 0, 0, 0, 255, 0, 0,
                 0, 255, 255, 0, 0, 0, 255, 0,
                 0, 0, 0, 127, 255, 0, 0, 255,
-            });
+            };
             byte[] file = pdf("<< /Shading << /A 5 0 R /R 6 0 R /M 7 0 R >> >>",
                 "q 0 50 50 50 re W n /A sh Q q 50 50 50 50 re W n /R sh Q q 0 0 100 50 re W n /M sh Q",
                 "<< /ShadingType 2 /ColorSpace /DeviceRGB /Coords [0 0 50 0] /Function 8 0 R >>",
                 "<< /ShadingType 3 /ColorSpace /DeviceRGB /Coords [75 75 0 75 75 20] /Function 8 0 R >>",
-                stream("/ShadingType 4 /ColorSpace /DeviceRGB /BitsPerCoordinate 16 /BitsPerComponent 8 /BitsPerFlag 8 /Decode [0 100 0 100 0 1 0 1 0 1]", triangle),
+                TestFiles.Stream("/ShadingType 4 /ColorSpace /DeviceRGB /BitsPerCoordinate 16 /BitsPerComponent 8 /BitsPerFlag 8 /Decode [0 100 0 100 0 1 0 1 0 1]", triangle),
                 "<< /FunctionType 2 /Domain [0 1] /C0 [1 0 0] /C1 [0 0 1] /N 1 >>");
             Color[] c = render(file, 72, 2, 25, 25, 25, 48, 25, 75, 25, 75, 35, 95, 45, 2, 98, 20, 80);
             assertColor(250, 0, 5, c[0]);
@@ -234,7 +227,7 @@ namespace Quaralix.Tests
             // grey axial shading pattern fills the bottom quarter and strokes a line above it.
             byte[] file = pdf("<< /Pattern << /T 5 0 R /S 6 0 R >> >>",
                 "/Pattern cs /T scn 0 50 100 50 re f /S scn 0 0 100 25 re f /Pattern CS /S SCN 10 w 0 37 m 100 37 l S",
-                stream("/PatternType 1 /PaintType 1 /TilingType 1 /BBox [0 0 20 20] /XStep 20 /YStep 20 /Resources << >>", "1 0 0 rg 0 0 10 10 re f"),
+                TestFiles.Stream("/PatternType 1 /PaintType 1 /TilingType 1 /BBox [0 0 20 20] /XStep 20 /YStep 20 /Resources << >>", "1 0 0 rg 0 0 10 10 re f"),
                 "<< /PatternType 2 /Shading << /ShadingType 2 /ColorSpace /DeviceGray /Coords [0 0 100 0] /Function << /FunctionType 2 /Domain [0 1] /C0 [0] /C1 [1] /N 1 >> /Extend [true true] >> >>");
             Color[] c = render(file, 72, 5, 35, 15, 35, 5, 45, 45, 15, 25, 85, 75, 85, 75, 63, 75, 55);
             assertColor(255, 0, 0, c[0]);
@@ -263,8 +256,8 @@ namespace Quaralix.Tests
                 "<< /ca 0.5 >>",
                 "<< /BM /Multiply >>",
                 "<< /SMask << /S /Luminosity /G 9 0 R >> >>",
-                stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency >>", "1 1 1 rg 0 0 50 50 re f"),
-                stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /CS /DeviceGray >>", "1 g 50 0 25 50 re f"));
+                TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency >>", "1 1 1 rg 0 0 50 50 re f"),
+                TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /CS /DeviceGray >>", "1 g 50 0 25 50 re f"));
             Color[] c = render(file, dpi, 25, 25, 75, 25, 25, 75, 60, 75, 90, 75);
             assertColor(128, 0, 127, c[0]);
             assertColor(0, 0, 0, c[1]);
@@ -281,7 +274,7 @@ namespace Quaralix.Tests
             byte[] file = pdf("<< /ExtGState << /S 5 0 R >> >>",
                 "q /S gs 0 0 1 rg 0 0 100 100 re f Q",
                 "<< /SMask << /S /Luminosity /G 6 0 R /TR << /FunctionType 2 /Domain [0 1] /C0 [1] /C1 [0] /N 1 >> >> >>",
-                stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /CS /DeviceGray >>", "1 g 0 0 50 100 re f"));
+                TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /CS /DeviceGray >>", "1 g 0 0 50 100 re f"));
             Color[] c = render(file, 72, 25, 50, 75, 50);
             assertColor(255, 255, 255, c[0]);
             assertColor(0, 0, 255, c[1]);
@@ -293,7 +286,7 @@ namespace Quaralix.Tests
             // Red, then blue over it, both at alpha 0.5 in a knockout group: where they overlap
             // the blue is over the page alone.
             byte[] file = pdf("<< /XObject << /G 5 0 R >> >>", "/G Do",
-                stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /I true /K true >> " +
+                TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /I true /K true >> " +
                     "/Resources << /ExtGState << /H << /ca 0.5 >> >> >>",
                     "/H gs 1 0 0 rg 10 10 60 60 re f 0 0 1 rg 30 30 60 60 re f"));
             Color[] c = render(file, 72, 20, 70, 50, 50, 80, 20);
@@ -313,11 +306,11 @@ namespace Quaralix.Tests
                 { 1, "<< /Type /Catalog /Pages 2 0 R /OCProperties << /OCGs [6 0 R 7 0 R] /D << /OFF [6 0 R] >> >> >>" },
                 { 2, "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 100 100] >>" },
                 { 3, "<< /Type /Page /Parent 2 0 R /Resources << /Properties << /Off 6 0 R /On 7 0 R >> >> /Contents 4 0 R /Annots [5 0 R] >>" },
-                { 4, stream("", "/OC /Off BDC 0 0 1 rg 0 0 50 50 re f EMC /OC /On BDC 0 1 0 rg 50 0 50 50 re f EMC") },
+                { 4, TestFiles.Stream("", "/OC /Off BDC 0 0 1 rg 0 0 50 50 re f EMC /OC /On BDC 0 1 0 rg 50 0 50 50 re f EMC") },
                 { 5, "<< /Type /Annot /Subtype /Square /Rect [50 50 100 100] /AP << /N 8 0 R >> >>" },
                 { 6, "<< /Type /OCG /Name (Off) >>" },
                 { 7, "<< /Type /OCG /Name (On) >>" },
-                { 8, stream("/Type /XObject /Subtype /Form /BBox [0 0 10 10]", "1 0 0 rg 0 0 10 10 re f") },
+                { 8, TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 10 10]", "1 0 0 rg 0 0 10 10 re f") },
             };
             var text = new StringBuilder("%PDF-1.7\n");
             TestFiles.AppendSection(text, objects, "<< /Size 9 /Root 1 0 R >>");

@@ -2,17 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
+using BitMiracle.Quaralix.Pdf;
 using Xunit;
 
 namespace Quaralix.Tests
 {
     /// <summary>
     /// Temporary files of the tests, qpdf, the tool that makes and checks their PDFs, the other
-    /// command-line tools that read them, and small PDFs written by hand.
+    /// command-line tools that read them, small PDFs written by hand, and the font loader and
+    /// glyph mapper the tests give the library.
     /// </summary>
     internal static class TestFiles
     {
@@ -113,6 +117,26 @@ namespace Quaralix.Tests
         }
 
         /// <summary>
+        /// Fails unless each channel of the colour is within the tolerance of the expected one.
+        /// </summary>
+        public static void AssertColor(Color expected, Color actual, int tolerance)
+        {
+            Assert.True(Math.Abs(expected.R - actual.R) <= tolerance && Math.Abs(expected.G - actual.G) <= tolerance &&
+                Math.Abs(expected.B - actual.B) <= tolerance, "expected " + expected + ", got " + actual);
+        }
+
+        /// <summary>
+        /// The PDF rewritten by qpdf in its QDF form (uncompressed, one object after another, no
+        /// object streams) beside it, as text.
+        /// </summary>
+        public static string QdfText(string path)
+        {
+            string qdf = path + ".qdf";
+            Qpdf("--qdf --object-streams=disable " + path + " " + qdf);
+            return Latin1.GetString(File.ReadAllBytes(qdf));
+        }
+
+        /// <summary>
         /// The number of dark pixels (brightness below one half) in the rectangle of the picture.
         /// </summary>
         public static int DarkPixels(Bitmap picture, int x, int y, int width, int height)
@@ -139,6 +163,26 @@ namespace Quaralix.Tests
         }
 
         /// <summary>
+        /// A stream object with the given dictionary entries and data, one byte a character.
+        /// </summary>
+        public static string Stream(string dictionary, string data)
+        {
+            return Stream(dictionary, Latin1.GetBytes(data));
+        }
+
+        /// <summary>
+        /// The image in the file format.
+        /// </summary>
+        public static byte[] Encode(Image image, ImageFormat format)
+        {
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, format);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
         /// The JPEG with an APP1 segment holding the data (an Exif segment) right after its SOI
         /// marker.
         /// </summary>
@@ -150,6 +194,30 @@ namespace Quaralix.Tests
             result.Write(segment, 0, segment.Length);
             result.Write(jpeg, 2, jpeg.Length - 2);
             return result.ToArray();
+        }
+
+        /// <summary>
+        /// An Exif segment whose first directory (little-endian) holds the given tags, each a
+        /// single SHORT value: tag, value, tag, value, …
+        /// </summary>
+        public static byte[] Exif(params ushort[] tagsAndValues)
+        {
+            var exif = new MemoryStream();
+            var writer = new BinaryWriter(exif);
+            writer.Write(Latin1.GetBytes("Exif\0\0II"));
+            writer.Write((ushort)42);
+            writer.Write(8);
+            writer.Write((ushort)(tagsAndValues.Length / 2));
+            for (int i = 0; i < tagsAndValues.Length; i += 2)
+            {
+                writer.Write(tagsAndValues[i]);
+                writer.Write((ushort)3);
+                writer.Write(1);
+                writer.Write((int)tagsAndValues[i + 1]);
+            }
+
+            writer.Write(0);
+            return exif.ToArray();
         }
 
         /// <summary>
@@ -173,6 +241,22 @@ namespace Quaralix.Tests
             uint adler = (b << 16) | a;
             output.Write(new[] { (byte)(adler >> 24), (byte)(adler >> 16), (byte)(adler >> 8), (byte)adler }, 0, 4);
             return output.ToArray();
+        }
+
+        /// <summary>
+        /// The three objects of an embedded TrueType font (dictionary, descriptor, FontFile2)
+        /// numbered from <paramref name="first"/>.
+        /// </summary>
+        public static string[] TrueTypeFont(int first, string baseFont, byte[] program)
+        {
+            return new[]
+            {
+                "<< /Type /Font /Subtype /TrueType /BaseFont /" + baseFont + " /FirstChar 32 /LastChar 126 /Widths [" +
+                    string.Join(" ", Enumerable.Repeat("556", 95)) + "] /Encoding /WinAnsiEncoding /FontDescriptor " + (first + 1) + " 0 R >>",
+                "<< /Type /FontDescriptor /FontName /" + baseFont + " /Flags 32 /FontBBox [-200 -200 1000 900] /ItalicAngle 0 " +
+                    "/Ascent 905 /Descent -212 /CapHeight 700 /StemV 80 /FontFile2 " + (first + 2) + " 0 R >>",
+                Stream("/Length1 " + program.Length, program),
+            };
         }
 
         /// <summary>
@@ -220,7 +304,7 @@ namespace Quaralix.Tests
                 { 1, "<< /Type /Catalog /Pages 2 0 R >>" },
                 { 2, "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 " + width + " " + height + "] >>" },
                 { 3, "<< /Type /Page /Parent 2 0 R /Resources " + resources + " /Contents 4 0 R " + pageEntries + " >>" },
-                { 4, Stream("", Latin1.GetBytes(content)) },
+                { 4, Stream("", content) },
             };
             for (int i = 0; i < objects.Length; i++)
                 bodies.Add(5 + i, objects[i]);
@@ -228,6 +312,46 @@ namespace Quaralix.Tests
             var pdf = new StringBuilder("%PDF-1.7\n");
             AppendSection(pdf, bodies, "<< /Size " + (bodies.Count + 1) + " /Root 1 0 R >>");
             return Latin1.GetBytes(pdf.ToString());
+        }
+
+        /// <summary>
+        /// A font loader that gives the data of one font file whatever is asked.
+        /// </summary>
+        public sealed class FileFontLoader : IFontLoader
+        {
+            private readonly string m_path;
+
+            public FileFontLoader(string path)
+            {
+                m_path = path;
+            }
+
+            public byte[] Load(string familyName, bool bold, bool italic)
+            {
+                return File.ReadAllBytes(m_path);
+            }
+        }
+
+        /// <summary>
+        /// A missing-glyph mapper that puts one text in the place of every missing character
+        /// and counts its calls.
+        /// </summary>
+        public sealed class FixedGlyphMapper : PdfMissingGlyphMapper
+        {
+            private readonly string m_replacement;
+
+            public int Calls;
+
+            public FixedGlyphMapper(string replacement)
+            {
+                m_replacement = replacement;
+            }
+
+            public override string Map(PdfFont font, string character)
+            {
+                Calls++;
+                return m_replacement;
+            }
         }
     }
 }

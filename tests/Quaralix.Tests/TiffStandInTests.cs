@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using BitMiracle.LibTiff.Classic;
+using BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated;
 using Xunit;
 
 namespace Quaralix.Tests
@@ -12,35 +13,6 @@ namespace Quaralix.Tests
     /// </summary>
     public class TiffStandInTests
     {
-        private class StreamOverMemory : TiffStream
-        {
-            public readonly MemoryStream Data = new MemoryStream();
-
-            public override int Read(object clientData, byte[] buffer, int offset, int count)
-            {
-                return Data.Read(buffer, offset, count);
-            }
-
-            public override void Write(object clientData, byte[] buffer, int offset, int count)
-            {
-                Data.Write(buffer, offset, count);
-            }
-
-            public override long Seek(object clientData, long offset, SeekOrigin origin)
-            {
-                return Data.Seek(offset, origin);
-            }
-
-            public override void Close(object clientData)
-            {
-            }
-
-            public override long Size(object clientData)
-            {
-                return Data.Length;
-            }
-        }
-
         private class RecordingHandler : TiffErrorHandler
         {
             public readonly List<string> Errors = new List<string>();
@@ -77,7 +49,8 @@ namespace Quaralix.Tests
         public void RgbPagesWrittenAndReadBack(Compression compression)
         {
             const int Width = 40, Height = 16;
-            var stream = new StreamOverMemory();
+            var data = new MemoryStream();
+            var stream = new TiffAlwaysOpenStream(data);
             using (Tiff tif = Tiff.ClientOpen("pages", "w", null, stream, new ThrowingHandler()))
             {
                 for (int page = 0; page < 2; page++)
@@ -101,7 +74,7 @@ namespace Quaralix.Tests
                 }
             }
 
-            stream.Data.Position = 0;
+            data.Position = 0;
             using (Tiff tif = Tiff.ClientOpen("pages", "r", null, stream, new ThrowingHandler()))
             {
                 Assert.Equal(2, tif.NumberOfDirectories());
@@ -142,7 +115,8 @@ namespace Quaralix.Tests
             for (int i = 0; i < image.Length; i++)
                 image[i] = (byte)((i / stride) % 3 == 0 ? 0xF0 : 0x0F);
 
-            var stream = new StreamOverMemory();
+            var data = new MemoryStream();
+            var stream = new TiffAlwaysOpenStream(data);
             using (Tiff tif = Tiff.ClientOpen("fax", "w", null, stream, new ThrowingHandler()))
             {
                 tif.SetField(TiffTag.IMAGEWIDTH, Width);
@@ -156,7 +130,7 @@ namespace Quaralix.Tests
                 Assert.True(tif.WriteEncodedStrip(0, image, image.Length) > 0);
             }
 
-            stream.Data.Position = 0;
+            data.Position = 0;
             using (Tiff tif = Tiff.ClientOpen("fax", "r", null, stream, new ThrowingHandler()))
             {
                 Assert.Equal(1, tif.NumberOfStrips());
@@ -173,7 +147,8 @@ namespace Quaralix.Tests
         [Fact]
         public void PaletteAndExtraSamplesTagsRoundTrip()
         {
-            var stream = new StreamOverMemory();
+            var data = new MemoryStream();
+            var stream = new TiffAlwaysOpenStream(data);
             using (Tiff tif = Tiff.ClientOpen("palette", "w", null, stream, new ThrowingHandler()))
             {
                 tif.SetField(TiffTag.IMAGEWIDTH, 2);
@@ -188,7 +163,7 @@ namespace Quaralix.Tests
                 Assert.True(tif.WriteScanline(new byte[] { 0, 1 }, 0));
             }
 
-            stream.Data.Position = 0;
+            data.Position = 0;
             using (Tiff tif = Tiff.ClientOpen("palette", "r", null, stream, new ThrowingHandler()))
             {
                 FieldValue[] map = tif.GetField(TiffTag.COLORMAP);
@@ -201,7 +176,7 @@ namespace Quaralix.Tests
                 Assert.Equal(unchecked((int)0xFF808000), raster[1]);
             }
 
-            var alpha = new StreamOverMemory();
+            var alpha = new TiffAlwaysOpenStream(new MemoryStream());
             using (Tiff tif = Tiff.ClientOpen("alpha", "w", null, alpha, new ThrowingHandler()))
             {
                 tif.SetField(TiffTag.SAMPLESPERPIXEL, 4);
@@ -215,16 +190,14 @@ namespace Quaralix.Tests
         [Fact]
         public void LibTiffErrorsReachTheHandler()
         {
-            var garbage = new StreamOverMemory();
-            garbage.Data.Write(new byte[] { 0x49, 0x49, 0x2A, 0x00, 0xFF, 0xFF, 0xFF, 0x7F }, 0, 8);
-
-            garbage.Data.Position = 0;
+            var data = new MemoryStream(new byte[] { 0x49, 0x49, 0x2A, 0x00, 0xFF, 0xFF, 0xFF, 0x7F });
+            var garbage = new TiffAlwaysOpenStream(data);
             var recording = new RecordingHandler();
             Assert.Null(Tiff.ClientOpen("broken", "r", null, garbage, recording));
             Assert.NotEmpty(recording.Errors);
 
             // A handler that throws stops the call, as the library's own handler does.
-            garbage.Data.Position = 0;
+            data.Position = 0;
             Assert.Throws<InvalidDataException>(() => Tiff.ClientOpen("broken", "r", null, garbage, new ThrowingHandler()));
         }
     }

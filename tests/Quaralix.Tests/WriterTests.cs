@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -14,45 +13,38 @@ namespace Quaralix.Tests
         // Three pages that inherit their media box and fonts from the page tree; pages 2 and 3
         // have equal content streams (8 and 10); object 11 is not reachable; the document opens
         // with its outline shown.
-        private const string Source =
-            "%PDF-1.4\n" +
-            "1 0 obj << /Type /Catalog /Pages 2 0 R /Outlines 9 0 R /PageMode /UseOutlines >> endobj\n" +
-            "2 0 obj << /Type /Pages /Kids [3 0 R 4 0 R 5 0 R] /Count 3 /MediaBox [0 0 200 200]" +
-            " /Resources << /Font << /F1 6 0 R >> >> >> endobj\n" +
-            "3 0 obj << /Type /Page /Parent 2 0 R /Contents 7 0 R >> endobj\n" +
-            "4 0 obj << /Type /Page /Parent 2 0 R /Contents 8 0 R >> endobj\n" +
-            "5 0 obj << /Type /Page /Parent 2 0 R /Contents 10 0 R >> endobj\n" +
-            "6 0 obj << /Type /Font /Subtype /Type1 /BaseFont /Helvetica >> endobj\n" +
-            "7 0 obj << /Length 39 >> stream\nBT /F1 24 Tf 20 100 Td (Page one) Tj ET\nendstream endobj\n" +
-            "8 0 obj << /Length 40 >> stream\nBT /F1 24 Tf 20 100 Td (Same page) Tj ET\nendstream endobj\n" +
-            "9 0 obj << /Type /Outlines /First 12 0 R /Last 12 0 R /Count 1 >> endobj\n" +
-            "10 0 obj << /Length 40 >> stream\nBT /F1 24 Tf 20 100 Td (Same page) Tj ET\nendstream endobj\n" +
-            "11 0 obj << /Unused true >> endobj\n" +
-            "12 0 obj << /Title (One) /Parent 9 0 R /Dest [3 0 R /Fit] >> endobj\n" +
-            "13 0 obj << /Title (Writer) >> endobj\n" +
-            "trailer << /Root 1 0 R /Info 13 0 R /Size 14 >>\n%%EOF\n";
+        private static readonly SortedDictionary<int, string> Objects = new SortedDictionary<int, string>
+        {
+            { 1, "<< /Type /Catalog /Pages 2 0 R /Outlines 9 0 R /PageMode /UseOutlines >>" },
+            { 2, "<< /Type /Pages /Kids [3 0 R 4 0 R 5 0 R] /Count 3 /MediaBox [0 0 200 200] /Resources << /Font << /F1 6 0 R >> >> >>" },
+            { 3, "<< /Type /Page /Parent 2 0 R /Contents 7 0 R >>" },
+            { 4, "<< /Type /Page /Parent 2 0 R /Contents 8 0 R >>" },
+            { 5, "<< /Type /Page /Parent 2 0 R /Contents 10 0 R >>" },
+            { 6, "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>" },
+            { 7, "<< /Length 39 >> stream\nBT /F1 24 Tf 20 100 Td (Page one) Tj ET\nendstream" },
+            { 8, "<< /Length 40 >> stream\nBT /F1 24 Tf 20 100 Td (Same page) Tj ET\nendstream" },
+            { 9, "<< /Type /Outlines /First 12 0 R /Last 12 0 R /Count 1 >>" },
+            { 10, "<< /Length 40 >> stream\nBT /F1 24 Tf 20 100 Td (Same page) Tj ET\nendstream" },
+            { 11, "<< /Unused true >>" },
+            { 12, "<< /Title (One) /Parent 9 0 R /Dest [3 0 R /Fit] >>" },
+            { 13, "<< /Title (Writer) >>" },
+        };
 
         private static string tempPath(string name) => TestFiles.TempPath("writer", name);
-
-        private static int qpdf(string args, out string output) => TestFiles.RunQpdf(args, out output);
 
         private static void assertQpdfAccepts(string args)
         {
             string output;
-            Assert.True(qpdf(args, out output) == 0, "qpdf " + args + ": " + output);
+            Assert.True(TestFiles.RunQpdf(args, out output) == 0, "qpdf " + args + ": " + output);
         }
 
         /// <summary>
-        /// Writes the objects and trailer of the source with a cross-reference table.
+        /// Writes the objects with a cross-reference table.
         /// </summary>
         private static string makeSource()
         {
-            var objects = new SortedDictionary<int, string>();
-            foreach (Match obj in Regex.Matches(Source, @"^(\d+) 0 obj (.*?) endobj$", RegexOptions.Multiline | RegexOptions.Singleline))
-                objects.Add(int.Parse(obj.Groups[1].Value), obj.Groups[2].Value);
-
-            var text = new StringBuilder(Source.Substring(0, Source.IndexOf('\n') + 1));
-            TestFiles.AppendSection(text, objects, Regex.Match(Source, "trailer (.*)\n").Groups[1].Value);
+            var text = new StringBuilder("%PDF-1.4\n");
+            TestFiles.AppendSection(text, Objects, "<< /Root 1 0 R /Info 13 0 R /Size 14 >>");
             string result = tempPath("source.pdf");
             File.WriteAllBytes(result, Encoding.ASCII.GetBytes(text.ToString()));
             return result;
@@ -94,7 +86,7 @@ namespace Quaralix.Tests
             string output = save("objstm-" + useObjectStreams + ".pdf", o => o.UseObjectStreams = useObjectStreams);
 
             string xref;
-            qpdf("--show-xref \"" + output + "\"", out xref);
+            TestFiles.RunQpdf("--show-xref \"" + output + "\"", out xref);
             Assert.Equal(useObjectStreams, xref.Contains(": compressed"));
             Assert.Equal(useObjectStreams, latin1(output).Contains("/Type/XRef"));
             Assert.Equal(!useObjectStreams, latin1(output).Contains("\ntrailer\n"));
@@ -105,7 +97,7 @@ namespace Quaralix.Tests
         {
             string optimized = latin1(save("optimized.pdf", o => o.Compression = PdfCompression.None));
             Assert.DoesNotContain("/Unused", optimized);
-            Assert.Equal(1, countOf(optimized, "(Same page)"));
+            Assert.Single(Regex.Matches(optimized, @"\(Same page\)"));
 
             string kept = latin1(save("kept.pdf", o =>
             {
@@ -114,16 +106,7 @@ namespace Quaralix.Tests
                 o.OptimizeIndirectObjects = false;
             }));
             Assert.Contains("/Unused", kept);
-            Assert.Equal(2, countOf(kept, "(Same page)"));
-        }
-
-        private static int countOf(string text, string value)
-        {
-            int count = 0;
-            for (int i = text.IndexOf(value, StringComparison.Ordinal); i >= 0; i = text.IndexOf(value, i + 1, StringComparison.Ordinal))
-                count++;
-
-            return count;
+            Assert.Equal(2, Regex.Matches(kept, @"\(Same page\)").Count);
         }
 
         [Fact]
@@ -158,25 +141,23 @@ namespace Quaralix.Tests
             string password = encrypted ? "--password=user " : "";
 
             string check;
-            Assert.True(qpdf(password + "--check-linearization \"" + output + "\"", out check) == 0, check);
+            Assert.True(TestFiles.RunQpdf(password + "--check-linearization \"" + output + "\"", out check) == 0, check);
             Assert.Contains("no linearization errors", check);
             assertQpdfAccepts(password + "--check \"" + output + "\"");
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void EncryptedSaveOpensOnlyWithPassword(bool useObjectStreams)
+        [Fact]
+        public void EncryptedSaveWithObjectStreamsOpensOnlyWithPassword()
         {
-            string output = saveWith("encrypted-" + useObjectStreams + ".pdf", new PdfSaveOptions
+            string output = saveWith("encrypted.pdf", new PdfSaveOptions
             {
                 EncryptionHandler = new PdfEncryptionHandler("owner", "user"),
                 Compression = PdfCompression.None,
-                UseObjectStreams = useObjectStreams,
+                UseObjectStreams = true,
             });
 
             string check;
-            Assert.NotEqual(0, qpdf("--check \"" + output + "\"", out check));
+            Assert.NotEqual(0, TestFiles.RunQpdf("--check \"" + output + "\"", out check));
             Assert.Contains("invalid password", check);
             assertQpdfAccepts("--password=user --check \"" + output + "\"");
             Assert.DoesNotContain("(Page one)", latin1(output));

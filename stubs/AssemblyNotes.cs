@@ -1,1 +1,0 @@
-// Stand-ins for outside libraries (see README.md).
