@@ -4,22 +4,6 @@ using System;
 
 namespace BitMiracle.FreeType.Classic
 {
-    public static partial class FT
-    {
-        /// <summary>
-        /// The modes of FT_Get_Kerning.
-        /// </summary>
-        public enum FT_Kerning_Mode
-        {
-            /// <summary>Scaled and grid-fitted kerning, in 26.6 pixels.</summary>
-            FT_KERNING_DEFAULT = 0,
-            /// <summary>Scaled kerning, not grid-fitted.</summary>
-            FT_KERNING_UNFITTED = 1,
-            /// <summary>Kerning in font units.</summary>
-            FT_KERNING_UNSCALED = 2
-        }
-    }
-
     /// <summary>
     /// The load flags of FT_Load_Glyph.
     /// </summary>

@@ -14,7 +14,6 @@ namespace BitMiracle.FreeType.Classic
         /// </summary>
         public const FT_LOAD FT_LOAD_NO_SCALE = FT_LOAD.FT_LOAD_NO_SCALE;
 
-        private const int FT_FACE_FLAG_KERNING = 1 << 6;
 
         private readonly FT_Library m_library;
         private IntPtr m_handle;
@@ -58,10 +57,7 @@ namespace BitMiracle.FreeType.Classic
             IntPtr handle = IntPtr.Zero;
             lock (library)
             {
-                if (library.m_done)
-                    error = (int)FT_Error.FT_Err_Invalid_Library_Handle;
-                else
-                    error = FreeTypeNative.FT_New_Memory_Face(library.m_handle, copy, data.Length, faceIndex, out handle);
+                error = FreeTypeNative.FT_New_Memory_Face(library.m_handle, copy, data.Length, faceIndex, out handle);
             }
 
             if (error != 0)
@@ -90,17 +86,6 @@ namespace BitMiracle.FreeType.Classic
         {
             release();
             GC.SuppressFinalize(this);
-        }
-
-        /// <summary>
-        /// Sets the size from a character size in 26.6 points and a resolution in dpi. A width or
-        /// height of 0 means the same as the other.
-        /// </summary>
-        public static int FT_Set_Char_Size(FT_Face face, int charWidth, int charHeight, int horzResolution, int vertResolution)
-        {
-            face.checkOpen();
-            return FreeTypeNative.FT_Set_Char_Size(face.m_handle, charWidth, charHeight,
-                (uint)horzResolution, (uint)vertResolution);
         }
 
         /// <summary>
@@ -135,19 +120,6 @@ namespace BitMiracle.FreeType.Classic
         }
 
         /// <summary>
-        /// Gets the kerning between two glyphs (see FT.FT_Kerning_Mode for the units).
-        /// </summary>
-        public static int FT_Get_Kerning(FT_Face face, int leftGlyph, int rightGlyph, int kernMode, out FT_Vector kerning)
-        {
-            face.checkOpen();
-            NativeVector v;
-            int error = FreeTypeNative.FT_Get_Kerning(face.m_handle, (uint)leftGlyph, (uint)rightGlyph,
-                (uint)kernMode, out v);
-            kerning = new FT_Vector((int)v.x, (int)v.y);
-            return error;
-        }
-
-        /// <summary>
         /// Makes the first character map with the given encoding the current one.
         /// </summary>
         public static int FT_Select_Charmap(FT_Face face, FT_Encoding encoding)
@@ -166,11 +138,6 @@ namespace BitMiracle.FreeType.Classic
                 return (int)FT_Error.FT_Err_Invalid_Argument;
 
             return FreeTypeNative.FT_Set_Charmap(face.m_handle, charmap.m_handle);
-        }
-
-        public bool FT_HAS_KERNING()
-        {
-            return (FaceFlags & FT_FACE_FLAG_KERNING) != 0;
         }
 
         /// <summary>
@@ -203,14 +170,6 @@ namespace BitMiracle.FreeType.Classic
         }
 
         /// <summary>
-        /// The style name (for example "Bold Italic"), or null when the font has none.
-        /// </summary>
-        public unsafe string StyleName
-        {
-            get { return Marshal.PtrToStringAnsi(rec()->style_name); }
-        }
-
-        /// <summary>
         /// The face's character maps, in FreeType's order.
         /// </summary>
         public unsafe FT_CharMap[] CharMaps
@@ -225,14 +184,6 @@ namespace BitMiracle.FreeType.Classic
 
                 return result;
             }
-        }
-
-        /// <summary>
-        /// The active size, as FT_Set_Char_Size set it.
-        /// </summary>
-        public unsafe FT_Size Size
-        {
-            get { return new FT_Size(rec()->size); }
         }
 
         /// <summary>
@@ -259,8 +210,7 @@ namespace BitMiracle.FreeType.Classic
         {
             lock (m_library)
             {
-                // A face freed by FT_Done_FreeType with its library must not be freed again.
-                if (m_handle != IntPtr.Zero && !m_library.m_done)
+                if (m_handle != IntPtr.Zero)
                     FreeTypeNative.FT_Done_Face(m_handle);
 
                 m_handle = IntPtr.Zero;

@@ -44,31 +44,6 @@ namespace BitMiracle.FreeType.Classic
         }
 
         /// <summary>
-        /// Renders the loaded glyph into the slot's bitmap (see Bitmap and BitmapTop).
-        /// </summary>
-        public static int FT_Render_Glyph(FT_GlyphSlot slot, FT_Render_Mode renderMode)
-        {
-            slot.m_face.checkOpen();
-            return FreeTypeNative.FT_Render_Glyph(slot.m_handle, (int)renderMode);
-        }
-
-        /// <summary>
-        /// The bitmap of the glyph rendered last, copied at the time of the call.
-        /// </summary>
-        public unsafe FT_Bitmap Bitmap
-        {
-            get { return new FT_Bitmap(rec()->bitmap); }
-        }
-
-        /// <summary>
-        /// The pixels from the glyph origin up to the top row of the bitmap.
-        /// </summary>
-        public unsafe int BitmapTop
-        {
-            get { return rec()->bitmap_top; }
-        }
-
-        /// <summary>
         /// The outline of the loaded glyph.
         /// </summary>
         public FT_Outline Outline

@@ -11,7 +11,6 @@ namespace BitMiracle.FreeType.Classic
     public partial class FT_Library
     {
         internal IntPtr m_handle;
-        internal bool m_done;
 
         private FT_Library(IntPtr handle)
         {
@@ -31,24 +30,6 @@ namespace BitMiracle.FreeType.Classic
                 library = new FT_Library(handle);
 
             return error;
-        }
-
-        /// <summary>
-        /// Frees the instance and every face still open on it.
-        /// </summary>
-        public static int FT_Done_FreeType(FT_Library library)
-        {
-            if (library == null)
-                return (int)FT_Error.FT_Err_Invalid_Library_Handle;
-
-            lock (library)
-            {
-                if (library.m_done)
-                    return (int)FT_Error.FT_Err_Ok;
-
-                library.m_done = true;
-                return FreeTypeNative.FT_Done_FreeType(library.m_handle);
-            }
         }
     }
 }

@@ -15,9 +15,6 @@ namespace BitMiracle.FreeType.Classic
         public static extern int FT_Init_FreeType(out IntPtr library);
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int FT_Done_FreeType(IntPtr library);
-
-        [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
         public static extern int FT_New_Memory_Face(IntPtr library, IntPtr fileBase, long fileSize,
             long faceIndex, out IntPtr face);
 
@@ -25,24 +22,13 @@ namespace BitMiracle.FreeType.Classic
         public static extern int FT_Done_Face(IntPtr face);
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int FT_Set_Char_Size(IntPtr face, long charWidth, long charHeight,
-            uint horzResolution, uint vertResolution);
-
-        [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
         public static extern int FT_Load_Glyph(IntPtr face, uint glyphIndex, int loadFlags);
-
-        [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int FT_Render_Glyph(IntPtr slot, int renderMode);
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
         public static extern uint FT_Get_Char_Index(IntPtr face, ulong charcode);
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
         public static extern uint FT_Get_Name_Index(IntPtr face, [MarshalAs(UnmanagedType.LPStr)] string glyphName);
-
-        [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int FT_Get_Kerning(IntPtr face, uint leftGlyph, uint rightGlyph, uint kernMode,
-            out NativeVector kerning);
 
         [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
         public static extern int FT_Select_Charmap(IntPtr face, int encoding);

@@ -1,11 +1,7 @@
 using System;
-using System.Runtime.CompilerServices;
 
 using BitMiracle.Quaralix.Pdf.Internal;
 using BitMiracle.Quaralix.Pdf.Internal.Fonts;
-
-// The layout add-on measures text through the internal text and font metrics helpers.
-[assembly: InternalsVisibleTo("BitMiracle.Quaralix.Pdf.Layout")]
 
 namespace BitMiracle.Quaralix.Pdf
 {
