@@ -25,11 +25,6 @@ internal sealed partial class CanvasClip : IDisposable
         m_rectangle = rectangle;
     }
 
-    public RectangleF Rectangle
-    {
-        get { return m_rectangle; }
-    }
-
     public CanvasClip Clone()
     {
         CanvasClip copy = new CanvasClip(m_rectangle);
@@ -87,30 +82,12 @@ internal sealed partial class CanvasClip : IDisposable
     }
 
     /// <summary>
-    /// Multiplies the alpha of a layer over the same device rectangle by the mask.
+    /// Multiplies the alpha of a layer by the mask.
     /// </summary>
     public void ApplyMask(CanvasLayer layer)
     {
-        if (m_mask == null)
-            return;
-
-        Rectangle bounds = layer.Bounds;
-        int[] pixels = layer.ReadPixels();
-        for (int y = 0; y < bounds.Height; y++)
-        {
-            int maskY = bounds.Top + y - m_maskBounds.Top;
-            for (int x = 0; x < bounds.Width; x++)
-            {
-                int maskX = bounds.Left + x - m_maskBounds.Left;
-                int coverage = maskX >= 0 && maskY >= 0 && maskX < m_maskBounds.Width && maskY < m_maskBounds.Height
-                    ? m_mask[maskY * m_maskBounds.Width + maskX] : 0;
-                int i = y * bounds.Width + x;
-                int alpha = ByteMath.MultiplyByte((pixels[i] >> 24) & 0xFF, coverage);
-                pixels[i] = (pixels[i] & 0x00FFFFFF) | (alpha << 24);
-            }
-        }
-
-        layer.WritePixels(pixels);
+        if (m_mask != null)
+            layer.MultiplyAlpha(m_mask, m_maskBounds);
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
-using BitMiracle.Quaralix.Pdf.Internal;
 using BitMiracle.Quaralix.Pdf.Internal.Images;
 
 /// <summary>
@@ -17,8 +16,8 @@ internal sealed partial class CanvasLayer : LayerGraphics, IDisposable
     private readonly Rectangle m_bounds;
     private readonly Bitmap m_bitmap;
 
-    public CanvasLayer(Rectangle bounds, IDocument document)
-        : this(bounds, GraphicsHelper.CreateBitmap(new Size(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height)), Dpi, Dpi, document))
+    public CanvasLayer(Rectangle bounds)
+        : this(bounds, GraphicsHelper.CreateBitmap(new Size(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height)), Dpi, Dpi, null))
     {
     }
 
@@ -54,6 +53,30 @@ internal sealed partial class CanvasLayer : LayerGraphics, IDisposable
     public void WritePixels(int[] pixels)
     {
         WritePixels(m_bitmap, pixels);
+    }
+
+    /// <summary>
+    /// Multiplies the alpha of the layer by a byte mask over a device rectangle; pixels outside
+    /// the rectangle become transparent.
+    /// </summary>
+    public void MultiplyAlpha(byte[] mask, Rectangle maskBounds)
+    {
+        int[] pixels = ReadPixels();
+        for (int y = 0; y < m_bounds.Height; y++)
+        {
+            int maskY = m_bounds.Top + y - maskBounds.Top;
+            for (int x = 0; x < m_bounds.Width; x++)
+            {
+                int maskX = m_bounds.Left + x - maskBounds.Left;
+                int value = maskX >= 0 && maskY >= 0 && maskX < maskBounds.Width && maskY < maskBounds.Height
+                    ? mask[maskY * maskBounds.Width + maskX] : 0;
+                int i = y * m_bounds.Width + x;
+                int alpha = ByteMath.MultiplyByte((pixels[i] >> 24) & 0xFF, value);
+                pixels[i] = (pixels[i] & 0x00FFFFFF) | (alpha << 24);
+            }
+        }
+
+        WritePixels(pixels);
     }
 
     /// <summary>

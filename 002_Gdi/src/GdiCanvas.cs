@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using System.Runtime.InteropServices;
 
 using BitMiracle.Quaralix.Pdf;
 using BitMiracle.Quaralix.Pdf.Internal;
+using BitMiracle.Quaralix.Pdf.Internal.Colors;
 using BitMiracle.Quaralix.Pdf.Internal.Functions;
 using BitMiracle.Quaralix.Pdf.Internal.Images;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
@@ -25,15 +25,13 @@ using PdfGraphicsState = BitMiracle.Quaralix.Pdf.Internal.PageOperations.Graphic
 /// </summary>
 internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 {
-    private static readonly LogWrapper Log = new LogWrapper("GraphicsOutput");
-
     private readonly IDocument m_document;
     private readonly Graphics m_graphics;
     private readonly bool m_needsBlending;
     private readonly GraphicsState4 m_savedGraphics;
     private readonly Stack<CanvasClip> m_savedClips = new Stack<CanvasClip>();
     private readonly Stack<CanvasLayer> m_layers = new Stack<CanvasLayer>();
-    private readonly Dictionary<SoftMaskKey, byte[]> m_softMasks = new Dictionary<SoftMaskKey, byte[]>();
+    private readonly Dictionary<Tuple<PdfDictionaryImpl, PdfMatrix>, byte[]> m_softMasks = new Dictionary<Tuple<PdfDictionaryImpl, PdfMatrix>, byte[]>();
 
     private PdfMatrix m_outer = PdfMatrix.Identity;
     private Rectangle m_deviceBounds;
@@ -43,23 +41,10 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 
     public GdiCanvas(IDocument document, Graphics g, Bitmap page, bool needsBlending)
     {
-        if (g == null)
-            throw new ArgumentNullException("g");
-
         m_document = document;
         m_graphics = g;
         m_needsBlending = needsBlending;
         m_savedGraphics = new GraphicsState4(g, null);
-    }
-
-    public float DpiX
-    {
-        get { return m_graphics.DpiX; }
-    }
-
-    public float DpiY
-    {
-        get { return m_graphics.DpiY; }
     }
 
     public bool PaintsMarks
@@ -93,7 +78,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 
         if (m_needsBlending)
         {
-            m_pageLayer = new CanvasLayer(m_deviceBounds, m_document);
+            m_pageLayer = new CanvasLayer(m_deviceBounds);
             m_pageLayer.ClearCanvas(Color.White);
             m_layers.Push(m_pageLayer);
         }
@@ -128,9 +113,6 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 
     public void RestoreGraphicsState()
     {
-        if (m_savedClips.Count == 0)
-            return;
-
         m_clip.Dispose();
         m_clip = m_savedClips.Pop();
     }
@@ -158,7 +140,6 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
                 // Filled inside a clip to the path: GDI+ fills a path itself one pixel too far
                 // to the right and bottom.
                 m_clip.Fill(g, brush, gp);
-                m_clip.Apply(g);
             });
         }
     }
@@ -194,7 +175,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             {
                 // The area of a stroke (GDI+ here cannot widen a path) is a mask of the stroke
                 // drawn on a layer.
-                using (CanvasLayer layer = new CanvasLayer(m_deviceBounds, m_document))
+                using (CanvasLayer layer = new CanvasLayer(m_deviceBounds))
                 using (Pen pen = createPen(state, device, Color.Black))
                 {
                     prepare(layer.Canvas, layer);
@@ -232,17 +213,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             return false;
         }
 
-        double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
-        for (int i = 0; i < 4; i++)
-        {
-            PdfPoint p = inverse.Transform((i & 1) == 0 ? visible.Left : visible.Right, (i & 2) == 0 ? visible.Top : visible.Bottom);
-            minX = Math.Min(minX, p.X);
-            minY = Math.Min(minY, p.Y);
-            maxX = Math.Max(maxX, p.X);
-            maxY = Math.Max(maxY, p.Y);
-        }
-
-        bounds = new PdfRectangle(minX, minY, maxX - minX, maxY - minY);
+        bounds = MatrixUtils.TransformBounds(inverse, visible.X, visible.Y, visible.Width, visible.Height);
         return true;
     }
 
@@ -286,18 +257,8 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     public void DrawImage(ImageImpl image, PageOperationContext context)
     {
         PdfGraphicsState state = context.State;
-        CachedImage cached;
         bool shared;
-        try
-        {
-            cached = getImage(image, state.GetRgb(false), out shared);
-        }
-        catch (PdfException e)
-        {
-            Log.Warn("Image not drawn: {0}", e.Message);
-            return;
-        }
-
+        CachedImage cached = getImage(image, toColor(state.GetRgb(false), 1), out shared);
         Bitmap bitmap = cached.Bitmap;
         Bitmap scaled = null;
         using (ImageAttributes attributes = alphaAttributes(state.FillAlpha))
@@ -343,7 +304,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     /// each time.
     /// </summary>
     /// <param name="shared">true if the image is part of the cache and is not to be disposed.</param>
-    private CachedImage getImage(ImageImpl image, double[] stencilColor, out bool shared)
+    private CachedImage getImage(ImageImpl image, Color stencilColor, out bool shared)
     {
         int id = image.DictionaryStream.ID;
         bool cacheable = m_images != null && image.DictionaryStream.Indirect && !image.IsMask;
@@ -364,16 +325,13 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
 
     public void BeginGroup(bool isolated, bool knockout, PageOperationContext context)
     {
-        CanvasLayer group = new CanvasLayer(m_deviceBounds, m_document);
+        CanvasLayer group = new CanvasLayer(m_deviceBounds);
         group.Knockout = knockout;
         m_layers.Push(group);
     }
 
     public void EndGroup(PageOperationContext context)
     {
-        if (m_layers.Count == 0 || m_layers.Peek() == m_pageLayer)
-            return;
-
         using (CanvasLayer group = m_layers.Pop())
             composite(group, context, context.State.FillAlpha);
     }
@@ -401,7 +359,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         if (area.Width <= 0 || area.Height <= 0)
             return;
 
-        using (CanvasLayer layer = new CanvasLayer(area, m_document))
+        using (CanvasLayer layer = new CanvasLayer(area))
         {
             prepare(layer.Canvas, layer);
             draw(layer.Canvas);
@@ -550,26 +508,8 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private void applySoftMask(CanvasLayer layer, PageOperationContext context)
     {
         byte[] mask = getSoftMask(context);
-        if (mask == null)
-            return;
-
-        Rectangle bounds = layer.Bounds;
-        int[] pixels = layer.ReadPixels();
-        for (int y = 0; y < bounds.Height; y++)
-        {
-            int maskY = bounds.Top + y - m_deviceBounds.Top;
-            for (int x = 0; x < bounds.Width; x++)
-            {
-                int maskX = bounds.Left + x - m_deviceBounds.Left;
-                int value = maskX >= 0 && maskY >= 0 && maskX < m_deviceBounds.Width && maskY < m_deviceBounds.Height
-                    ? mask[maskY * m_deviceBounds.Width + maskX] : 0;
-                int i = y * bounds.Width + x;
-                int a = ByteMath.MultiplyByte((pixels[i] >> 24) & 0xFF, value);
-                pixels[i] = (pixels[i] & 0x00FFFFFF) | (a << 24);
-            }
-        }
-
-        layer.WritePixels(pixels);
+        if (mask != null)
+            layer.MultiplyAlpha(mask, m_deviceBounds);
     }
 
     /// <summary>
@@ -581,7 +521,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     {
         PdfGraphicsState state = context.State;
         PdfDictionaryImpl mask = (PdfDictionaryImpl)state.SoftMask;
-        SoftMaskKey key = new SoftMaskKey(mask, state.SoftMaskMatrix);
+        Tuple<PdfDictionaryImpl, PdfMatrix> key = Tuple.Create(mask, state.SoftMaskMatrix);
         byte[] values;
         if (m_softMasks.TryGetValue(key, out values))
             return values;
@@ -593,7 +533,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         PdfNameImpl type = m_document.GetName(mask["S"]);
         bool luminosity = type == null || type.Value != "Alpha";
 
-        using (CanvasLayer maskLayer = new CanvasLayer(m_deviceBounds, m_document))
+        using (CanvasLayer maskLayer = new CanvasLayer(m_deviceBounds))
         {
             if (luminosity)
                 maskLayer.ClearCanvas(backdropColor(mask, group));
@@ -663,7 +603,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
             return Color.Black;
 
         PdfDictionaryImpl groupDictionary = m_document.GetDictionary(group["Group"]);
-        BitMiracle.Quaralix.Pdf.Internal.Colors.ColorSpaceImpl colorSpace = groupDictionary != null
+        ColorSpaceImpl colorSpace = groupDictionary != null
             ? CanvasPainter.ResolveColorSpace(m_document, null, groupDictionary["CS"]) : null;
         double[] components = bc.ToDoubles(m_document);
         if (colorSpace == null || components.Length < colorSpace.ComponentCount)
@@ -804,35 +744,5 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private static PointF toPoint(PdfPoint point)
     {
         return new PointF((float)point.X, (float)point.Y);
-    }
-
-    /// <summary>
-    /// A soft mask dictionary with the CTM it was set under.
-    /// </summary>
-    private struct SoftMaskKey : IEquatable<SoftMaskKey>
-    {
-        private readonly PdfDictionaryImpl m_mask;
-        private readonly PdfMatrix m_matrix;
-
-        public SoftMaskKey(PdfDictionaryImpl mask, PdfMatrix matrix)
-        {
-            m_mask = mask;
-            m_matrix = matrix;
-        }
-
-        public bool Equals(SoftMaskKey other)
-        {
-            return ReferenceEquals(m_mask, other.m_mask) && m_matrix.Equals(other.m_matrix);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is SoftMaskKey && Equals((SoftMaskKey)obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(m_mask) ^ m_matrix.GetHashCode();
-        }
     }
 }

@@ -105,7 +105,7 @@ internal static class GraphicsHelper
     /// mask, /Mask image, colour-key /Mask or /SMask. A stencil mask paints the given colour.
     /// Ownership of the bitmap passes to the returned CachedImage.
     /// </summary>
-    public static CachedImage ExtractImage(ImageImpl image, double[] stencilColor)
+    public static CachedImage ExtractImage(ImageImpl image, Color stencilColor)
     {
         int width = image.Width;
         int height = image.Height;
@@ -121,9 +121,9 @@ internal static class GraphicsHelper
         int[] argb = new int[width * height];
         if (image.IsMask)
         {
-            int color = (toByte(stencilColor[0]) << 16) | (toByte(stencilColor[1]) << 8) | toByte(stencilColor[2]);
+            int color = stencilColor.ToArgb();
             for (int i = 0; i < argb.Length; i++)
-                argb[i] = rgb[i * 3] == 0 ? unchecked((int)0xFF000000) | color : 0;
+                argb[i] = rgb[i * 3] == 0 ? color : 0;
         }
         else
         {
@@ -148,11 +148,6 @@ internal static class GraphicsHelper
         Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
         CanvasLayer.WritePixels(bitmap, argb);
         return new CachedImage(bitmap);
-    }
-
-    private static int toByte(double value)
-    {
-        return (int)Math.Round(Math.Max(0, Math.Min(1, value)) * 255);
     }
 
     /// <summary>
@@ -204,16 +199,13 @@ internal static class GraphicsHelper
         int rowLength = (width * count * bpc + 7) / 8;
         for (int y = 0; y < image.Height; y++)
         {
-            long bit = (long)y * rowLength * 8;
+            int bit = y * rowLength * 8;
             for (int x = 0; x < width; x++)
             {
                 bool inside = true;
-                for (int c = 0; c < count; c++)
+                for (int c = 0; c < count; c++, bit += bpc)
                 {
-                    long value = 0;
-                    for (int b = 0; b < bpc; b++, bit++)
-                        value = (value << 1) | (long)((samples[bit >> 3] >> (7 - (int)(bit & 7))) & 1);
-
+                    int value = ImageImpl.ReadSample(samples, bit, bpc);
                     if (value < limits[c * 2] || value > limits[c * 2 + 1])
                         inside = false;
                 }

@@ -10,49 +10,60 @@ namespace BitMiracle.Quaralix.Pdf
     {
         private readonly PdfBoxImpl m_impl;
 
+        /// <summary>
+        /// Creates a box from two opposite corners, given in any order.
+        /// </summary>
         public PdfBox(double left, double top, double right, double bottom)
         {
             m_impl = new PdfBoxImpl(left, bottom, right, top);
         }
 
-        internal PdfBox(PdfBoxImpl impl)
-        {
-            m_impl = impl;
-        }
-
+        /// <summary>
+        /// The left edge.
+        /// </summary>
         public double Left
         {
             get { return m_impl.Left; }
         }
 
+        /// <summary>
+        /// The top edge, the larger Y.
+        /// </summary>
         public double Top
         {
             get { return m_impl.Top; }
         }
 
+        /// <summary>
+        /// The right edge.
+        /// </summary>
         public double Right
         {
             get { return m_impl.Right; }
         }
 
+        /// <summary>
+        /// The bottom edge, the smaller Y.
+        /// </summary>
         public double Bottom
         {
             get { return m_impl.Bottom; }
         }
 
+        /// <summary>
+        /// The distance from the left to the right edge.
+        /// </summary>
         public double Width
         {
             get { return m_impl.Width; }
         }
 
+        /// <summary>
+        /// The distance from the bottom to the top edge.
+        /// </summary>
         public double Height
         {
             get { return m_impl.Height; }
-        }
-
-        internal PdfBoxImpl Impl
-        {
-            get { return m_impl; }
         }
 
         /// <summary>

@@ -16,9 +16,6 @@ namespace BitMiracle.Quaralix.Pdf
 
         internal PdfCanvas(CanvasImpl canvas)
         {
-            if (canvas == null)
-                throw new ArgumentNullException(nameof(canvas));
-
             m_canvas = canvas;
         }
 

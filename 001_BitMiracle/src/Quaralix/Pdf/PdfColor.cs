@@ -1,5 +1,3 @@
-using System;
-
 using BitMiracle.Quaralix.Pdf.Internal.Colors;
 
 namespace BitMiracle.Quaralix.Pdf
@@ -15,11 +13,6 @@ namespace BitMiracle.Quaralix.Pdf
         internal PdfColor(ColorImpl color)
         {
             m_color = color;
-        }
-
-        internal ColorImpl Impl
-        {
-            get { return m_color; }
         }
 
         internal static ColorImpl GetInternalColor(PdfColor color)
@@ -54,16 +47,6 @@ namespace BitMiracle.Quaralix.Pdf
         {
             return m_color.ToString();
         }
-
-        internal static int ToByte(double component)
-        {
-            return (int)Math.Round(component * 255);
-        }
-
-        internal static int ToPercent(double component)
-        {
-            return (int)Math.Round(component * 100);
-        }
     }
 
     /// <summary>
@@ -86,30 +69,6 @@ namespace BitMiracle.Quaralix.Pdf
             : base(color)
         {
         }
-
-        /// <summary>
-        /// The red component, 0..255.
-        /// </summary>
-        public int R
-        {
-            get { return ToByte(Impl.Components[0]); }
-        }
-
-        /// <summary>
-        /// The green component, 0..255.
-        /// </summary>
-        public int G
-        {
-            get { return ToByte(Impl.Components[1]); }
-        }
-
-        /// <summary>
-        /// The blue component, 0..255.
-        /// </summary>
-        public int B
-        {
-            get { return ToByte(Impl.Components[2]); }
-        }
     }
 
     /// <summary>
@@ -129,14 +88,6 @@ namespace BitMiracle.Quaralix.Pdf
         internal PdfGrayColor(GrayColorImpl color)
             : base(color)
         {
-        }
-
-        /// <summary>
-        /// The gray level in percent: 0 is black, 100 is white.
-        /// </summary>
-        public int Gray
-        {
-            get { return ToPercent(Impl.Components[0]); }
         }
     }
 
@@ -160,38 +111,6 @@ namespace BitMiracle.Quaralix.Pdf
         internal PdfCmykColor(CmykColorImpl color)
             : base(color)
         {
-        }
-
-        /// <summary>
-        /// The cyan component in percent.
-        /// </summary>
-        public int C
-        {
-            get { return ToPercent(Impl.Components[0]); }
-        }
-
-        /// <summary>
-        /// The magenta component in percent.
-        /// </summary>
-        public int M
-        {
-            get { return ToPercent(Impl.Components[1]); }
-        }
-
-        /// <summary>
-        /// The yellow component in percent.
-        /// </summary>
-        public int Y
-        {
-            get { return ToPercent(Impl.Components[2]); }
-        }
-
-        /// <summary>
-        /// The black component in percent.
-        /// </summary>
-        public int K
-        {
-            get { return ToPercent(Impl.Components[3]); }
         }
     }
 }

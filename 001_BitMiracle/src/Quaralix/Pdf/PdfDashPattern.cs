@@ -12,14 +12,6 @@ namespace BitMiracle.Quaralix.Pdf
         private readonly DashPatternImpl m_pattern;
 
         /// <summary>
-        /// Creates a pattern that draws solid lines.
-        /// </summary>
-        public PdfDashPattern()
-            : this(new DashPatternImpl(null, 0))
-        {
-        }
-
-        /// <summary>
         /// Creates a dash pattern.
         /// </summary>
         /// <param name="dashArray">The lengths of alternating dashes and gaps, in points; empty
@@ -35,22 +27,6 @@ namespace BitMiracle.Quaralix.Pdf
         internal PdfDashPattern(DashPatternImpl pattern)
         {
             m_pattern = pattern;
-        }
-
-        /// <summary>
-        /// The lengths of alternating dashes and gaps, in points.
-        /// </summary>
-        public double[] DashArray
-        {
-            get { return m_pattern.Dashes; }
-        }
-
-        /// <summary>
-        /// The distance into the pattern at which a line starts.
-        /// </summary>
-        public double Phase
-        {
-            get { return m_pattern.Phase; }
         }
 
         internal DashPatternImpl Impl

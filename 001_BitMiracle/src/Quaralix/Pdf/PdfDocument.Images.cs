@@ -77,7 +77,7 @@ namespace BitMiracle.Quaralix.Pdf
         /// <returns>The frames of the image.</returns>
         public PdfImageFrames OpenImage(Stream image)
         {
-            return PdfImageFrames.Create(openFrames(image));
+            return new PdfImageFrames(openFrames(image));
         }
 
         private ImageFramesImpl openFrames(Stream image)

@@ -15,10 +15,6 @@ namespace BitMiracle.Quaralix.Pdf
         {
             get
             {
-                CreatedFont created = m_font as CreatedFont;
-                if (created != null)
-                    return created.Id;
-
                 if (m_id == null)
                     m_id = Guid.NewGuid().ToString("N");
 
@@ -71,14 +67,7 @@ namespace BitMiracle.Quaralix.Pdf
         /// </summary>
         public double TopSideBearing
         {
-            get
-            {
-                CreatedFont created = m_font as CreatedFont;
-                if (created != null)
-                    return created.TopSideBearing;
-
-                return Ascent;
-            }
+            get { return Ascent; }
         }
 
         /// <summary>

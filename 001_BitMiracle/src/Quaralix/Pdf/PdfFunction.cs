@@ -34,10 +34,5 @@ namespace BitMiracle.Quaralix.Pdf
         {
             get { return m_function.OutputCount; }
         }
-
-        internal FunctionImpl InternalFunction
-        {
-            get { return m_function; }
-        }
     }
 }

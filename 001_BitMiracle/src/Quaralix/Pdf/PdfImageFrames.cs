@@ -39,11 +39,6 @@ namespace BitMiracle.Quaralix.Pdf
             get { return m_frames.GetFrameImage(index).Public; }
         }
 
-        internal static PdfImageFrames Create(ImageFramesImpl frames)
-        {
-            return new PdfImageFrames(frames);
-        }
-
         /// <summary>
         /// Returns the images of the frames in order.
         /// </summary>

@@ -89,10 +89,5 @@ namespace BitMiracle.Quaralix.Pdf
             get { return m_info.ModificationDate; }
             set { m_info.ModificationDate = value; }
         }
-
-        internal InfoImpl InternalInfo
-        {
-            get { return m_info; }
-        }
     }
 }

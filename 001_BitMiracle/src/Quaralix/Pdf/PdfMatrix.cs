@@ -26,6 +26,9 @@ namespace BitMiracle.Quaralix.Pdf
         /// </summary>
         private bool m_set;
 
+        /// <summary>
+        /// Creates a matrix from its six numbers a b c d e f.
+        /// </summary>
         public PdfMatrix(double m11, double m12, double m21, double m22, double offsetX, double offsetY)
         {
             m_m11 = m11;
@@ -37,47 +40,71 @@ namespace BitMiracle.Quaralix.Pdf
             m_set = true;
         }
 
+        /// <summary>
+        /// The matrix that leaves points where they are.
+        /// </summary>
         public static PdfMatrix Identity
         {
             get { return new PdfMatrix(1, 0, 0, 1, 0, 0); }
         }
 
+        /// <summary>
+        /// The first number (a): the X scale.
+        /// </summary>
         public double M11
         {
             get { return m_set ? m_m11 : 1; }
             set { ensureSet(); m_m11 = value; }
         }
 
+        /// <summary>
+        /// The second number (b).
+        /// </summary>
         public double M12
         {
             get { return m_m12; }
             set { ensureSet(); m_m12 = value; }
         }
 
+        /// <summary>
+        /// The third number (c).
+        /// </summary>
         public double M21
         {
             get { return m_m21; }
             set { ensureSet(); m_m21 = value; }
         }
 
+        /// <summary>
+        /// The fourth number (d): the Y scale.
+        /// </summary>
         public double M22
         {
             get { return m_set ? m_m22 : 1; }
             set { ensureSet(); m_m22 = value; }
         }
 
+        /// <summary>
+        /// The fifth number (e): the X translation.
+        /// </summary>
         public double OffsetX
         {
             get { return m_offsetX; }
             set { ensureSet(); m_offsetX = value; }
         }
 
+        /// <summary>
+        /// The sixth number (f): the Y translation.
+        /// </summary>
         public double OffsetY
         {
             get { return m_offsetY; }
             set { ensureSet(); m_offsetY = value; }
         }
 
+        /// <summary>
+        /// True for the matrix that leaves points where they are.
+        /// </summary>
         public bool IsIdentity
         {
             get
@@ -86,6 +113,9 @@ namespace BitMiracle.Quaralix.Pdf
             }
         }
 
+        /// <summary>
+        /// The determinant of the 2x2 part; zero for a matrix that cannot be inverted.
+        /// </summary>
         public double Determinant
         {
             get { return M11 * M22 - m_m12 * m_m21; }
@@ -110,6 +140,9 @@ namespace BitMiracle.Quaralix.Pdf
                 ax * b12 + ay * b22 + second.OffsetY);
         }
 
+        /// <summary>
+        /// Returns first × second; see <see cref="Multiply(PdfMatrix, PdfMatrix)"/>.
+        /// </summary>
         public static PdfMatrix operator *(PdfMatrix first, PdfMatrix second)
         {
             return Multiply(first, second);
@@ -147,6 +180,9 @@ namespace BitMiracle.Quaralix.Pdf
                 (m12 * dx - m11 * dy) / det);
         }
 
+        /// <summary>
+        /// Maps the point through the matrix.
+        /// </summary>
         public PdfPoint Transform(double x, double y)
         {
             return new PdfPoint(
@@ -154,6 +190,9 @@ namespace BitMiracle.Quaralix.Pdf
                 x * m_m12 + y * M22 + m_offsetY);
         }
 
+        /// <summary>
+        /// Maps the point through the matrix.
+        /// </summary>
         public PdfPoint Transform(PdfPoint point)
         {
             return Transform(point.X, point.Y);

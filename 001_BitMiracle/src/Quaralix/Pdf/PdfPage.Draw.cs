@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BitMiracle.Quaralix.Pdf.Internal;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 using BitMiracle.Quaralix.Pdf.Internal.PageOperations;
-using BitMiracle.Quaralix.Pdf.Internal.Parsing;
 
 namespace BitMiracle.Quaralix.Pdf
 {
@@ -21,10 +20,10 @@ namespace BitMiracle.Quaralix.Pdf
             IDocument document = page.Document;
 
             PdfBox crop = page.CropBox;
-            double left = System.Math.Min(crop.Left, crop.Right);
-            double right = System.Math.Max(crop.Left, crop.Right);
-            double bottom = System.Math.Min(crop.Top, crop.Bottom);
-            double top = System.Math.Max(crop.Top, crop.Bottom);
+            double left = crop.Left;
+            double right = crop.Right;
+            double bottom = crop.Bottom;
+            double top = crop.Top;
 
             PdfMatrix pageMatrix;
             switch (page.Rotation)
@@ -59,16 +58,7 @@ namespace BitMiracle.Quaralix.Pdf
             cropPath.Rectangle(left, bottom, right - left, top - bottom);
             output.ClipPath(cropPath, false, false, context);
 
-            ResourceDictionary resources = null;
-            PdfDictionaryImpl resourcesDictionary = document.GetDictionary(page.GetInheritable("Resources"));
-            if (resourcesDictionary != null)
-            {
-                PdfDictionaryImpl container = page.Dictionary["Resources"] != null ? page.Dictionary : null;
-                resources = new ResourceDictionary(page.Dictionary, container, resourcesDictionary);
-            }
-
-            List<PageOperation> operations = ContentStreamParser.ReadContents(document, page.Contents);
-            CanvasPainter.Draw(document, resources, operations, output, context);
+            CanvasPainter.DrawContents(page, output, context);
 
             PdfArrayImpl annotations = document.GetArray(page.Dictionary["Annots"]);
             if (annotations != null)

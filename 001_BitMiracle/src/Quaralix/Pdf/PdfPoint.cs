@@ -10,18 +10,27 @@ namespace BitMiracle.Quaralix.Pdf
         private double m_x;
         private double m_y;
 
+        /// <summary>
+        /// Creates a point.
+        /// </summary>
         public PdfPoint(double x, double y)
         {
             m_x = x;
             m_y = y;
         }
 
+        /// <summary>
+        /// The X coordinate.
+        /// </summary>
         public double X
         {
             get { return m_x; }
             set { m_x = value; }
         }
 
+        /// <summary>
+        /// The Y coordinate.
+        /// </summary>
         public double Y
         {
             get { return m_y; }

@@ -14,10 +14,16 @@ namespace BitMiracle.Quaralix.Pdf
         private double m_width;
         private double m_height;
 
+        /// <summary>
+        /// Creates an empty rectangle at (0, 0).
+        /// </summary>
         public PdfRectangle()
         {
         }
 
+        /// <summary>
+        /// Creates a rectangle from its top-left corner and its size.
+        /// </summary>
         public PdfRectangle(double x, double y, double width, double height)
         {
             m_x = x;
@@ -26,55 +32,85 @@ namespace BitMiracle.Quaralix.Pdf
             m_height = height;
         }
 
+        /// <summary>
+        /// Creates a rectangle from its top-left corner and its size.
+        /// </summary>
         public PdfRectangle(PdfPoint location, PdfSize size)
             : this(location.X, location.Y, size.Width, size.Height)
         {
         }
 
+        /// <summary>
+        /// The X coordinate of the top-left corner.
+        /// </summary>
         public double X
         {
             get { return m_x; }
             set { m_x = value; }
         }
 
+        /// <summary>
+        /// The Y coordinate of the top-left corner.
+        /// </summary>
         public double Y
         {
             get { return m_y; }
             set { m_y = value; }
         }
 
+        /// <summary>
+        /// The width.
+        /// </summary>
         public double Width
         {
             get { return m_width; }
             set { m_width = value; }
         }
 
+        /// <summary>
+        /// The height.
+        /// </summary>
         public double Height
         {
             get { return m_height; }
             set { m_height = value; }
         }
 
+        /// <summary>
+        /// The left edge: X.
+        /// </summary>
         public double Left
         {
             get { return m_x; }
         }
 
+        /// <summary>
+        /// The top edge: Y.
+        /// </summary>
         public double Top
         {
             get { return m_y; }
         }
 
+        /// <summary>
+        /// The right edge: X + Width.
+        /// </summary>
         public double Right
         {
             get { return m_x + m_width; }
         }
 
+        /// <summary>
+        /// The bottom edge: Y + Height.
+        /// </summary>
         public double Bottom
         {
             get { return m_y + m_height; }
         }
 
+        /// <summary>
+        /// The top-left corner.
+        /// </summary>
         public PdfPoint Location
         {
             get { return new PdfPoint(m_x, m_y); }
@@ -85,6 +121,9 @@ namespace BitMiracle.Quaralix.Pdf
             }
         }
 
+        /// <summary>
+        /// The width and the height.
+        /// </summary>
         public PdfSize Size
         {
             get { return new PdfSize(m_width, m_height); }
@@ -103,6 +142,9 @@ namespace BitMiracle.Quaralix.Pdf
             get { return m_width <= 0 || m_height <= 0; }
         }
 
+        /// <summary>
+        /// Creates a rectangle from its edges.
+        /// </summary>
         public static PdfRectangle FromLTRB(double left, double top, double right, double bottom)
         {
             return new PdfRectangle(left, top, right - left, bottom - top);
@@ -125,49 +167,12 @@ namespace BitMiracle.Quaralix.Pdf
         }
 
         /// <summary>
-        /// Returns the smallest rectangle that contains both rectangles.
-        /// </summary>
-        public static PdfRectangle Union(PdfRectangle a, PdfRectangle b)
-        {
-            return FromLTRB(
-                Math.Min(a.Left, b.Left), Math.Min(a.Top, b.Top),
-                Math.Max(a.Right, b.Right), Math.Max(a.Bottom, b.Bottom));
-        }
-
-        /// <summary>
-        /// Replaces this rectangle with its intersection with <paramref name="rect"/>.
-        /// </summary>
-        public void Intersect(PdfRectangle rect)
-        {
-            PdfRectangle result = Intersect(rect, this);
-            m_x = result.m_x;
-            m_y = result.m_y;
-            m_width = result.m_width;
-            m_height = result.m_height;
-        }
-
-        public bool IntersectsWith(PdfRectangle rect)
-        {
-            return rect.Left < Right && Left < rect.Right && rect.Top < Bottom && Top < rect.Bottom;
-        }
-
-        /// <summary>
         /// True when the point is inside; the left and top edges count as inside, the right and
         /// bottom edges do not.
         /// </summary>
         public bool Contains(double x, double y)
         {
             return m_x <= x && x < m_x + m_width && m_y <= y && y < m_y + m_height;
-        }
-
-        public bool Contains(PdfPoint point)
-        {
-            return Contains(point.X, point.Y);
-        }
-
-        public bool Contains(PdfRectangle rect)
-        {
-            return m_x <= rect.m_x && rect.Right <= Right && m_y <= rect.m_y && rect.Bottom <= Bottom;
         }
 
         /// <summary>
@@ -181,6 +186,9 @@ namespace BitMiracle.Quaralix.Pdf
             m_height += 2 * height;
         }
 
+        /// <summary>
+        /// Moves the rectangle by the given amounts.
+        /// </summary>
         public void Offset(double x, double y)
         {
             m_x += x;

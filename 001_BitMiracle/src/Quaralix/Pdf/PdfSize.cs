@@ -10,30 +10,31 @@ namespace BitMiracle.Quaralix.Pdf
         private double m_width;
         private double m_height;
 
+        /// <summary>
+        /// Creates a size.
+        /// </summary>
         public PdfSize(double width, double height)
         {
             m_width = width;
             m_height = height;
         }
 
+        /// <summary>
+        /// The width.
+        /// </summary>
         public double Width
         {
             get { return m_width; }
             set { m_width = value; }
         }
 
+        /// <summary>
+        /// The height.
+        /// </summary>
         public double Height
         {
             get { return m_height; }
             set { m_height = value; }
-        }
-
-        /// <summary>
-        /// True when both the width and the height are zero.
-        /// </summary>
-        public bool IsEmpty
-        {
-            get { return m_width == 0 && m_height == 0; }
         }
 
         public override string ToString()

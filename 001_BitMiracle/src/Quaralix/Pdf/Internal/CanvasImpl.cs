@@ -34,19 +34,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal
 
         public CanvasImpl(IDocument document, PageImpl page)
         {
-            if (document == null)
-                throw new ArgumentNullException("document");
-
-            if (page == null)
-                throw new ArgumentNullException("page");
-
             m_document = document;
             m_page = page;
-        }
-
-        public IDocument Document
-        {
-            get { return m_document; }
         }
 
         public PdfCanvas Public
@@ -235,7 +224,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             double y = Math.Min(rect.Y, rect.Y + rect.Height);
             double w = Math.Abs(rect.Width);
             double h = Math.Abs(rect.Height);
-            double r = Math.Min(radius, Math.Min(Math.Abs(w), Math.Abs(h)) / 2);
+            double r = Math.Min(radius, Math.Min(w, h) / 2);
             if (r <= 0)
             {
                 append(format(x), format(y), format(w), format(h), "re");
@@ -288,7 +277,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             append("/" + fontName, format(size), "Tf");
             // The canvas space is flipped, so the text matrix flips the glyphs back upright.
             append("1 0 0 -1", format(position.X), format(baseline), "Tm");
-            append(toHexString(encoded), "Tj");
+            append("<" + StringUtils.ByteArrayToHex(encoded) + ">", "Tj");
             appendLine("ET");
 
             double width = font.GetTextWidth(text) * size / 1000;
@@ -321,9 +310,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         /// </summary>
         public void DrawImage(ImageImpl image, double x, double y, double width, double height, double angle)
         {
-            if (image == null)
-                throw new ArgumentNullException("image");
-
             string name = getResources().AddXObject(m_document, image.DictionaryStream);
 
             appendLine("q");
@@ -461,24 +447,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             return rounded.ToString("0.####", CultureInfo.InvariantCulture);
         }
 
-        private static string toHexString(byte[] bytes)
-        {
-            StringBuilder sb = new StringBuilder(bytes.Length * 2 + 2);
-            sb.Append('<');
-            foreach (byte b in bytes)
-                sb.Append(b.ToString("X2", CultureInfo.InvariantCulture));
-
-            sb.Append('>');
-            return sb.ToString();
-        }
-
         private ResourceDictionary getResources()
         {
-            ResourceDictionary resources = m_page.Resources;
-            if (resources == null)
-                resources = ResourceDictionary.CreateWithProcSet(m_page.Dictionary);
-
-            return resources;
+            return m_page.Resources ?? ResourceDictionary.CreateWithProcSet(m_page.Dictionary);
         }
 
         private string getFontResourceName(FontImpl font)

@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using System.Text;
 
@@ -18,16 +17,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         {
             m_dashes = dashes != null ? (double[])dashes.Clone() : new double[0];
             m_phase = phase;
-        }
-
-        public double[] Dashes
-        {
-            get { return (double[])m_dashes.Clone(); }
-        }
-
-        public double Phase
-        {
-            get { return m_phase; }
         }
 
         public PdfDashPattern Public
@@ -59,11 +48,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             sb.Append(m_phase.ToString(CultureInfo.InvariantCulture));
             sb.Append(" d");
             return sb.ToString();
-        }
-
-        public override string ToString()
-        {
-            return GetSetOperation();
         }
     }
 }

@@ -39,9 +39,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             if (area == null)
                 throw new ArgumentNullException("area");
 
-            if (action == null)
-                throw new ArgumentNullException("action");
-
             AnnotationFactory.AddLink(m_document, this, toPdfSpace(area), action.GetDictionary(m_document));
         }
 

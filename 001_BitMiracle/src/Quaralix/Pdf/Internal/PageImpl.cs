@@ -24,12 +24,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
 
         public PageImpl(IDocument document, PdfDictionaryImpl dictionary)
         {
-            if (document == null)
-                throw new ArgumentNullException("document");
-
-            if (dictionary == null)
-                throw new ArgumentNullException("dictionary");
-
             m_document = document;
             m_dictionary = dictionary;
             m_publicMapper = new PublicMapper<PdfPage>(delegate()

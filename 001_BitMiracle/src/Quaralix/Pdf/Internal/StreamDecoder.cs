@@ -38,7 +38,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         public List<PdfNameImpl> Filters
         {
             get { return m_filters; }
-            set { m_filters = value ?? new List<PdfNameImpl>(); }
+            set { m_filters = value; }
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         public List<PdfObjectImpl> DecodeParams
         {
             get { return m_decodeParams; }
-            set { m_decodeParams = value ?? new List<PdfObjectImpl>(); }
+            set { m_decodeParams = value; }
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
                 case "LZWDecode":
                 case "LZW":
                     decoded = m_provider.CreateStream(0);
-                    LzwCodec.Decode(data, decoded, getInt(parameters, "EarlyChange", 1));
+                    LzwCodec.Decode(data, decoded, parameters.GetOptionalInteger("EarlyChange", 1, m_provider));
                     return applyPredictor(decoded, parameters);
 
                 case "ASCIIHexDecode":
@@ -140,7 +140,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
                 case "Crypt":
                     // The document's default crypt filter is applied when the stream is read;
                     // only the Identity filter, which changes nothing, can be passed over here.
-                    if (getName(parameters, "Name", "Identity") == "Identity")
+                    if ((parameters.GetNameValue("Name", m_provider) ?? "Identity") == "Identity")
                         return data;
 
                     return null;
@@ -158,13 +158,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         /// </summary>
         private Stream applyPredictor(Stream data, PdfDictionaryImpl parameters)
         {
-            int predictor = getInt(parameters, "Predictor", 1);
+            int predictor = parameters.GetOptionalInteger("Predictor", 1, m_provider);
             if (predictor < 2)
                 return data;
 
-            int colors = getInt(parameters, "Colors", 1);
-            int bitsPerComponent = getInt(parameters, "BitsPerComponent", 8);
-            int columns = getInt(parameters, "Columns", 1);
+            int colors = parameters.GetOptionalInteger("Colors", 1, m_provider);
+            int bitsPerComponent = parameters.GetOptionalInteger("BitsPerComponent", 8, m_provider);
+            int columns = parameters.GetOptionalInteger("Columns", 1, m_provider);
 
             data.Position = 0;
             Stream result = m_provider.CreateStream(0);
@@ -191,48 +191,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             return result;
         }
 
+        /// <summary>
+        /// The parameters of the filter at the index; an empty dictionary where it has none.
+        /// </summary>
         private PdfDictionaryImpl getParameters(int index)
         {
-            if (index >= m_decodeParams.Count)
-                return null;
-
-            PdfObjectImpl obj = m_decodeParams[index];
-            if (obj == null || obj.IsNull)
-                return null;
-
-            return m_provider.GetDictionary(obj);
-        }
-
-        private int getInt(PdfDictionaryImpl parameters, string key, int defaultValue)
-        {
-            if (parameters == null)
-                return defaultValue;
-
-            PdfObjectImpl obj = parameters[key];
-            if (obj == null)
-                return defaultValue;
-
-            PdfNumberImpl number = m_provider.GetNumber(obj);
-            if (number == null)
-                return defaultValue;
-
-            return (int)number.IntValue;
-        }
-
-        private string getName(PdfDictionaryImpl parameters, string key, string defaultValue)
-        {
-            if (parameters == null)
-                return defaultValue;
-
-            PdfObjectImpl obj = parameters[key];
-            if (obj == null)
-                return defaultValue;
-
-            PdfNameImpl name = m_provider.GetName(obj);
-            if (name == null)
-                return defaultValue;
-
-            return name.Value;
+            PdfObjectImpl obj = index < m_decodeParams.Count ? m_decodeParams[index] : null;
+            PdfDictionaryImpl parameters = obj != null && !obj.IsNull ? m_provider.GetDictionary(obj) : null;
+            return parameters ?? new PdfDictionaryImpl();
         }
     }
 }

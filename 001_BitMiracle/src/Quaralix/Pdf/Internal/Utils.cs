@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 
+using BitMiracle.Quaralix.Pdf.Internal.Core;
+
 namespace BitMiracle.Quaralix.Pdf.Internal
 {
     /// <summary>
@@ -100,16 +102,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         /// </summary>
         public static bool StartsWith(byte[] buffer, byte[] word, int length)
         {
-            if (length != word.Length || buffer.Length < length)
-                return false;
-
-            for (int i = 0; i < length; i++)
-            {
-                if (buffer[i] != word[i])
-                    return false;
-            }
-
-            return true;
+            return length == word.Length && ArePartiallyEqual(buffer, word, length);
         }
 
         /// <summary>
@@ -156,7 +149,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal
                     return -1;
 
                 int after = found + word.Length;
-                if (after >= buffer.Length || isWordBoundary(buffer[after]))
+                if (after >= buffer.Length || !PdfParserImpl.IsRegular(buffer[after]))
                     return found;
 
                 position = found + 1;
@@ -198,11 +191,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             }
 
             return true;
-        }
-
-        private static bool isWordBoundary(byte b)
-        {
-            return PDFUtils.IsWhiteSpace(b) || PDFUtils.IsDelimiter(b);
         }
     }
 }

@@ -20,11 +20,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Actions
             m_top = top;
         }
 
-        public PageImpl Page
-        {
-            get { return m_page; }
-        }
-
         /// <summary>
         /// The explicit destination [page /XYZ left top zoom] in PDF space; null entries keep
         /// the viewer's left position and zoom.

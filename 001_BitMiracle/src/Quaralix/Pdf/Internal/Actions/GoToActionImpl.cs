@@ -16,11 +16,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Actions
             m_view = view;
         }
 
-        public DocumentViewImpl View
-        {
-            get { return m_view; }
-        }
-
         public PdfGoToAction Public
         {
             get

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 
+using BitMiracle.Quaralix.Pdf.Internal.Core;
+
 namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
 {
     /// <summary>
@@ -35,7 +37,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
             int c;
             while ((c = src.ReadByte()) >= 0)
             {
-                if (isWhiteSpace(c))
+                if (PdfParserImpl.IsWhitespace((byte)c))
                     continue;
 
                 if (atStart && c == '<')
@@ -88,11 +90,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
             group[2] = (byte)(value >> 8);
             group[3] = (byte)value;
             dest.Write(group, 0, byteCount);
-        }
-
-        private static bool isWhiteSpace(int c)
-        {
-            return c == ' ' || c == '\n' || c == '\r' || c == '\t' || c == '\f' || c == 0;
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 
+using BitMiracle.Quaralix.Pdf.Internal.Core;
+using BitMiracle.Quaralix.Pdf.Internal.Objects;
+
 namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
 {
     /// <summary>
@@ -33,10 +36,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
             int c;
             while ((c = src.ReadByte()) >= 0 && c != EOD)
             {
-                if (isWhiteSpace(c))
+                if (PdfParserImpl.IsWhitespace((byte)c))
                     continue;
 
-                int digit = hexValue(c);
+                int digit = PdfStringImpl.HexValue((byte)c);
                 if (digit < 0)
                     break;
 
@@ -53,25 +56,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
 
             if (high >= 0)
                 dest.WriteByte((byte)(high << 4));
-        }
-
-        private static int hexValue(int c)
-        {
-            if (c >= '0' && c <= '9')
-                return c - '0';
-
-            if (c >= 'a' && c <= 'f')
-                return c - 'a' + 10;
-
-            if (c >= 'A' && c <= 'F')
-                return c - 'A' + 10;
-
-            return -1;
-        }
-
-        private static bool isWhiteSpace(int c)
-        {
-            return c == ' ' || c == '\n' || c == '\r' || c == '\t' || c == '\f' || c == 0;
         }
     }
 }

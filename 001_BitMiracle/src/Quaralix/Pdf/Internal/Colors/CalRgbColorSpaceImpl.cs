@@ -17,20 +17,15 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
         private readonly double[] m_gamma = { 1, 1, 1 };
         private readonly double[] m_matrix;
 
-        public CalRgbColorSpaceImpl(PdfArrayImpl colorSpaceArray)
-            : this(colorSpaceArray, null)
-        {
-        }
-
         public CalRgbColorSpaceImpl(PdfArrayImpl colorSpaceArray, ICore provider)
         {
             m_array = colorSpaceArray;
-            PdfDictionaryImpl dictionary = colorSpaceArray.Count > 1 ? CalGrayColorSpaceImpl.GetDirect(provider, colorSpaceArray[1]) as PdfDictionaryImpl : null;
+            PdfDictionaryImpl dictionary = colorSpaceArray.Count > 1 ? provider.GetDictionary(colorSpaceArray[1]) : null;
             if (dictionary != null)
             {
-                m_whitePoint = CalGrayColorSpaceImpl.ReadNumbers(provider, dictionary["WhitePoint"], 3);
-                m_gamma = CalGrayColorSpaceImpl.ReadNumbers(provider, dictionary["Gamma"], 3) ?? m_gamma;
-                m_matrix = CalGrayColorSpaceImpl.ReadNumbers(provider, dictionary["Matrix"], 9);
+                m_whitePoint = ReadNumbers(provider, dictionary["WhitePoint"], 3);
+                m_gamma = ReadNumbers(provider, dictionary["Gamma"], 3) ?? m_gamma;
+                m_matrix = ReadNumbers(provider, dictionary["Matrix"], 9);
             }
         }
 

@@ -99,10 +99,31 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
             if (colorSpaceArray.Count <= index)
                 throw new PdfException("Color space array is too short.");
 
-            ColorSpaceFactory factory = document.ColorSpaceFactory ?? new ColorSpaceFactory(document);
-            ColorSpaceImpl result = factory.CreateColorSpace(colorSpaceArray[index]);
+            ColorSpaceImpl result = document.ColorSpaceFactory.CreateColorSpace(colorSpaceArray[index]);
             if (result == null)
                 throw new PdfException("Unsupported nested color space.");
+
+            return result;
+        }
+
+        /// <summary>
+        /// The numbers of an array of the given length, or null.
+        /// </summary>
+        protected static double[] ReadNumbers(ICore provider, PdfObjectImpl value, int count)
+        {
+            PdfArrayImpl array = provider.GetArray(value);
+            if (array == null || array.Count != count)
+                return null;
+
+            double[] result = new double[count];
+            for (int i = 0; i < count; i++)
+            {
+                PdfNumberImpl number = provider.GetNumber(array[i]);
+                if (number == null)
+                    return null;
+
+                result[i] = number.RealValue;
+            }
 
             return result;
         }

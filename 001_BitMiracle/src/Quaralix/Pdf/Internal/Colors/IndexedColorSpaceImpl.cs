@@ -1,7 +1,7 @@
 using System;
-using System.IO;
 
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
+using BitMiracle.Quaralix.Streams;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Colors
 {
@@ -118,11 +118,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
             if (stream == null)
                 throw new PdfException("Indexed color space has no lookup table.");
 
-            Stream data = stream.GetDecodedStream(document);
-            data.Position = 0;
-            MemoryStream copy = new MemoryStream();
-            data.CopyTo(copy);
-            return copy.ToArray();
+            return stream.GetDecodedStream(document).ToArray();
         }
     }
 }

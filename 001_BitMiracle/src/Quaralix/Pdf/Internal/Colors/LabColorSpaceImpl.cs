@@ -16,25 +16,15 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Colors
         private readonly double[] m_whitePoint = { 0.9505, 1, 1.089 };
         private readonly double[] m_range = { -100, 100, -100, 100 };
 
-        public LabColorSpaceImpl(PdfArrayImpl colorSpaceArray)
-            : this(colorSpaceArray, null)
-        {
-        }
-
         public LabColorSpaceImpl(PdfArrayImpl colorSpaceArray, ICore provider)
         {
             m_array = colorSpaceArray;
-            PdfDictionaryImpl dictionary = colorSpaceArray.Count > 1 ? CalGrayColorSpaceImpl.GetDirect(provider, colorSpaceArray[1]) as PdfDictionaryImpl : null;
+            PdfDictionaryImpl dictionary = colorSpaceArray.Count > 1 ? provider.GetDictionary(colorSpaceArray[1]) : null;
             if (dictionary != null)
             {
-                m_whitePoint = CalGrayColorSpaceImpl.ReadNumbers(provider, dictionary["WhitePoint"], 3) ?? m_whitePoint;
-                m_range = CalGrayColorSpaceImpl.ReadNumbers(provider, dictionary["Range"], 4) ?? m_range;
+                m_whitePoint = ReadNumbers(provider, dictionary["WhitePoint"], 3) ?? m_whitePoint;
+                m_range = ReadNumbers(provider, dictionary["Range"], 4) ?? m_range;
             }
-        }
-
-        public LabColorSpaceImpl(PdfArrayImpl colorSpaceArray, IDocument document)
-            : this(colorSpaceArray, (ICore)document)
-        {
         }
 
         public override string Name

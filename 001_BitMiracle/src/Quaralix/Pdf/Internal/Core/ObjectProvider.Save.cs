@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Security.Cryptography;
 
 using BitMiracle.Quaralix.Pdf.Internal.Encryption;
 using BitMiracle.Quaralix.Pdf.Internal.Linearization;
@@ -46,7 +45,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
             trailer.RemoveItem("Encrypt");
             if (encryption != null)
             {
-                context.Encryptor = encryption.CreateEncryptorForSaving(getFirstFileId());
+                context.Encryptor = encryption.CreateEncryptorForSaving(getFirstId());
                 if (context.Encryptor != null)
                 {
                     PdfDictionaryImpl encryptDictionary = encryption.Dictionary;
@@ -102,7 +101,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
                     long xrefOffset = context.Stream.Length;
                     context.WriteReference(null);
                     WriteTrailer(context, context.SavedObjectCount + 1, -1);
-                    writeEndOfFile(context, xrefOffset);
+                    WriteEndOfFile(context.Stream, xrefOffset);
                 }
             }
             finally
@@ -212,11 +211,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
                 context.Stream.WriteAscii(" /" + key + " ");
                 value.Write(context);
             }
-        }
-
-        private static void writeEndOfFile(SaveContext context, long xrefOffset)
-        {
-            WriteEndOfFile(context.Stream, xrefOffset);
         }
 
         /// <summary>
@@ -416,7 +410,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
                 countInCurrent++;
             }
 
-            context.ObjectStreamCount = builders.Count;
             PdfStreamImpl xrefStream = null;
             try
             {
@@ -433,7 +426,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
 
                 long xrefOffset = context.Stream.Length;
                 writeCrossReferenceStream(context, xrefStream, xrefNumber, xrefOffset);
-                writeEndOfFile(context, xrefOffset);
+                WriteEndOfFile(context.Stream, xrefOffset);
             }
             finally
             {
@@ -539,24 +532,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
             data.WriteByte((byte)field3);
         }
 
-        private byte[] getFirstFileId()
-        {
-            PdfArrayImpl ids = GetArray(m_trailer["ID"]);
-            if (ids == null || ids.Count == 0)
-                return new byte[0];
-
-            PdfStringImpl first = GetString(ids[0]);
-            return (first != null) ? first.GetBytes() : new byte[0];
-        }
-
         private byte[] createFileId()
         {
-            using (MD5 md5 = MD5.Create())
-            {
-                string seed = string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}",
-                    DateTime.UtcNow.Ticks, Guid.NewGuid(), m_owner.Id);
-                return md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(seed));
-            }
+            string seed = string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}",
+                DateTime.UtcNow.Ticks, Guid.NewGuid(), m_owner.Id);
+            return PDFUtils.MD5HashRaw(System.Text.Encoding.UTF8.GetBytes(seed));
         }
     }
 }

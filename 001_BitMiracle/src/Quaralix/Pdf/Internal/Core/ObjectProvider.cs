@@ -15,10 +15,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
     /// live in the same table. This part reads; ObjectProvider.Save.cs writes.
     /// </summary>
     /// <remarks>
-    /// State shared with the saving part: m_trailer (the document trailer: Root, Info, ID, Size),
-    /// m_xref (the entries of the source file), m_objects (loaded and registered objects by
-    /// number), m_modified (numbers passed to MarkAsModified), m_maxObjectNumber (the highest
-    /// number in use); GetObjectNumbers() lists every number in use.
+    /// The saving part uses m_trailer (the document trailer: Root, Info, ID, Size) and reaches
+    /// the objects through GetObject and GetObjectNumbers.
     /// </remarks>
     internal partial class ObjectProvider : ICore
     {
@@ -42,7 +40,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
         private PdfDictionaryImpl m_trailer = new PdfDictionaryImpl();
         private readonly Dictionary<int, PdfObjectImpl> m_objects = new Dictionary<int, PdfObjectImpl>();
         private readonly HashSet<int> m_removed = new HashSet<int>();
-        private readonly HashSet<int> m_modified = new HashSet<int>();
         private int m_maxObjectNumber;
 
         private readonly Dictionary<int, StreamDecoder> m_decoders = new Dictionary<int, StreamDecoder>();
@@ -312,7 +309,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
 
             m_objects[obj.ID] = obj;
             m_removed.Remove(obj.ID);
-            m_modified.Add(obj.ID);
             if (obj.ID > m_maxObjectNumber)
                 m_maxObjectNumber = obj.ID;
         }
@@ -324,14 +320,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
 
             m_objects.Remove(obj.ID);
             m_decoders.Remove(obj.ID);
-            m_modified.Remove(obj.ID);
             m_removed.Add(obj.ID);
         }
 
+        /// <summary>
+        /// Every object chosen for saving is written whole, so a change needs no record.
+        /// </summary>
         public void MarkAsModified(PdfObjectImpl obj)
         {
-            if (obj != null && obj.Indirect && obj.ID > 0)
-                m_modified.Add(obj.ID);
         }
 
         /// <summary>
@@ -420,7 +416,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
             {
                 Register(dict);
                 container.Add(name, dict);
-                MarkAsModified(container);
             }
 
             return dict;

@@ -30,11 +30,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
         /// </summary>
         public List<PdfDictionaryImpl> Trailers => m_trailers;
 
-        /// <summary>
-        /// Gets the last trailer found, or null when the file has none.
-        /// </summary>
-        public PdfDictionaryImpl Trailer => m_trailers.Count == 0 ? null : m_trailers[m_trailers.Count - 1];
-
         public XRefSection Parse(ICore core)
         {
             byte[] data = readAll(m_parser.Data);
@@ -111,7 +106,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
                 i--;
 
             int genEnd = i;
-            while (i >= 0 && isDigit(data[i]))
+            while (i >= 0 && StringUtils.IsDigit(data[i]))
                 i--;
 
             if (i == genEnd || i < 0 || !PdfParserImpl.IsWhitespace(data[i]))
@@ -122,7 +117,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
                 i--;
 
             int numberEnd = i;
-            while (i >= 0 && isDigit(data[i]))
+            while (i >= 0 && StringUtils.IsDigit(data[i]))
                 i--;
 
             if (i == numberEnd)
@@ -134,11 +129,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
 
             number = parseInt(data, i + 1, numberEnd);
             return i + 1;
-        }
-
-        private static bool isDigit(byte b)
-        {
-            return b >= '0' && b <= '9';
         }
 
         private static int parseInt(byte[] data, int first, int last)

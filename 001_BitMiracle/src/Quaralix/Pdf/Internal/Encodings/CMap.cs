@@ -28,15 +28,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
         private readonly ToUnicodeStream m_unicode = new ToUnicodeStream();
 
         /// <summary>
-        /// The name of the CMap this one is based on (usecmap), or null.
-        /// </summary>
-        public string UseCMap
-        {
-            get;
-            set;
-        }
-
-        /// <summary>
         /// 0 for horizontal writing, 1 for vertical.
         /// </summary>
         public int WMode
@@ -75,7 +66,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
 
         public void AddCidRange(byte[] low, byte[] high, int cid)
         {
-            m_cidRanges.Add(new CidRange { Length = low.Length, Low = toCode(low), High = toCode(high), Cid = cid });
+            m_cidRanges.Add(new CidRange { Length = low.Length, Low = ToCode(low), High = ToCode(high), Cid = cid });
         }
 
         public void AddUnicode(int code, string unicode)
@@ -104,7 +95,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
                     if (inRange(bytes, offset, range))
                     {
                         length = n;
-                        return toCode(bytes, offset, n);
+                        return ToCode(bytes, offset, n);
                     }
                 }
             }
@@ -120,7 +111,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
             }
 
             length = System.Math.Min(shortest, bytes.Length - offset);
-            return toCode(bytes, offset, length);
+            return ToCode(bytes, offset, length);
         }
 
         /// <summary>
@@ -155,12 +146,19 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
             return true;
         }
 
-        private static int toCode(byte[] bytes)
+        /// <summary>
+        /// The bytes of a code as a number, big-endian.
+        /// </summary>
+        internal static int ToCode(byte[] bytes)
         {
-            return toCode(bytes, 0, bytes.Length);
+            return ToCode(bytes, 0, bytes.Length);
         }
 
-        private static int toCode(byte[] bytes, int offset, int length)
+        /// <summary>
+        /// The <paramref name="length"/> bytes at <paramref name="offset"/> as a number,
+        /// big-endian.
+        /// </summary>
+        internal static int ToCode(byte[] bytes, int offset, int length)
         {
             int code = 0;
             for (int i = 0; i < length; i++)

@@ -1,182 +1,142 @@
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
-using BitMiracle.Quaralix.Pdf.Internal.Core;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
+using BitMiracle.Quaralix.Pdf.Internal.PageOperations;
+using BitMiracle.Quaralix.Pdf.Internal.Parsing;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
 {
     /// <summary>
     /// Reads the operators of a CMap program (an embedded CMap or a ToUnicode stream):
-    /// codespace ranges, CID mappings (cidchar, cidrange), Unicode mappings (bfchar, bfrange),
-    /// usecmap and /WMode.
+    /// codespace ranges, CID mappings (cidchar, cidrange), Unicode mappings (bfchar, bfrange)
+    /// and /WMode. The program is read as a content stream: the entries of a block are the
+    /// operands of its end operator.
     /// </summary>
     internal static partial class CMapParser
     {
-        private enum TokenKind
-        {
-            Hex,
-            Literal,
-            Name,
-            Number,
-            ArrayStart,
-            ArrayEnd,
-            Keyword,
-        }
-
-        private struct Token
-        {
-            public TokenKind Kind;
-            public byte[] Bytes;
-            public string Text;
-        }
-
         public static void Parse(Stream stream, CMap cmap)
         {
-            byte[] data;
-            using (MemoryStream ms = new MemoryStream())
-            {
-                stream.CopyTo(ms);
-                data = ms.ToArray();
-            }
+            MemoryStream data = new MemoryStream();
+            stream.CopyTo(data);
+            data.Position = 0;
 
-            List<Token> tokens = tokenize(data);
-            for (int i = 0; i < tokens.Count; i++)
+            foreach (PageOperation operation in ContentStreamParser.Parse(data, false, null))
             {
-                Token token = tokens[i];
-                if (token.Kind != TokenKind.Keyword)
-                    continue;
-
-                switch (token.Text)
+                int count = operation.OperandCount;
+                switch (operation.Operator)
                 {
-                    case "begincodespacerange":
-                        for (i++; i + 1 < tokens.Count && !isKeyword(tokens[i], "endcodespacerange"); i += 2)
+                    case "endcodespacerange":
+                        for (int i = 0; i + 1 < count; i += 2)
                         {
-                            if (tokens[i].Kind == TokenKind.Hex && tokens[i + 1].Kind == TokenKind.Hex)
-                                cmap.AddCodespaceRange(tokens[i].Bytes, tokens[i + 1].Bytes);
+                            byte[] low = getBytes(operation, i);
+                            byte[] high = getBytes(operation, i + 1);
+                            if (low != null && high != null)
+                                cmap.AddCodespaceRange(low, high);
                         }
                         break;
 
-                    case "begincidchar":
-                        for (i++; i + 1 < tokens.Count && !isKeyword(tokens[i], "endcidchar"); i += 2)
+                    case "endcidchar":
+                        for (int i = 0; i + 1 < count; i += 2)
                         {
-                            int cid;
-                            if (tokens[i].Kind == TokenKind.Hex && tryGetInt(tokens[i + 1], out cid))
-                                cmap.AddCidRange(tokens[i].Bytes, tokens[i].Bytes, cid);
+                            byte[] code = getBytes(operation, i);
+                            PdfNumberImpl cid = operation.GetNumber(i + 1);
+                            if (code != null && cid != null)
+                                cmap.AddCidRange(code, code, (int)cid.IntValue);
                         }
                         break;
 
-                    case "begincidrange":
-                        for (i++; i + 2 < tokens.Count && !isKeyword(tokens[i], "endcidrange"); i += 3)
+                    case "endcidrange":
+                        for (int i = 0; i + 2 < count; i += 3)
                         {
-                            int cid;
-                            if (tokens[i].Kind == TokenKind.Hex && tokens[i + 1].Kind == TokenKind.Hex && tryGetInt(tokens[i + 2], out cid))
-                                cmap.AddCidRange(tokens[i].Bytes, tokens[i + 1].Bytes, cid);
+                            byte[] low = getBytes(operation, i);
+                            byte[] high = getBytes(operation, i + 1);
+                            PdfNumberImpl cid = operation.GetNumber(i + 2);
+                            if (low != null && high != null && cid != null)
+                                cmap.AddCidRange(low, high, (int)cid.IntValue);
                         }
                         break;
 
-                    case "beginbfchar":
-                        for (i++; i + 1 < tokens.Count && !isKeyword(tokens[i], "endbfchar"); i += 2)
+                    case "endbfchar":
+                        for (int i = 0; i + 1 < count; i += 2)
                         {
-                            if (tokens[i].Kind != TokenKind.Hex)
-                                continue;
-
-                            string unicode = toUnicode(tokens[i + 1]);
-                            if (unicode != null)
-                                cmap.AddUnicode(toCode(tokens[i].Bytes), unicode);
+                            byte[] code = getBytes(operation, i);
+                            string unicode = toUnicode(operation.GetOperand(i + 1));
+                            if (code != null && unicode != null)
+                                cmap.AddUnicode(CMap.ToCode(code), unicode);
                         }
                         break;
 
-                    case "beginbfrange":
-                        for (i++; i + 2 < tokens.Count && !isKeyword(tokens[i], "endbfrange"); i += 3)
-                        {
-                            if (tokens[i].Kind != TokenKind.Hex || tokens[i + 1].Kind != TokenKind.Hex)
-                                continue;
-
-                            int low = toCode(tokens[i].Bytes);
-                            int high = toCode(tokens[i + 1].Bytes);
-                            if (tokens[i + 2].Kind == TokenKind.ArrayStart)
-                            {
-                                // an array of destinations, one per code
-                                int j = i + 3;
-                                for (int code = low; j < tokens.Count && tokens[j].Kind != TokenKind.ArrayEnd; j++, code++)
-                                {
-                                    string unicode = toUnicode(tokens[j]);
-                                    if (unicode != null && code <= high)
-                                        cmap.AddUnicode(code, unicode);
-                                }
-
-                                // the array took the place of one operand
-                                i = j - 2;
-                            }
-                            else if (tokens[i + 2].Kind == TokenKind.Hex)
-                            {
-                                string start = utf16(tokens[i + 2].Bytes);
-                                if (start.Length == 0)
-                                    continue;
-
-                                // The last character of the destination goes up with the code.
-                                string prefix = start.Substring(0, start.Length - 1);
-                                char last = start[start.Length - 1];
-                                for (int code = low; code <= high && code - low <= 0xFFFF; code++)
-                                    cmap.AddUnicode(code, prefix + (char)(last + (code - low)));
-                            }
-                        }
-                        break;
-
-                    case "usecmap":
-                        if (i > 0 && tokens[i - 1].Kind == TokenKind.Name)
-                            cmap.UseCMap = tokens[i - 1].Text;
+                    case "endbfrange":
+                        for (int i = 0; i + 2 < count; i += 3)
+                            addBfRange(cmap, operation, i);
                         break;
 
                     case "def":
-                        int wmode;
-                        if (i > 1 && tokens[i - 2].Kind == TokenKind.Name && tokens[i - 2].Text == "WMode" && tryGetInt(tokens[i - 1], out wmode))
-                            cmap.WMode = wmode;
+                        PdfNameImpl key = operation.GetName(count - 2);
+                        PdfNumberImpl wmode = operation.GetNumber(count - 1);
+                        if (key != null && key.Value == "WMode" && wmode != null)
+                            cmap.WMode = (int)wmode.IntValue;
                         break;
                 }
             }
         }
 
-        private static bool isKeyword(Token token, string keyword)
+        private static void addBfRange(CMap cmap, PageOperation operation, int i)
         {
-            return token.Kind == TokenKind.Keyword && token.Text == keyword;
+            byte[] lowBytes = getBytes(operation, i);
+            byte[] highBytes = getBytes(operation, i + 1);
+            if (lowBytes == null || highBytes == null)
+                return;
+
+            int low = CMap.ToCode(lowBytes);
+            int high = CMap.ToCode(highBytes);
+            PdfArrayImpl destinations = operation.GetOperand(i + 2) as PdfArrayImpl;
+            if (destinations != null)
+            {
+                // an array of destinations, one per code
+                for (int j = 0; j < destinations.Count && low + j <= high; j++)
+                {
+                    string unicode = toUnicode(destinations[j]);
+                    if (unicode != null)
+                        cmap.AddUnicode(low + j, unicode);
+                }
+
+                return;
+            }
+
+            byte[] startBytes = getBytes(operation, i + 2);
+            if (startBytes == null)
+                return;
+
+            string start = utf16(startBytes);
+            if (start.Length == 0)
+                return;
+
+            // The last character of the destination goes up with the code.
+            string prefix = start.Substring(0, start.Length - 1);
+            char last = start[start.Length - 1];
+            for (int code = low; code <= high && code - low <= 0xFFFF; code++)
+                cmap.AddUnicode(code, prefix + (char)(last + (code - low)));
         }
 
-        private static bool tryGetInt(Token token, out int value)
+        /// <summary>
+        /// The bytes of a hexadecimal string operand, or null for any other operand.
+        /// </summary>
+        private static byte[] getBytes(PageOperation operation, int index)
         {
-            value = 0;
-            if (token.Kind != TokenKind.Number)
-                return false;
-
-            double number;
-            if (!double.TryParse(token.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-                return false;
-
-            value = (int)number;
-            return true;
+            PdfStringImpl text = operation.GetOperand(index) as PdfStringImpl;
+            return text != null && text.IsHex ? text.UnescapedBytes : null;
         }
 
-        private static int toCode(byte[] bytes)
+        private static string toUnicode(PdfObjectImpl destination)
         {
-            int code = 0;
-            foreach (byte b in bytes)
-                code = (code << 8) | b;
+            PdfStringImpl text = destination as PdfStringImpl;
+            if (text != null)
+                return text.IsHex ? utf16(text.UnescapedBytes) : null;
 
-            return code;
-        }
-
-        private static string toUnicode(Token token)
-        {
-            if (token.Kind == TokenKind.Hex)
-                return utf16(token.Bytes);
-
-            if (token.Kind == TokenKind.Name)
-                return GlyphNames.ToUnicode(token.Text);
-
-            return null;
+            PdfNameImpl name = destination as PdfNameImpl;
+            return name != null ? GlyphNames.ToUnicode(name.Value) : null;
         }
 
         private static string utf16(byte[] bytes)
@@ -190,113 +150,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
                 sb.Append((char)bytes[0]);
 
             return sb.ToString();
-        }
-
-        private static List<Token> tokenize(byte[] data)
-        {
-            List<Token> tokens = new List<Token>();
-            int pos = 0;
-            while (pos < data.Length)
-            {
-                byte b = data[pos];
-                if (PdfParserImpl.IsWhitespace(b))
-                {
-                    pos++;
-                }
-                else if (b == '%')
-                {
-                    while (pos < data.Length && data[pos] != '\n' && data[pos] != '\r')
-                        pos++;
-                }
-                else if (b == '<' && pos + 1 < data.Length && data[pos + 1] == '<')
-                {
-                    pos += 2;
-                }
-                else if (b == '>' && pos + 1 < data.Length && data[pos + 1] == '>')
-                {
-                    pos += 2;
-                }
-                else if (b == '<')
-                {
-                    pos++;
-                    List<byte> bytes = new List<byte>();
-                    int high = -1;
-                    while (pos < data.Length && data[pos] != '>')
-                    {
-                        int digit = PdfStringImpl.HexValue(data[pos++]);
-                        if (digit < 0)
-                            continue;
-
-                        if (high < 0)
-                        {
-                            high = digit;
-                        }
-                        else
-                        {
-                            bytes.Add((byte)((high << 4) | digit));
-                            high = -1;
-                        }
-                    }
-
-                    if (high >= 0)
-                        bytes.Add((byte)(high << 4));
-
-                    pos++;
-                    tokens.Add(new Token { Kind = TokenKind.Hex, Bytes = bytes.ToArray() });
-                }
-                else if (b == '(')
-                {
-                    int depth = 1;
-                    int start = ++pos;
-                    while (pos < data.Length && depth > 0)
-                    {
-                        if (data[pos] == '\\')
-                            pos++;
-                        else if (data[pos] == '(')
-                            depth++;
-                        else if (data[pos] == ')')
-                            depth--;
-
-                        pos++;
-                    }
-
-                    tokens.Add(new Token { Kind = TokenKind.Literal, Text = Encoding.ASCII.GetString(data, start, System.Math.Max(0, pos - start - 1)) });
-                }
-                else if (b == '[' || b == ']')
-                {
-                    tokens.Add(new Token { Kind = b == '[' ? TokenKind.ArrayStart : TokenKind.ArrayEnd });
-                    pos++;
-                }
-                else if (b == '{' || b == '}' || b == '>' || b == ')')
-                {
-                    pos++;
-                }
-                else
-                {
-                    int start = pos;
-                    if (b == '/')
-                        pos++;
-
-                    while (pos < data.Length && !PdfParserImpl.IsWhitespace(data[pos]) && !PdfParserImpl.IsDelimiter(data[pos]))
-                        pos++;
-
-                    if (b == '/')
-                    {
-                        tokens.Add(new Token { Kind = TokenKind.Name, Text = Encoding.ASCII.GetString(data, start + 1, pos - start - 1) });
-                    }
-                    else
-                    {
-                        if (pos == start)
-                            pos++;
-
-                        string text = Encoding.ASCII.GetString(data, start, pos - start);
-                        bool number = (b >= '0' && b <= '9') || b == '-' || b == '+' || b == '.';
-                        tokens.Add(new Token { Kind = number ? TokenKind.Number : TokenKind.Keyword, Text = text });
-                    }
-                }
-            }
-
-            return tokens;
         }
     }
 }

@@ -38,7 +38,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
         /// </summary>
         private static readonly byte[] PdfDocUndefined = new byte[] { 0x7F, 0x9F, 0xAD };
 
-        private readonly string m_name;
         private readonly string[] m_toUnicode = new string[256];
         private readonly string[] m_glyphNames;
         private readonly bool[] m_differences;
@@ -46,7 +45,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
 
         public CharacterEncoding(string name)
         {
-            m_name = name;
             if (name == "PDFDocEncoding")
             {
                 for (int i = 0; i < 256; i++)
@@ -78,7 +76,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
         /// </summary>
         public CharacterEncoding(CharacterEncoding baseEncoding, PdfArrayImpl differences, ICore provider)
         {
-            m_name = baseEncoding.m_name;
             m_glyphNames = baseEncoding.m_glyphNames != null ? (string[])baseEncoding.m_glyphNames.Clone() : new string[256];
             m_differences = new bool[256];
 
@@ -115,11 +112,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
         public static bool IsKnown(string name)
         {
             return name == "PDFDocEncoding" || getTable(name) != null;
-        }
-
-        public string Name
-        {
-            get { return m_name; }
         }
 
         /// <summary>

@@ -18,11 +18,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encodings
             return CMap.Parse(stream).Unicode;
         }
 
-        public int Count
-        {
-            get { return m_map.Count; }
-        }
-
         public void Add(int code, string unicode)
         {
             m_map[code] = unicode;

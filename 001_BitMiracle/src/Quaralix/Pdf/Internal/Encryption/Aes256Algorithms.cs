@@ -99,7 +99,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 			{
 				// The hash uses bytes 0..8 of the 16 random bytes, which are the validation salt.
 				byte[] uHash = CryptoHelpers.ComputeSha256Hash(passwordBytes, userValidationAndKeySalt, 0, 8);
-				u = CryptoHelpers.Concat(uHash, userValidationAndKeySalt);
+				u = StringUtils.Concat(uHash, userValidationAndKeySalt);
 				// step a
 				encryptDict.Add("U", PdfStringImpl.CreateHexString(u));
 			}
@@ -136,7 +136,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 
 			/// The 48-byte string consisting of the 32-byte hash followed by the Validation Salt 
 			///	followed by the Key Salt is stored as the O key.
-			byte[] o = CryptoHelpers.Concat(oHash, ownerValidationAndKeySalt);
+			byte[] o = StringUtils.Concat(oHash, ownerValidationAndKeySalt);
 			encryptDict.Add("O", PdfStringImpl.CreateHexString(o));
 
 			/// To compute the OE string, ... as follows:

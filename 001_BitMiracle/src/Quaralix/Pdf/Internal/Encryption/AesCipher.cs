@@ -26,7 +26,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 			using (ICryptoTransform encryptor = aes.CreateEncryptor())
 			{
 				byte[] encrypted = encryptor.TransformFinalBlock(src, (int)offset, (int)len);
-				return CryptoHelpers.Concat(iv, encrypted);
+				return StringUtils.Concat(iv, encrypted);
 			}
 		}
 

@@ -17,14 +17,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 			return result;
 		}
 
-		public static byte[] Concat(byte[] first, byte[] second)
-		{
-			byte[] result = new byte[first.Length + second.Length];
-			Buffer.BlockCopy(first, 0, result, 0, first.Length);
-			Buffer.BlockCopy(second, 0, result, first.Length, second.Length);
-			return result;
-		}
-
 		/// <summary>
 		/// Creates an AES cipher whose key size follows the length of <paramref name="key"/>
 		/// (16, 24 or 32 bytes).

@@ -293,19 +293,18 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 
 		private void read()
 		{
-			string filter = getName(m_dictionary, "Filter", null);
+			string filter = m_dictionary.GetNameValue("Filter", m_provider);
 			if (filter != "Standard")
 			{
 				throw new CannotDecryptPdfException(string.Format(CultureInfo.InvariantCulture,
 					"The security handler '{0}' is not supported.", filter));
 			}
 
-			m_version = getInt(m_dictionary, "V", 0);
-			m_revision = getInt(m_dictionary, "R", 0);
-			PermissionsRaw = unchecked((uint)getLong(m_dictionary, "P", unchecked((int)AllPermissions)));
+			m_version = m_dictionary.GetOptionalInteger("V", 0, m_provider);
+			m_revision = m_dictionary.GetOptionalInteger("R", 0, m_provider);
+			PermissionsRaw = unchecked((uint)m_dictionary.GetOptionalInteger("P", unchecked((int)AllPermissions), m_provider));
 
-			PdfBooleanImpl encryptMetadata = getObject<PdfBooleanImpl>(m_dictionary, "EncryptMetadata");
-			EncryptMetadata = encryptMetadata == null || encryptMetadata.Value;
+			EncryptMetadata = m_dictionary.GetOptionalBoolean("EncryptMetadata", true, m_provider);
 
 			if (m_revision < 2 || m_revision > 6 || m_revision == 5)
 			{
@@ -313,11 +312,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 					"The revision {0} of the standard security handler is not supported.", m_revision));
 			}
 
-			int lengthInBits = getInt(m_dictionary, "Length", 40);
+			int lengthInBits = m_dictionary.GetOptionalInteger("Length", 40, m_provider);
 			if (m_version >= 4)
 			{
-				m_streamFilter = readCryptFilter(getName(m_dictionary, "StmF", "Identity"), ref lengthInBits);
-				m_stringFilter = readCryptFilter(getName(m_dictionary, "StrF", "Identity"), ref lengthInBits);
+				m_streamFilter = readCryptFilter(m_dictionary.GetNameValue("StmF", m_provider) ?? "Identity", ref lengthInBits);
+				m_stringFilter = readCryptFilter(m_dictionary.GetNameValue("StrF", m_provider) ?? "Identity", ref lengthInBits);
 			}
 			else
 			{
@@ -350,19 +349,19 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 		/// </summary>
 		private CryptFilter readCryptFilter(string name, ref int lengthInBits)
 		{
-			if (name == null || name == "Identity")
+			if (name == "Identity")
 				return CryptFilter.Identity;
 
-			PdfDictionaryImpl filters = getObject<PdfDictionaryImpl>(m_dictionary, "CF");
-			PdfDictionaryImpl filter = filters != null ? getObject<PdfDictionaryImpl>(filters, name) : null;
+			PdfDictionaryImpl filters = m_dictionary.GetDictionary("CF", m_provider);
+			PdfDictionaryImpl filter = filters != null ? filters.GetDictionary(name, m_provider) : null;
 			if (filter == null)
 				return CryptFilter.Identity;
 
-			int length = getInt(filter, "Length", 0);
+			int length = filter.GetOptionalInteger("Length", 0, m_provider);
 			if (length > 0)
 				lengthInBits = length <= 32 ? length * 8 : length;
 
-			switch (getName(filter, "CFM", "None"))
+			switch (filter.GetNameValue("CFM", m_provider))
 			{
 				case "V2":
 					return CryptFilter.V2;
@@ -373,32 +372,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 				default:
 					return CryptFilter.None;
 			}
-		}
-
-		private T getObject<T>(PdfDictionaryImpl dictionary, string key) where T : PdfObjectImpl
-		{
-			PdfObjectImpl obj = dictionary[key];
-			if (obj == null)
-				return null;
-
-			return m_provider.GetDirectObject(obj) as T;
-		}
-
-		private string getName(PdfDictionaryImpl dictionary, string key, string defaultValue)
-		{
-			PdfNameImpl name = getObject<PdfNameImpl>(dictionary, key);
-			return name != null ? name.Value : defaultValue;
-		}
-
-		private int getInt(PdfDictionaryImpl dictionary, string key, int defaultValue)
-		{
-			return (int)getLong(dictionary, key, defaultValue);
-		}
-
-		private long getLong(PdfDictionaryImpl dictionary, string key, long defaultValue)
-		{
-			PdfNumberImpl number = getObject<PdfNumberImpl>(dictionary, key);
-			return number != null ? number.IntValue : defaultValue;
 		}
 	}
 }

@@ -83,17 +83,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 		{
 			byte[] rc4Key = computeOwnerKey(ownerPassword.Length > 0 ? ownerPassword : userPassword, revision, keyLength);
 
+			// Revision 2 encrypts once; later revisions 20 times, with the key XORed with 0 to 19.
 			byte[] result = pad(userPassword);
 			Rc4Cipher rc4 = new Rc4Cipher();
-			rc4.Init(rc4Key, rc4Key.Length);
-			rc4.Process(result);
-			if (revision >= 3)
+			for (int i = 0; i <= (revision == 2 ? 0 : 19); i++)
 			{
-				for (int i = 1; i <= 19; i++)
-				{
-					rc4.Init(xorKey(rc4Key, i), rc4Key.Length);
-					rc4.Process(result);
-				}
+				rc4.Init(xorKey(rc4Key, i), rc4Key.Length);
+				rc4.Process(result);
 			}
 
 			return result;
@@ -138,14 +134,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 			byte[] result = new byte[32];
 			Buffer.BlockCopy(o, 0, result, 0, Math.Min(32, o.Length));
 			Rc4Cipher rc4 = new Rc4Cipher();
-			if (revision == 2)
-			{
-				rc4.Init(rc4Key, rc4Key.Length);
-				rc4.Process(result);
-				return result;
-			}
-
-			for (int i = 19; i >= 0; i--)
+			for (int i = (revision == 2 ? 0 : 19); i >= 0; i--)
 			{
 				rc4.Init(xorKey(rc4Key, i), rc4Key.Length);
 				rc4.Process(result);
@@ -206,16 +195,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Encryption
 
 			// Revision 2 compares all 32 bytes; later revisions only the first 16.
 			int count = revision == 2 ? 32 : 16;
-			if (u.Length < count)
-				return null;
-
-			for (int i = 0; i < count; i++)
-			{
-				if (expected[i] != u[i])
-					return null;
-			}
-
-			return key;
+			return Utils.ArePartiallyEqual(expected, u, count) ? key : null;
 		}
 
 		/// <summary>

@@ -12,24 +12,12 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     /// </summary>
     internal sealed partial class BuiltInFont : CreatedFont
     {
-        private readonly PdfBuiltInFont m_builtInFont;
         private readonly BuiltInFontMetrics m_metrics;
 
         public BuiltInFont(IDocument document, PdfBuiltInFont font)
             : base(document)
         {
-            m_builtInFont = font;
             m_metrics = BuiltInFontMetrics.Get(font);
-        }
-
-        public PdfBuiltInFont Font
-        {
-            get { return m_builtInFont; }
-        }
-
-        public BuiltInFontMetrics Metrics
-        {
-            get { return m_metrics; }
         }
 
         public override bool BuiltIn

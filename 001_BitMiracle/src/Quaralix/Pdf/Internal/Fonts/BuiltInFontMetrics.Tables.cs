@@ -11,8 +11,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             switch (font)
             {
                 case PdfBuiltInFont.Courier:
-                    return new BuiltInFontMetrics("Courier", 33, 0, 603, -182, 563, 417, 80,
-                        new int[] { -161, -317, 761, 933 }, -91, 51, new short[]
+                    return new BuiltInFontMetrics("Courier", 33, 603, -182, new int[] { -161, -317, 761, 933 }, -91, 51, new short[]
                         {
                             600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600,
                             600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600,
@@ -31,8 +30,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.CourierBold:
-                    return new BuiltInFontMetrics("Courier-Bold", 33, 0, 603, -196, 583, 437, 120,
-                        new int[] { -161, -393, 761, 1007 }, -88, 110, new short[]
+                    return new BuiltInFontMetrics("Courier-Bold", 33, 603, -196, new int[] { -161, -393, 761, 1007 }, -88, 110, new short[]
                         {
                             600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600,
                             600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600,
@@ -51,8 +49,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.CourierOblique:
-                    return new BuiltInFontMetrics("Courier-Oblique", 97, -12.0d, 603, -182, 563, 417, 80,
-                        new int[] { -161, -317, 792, 933 }, -91, 51, new short[]
+                    return new BuiltInFontMetrics("Courier-Oblique", 97, 603, -182, new int[] { -161, -317, 792, 933 }, -91, 51, new short[]
                         {
                             600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600,
                             600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600,
@@ -71,8 +68,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.CourierBoldOblique:
-                    return new BuiltInFontMetrics("Courier-BoldOblique", 97, -12.0d, 603, -196, 583, 437, 120,
-                        new int[] { -161, -393, 844, 997 }, -88, 110, new short[]
+                    return new BuiltInFontMetrics("Courier-BoldOblique", 97, 603, -196, new int[] { -161, -393, 844, 997 }, -88, 110, new short[]
                         {
                             600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600,
                             600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600, 600,
@@ -91,8 +87,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.Helvetica:
-                    return new BuiltInFontMetrics("Helvetica", 32, 0, 729, -218, 729, 524, 80,
-                        new int[] { -210, -299, 1032, 1075 }, -151, 50, new short[]
+                    return new BuiltInFontMetrics("Helvetica", 32, 729, -218, new int[] { -210, -299, 1032, 1075 }, -151, 50, new short[]
                         {
                             278, 278, 355, 556, 556, 889, 667, 191, 333, 333, 389, 584, 278, 333, 278, 278,
                             556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 278, 278, 584, 584, 584, 556,
@@ -111,8 +106,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.HelveticaBold:
-                    return new BuiltInFontMetrics("Helvetica-Bold", 32, 0, 729, -218, 729, 540, 120,
-                        new int[] { -188, -307, 1069, 1070 }, -155, 69, new short[]
+                    return new BuiltInFontMetrics("Helvetica-Bold", 32, 729, -218, new int[] { -188, -307, 1069, 1070 }, -155, 69, new short[]
                         {
                             278, 333, 474, 556, 556, 889, 722, 238, 333, 333, 389, 584, 278, 333, 278, 278,
                             556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 333, 333, 584, 584, 584, 611,
@@ -131,8 +125,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.HelveticaOblique:
-                    return new BuiltInFontMetrics("Helvetica-Oblique", 96, -12.0d, 729, -213, 729, 524, 80,
-                        new int[] { -144, -284, 1154, 1070 }, -151, 50, new short[]
+                    return new BuiltInFontMetrics("Helvetica-Oblique", 96, 729, -213, new int[] { -144, -284, 1154, 1070 }, -151, 50, new short[]
                         {
                             278, 278, 355, 556, 556, 889, 667, 191, 333, 333, 389, 584, 278, 333, 278, 278,
                             556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 278, 278, 584, 584, 584, 556,
@@ -151,8 +144,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.HelveticaBoldOblique:
-                    return new BuiltInFontMetrics("Helvetica-BoldOblique", 96, -12.0d, 729, -218, 729, 540, 120,
-                        new int[] { -144, -309, 1196, 1073 }, -111, 69, new short[]
+                    return new BuiltInFontMetrics("Helvetica-BoldOblique", 96, 729, -218, new int[] { -144, -309, 1196, 1073 }, -111, 69, new short[]
                         {
                             278, 333, 474, 556, 556, 889, 722, 238, 333, 333, 389, 584, 278, 333, 278, 278,
                             556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 333, 333, 584, 584, 584, 611,
@@ -171,8 +163,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.TimesRoman:
-                    return new BuiltInFontMetrics("Times-Roman", 34, 0, 683, -217, 662, 450, 80,
-                        new int[] { -168, -281, 1000, 1053 }, -107, 50, new short[]
+                    return new BuiltInFontMetrics("Times-Roman", 34, 683, -217, new int[] { -168, -281, 1000, 1053 }, -107, 50, new short[]
                         {
                             250, 333, 408, 500, 500, 833, 778, 180, 333, 333, 500, 564, 250, 333, 250, 278,
                             500, 500, 500, 500, 500, 500, 500, 500, 500, 500, 278, 278, 564, 564, 564, 444,
@@ -191,8 +182,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.TimesBold:
-                    return new BuiltInFontMetrics("Times-Bold", 34, 0, 676, -205, 676, 461, 120,
-                        new int[] { -168, -341, 1079, 1044 }, -109, 69, new short[]
+                    return new BuiltInFontMetrics("Times-Bold", 34, 676, -205, new int[] { -168, -341, 1079, 1044 }, -109, 69, new short[]
                         {
                             250, 333, 555, 500, 500, 1000, 833, 278, 333, 333, 500, 570, 250, 333, 250, 278,
                             500, 500, 500, 500, 500, 500, 500, 500, 500, 500, 333, 333, 570, 570, 570, 500,
@@ -211,8 +201,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.TimesItalic:
-                    return new BuiltInFontMetrics("Times-Italic", 98, -15.0d, 683, -205, 653, 432, 80,
-                        new int[] { -169, -270, 1085, 951 }, -105, 50, new short[]
+                    return new BuiltInFontMetrics("Times-Italic", 98, 683, -205, new int[] { -169, -270, 1085, 951 }, -105, 50, new short[]
                         {
                             250, 333, 420, 500, 500, 833, 778, 214, 333, 333, 500, 675, 250, 333, 250, 278,
                             500, 500, 500, 500, 500, 500, 500, 500, 500, 500, 333, 333, 675, 675, 675, 500,
@@ -231,8 +220,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.TimesBoldItalic:
-                    return new BuiltInFontMetrics("Times-BoldItalic", 98, -15.0d, 699, -205, 669, 449, 120,
-                        new int[] { -200, -324, 1154, 972 }, -109, 69, new short[]
+                    return new BuiltInFontMetrics("Times-BoldItalic", 98, 699, -205, new int[] { -200, -324, 1154, 972 }, -109, 69, new short[]
                         {
                             250, 389, 555, 500, 500, 833, 778, 278, 333, 333, 500, 570, 250, 333, 250, 278,
                             500, 500, 500, 500, 500, 500, 500, 500, 500, 500, 333, 333, 570, 570, 570, 500,
@@ -251,8 +239,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.Symbol:
-                    return new BuiltInFontMetrics("Symbol", 4, 0, 1010, -293, 673, 500, 80,
-                        new int[] { -180, -293, 1090, 1010 }, -229, 46, new short[]
+                    return new BuiltInFontMetrics("Symbol", 4, 1010, -293, new int[] { -180, -293, 1090, 1010 }, -229, 46, new short[]
                         {
                             250, 333, 713, 500, 549, 833, 778, 439, 333, 333, 500, 549, 250, 549, 250, 278,
                             500, 500, 500, 500, 500, 500, 500, 500, 500, 500, 278, 278, 549, 549, 549, 444,
@@ -271,8 +258,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         });
 
                 case PdfBuiltInFont.ZapfDingbats:
-                    return new BuiltInFontMetrics("ZapfDingbats", 4, 0, 819, -144, 691, 567, 80,
-                        new int[] { -1, -144, 981, 819 }, -72, 36, new short[]
+                    return new BuiltInFontMetrics("ZapfDingbats", 4, 819, -144, new int[] { -1, -144, 981, 819 }, -72, 36, new short[]
                         {
                             278, 974, 961, 974, 980, 719, 789, 790, 791, 690, 960, 939, 549, 855, 911, 933,
                             911, 945, 974, 755, 846, 762, 761, 571, 677, 763, 760, 759, 754, 494, 552, 537,
@@ -293,17 +279,5 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                     throw new System.ArgumentOutOfRangeException("font");
             }
         }
-
-        /// <summary>
-        /// The characters of WinAnsiEncoding codes 128 to 159; 0 where the code has no character.
-        /// Codes 32 to 126 and 160 to 255 are the characters with the same number.
-        /// </summary>
-        private static readonly char[] s_winAnsiHigh = new char[]
-        {
-            '\u20AC', '\0', '\u201A', '\u0192', '\u201E', '\u2026', '\u2020', '\u2021',
-            '\u02C6', '\u2030', '\u0160', '\u2039', '\u0152', '\0', '\u017D', '\0',
-            '\0', '\u2018', '\u2019', '\u201C', '\u201D', '\u2022', '\u2013', '\u2014',
-            '\u02DC', '\u2122', '\u0161', '\u203A', '\u0153', '\0', '\u017E', '\u0178',
-        };
     }
 }

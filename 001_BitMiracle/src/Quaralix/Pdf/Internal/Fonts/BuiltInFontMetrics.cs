@@ -1,5 +1,6 @@
-using System;
 using System.Collections.Generic;
+
+using BitMiracle.Quaralix.Pdf.Internal.Encodings;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 {
@@ -14,31 +15,24 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         private static readonly Dictionary<PdfBuiltInFont, BuiltInFontMetrics> s_metrics =
             new Dictionary<PdfBuiltInFont, BuiltInFontMetrics>();
 
+        private static readonly CharacterEncoding s_winAnsi = new CharacterEncoding("WinAnsiEncoding");
+
         private readonly string m_name;
         private readonly int m_flags;
-        private readonly double m_italicAngle;
         private readonly int m_ascent;
         private readonly int m_descent;
-        private readonly int m_capHeight;
-        private readonly int m_xHeight;
-        private readonly int m_stemV;
         private readonly int[] m_bbox;
         private readonly int m_underlinePosition;
         private readonly int m_underlineThickness;
         private readonly short[] m_widths;
 
-        private BuiltInFontMetrics(string name, int flags, double italicAngle, int ascent, int descent,
-            int capHeight, int xHeight, int stemV, int[] bbox, int underlinePosition, int underlineThickness,
-            short[] widths)
+        private BuiltInFontMetrics(string name, int flags, int ascent, int descent, int[] bbox,
+            int underlinePosition, int underlineThickness, short[] widths)
         {
             m_name = name;
             m_flags = flags;
-            m_italicAngle = italicAngle;
             m_ascent = ascent;
             m_descent = descent;
-            m_capHeight = capHeight;
-            m_xHeight = xHeight;
-            m_stemV = stemV;
             m_bbox = bbox;
             m_underlinePosition = underlinePosition;
             m_underlineThickness = underlineThickness;
@@ -73,17 +67,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         /// </summary>
         public bool Symbolic
         {
-            get { return (m_flags & 4) != 0; }
-        }
-
-        public int Flags
-        {
-            get { return m_flags; }
-        }
-
-        public double ItalicAngle
-        {
-            get { return m_italicAngle; }
+            get { return (m_flags & FontDescriptor.SymbolicFlag) != 0; }
         }
 
         public int Ascent
@@ -94,21 +78,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         public int Descent
         {
             get { return m_descent; }
-        }
-
-        public int CapHeight
-        {
-            get { return m_capHeight; }
-        }
-
-        public int XHeight
-        {
-            get { return m_xHeight; }
-        }
-
-        public int StemV
-        {
-            get { return m_stemV; }
         }
 
         public PdfBox BBox
@@ -141,11 +110,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             {
                 code = codePoint;
             }
-            else
+            else if (codePoint > 0 && codePoint <= 0xFFFF)
             {
-                int index = Array.IndexOf(s_winAnsiHigh, (char)codePoint);
-                if (codePoint > 0 && codePoint <= 0xFFFF && index >= 0)
-                    code = index + 128;
+                string character = ((char)codePoint).ToString();
+                if (s_winAnsi.CanEncode(character))
+                    code = s_winAnsi.GetBytes(character)[0];
             }
 
             if (code < FirstCode || code > 255 || m_widths[code - FirstCode] == 0)

@@ -17,7 +17,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     /// </remarks>
     internal abstract partial class CreatedFont : FontImpl
     {
-        private readonly string m_id = Guid.NewGuid().ToString("N");
         private PdfDictionaryImpl m_fontDictionary;
 
         private PdfFontEmbedStyle m_embedStyle = PdfFontEmbedStyle.FullFont;
@@ -25,14 +24,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         protected CreatedFont(IDocument document)
             : base(document, (CharacterEncodingManager)null)
         {
-        }
-
-        /// <summary>
-        /// Identifies the font among the fonts of all documents.
-        /// </summary>
-        public string Id
-        {
-            get { return m_id; }
         }
 
         /// <summary>
@@ -52,8 +43,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         /// True when text in the font is to be struck out (as asked when the font was added).
         /// </summary>
         public bool Strikeout { get; set; }
-
-        public abstract override bool IsEmbeddable();
 
         /// <summary>
         /// Embeds the whole font program.
@@ -111,15 +100,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         /// The box that holds every glyph of the font, in glyph space.
         /// </summary>
         public abstract PdfBox BBox { get; }
-
-        /// <summary>
-        /// The distance in glyph space from the top of a line of text in the font to its
-        /// baseline: the ascent.
-        /// </summary>
-        public double TopSideBearing
-        {
-            get { return Ascent; }
-        }
 
         /// <summary>
         /// The underline position (negative below the baseline) and thickness in glyph space;

@@ -10,9 +10,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     /// </summary>
     internal partial class FontDescriptor
     {
-        private const int FixedPitchFlag = 1;
-        private const int SerifFlag = 2;
-        private const int ItalicFlag = 64;
+        internal const int FixedPitchFlag = 1;
+        internal const int SerifFlag = 2;
+        internal const int SymbolicFlag = 4;
+        internal const int ItalicFlag = 64;
         private const int ForceBoldFlag = 1 << 18;
 
         private static readonly string[] FontFileKeys = new string[] { "FontFile", "FontFile2", "FontFile3" };
@@ -32,14 +33,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             m_provider = provider;
             m_dictionary = dictionary;
             m_fontName = FontImpl.RemoveSubsetTag(fontName) ?? string.Empty;
-        }
-
-        /// <summary>
-        /// The /FontDescriptor dictionary; null for a font that has none.
-        /// </summary>
-        public PdfDictionaryImpl Dictionary
-        {
-            get { return m_dictionary; }
         }
 
         public int Flags
@@ -151,18 +144,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 }
 
                 return null;
-            }
-        }
-
-        /// <summary>
-        /// The /Subtype of a /FontFile3 program (Type1C, CIDFontType0C, OpenType), or null.
-        /// </summary>
-        public string FontFileSubtype
-        {
-            get
-            {
-                PdfStreamImpl stream = m_dictionary != null ? m_dictionary.GetStream("FontFile3", m_provider) : null;
-                return stream != null ? stream.GetNameValue("Subtype", m_provider) : null;
             }
         }
 

@@ -60,11 +60,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             get { return m_dictionary; }
         }
 
-        public FontImpl Owner
-        {
-            get { return m_owner; }
-        }
-
         public FontDictionarySubtype Format
         {
             get { return ParseSubtype(m_provider, m_dictionary); }

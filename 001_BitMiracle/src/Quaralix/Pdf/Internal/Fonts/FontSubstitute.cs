@@ -64,7 +64,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 		/// </summary>
 		public static byte[] Load(FontSubstitute substitute, bool fixedPitch)
 		{
-			string fileName = GetFileName(substitute, fixedPitch);
+			string fileName = getFileName(substitute, fixedPitch);
 			lock (m_loaded)
 			{
 				byte[] bytes;
@@ -78,7 +78,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 			}
 		}
 
-		public static string GetFileName(FontSubstitute substitute, bool fixedPitch)
+		private static string getFileName(FontSubstitute substitute, bool fixedPitch)
 		{
 			int value = (int)substitute;
 			string family = fixedPitch ? "LiberationMono" : ((value / 4) % 2 == 0 ? "LiberationSerif" : "LiberationSans");
@@ -88,16 +88,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
 		private static string find(string fileName)
 		{
-			foreach (string folder in FontFolders)
-			{
-				if (!Directory.Exists(folder))
-					continue;
-
-				string direct = Path.Combine(folder, fileName);
-				if (File.Exists(direct))
-					return direct;
-			}
-
 			foreach (string folder in FontFolders)
 			{
 				if (!Directory.Exists(folder))

@@ -21,7 +21,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         /// </summary>
         public static byte[] Load(string familyName, bool bold, bool italic)
         {
-            FontFaceInfo face = Find(familyName, bold, italic);
+            FontFaceInfo face = find(familyName, bold, italic);
             if (face == null)
                 return null;
 
@@ -37,7 +37,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         /// null when no installed font has the family name. Family names compare ignoring case; a
         /// face's own family name matches before its typographic family name.
         /// </summary>
-        public static FontFaceInfo Find(string familyName, bool bold, bool italic)
+        private static FontFaceInfo find(string familyName, bool bold, bool italic)
         {
             if (string.IsNullOrEmpty(familyName))
                 return null;

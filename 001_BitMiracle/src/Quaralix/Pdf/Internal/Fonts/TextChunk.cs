@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 
+using BitMiracle.Quaralix.Pdf.Internal.Encodings;
 using BitMiracle.Quaralix.Pdf.Internal.Fonts;
 using BitMiracle.Quaralix.Pdf.Internal.Fonts.Simple;
 
@@ -69,19 +70,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Text
         /// </summary>
         public int Code
         {
-            get
-            {
-                int code = 0;
-                for (int i = 0; i < m_code.Count; i++)
-                    code = (code << 8) | m_code.Array[m_code.Offset + i];
-
-                return code;
-            }
-        }
-
-        public ArraySegment<byte> CodeBytes
-        {
-            get { return m_code; }
+            get { return CMap.ToCode(m_code.Array, m_code.Offset, m_code.Count); }
         }
 
         public string Text
@@ -120,26 +109,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Text
         public ExtendedGlyph GetGlyph(int index)
         {
             return m_glyphs[index];
-        }
-
-        /// <summary>
-        /// True when every glyph is given by name (and there is at least one).
-        /// </summary>
-        public bool NamedGlyphs
-        {
-            get
-            {
-                if (m_glyphs.Length == 0)
-                    return false;
-
-                foreach (ExtendedGlyph glyph in m_glyphs)
-                {
-                    if (glyph.Glyph == null || !glyph.Glyph.Named)
-                        return false;
-                }
-
-                return true;
-            }
         }
 
         public string[] GetGlyphNames()

@@ -15,10 +15,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     /// </summary>
     internal sealed partial class TrueTypeCreatedFont : CreatedFont
     {
-        private const int SymbolicFlag = 4;
-        private const int FixedPitchFlag = 1;
-        private const int SerifFlag = 2;
-        private const int ItalicFlag = 64;
         private const int BfCharsPerBlock = 100;
 
         private readonly TrueTypeFont m_font;
@@ -40,11 +36,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
             m_font = font;
             m_scale = 1000.0 / font.UnitsPerEm;
-        }
-
-        public TrueTypeFont Font
-        {
-            get { return m_font; }
         }
 
         public override bool BuiltIn
@@ -75,14 +66,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         public override PdfBox BBox
         {
             get { return new PdfBox(m_font.XMin * m_scale, m_font.YMax * m_scale, m_font.XMax * m_scale, m_font.YMin * m_scale); }
-        }
-
-        /// <summary>
-        /// The glyphs shown in the font so far.
-        /// </summary>
-        public ICollection<int> UsedGlyphs
-        {
-            get { return m_usedGlyphs.Keys; }
         }
 
         public override bool GetUnderlineMetrics(out double position, out double thickness)
@@ -175,15 +158,15 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
         private void writeDescriptor(string baseFont, bool embed, bool subset)
         {
-            int flags = SymbolicFlag;
+            int flags = FontDescriptor.SymbolicFlag;
             if (m_font.FixedPitch)
-                flags |= FixedPitchFlag;
+                flags |= FontDescriptor.FixedPitchFlag;
 
             if (m_font.Serif)
-                flags |= SerifFlag;
+                flags |= FontDescriptor.SerifFlag;
 
             if (m_font.Italic)
-                flags |= ItalicFlag;
+                flags |= FontDescriptor.ItalicFlag;
 
             m_descriptor.AddName(KnownNames.Type, "FontDescriptor");
             m_descriptor.AddName(KnownNames.FontName, baseFont);

@@ -162,11 +162,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             get { return m_typographicFamilyName ?? m_familyName; }
         }
 
-        public string SubfamilyName
-        {
-            get { return m_subfamilyName; }
-        }
-
         /// <summary>
         /// The PostScript name, or the family and style names without spaces when the font has
         /// none.
@@ -329,11 +324,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             return m_advanceWidths[glyphId];
         }
 
-        public bool HasTable(string tag)
-        {
-            return m_tables.ContainsKey(tag);
-        }
-
         /// <summary>
         /// A copy of the table's bytes, or null when the font has no such table.
         /// </summary>
@@ -371,8 +361,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             int end;
             if (m_indexToLocFormat == 0)
             {
-                start = readUInt16(m_data, loca.Offset + glyphId * 2) * 2;
-                end = readUInt16(m_data, loca.Offset + glyphId * 2 + 2) * 2;
+                start = ReadUInt16(m_data, loca.Offset + glyphId * 2) * 2;
+                end = ReadUInt16(m_data, loca.Offset + glyphId * 2 + 2) * 2;
             }
             else
             {
@@ -401,12 +391,12 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 throw new UnsupportedFontException("Unsupported or invalid font.");
 
             readHead();
-            m_numGlyphs = readUInt16(m_data, m_tables["maxp"].Offset + 4);
+            m_numGlyphs = ReadUInt16(m_data, m_tables["maxp"].Offset + 4);
 
             int hhea = m_tables["hhea"].Offset;
-            m_ascender = readInt16(m_data, hhea + 4);
-            m_descender = readInt16(m_data, hhea + 6);
-            int numberOfHMetrics = readUInt16(m_data, hhea + 34);
+            m_ascender = ReadInt16(m_data, hhea + 4);
+            m_descender = ReadInt16(m_data, hhea + 6);
+            int numberOfHMetrics = ReadUInt16(m_data, hhea + 34);
 
             int hmtx = m_tables["hmtx"].Offset;
             numberOfHMetrics = Math.Max(1, Math.Min(numberOfHMetrics, m_numGlyphs));
@@ -414,7 +404,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             for (int i = 0; i < m_advanceWidths.Length; i++)
             {
                 int index = Math.Min(i, numberOfHMetrics - 1);
-                m_advanceWidths[i] = (ushort)readUInt16(m_data, hmtx + index * 4);
+                m_advanceWidths[i] = (ushort)ReadUInt16(m_data, hmtx + index * 4);
             }
 
             readOs2();
@@ -426,16 +416,16 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         private void readHead()
         {
             int head = m_tables["head"].Offset;
-            m_unitsPerEm = readUInt16(m_data, head + 18);
+            m_unitsPerEm = ReadUInt16(m_data, head + 18);
             if (m_unitsPerEm == 0)
                 m_unitsPerEm = 1000;
 
-            m_xMin = readInt16(m_data, head + 36);
-            m_yMin = readInt16(m_data, head + 38);
-            m_xMax = readInt16(m_data, head + 40);
-            m_yMax = readInt16(m_data, head + 42);
-            m_macStyle = readUInt16(m_data, head + 44);
-            m_indexToLocFormat = readInt16(m_data, head + 50);
+            m_xMin = ReadInt16(m_data, head + 36);
+            m_yMin = ReadInt16(m_data, head + 38);
+            m_xMax = ReadInt16(m_data, head + 40);
+            m_yMax = ReadInt16(m_data, head + 42);
+            m_macStyle = ReadUInt16(m_data, head + 44);
+            m_indexToLocFormat = ReadInt16(m_data, head + 50);
         }
 
         private void readOs2()
@@ -446,14 +436,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
             m_hasOs2 = true;
             int o = os2.Offset;
-            int version = readUInt16(m_data, o);
-            m_weightClass = readUInt16(m_data, o + 4);
-            m_strikeoutSize = readInt16(m_data, o + 26);
-            m_strikeoutPosition = readInt16(m_data, o + 28);
-            m_familyClass = readInt16(m_data, o + 30);
-            m_fsSelection = readUInt16(m_data, o + 62);
+            int version = ReadUInt16(m_data, o);
+            m_weightClass = ReadUInt16(m_data, o + 4);
+            m_strikeoutSize = ReadInt16(m_data, o + 26);
+            m_strikeoutPosition = ReadInt16(m_data, o + 28);
+            m_familyClass = ReadInt16(m_data, o + 30);
+            m_fsSelection = ReadUInt16(m_data, o + 62);
             if (version >= 2 && os2.Length >= 90)
-                m_capHeight = readInt16(m_data, o + 88);
+                m_capHeight = ReadInt16(m_data, o + 88);
         }
 
         private void readPost()
@@ -463,9 +453,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 return;
 
             int o = post.Offset;
-            m_italicAngle = readInt32(m_data, o + 4) / 65536.0;
-            m_underlinePosition = readInt16(m_data, o + 8);
-            m_underlineThickness = readInt16(m_data, o + 10);
+            m_italicAngle = (int)readUInt32(m_data, o + 4) / 65536.0;
+            m_underlinePosition = ReadInt16(m_data, o + 8);
+            m_underlineThickness = ReadInt16(m_data, o + 10);
             m_fixedPitch = readUInt32(m_data, o + 12) != 0;
         }
 
@@ -476,8 +466,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 return;
 
             int o = name.Offset;
-            int count = readUInt16(m_data, o + 2);
-            int storage = o + readUInt16(m_data, o + 4);
+            int count = ReadUInt16(m_data, o + 2);
+            int storage = o + ReadUInt16(m_data, o + 4);
             // The best record of each name id: Windows English first, then any Windows Unicode,
             // then Macintosh Roman.
             Dictionary<int, int> ranks = new Dictionary<int, int>();
@@ -485,12 +475,12 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             for (int i = 0; i < count; i++)
             {
                 int r = o + 6 + i * 12;
-                int platform = readUInt16(m_data, r);
-                int encoding = readUInt16(m_data, r + 2);
-                int language = readUInt16(m_data, r + 4);
-                int nameId = readUInt16(m_data, r + 6);
-                int length = readUInt16(m_data, r + 8);
-                int offset = storage + readUInt16(m_data, r + 10);
+                int platform = ReadUInt16(m_data, r);
+                int encoding = ReadUInt16(m_data, r + 2);
+                int language = ReadUInt16(m_data, r + 4);
+                int nameId = ReadUInt16(m_data, r + 6);
+                int length = ReadUInt16(m_data, r + 8);
+                int offset = storage + ReadUInt16(m_data, r + 10);
                 if (nameId != 1 && nameId != 2 && nameId != 6 && nameId != 16)
                     continue;
 
@@ -533,16 +523,16 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 return;
 
             int o = cmap.Offset;
-            int count = readUInt16(m_data, o + 2);
+            int count = ReadUInt16(m_data, o + 2);
             int best = -1;
             int bestRank = 0;
             for (int i = 0; i < count; i++)
             {
                 int r = o + 4 + i * 8;
-                int platform = readUInt16(m_data, r);
-                int encoding = readUInt16(m_data, r + 2);
+                int platform = ReadUInt16(m_data, r);
+                int encoding = ReadUInt16(m_data, r + 2);
                 int offset = o + (int)readUInt32(m_data, r + 4);
-                int format = readUInt16(m_data, offset);
+                int format = ReadUInt16(m_data, offset);
                 int rank = 0;
                 if (platform == 3 && encoding == 10 && format == 12)
                     rank = 5;
@@ -565,7 +555,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             if (best < 0)
                 return;
 
-            if (readUInt16(m_data, best) == 12)
+            if (ReadUInt16(m_data, best) == 12)
                 readCmapFormat12(best);
             else
                 readCmapFormat4(best, bestRank == 1);
@@ -573,17 +563,17 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
         private void readCmapFormat4(int o, bool symbol)
         {
-            int segCount = readUInt16(m_data, o + 6) / 2;
+            int segCount = ReadUInt16(m_data, o + 6) / 2;
             int ends = o + 14;
             int starts = ends + segCount * 2 + 2;
             int deltas = starts + segCount * 2;
             int rangeOffsets = deltas + segCount * 2;
             for (int s = 0; s < segCount; s++)
             {
-                int end = readUInt16(m_data, ends + s * 2);
-                int start = readUInt16(m_data, starts + s * 2);
-                int delta = readInt16(m_data, deltas + s * 2);
-                int rangeOffset = readUInt16(m_data, rangeOffsets + s * 2);
+                int end = ReadUInt16(m_data, ends + s * 2);
+                int start = ReadUInt16(m_data, starts + s * 2);
+                int delta = ReadInt16(m_data, deltas + s * 2);
+                int rangeOffset = ReadUInt16(m_data, rangeOffsets + s * 2);
                 for (int c = start; c <= end && c != 0xFFFF; c++)
                 {
                     int gid;
@@ -597,7 +587,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                         if (address + 1 >= m_data.Length)
                             continue;
 
-                        gid = readUInt16(m_data, address);
+                        gid = ReadUInt16(m_data, address);
                         if (gid != 0)
                             gid = (gid + delta) & 0xFFFF;
                     }
@@ -648,7 +638,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             if (version != 0x00010000 && version != 0x4F54544F && version != 0x74727565)
                 throw new UnsupportedFontException("Unsupported or invalid font.");
 
-            int count = readUInt16(data, offset + 4);
+            int count = ReadUInt16(data, offset + 4);
             Dictionary<string, TableEntry> tables = new Dictionary<string, TableEntry>();
             for (int i = 0; i < count; i++)
             {
@@ -670,24 +660,19 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             return new string(new char[] { (char)data[offset], (char)data[offset + 1], (char)data[offset + 2], (char)data[offset + 3] });
         }
 
-        internal static int readUInt16(byte[] data, int offset)
+        internal static int ReadUInt16(byte[] data, int offset)
         {
             return (data[offset] << 8) | data[offset + 1];
         }
 
-        internal static int readInt16(byte[] data, int offset)
+        internal static int ReadInt16(byte[] data, int offset)
         {
-            return (short)readUInt16(data, offset);
+            return (short)ReadUInt16(data, offset);
         }
 
-        internal static uint readUInt32(byte[] data, int offset)
+        private static uint readUInt32(byte[] data, int offset)
         {
             return ((uint)data[offset] << 24) | ((uint)data[offset + 1] << 16) | ((uint)data[offset + 2] << 8) | data[offset + 3];
-        }
-
-        private static int readInt32(byte[] data, int offset)
-        {
-            return (int)readUInt32(data, offset);
         }
     }
 }

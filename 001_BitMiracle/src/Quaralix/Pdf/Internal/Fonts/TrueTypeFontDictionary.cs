@@ -10,8 +10,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     /// </summary>
     internal partial class TrueTypeFontDictionary : SimpleFontDictionary
     {
-        private const int SymbolicFlag = 4;
-
         public TrueTypeFontDictionary(ICore provider, ParsedFont owner, PdfDictionaryImpl fontDictionary)
             : base(provider, owner, fontDictionary)
         {
@@ -33,7 +31,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
         protected override string builtInEncodingName()
         {
-            return Dictionary["Encoding"] == null && (FontDescriptor.Flags & SymbolicFlag) != 0 ? null : "StandardEncoding";
+            return Dictionary["Encoding"] == null && (FontDescriptor.Flags & FontDescriptor.SymbolicFlag) != 0 ? null : "StandardEncoding";
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         /// </summary>
         public static byte[] Subset(TrueTypeFont font, ICollection<int> usedGlyphs)
         {
-            SortedSet<int> keep = GetGlyphsToKeep(font, usedGlyphs);
+            SortedSet<int> keep = getGlyphsToKeep(font, usedGlyphs);
 
             MemoryStream glyf = new MemoryStream();
             byte[] loca = new byte[(font.NumGlyphs + 1) * 4];
@@ -85,7 +85,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         /// The glyphs a subset keeps: glyph 0, the used glyphs and, recursively, the components
         /// of composite glyphs.
         /// </summary>
-        public static SortedSet<int> GetGlyphsToKeep(TrueTypeFont font, ICollection<int> usedGlyphs)
+        private static SortedSet<int> getGlyphsToKeep(TrueTypeFont font, ICollection<int> usedGlyphs)
         {
             SortedSet<int> keep = new SortedSet<int>();
             Stack<int> pending = new Stack<int>();
@@ -109,7 +109,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         private static List<int> getComponents(byte[] glyph)
         {
             List<int> components = new List<int>();
-            if (glyph.Length < 10 || TrueTypeFont.readInt16(glyph, 0) >= 0)
+            if (glyph.Length < 10 || TrueTypeFont.ReadInt16(glyph, 0) >= 0)
                 return components;
 
             int offset = 10;
@@ -119,8 +119,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 if (offset + 4 > glyph.Length)
                     break;
 
-                flags = TrueTypeFont.readUInt16(glyph, offset);
-                components.Add(TrueTypeFont.readUInt16(glyph, offset + 2));
+                flags = TrueTypeFont.ReadUInt16(glyph, offset);
+                components.Add(TrueTypeFont.ReadUInt16(glyph, offset + 2));
                 offset += 4;
                 offset += (flags & ArgsAreWords) != 0 ? 4 : 2;
                 if ((flags & HaveScale) != 0)
@@ -172,7 +172,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 for (int i = 0; i < 4; i++)
                     font[r + i] = (byte)pair.Key[i];
 
-                writeUInt32(font, r + 4, checksum(table, 0, table.Length));
+                writeUInt32(font, r + 4, checksum(table));
                 writeUInt32(font, r + 8, (uint)offset);
                 writeUInt32(font, r + 12, (uint)table.Length);
                 Buffer.BlockCopy(table, 0, font, offset, table.Length);
@@ -181,22 +181,22 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             }
 
             if (headOffset >= 0)
-                writeUInt32(font, headOffset + 8, unchecked(0xB1B0AFBAu - checksum(font, 0, font.Length)));
+                writeUInt32(font, headOffset + 8, unchecked(0xB1B0AFBAu - checksum(font)));
 
             return font;
         }
 
-        private static uint checksum(byte[] data, int offset, int length)
+        private static uint checksum(byte[] data)
         {
             uint sum = 0;
-            for (int i = 0; i < length; i += 4)
+            for (int i = 0; i < data.Length; i += 4)
             {
                 uint value = 0;
                 for (int k = 0; k < 4; k++)
                 {
                     value <<= 8;
-                    if (i + k < length)
-                        value |= data[offset + i + k];
+                    if (i + k < data.Length)
+                        value |= data[i + k];
                 }
 
                 sum = unchecked(sum + value);

@@ -165,9 +165,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             }
 
             length = Math.Min(2, bytes.Length - offset);
-            code = 0;
-            for (int i = 0; i < length; i++)
-                code = (code << 8) | bytes[offset + i];
+            code = CMap.ToCode(bytes, offset, length);
 
             if (m_predefined != null && length == 2)
             {

@@ -79,7 +79,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         /// </summary>
         internal override Glyph GetGlyph(byte code)
         {
-            CharacterEncoding encoding = Encoding as CharacterEncoding;
+            CharacterEncoding encoding = FontEncoding;
             string name = encoding != null ? encoding.GetGlyphName(code) : null;
             return new Glyph(name ?? ".notdef");
         }

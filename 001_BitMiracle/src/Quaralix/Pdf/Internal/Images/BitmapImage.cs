@@ -67,7 +67,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 image.ColorSpace = PdfNameImpl.CreateFromName("DeviceRGB");
                 image.DpiX = bitmap.HorizontalResolution;
                 image.DpiY = bitmap.VerticalResolution;
-                image.DictionaryStream.SetStream(m_document, encodeFlate(rgb), Filter.FlateDecode);
+                image.DictionaryStream.SetStream(m_document, ImageCodecs.EncodeFlate(m_document, rgb), Filter.FlateDecode);
 
                 if (partlyTransparent)
                     image.SoftMaskImage = createAlphaMask(width, height, alpha, false);

@@ -61,7 +61,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             int rowLength = (columns + 7) / 8;
             byte[] result = new byte[rowLength * rows];
             using (MemoryStream tiffData = new MemoryStream(wrapInTiff(encoded, columns, rows, compression, options)))
-            using (Tiff tif = openTiff(document, tiffData, "r"))
+            using (Tiff tif = OpenTiff(document, tiffData, "r"))
             {
                 byte[] row = new byte[Math.Max(rowLength, tif.ScanlineSize())];
                 for (int y = 0; y < rows; y++)
@@ -99,7 +99,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             samplesImage.AddDefaultColorSpaceIfNeeded();
 
             MemoryStream input = new MemoryStream();
-            using (Tiff tif = openTiff(document, input, "w"))
+            using (Tiff tif = OpenTiff(document, input, "w"))
             {
                 BaseTiffExtractor extractor = BaseTiffExtractor.Create(samplesImage, new BytesWrapper(raster.Data), Filter.None);
                 extractor.Save(tif, true);
@@ -107,26 +107,16 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             }
 
             MemoryStream output = new MemoryStream();
-            using (Tiff inImage = openTiff(document, input, "r"))
-            using (Tiff outImage = openTiff(document, output, "w"))
+            using (Tiff inImage = OpenTiff(document, input, "r"))
+            using (Tiff outImage = OpenTiff(document, output, "w"))
             {
                 TiffConverter.ConvertToCcitt(inImage, outImage, Compression.NONE, 0);
                 outImage.Flush();
             }
 
-            int rowLength = (raster.Width + 7) / 8;
-            byte[] bits = new byte[rowLength * raster.Height];
-            using (Tiff tif = openTiff(document, output, "r"))
-            {
-                byte[] row = new byte[Math.Max(rowLength, tif.ScanlineSize())];
-                for (int y = 0; y < raster.Height; y++)
-                {
-                    if (!tif.ReadScanline(row, y))
-                        throw new PdfException("Failed to convert the image to a bilevel one.");
-
-                    Buffer.BlockCopy(row, 0, bits, y * rowLength, rowLength);
-                }
-            }
+            byte[] bits;
+            using (Tiff tif = OpenTiff(document, output, "r"))
+                bits = ReadScanlines(tif, (raster.Width + 7) / 8, raster.Height);
 
             ImageRaster result = new ImageRaster(raster.Width, raster.Height, 1, 1, bits);
             result.ColorSpace = PdfNameImpl.CreateFromName("DeviceGray");
@@ -140,7 +130,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
         public static Stream EncodeGroup4(IDocument document, ImageRaster raster)
         {
             MemoryStream tiffData = new MemoryStream();
-            using (Tiff tif = openTiff(document, tiffData, "w"))
+            using (Tiff tif = OpenTiff(document, tiffData, "w"))
             {
                 tif.SetField(TiffTag.IMAGEWIDTH, raster.Width);
                 tif.SetField(TiffTag.IMAGELENGTH, raster.Height);
@@ -155,7 +145,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 tif.Flush();
             }
 
-            using (Tiff tif = openTiff(document, tiffData, "r"))
+            using (Tiff tif = OpenTiff(document, tiffData, "r"))
             {
                 int length = tif.GetField(TiffTag.STRIPBYTECOUNTS)[0].ToIntArray()[0];
                 byte[] strip = new byte[length];
@@ -167,7 +157,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             }
         }
 
-        private static Tiff openTiff(IDocument document, MemoryStream data, string mode)
+        /// <summary>
+        /// Opens the TIFF data from its start for reading ("r") or writing ("w").
+        /// </summary>
+        public static Tiff OpenTiff(IDocument document, Stream data, string mode)
         {
             data.Position = 0;
             Tiff tif = Tiff.ClientOpen("image", mode, null, new TiffAlwaysOpenStream(data), new LibTiffErrorHandler(new DocumentProblems(document.OnError)));
@@ -175,6 +168,24 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 throw new UnsupportedImageException("TIFF data is invalid.");
 
             return tif;
+        }
+
+        /// <summary>
+        /// The first rows of the current directory, each cut to the row length.
+        /// </summary>
+        public static byte[] ReadScanlines(Tiff tif, int rowLength, int height)
+        {
+            byte[] result = new byte[rowLength * height];
+            byte[] row = new byte[Math.Max(rowLength, tif.ScanlineSize())];
+            for (int y = 0; y < height; y++)
+            {
+                if (!tif.ReadScanline(row, y))
+                    throw new UnsupportedImageException("TIFF data is invalid.");
+
+                Buffer.BlockCopy(row, 0, result, y * rowLength, rowLength);
+            }
+
+            return result;
         }
 
         /// <summary>

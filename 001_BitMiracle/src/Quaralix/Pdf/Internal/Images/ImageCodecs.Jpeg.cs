@@ -42,22 +42,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             decompressor.jpeg_finish_decompress();
             destination.Finish();
 
-            int rowLength = decompressor.Output_width * decompressor.Output_components;
-            int height = decompressor.Output_height;
-            byte[] samples = new byte[rowLength * height];
-            using (Tiff tif = openTiff(document, tiffData, "r"))
-            {
-                byte[] row = new byte[Math.Max(rowLength, tif.ScanlineSize())];
-                for (int y = 0; y < height; y++)
-                {
-                    if (!tif.ReadScanline(row, y))
-                        throw new UnsupportedImageException("Failed to decompress JPEG image data.");
-
-                    Buffer.BlockCopy(row, 0, samples, y * rowLength, rowLength);
-                }
-            }
-
-            return samples;
+            using (Tiff tif = OpenTiff(document, tiffData, "r"))
+                return ReadScanlines(tif, decompressor.Output_width * decompressor.Output_components, decompressor.Output_height);
         }
 
         /// <summary>

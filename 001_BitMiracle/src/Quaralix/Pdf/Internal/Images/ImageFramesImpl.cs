@@ -156,13 +156,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 mask.ColorSpace = PdfNameImpl.CreateFromName("DeviceGray");
             }
 
-            mask.DictionaryStream.SetStream(m_document, encodeFlate(samples), Filter.FlateDecode);
+            mask.DictionaryStream.SetStream(m_document, ImageCodecs.EncodeFlate(m_document, samples), Filter.FlateDecode);
             return mask;
-        }
-
-        protected Stream encodeFlate(byte[] samples)
-        {
-            return ImageCodecs.EncodeFlate(m_document, samples);
         }
     }
 

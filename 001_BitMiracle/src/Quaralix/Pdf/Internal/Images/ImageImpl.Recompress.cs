@@ -165,7 +165,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
         {
             encoded.Position = 0;
             m_stream.SetStream(m_document, encoded, filter);
-            m_stream.RemoveItem("DP");
             m_stream.RemoveItem(KnownNames.DecodeParms);
             if (parms != null)
                 m_stream.Add(KnownNames.DecodeParms, parms);
@@ -208,11 +207,16 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             foreach (PdfNameImpl name in GetFilters())
             {
                 Filter filter = KnownFilters.FromString(name.Value);
-                if (filter == Filter.DCTDecode || filter == Filter.CCITTFaxDecode || filter == Filter.JPXDecode || filter == Filter.JBIG2Decode)
+                if (isImageCodec(filter))
                     return filter;
             }
 
             return Filter.None;
+        }
+
+        private static bool isImageCodec(Filter filter)
+        {
+            return filter == Filter.DCTDecode || filter == Filter.CCITTFaxDecode || filter == Filter.JPXDecode || filter == Filter.JBIG2Decode;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 
 using BitMiracle.Quaralix.Pdf.Internal.Colors;
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
+using BitMiracle.Quaralix.Streams;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Images
 {
@@ -67,13 +68,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
 
         public int Width
         {
-            get { return getInt("Width", 0); }
+            get { return m_stream.GetOptionalInteger(KnownNames.Width, 0, m_document); }
             set { m_stream.AddNumber(KnownNames.Width, value); }
         }
 
         public int Height
         {
-            get { return getInt("Height", 0); }
+            get { return m_stream.GetOptionalInteger(KnownNames.Height, 0, m_document); }
             set { m_stream.AddNumber(KnownNames.Height, value); }
         }
 
@@ -99,7 +100,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 if (IsMask)
                     return 1;
 
-                return getInt("BitsPerComponent", 0);
+                return m_stream.GetOptionalInteger(KnownNames.BitsPerComponent, 0, m_document);
             }
             set
             {
@@ -249,7 +250,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
         public List<PdfObjectImpl> GetDecodeParams()
         {
             List<PdfObjectImpl> result = new List<PdfObjectImpl>();
-            PdfObjectImpl parms = m_document.GetDirectObject(m_stream["DecodeParms"] ?? m_stream["DP"]);
+            PdfObjectImpl parms = m_document.GetDirectObject(m_stream["DecodeParms"]);
             PdfArrayImpl array = parms as PdfArrayImpl;
             if (array != null)
             {
@@ -279,7 +280,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             }
             set
             {
-                m_stream.RemoveItem("DP");
                 if (value == null)
                     m_stream.RemoveItem(KnownNames.DecodeParms);
                 else
@@ -344,10 +344,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 m_colorSpaceRead = true;
                 PdfObjectImpl colorSpace = m_stream["ColorSpace"];
                 if (colorSpace != null && !IsMask)
-                {
-                    ColorSpaceFactory factory = m_document.ColorSpaceFactory ?? new ColorSpaceFactory(m_document);
-                    m_colorSpace = factory.CreateColorSpace(colorSpace);
-                }
+                    m_colorSpace = m_document.ColorSpaceFactory.CreateColorSpace(colorSpace);
             }
 
             return m_colorSpace;
@@ -361,18 +358,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
         public Stream GetDecodedData(out List<PdfNameImpl> remainingFilters)
         {
             List<PdfNameImpl> filters = GetFilters();
-            StreamDecoder decoder;
             if (m_inlineData != null)
             {
-                Stream raw = m_document.CreateStream(m_inlineData);
-                raw.Position = 0;
-                if (filters.Count == 0)
-                {
-                    remainingFilters = filters;
-                    return raw;
-                }
-
-                decoder = new StreamDecoder(m_document, raw);
+                StreamDecoder decoder = new StreamDecoder(m_document, m_document.CreateStream(m_inlineData));
                 decoder.Filters = filters;
                 decoder.DecodeParams = GetDecodeParams();
                 decoder.Decode();
@@ -390,11 +378,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             foreach (PdfNameImpl filter in filters)
             {
                 Filter known = KnownFilters.FromString(filter.Value);
-                if (!stopped && (known == Filter.None || known == Filter.DCTDecode || known == Filter.CCITTFaxDecode ||
-                    known == Filter.JPXDecode || known == Filter.JBIG2Decode))
-                {
+                if (known == Filter.None || isImageCodec(known))
                     stopped = true;
-                }
 
                 if (stopped)
                     remainingFilters.Add(filter);
@@ -430,10 +415,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             }
             else
             {
-                data.Position = 0;
-                MemoryStream copy = new MemoryStream();
-                data.CopyTo(copy);
-                samples = copy.ToArray();
+                samples = data.ToArray();
             }
 
             int rowLength = (Width * ComponentCount * BitsPerComponent + 7) / 8;
@@ -471,7 +453,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 height = raster.Height;
                 bpc = 8;
                 count = raster.ComponentCount;
-                colorSpace = (m_document.ColorSpaceFactory ?? new ColorSpaceFactory(m_document)).CreateColorSpace(raster.ColorSpace);
+                colorSpace = m_document.ColorSpaceFactory.CreateColorSpace(raster.ColorSpace);
                 samples = raster.Data;
                 decode = colorSpace.GetDefaultDecode(bpc);
             }
@@ -496,7 +478,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 {
                     for (int c = 0; c < count; c++)
                     {
-                        int value = readSample(samples, bitOffset, bpc);
+                        int value = ReadSample(samples, bitOffset, bpc);
                         bitOffset += bpc;
                         components[c] = decode[c * 2] + value * (decode[c * 2 + 1] - decode[c * 2]) / maxValue;
                     }
@@ -522,7 +504,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             return result;
         }
 
-        private static int readSample(byte[] samples, int bitOffset, int bitsPerComponent)
+        /// <summary>
+        /// The sample of the given width (1 to 16 bits) that starts at the bit offset, most
+        /// significant bit first.
+        /// </summary>
+        public static int ReadSample(byte[] samples, int bitOffset, int bitsPerComponent)
         {
             if (bitsPerComponent == 8)
                 return samples[bitOffset >> 3];
@@ -547,15 +533,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                 return null;
 
             return new ImageImpl(m_document, stream);
-        }
-
-        private int getInt(string key, int defaultValue)
-        {
-            PdfNumberImpl number = m_document.GetNumber(m_stream[key]);
-            if (number == null)
-                return defaultValue;
-
-            return (int)number.IntValue;
         }
     }
 }

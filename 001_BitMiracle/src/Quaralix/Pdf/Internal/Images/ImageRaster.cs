@@ -78,12 +78,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
         /// </summary>
         public ImageRaster Resize(int width, int height)
         {
-            if (width <= 0)
-                throw new ArgumentOutOfRangeException("width");
-
-            if (height <= 0)
-                throw new ArgumentOutOfRangeException("height");
-
             int count = m_componentCount;
             int[] x0 = new int[width + 1];
             for (int x = 0; x <= width; x++)
@@ -93,8 +87,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             for (int y = 0; y <= height; y++)
                 y0[y] = (int)((long)y * m_height * 256 / height);
 
-            ImageRaster result = new ImageRaster(width, height, count, m_bitsPerComponent, null);
-            byte[] output = new byte[result.RowLength * height];
+            int newRowLength = (width * count * m_bitsPerComponent + 7) / 8;
+            byte[] output = new byte[newRowLength * height];
             double[] sums = new double[count];
             int rowLength = RowLength;
             for (int y = 0; y < height; y++)
@@ -121,11 +115,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                         if (m_bitsPerComponent == 1)
                         {
                             if (value >= 0.5)
-                                output[y * result.RowLength + (x >> 3)] |= (byte)(0x80 >> (x & 7));
+                                output[y * newRowLength + (x >> 3)] |= (byte)(0x80 >> (x & 7));
                         }
                         else
                         {
-                            output[y * result.RowLength + x * count + c] = (byte)Math.Round(value);
+                            output[y * newRowLength + x * count + c] = (byte)Math.Round(value);
                         }
                     }
                 }

@@ -33,11 +33,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Linearization
         };
 
         /// <summary>
-        /// The page attributes that a page inherits from the page tree.
-        /// </summary>
-        private static readonly string[] InheritableKeys = { "MediaBox", "CropBox", "Resources", "Rotate" };
-
-        /// <summary>
         /// The linearization dictionary is padded to this length, so that its values can be
         /// filled in after the rest of the file is laid out.
         /// </summary>
@@ -95,7 +90,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Linearization
                 // Objects made indirect when the inherited attributes were pushed to the pages.
                 foreach (PdfDictionaryImpl page in m_pages)
                 {
-                    foreach (string key in InheritableKeys)
+                    foreach (string key in DocumentCatalog.InheritableKeys)
                     {
                         PdfObjectImpl value = page[key];
                         if (value != null && value.IsReference)
@@ -174,7 +169,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Linearization
 
             foreach (PdfDictionaryImpl node in m_pageTreeNodes)
             {
-                foreach (string key in InheritableKeys)
+                foreach (string key in DocumentCatalog.InheritableKeys)
                     node.RemoveItem(key);
             }
         }
@@ -199,7 +194,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Linearization
 
             m_pageTreeNodes.Add(node);
             Dictionary<string, PdfObjectImpl> forKids = new Dictionary<string, PdfObjectImpl>(inherited);
-            foreach (string key in InheritableKeys)
+            foreach (string key in DocumentCatalog.InheritableKeys)
             {
                 PdfObjectImpl value = node[key];
                 if (value == null)

@@ -34,11 +34,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             get { return m_target; }
         }
 
-        public int Count
-        {
-            get { return m_copies.Count; }
-        }
-
         /// <summary>
         /// Records <paramref name="copy"/> as the copy of the source object with number
         /// <paramref name="id"/> and registers it in the target. The clone methods call this
@@ -54,11 +49,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
         public bool ContainsKey(PdfObjectImpl obj)
         {
             return obj != null && obj.Indirect && m_copies.ContainsKey(obj.ID);
-        }
-
-        public bool TryGetCopy(int id, out PdfObjectImpl copy)
-        {
-            return m_copies.TryGetValue(id, out copy);
         }
 
         /// <summary>

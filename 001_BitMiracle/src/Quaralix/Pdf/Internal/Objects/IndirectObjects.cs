@@ -27,14 +27,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             get { return m_objects; }
         }
 
-        /// <summary>
-        /// The object numbers referred to.
-        /// </summary>
-        public ICollection<int> Ids
-        {
-            get { return m_ids; }
-        }
-
         public int Count
         {
             get { return m_objects.Count; }
@@ -55,43 +47,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
         public bool Contains(int id)
         {
             return m_ids.Contains(id);
-        }
-
-        /// <summary>
-        /// Adds the references reachable from <paramref name="root"/>: those it holds, those held
-        /// by the objects they point to, and so on. Each object is visited once.
-        /// </summary>
-        public void AddReachableFrom(ICore provider, PdfObjectImpl root)
-        {
-            HashSet<int> visited = new HashSet<int>();
-            Queue<int> pending = new Queue<int>();
-            int known = m_objects.Count;
-
-            if (root.IsReference)
-                Add((PdfIndirectReferenceImpl)root);
-            else
-                root.GetIndirectReferences(this);
-
-            while (true)
-            {
-                for (; known < m_objects.Count; known++)
-                {
-                    int id = m_objects[known].ID;
-                    if (visited.Add(id))
-                        pending.Enqueue(id);
-                }
-
-                if (pending.Count == 0)
-                    break;
-
-                int next = pending.Dequeue();
-                if (!provider.HasObjectWithNumber(next))
-                    continue;
-
-                PdfObjectImpl obj = provider.GetObject(next);
-                if (obj != null)
-                    obj.GetIndirectReferences(this);
-            }
         }
     }
 }

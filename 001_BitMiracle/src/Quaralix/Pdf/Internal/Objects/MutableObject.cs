@@ -44,11 +44,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             }
         }
 
-        public void ResetModified()
-        {
-            m_modified = false;
-        }
-
         /// <summary>
         /// Calculates a hash code from the content, so that objects with equal content (see
         /// <see cref="PdfObjectImpl.IsEqualTo"/>) get equal codes. Indirect references count by

@@ -153,11 +153,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             Add(key, PdfArrayImpl.FromBox(box));
         }
 
-        public void AddMatrix(string key, PdfMatrix matrix)
-        {
-            Add(key, PdfArrayImpl.FromMatrix(matrix));
-        }
-
         /// <summary>
         /// Adds the entries parsed from "&lt;&lt; ... &gt;&gt;": the list alternates keys (names)
         /// and values. A freshly parsed dictionary counts as unmodified.
@@ -266,16 +261,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             return name != null ? name.Value : null;
         }
 
-        /// <summary>
-        /// Returns the text of a string entry, or null when the entry is missing or not a
-        /// string.
-        /// </summary>
-        public string GetStringValue(string key, ICore provider)
-        {
-            PdfStringImpl str = GetString(key, provider);
-            return str != null ? str.Value : null;
-        }
-
         public int GetOptionalInteger(string key, int defaultValue, ICore provider)
         {
             PdfNumberImpl number = GetNumber(key, provider);
@@ -299,11 +284,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
         /// </summary>
         public PdfObjectImpl GetRequired(string key)
         {
-            PdfObjectImpl value = this[key];
-            if (value == null)
-                throw new UnexpectedStructureException(UnexpectedStructureMessage);
-
-            return value;
+            return GetRequired(key, null);
         }
 
         /// <summary>
@@ -326,11 +307,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
 
         public double GetRequiredNumber(string key, ICore provider)
         {
-            PdfNumberImpl number = provider.GetNumber(GetRequired(key));
-            if (number == null)
-                throw new UnexpectedStructureException(UnexpectedStructureMessage);
-
-            return number.RealValue;
+            return GetRequiredNumber(key, provider, null);
         }
 
         public double GetRequiredNumber(string key, ICore provider, DocumentProblems problems)

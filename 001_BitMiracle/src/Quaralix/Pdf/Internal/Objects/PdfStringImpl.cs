@@ -17,7 +17,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
     {
         private static readonly byte[] Utf16BigEndianMark = new byte[] { 0xFE, 0xFF };
         private static readonly byte[] Utf8Mark = new byte[] { 0xEF, 0xBB, 0xBF };
-        private static readonly byte[] HexDigits = Encoding.ASCII.GetBytes("0123456789ABCDEF");
 
         private byte[] m_bytes;
         private bool m_hex;
@@ -158,14 +157,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             return m_bytes;
         }
 
-        public void SetBytes(byte[] bytes)
-        {
-            if (bytes == null)
-                throw new ArgumentNullException("bytes");
-
-            m_bytes = bytes;
-        }
-
         /// <summary>
         /// Replaces the bytes with their decryption. The key must be set up for the object that
         /// holds the string.
@@ -211,16 +202,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
             Stream output = context.Stream;
             if (m_hex)
             {
-                byte[] hex = new byte[bytes.Length * 2 + 2];
-                hex[0] = (byte)'<';
-                for (int i = 0; i < bytes.Length; i++)
-                {
-                    hex[1 + i * 2] = HexDigits[bytes[i] >> 4];
-                    hex[2 + i * 2] = HexDigits[bytes[i] & 0x0F];
-                }
-
-                hex[hex.Length - 1] = (byte)'>';
+                byte[] hex = StringUtils.ByteArrayToHexBytes(bytes);
+                output.WriteByte((byte)'<');
                 output.Write(hex, 0, hex.Length);
+                output.WriteByte((byte)'>');
                 return;
             }
 

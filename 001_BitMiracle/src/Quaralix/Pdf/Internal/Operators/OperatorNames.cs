@@ -1,8 +1,8 @@
 namespace BitMiracle.Quaralix.Pdf.Internal.Operators
 {
     /// <summary>
-    /// Names of the content-stream operators the interpreter acts on. Operators not listed here
-    /// are read and kept, but change no state.
+    /// Names of the content-stream operators of the graphics state, colours, XObjects and inline
+    /// images.
     /// </summary>
     internal static partial class OperatorNames
     {
@@ -32,7 +32,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Operators
         public const string PaintXObject = "Do";
         public const string BeginInlineImage = "BI";
         public const string InlineImageData = "ID";
-        public const string EndInlineImage = "EI";
 
         /// <summary>
         /// Not an operator of the format: the name under which the parser keeps a comment when

@@ -46,24 +46,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             XObjectImpl form = context.GetForm(document, stream);
 
             // The box transformed by the form matrix is fitted onto the rectangle.
-            PdfMatrix matrix = form.Matrix;
-            double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
-            for (int i = 0; i < 4; i++)
-            {
-                PdfPoint p = matrix.Transform(bbox[(i & 1) == 0 ? 0 : 2], bbox[(i & 2) == 0 ? 1 : 3]);
-                minX = Math.Min(minX, p.X);
-                minY = Math.Min(minY, p.Y);
-                maxX = Math.Max(maxX, p.X);
-                maxY = Math.Max(maxY, p.Y);
-            }
-
-            if (maxX - minX <= 0 || maxY - minY <= 0)
+            PdfRectangle box = MatrixUtils.TransformBounds(form.Matrix, bbox[0], bbox[1], bbox[2] - bbox[0], bbox[3] - bbox[1]);
+            if (box.IsEmpty)
                 return;
 
             double rx = Math.Min(rect[0], rect[2]), ry = Math.Min(rect[1], rect[3]);
-            double sx = Math.Abs(rect[2] - rect[0]) / (maxX - minX);
-            double sy = Math.Abs(rect[3] - rect[1]) / (maxY - minY);
-            PdfMatrix fit = new PdfMatrix(sx, 0, 0, sy, rx - minX * sx, ry - minY * sy);
+            double sx = Math.Abs(rect[2] - rect[0]) / box.Width;
+            double sy = Math.Abs(rect[3] - rect[1]) / box.Height;
+            PdfMatrix fit = new PdfMatrix(sx, 0, 0, sy, rx - box.X * sx, ry - box.Y * sy);
 
             context.SaveState();
             output.SaveGraphicsState();

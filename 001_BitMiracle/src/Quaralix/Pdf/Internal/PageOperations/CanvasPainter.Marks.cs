@@ -375,11 +375,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             return true;
         }
 
-        private static void endFormGroup(IDrawOutput output, PageOperationContext context)
-        {
-            output.EndGroup(context);
-        }
-
         private static void clipToFormBox(IDocument document, PdfStreamImpl stream, IDrawOutput output,
             PageOperationContext context)
         {

@@ -20,6 +20,25 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
     {
         private static readonly LogWrapper Log = new LogWrapper("CanvasPainter");
 
+        /// <summary>
+        /// Runs the page's contents with its own or inherited resources.
+        /// </summary>
+        public static void DrawContents(PageImpl page, IDrawOutput output, PageOperationContext context)
+        {
+            IDocument document = page.Document;
+            ResourceDictionary resources = null;
+            PdfDictionaryImpl resourcesDictionary = document.GetDictionary(page.GetInheritable("Resources"));
+            if (resourcesDictionary != null)
+            {
+                // The container is the page only when the page holds the entry itself; an
+                // inherited dictionary would be copied before any change.
+                PdfDictionaryImpl container = page.Dictionary["Resources"] != null ? page.Dictionary : null;
+                resources = new ResourceDictionary(page.Dictionary, container, resourcesDictionary);
+            }
+
+            Draw(document, resources, ContentStreamParser.ReadContents(document, page.Contents), output, context);
+        }
+
         public static void Draw(IDocument document, ResourceDictionary resources,
             IList<PageOperation> operations, IDrawOutput output, PageOperationContext context)
         {
@@ -226,19 +245,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                 return;
             }
 
-            double[] initial = colorSpace.GetInitialColor();
-            if (operation.Operator == OperatorNames.StrokeColorSpace)
-            {
-                state.StrokeColorSpace = colorSpace;
-                state.StrokeColor = initial;
-                state.StrokePattern = null;
-            }
-            else
-            {
-                state.FillColorSpace = colorSpace;
-                state.FillColor = initial;
-                state.FillPattern = null;
-            }
+            setPaint(state, operation.Operator == OperatorNames.StrokeColorSpace, colorSpace, colorSpace.GetInitialColor());
         }
 
         /// <summary>
@@ -295,19 +302,25 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             ColorSpaceImpl colorSpace, int count)
         {
             double[] values = operation.GetNumbers(0, count);
-            if (values == null)
-                return;
+            if (values != null)
+                setPaint(state, char.IsUpper(operation.Operator[0]), colorSpace, values);
+        }
 
-            if (char.IsUpper(operation.Operator[0]))
+        /// <summary>
+        /// Sets the stroke (or fill) colour space and colour, which ends any pattern.
+        /// </summary>
+        private static void setPaint(GraphicsState state, bool stroke, ColorSpaceImpl colorSpace, double[] color)
+        {
+            if (stroke)
             {
                 state.StrokeColorSpace = colorSpace;
-                state.StrokeColor = values;
+                state.StrokeColor = color;
                 state.StrokePattern = null;
             }
             else
             {
                 state.FillColorSpace = colorSpace;
-                state.FillColor = values;
+                state.FillColor = color;
                 state.FillPattern = null;
             }
         }
@@ -366,7 +379,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                 context.RestoreState();
                 output.RestoreGraphicsState();
                 if (group)
-                    endFormGroup(output, context);
+                    output.EndGroup(context);
             }
             finally
             {

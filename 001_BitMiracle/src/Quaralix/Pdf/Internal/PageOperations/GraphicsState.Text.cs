@@ -7,17 +7,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
     /// </summary>
     internal sealed partial class GraphicsState
     {
-        private double m_horizontalScaling = 100;
-
         public double CharSpacing { get; set; }
         public double WordSpacing { get; set; }
-
-        public double HorizontalScaling
-        {
-            get { return m_horizontalScaling; }
-            set { m_horizontalScaling = value; }
-        }
-
+        public double HorizontalScaling { get; set; }
         public double Leading { get; set; }
         public FontDictionary Font { get; set; }
         public double FontSize { get; set; }

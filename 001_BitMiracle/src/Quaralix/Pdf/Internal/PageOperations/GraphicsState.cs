@@ -14,6 +14,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
         {
             Ctm = PdfMatrix.Identity;
             LineWidth = 1;
+            HorizontalScaling = 100;
             MiterLimit = 10;
             DashArray = new double[0];
             StrokeColorSpace = new GrayColorSpaceImpl();

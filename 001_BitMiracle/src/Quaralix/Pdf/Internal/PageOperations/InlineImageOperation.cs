@@ -28,10 +28,5 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
         {
             get { return m_data; }
         }
-
-        public override string ToString()
-        {
-            return "BI " + m_dictionary + " ID <" + m_data.Length + " bytes> EI";
-        }
     }
 }

@@ -1,5 +1,3 @@
-using System.Text;
-
 using BitMiracle.Quaralix.Pdf.Internal.Objects;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
@@ -75,19 +73,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             }
 
             return result;
-        }
-
-        public override string ToString()
-        {
-            StringBuilder sb = new StringBuilder();
-            foreach (PdfObjectImpl operand in m_operands)
-            {
-                sb.Append(operand);
-                sb.Append(' ');
-            }
-
-            sb.Append(m_operator);
-            return sb.ToString();
         }
     }
 }

@@ -21,10 +21,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
         private readonly HashSet<PdfStreamImpl> m_activeForms = new HashSet<PdfStreamImpl>();
         private GraphicsState m_state = new GraphicsState();
 
-        public PageOperationContext()
-        {
-        }
-
         public GraphicsState State
         {
             get { return m_state; }

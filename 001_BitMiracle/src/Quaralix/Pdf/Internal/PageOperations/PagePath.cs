@@ -44,11 +44,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
             get { return m_segments.Count == 0; }
         }
 
-        public bool HasCurrentPoint
-        {
-            get { return m_hasCurrent; }
-        }
-
         public PdfPoint CurrentPoint
         {
             get { return m_current; }

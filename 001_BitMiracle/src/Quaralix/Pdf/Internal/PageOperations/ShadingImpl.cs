@@ -84,11 +84,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.PageOperations
                 throw new PdfException("Unsupported shading type " + m_type);
         }
 
-        public int ShadingType
-        {
-            get { return m_type; }
-        }
-
         /// <summary>
         /// The BBox of the shading, in shading space, or null.
         /// </summary>

@@ -104,16 +104,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
                 Array.Clear(row, 0, row.Length);
                 m_imageData.Read(row, 0, row.Length);
                 for (int i = 0; i < samplesPerRow; i++)
-                {
-                    int value = 0;
-                    for (int b = 0; b < bpc; b++)
-                    {
-                        int bit = i * bpc + b;
-                        value = (value << 1) | ((row[bit >> 3] >> (7 - (bit & 7))) & 1);
-                    }
-
-                    wide[i] = (byte)(value * 255 / maxValue);
-                }
+                    wide[i] = (byte)(ImageImpl.ReadSample(row, i * bpc, bpc) * 255 / maxValue);
 
                 if (!tif.WriteScanline(wide, y))
                     throw new PdfException("Failed to write TIFF scanline.");

@@ -129,24 +129,17 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Xmp
 
         public void Add(string name, object value)
         {
-            m_properties[name] = new XmpPropertyImpl(name, value);
+            m_properties[name] = new XmpPropertyImpl(value);
         }
     }
 
     internal partial class XmpPropertyImpl
     {
-        private readonly string m_name;
         private readonly object m_value;
 
-        public XmpPropertyImpl(string name, object value)
+        public XmpPropertyImpl(object value)
         {
-            m_name = name;
             m_value = value;
-        }
-
-        public string Name
-        {
-            get { return m_name; }
         }
 
         public object Value

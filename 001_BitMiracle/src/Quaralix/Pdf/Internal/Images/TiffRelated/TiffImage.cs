@@ -29,7 +29,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated
 
         public override void LoadFrame(int index)
         {
-            using (Tiff tif = open())
+            using (Tiff tif = ImageCodecs.OpenTiff(m_document, m_stream, "r"))
             {
                 if (!tif.SetDirectory((short)index))
                     throw new UnsupportedImageException("TIFF data is invalid.");
@@ -49,7 +49,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated
                 byte[] samples;
                 if (samplesPerPixel == 1 && bitsPerSample == 1 && (photometric == Photometric.MINISBLACK || photometric == Photometric.MINISWHITE))
                 {
-                    samples = readScanlines(tif, (width + 7) / 8, height);
+                    samples = ImageCodecs.ReadScanlines(tif, (width + 7) / 8, height);
                     image.BitsPerComponent = 1;
                     image.ColorSpace = PdfNameImpl.CreateFromName("DeviceGray");
                     if (photometric == Photometric.MINISWHITE)
@@ -57,7 +57,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated
                 }
                 else if (samplesPerPixel >= 4 && bitsPerSample == 8 && photometric == Photometric.SEPARATED && !tif.IsTiled())
                 {
-                    byte[] scanlines = readScanlines(tif, width * samplesPerPixel, height);
+                    byte[] scanlines = ImageCodecs.ReadScanlines(tif, width * samplesPerPixel, height);
                     samples = new byte[width * height * 4];
                     for (int i = 0; i < width * height; i++)
                         Buffer.BlockCopy(scanlines, i * samplesPerPixel, samples, i * 4, 4);
@@ -90,43 +90,18 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated
                         image.SoftMaskImage = createAlphaMask(width, height, alpha, false);
                 }
 
-                image.DictionaryStream.SetStream(m_document, encodeFlate(samples), Filter.FlateDecode);
+                image.DictionaryStream.SetStream(m_document, ImageCodecs.EncodeFlate(m_document, samples), Filter.FlateDecode);
             }
         }
 
         protected override void constructFrames()
         {
-            using (Tiff tif = open())
+            using (Tiff tif = ImageCodecs.OpenTiff(m_document, m_stream, "r"))
             {
                 int count = tif.NumberOfDirectories();
                 for (int i = 0; i < count; i++)
                     Frames.Add(new ImageFrame());
             }
-        }
-
-        private Tiff open()
-        {
-            m_stream.Position = 0;
-            Tiff tif = Tiff.ClientOpen("image", "r", null, new TiffAlwaysOpenStream(m_stream), new LibTiffErrorHandler(new DocumentProblems(m_document.OnError)));
-            if (tif == null)
-                throw new UnsupportedImageException("TIFF data is invalid.");
-
-            return tif;
-        }
-
-        private static byte[] readScanlines(Tiff tif, int rowLength, int height)
-        {
-            byte[] result = new byte[rowLength * height];
-            byte[] row = new byte[Math.Max(rowLength, tif.ScanlineSize())];
-            for (int y = 0; y < height; y++)
-            {
-                if (!tif.ReadScanline(row, y))
-                    throw new UnsupportedImageException("TIFF data is invalid.");
-
-                Buffer.BlockCopy(row, 0, result, y * rowLength, rowLength);
-            }
-
-            return result;
         }
 
         private static int getInt(Tiff tif, TiffTag tag, int defaultValue)
