@@ -8,6 +8,5 @@ namespace BitMiracle.FreeType.Classic
         FT_Err_Invalid_Argument = 0x06,
         FT_Err_Invalid_Glyph_Index = 0x10,
         FT_Err_Invalid_Library_Handle = 0x21,
-        FT_Err_Invalid_Face_Handle = 0x23,
     }
 }

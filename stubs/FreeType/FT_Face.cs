@@ -70,18 +70,6 @@ namespace BitMiracle.FreeType.Classic
             return 0;
         }
 
-        /// <summary>
-        /// Frees the face. It cannot be used afterwards.
-        /// </summary>
-        public static int FT_Done_Face(FT_Face face)
-        {
-            if (face == null)
-                return (int)FT_Error.FT_Err_Invalid_Face_Handle;
-
-            face.Dispose();
-            return 0;
-        }
-
         public void Dispose()
         {
             release();
@@ -138,14 +126,6 @@ namespace BitMiracle.FreeType.Classic
                 return (int)FT_Error.FT_Err_Invalid_Argument;
 
             return FreeTypeNative.FT_Set_Charmap(face.m_handle, charmap.m_handle);
-        }
-
-        /// <summary>
-        /// FreeType's face flags; bit 0 (FT_FACE_FLAG_SCALABLE) marks an outline font.
-        /// </summary>
-        public unsafe int FaceFlags
-        {
-            get { return (int)rec()->face_flags; }
         }
 
         public unsafe int GlyphCount

@@ -19,18 +19,6 @@ namespace BitMiracle.FreeType.Classic
         }
 
         /// <summary>
-        /// The advance of the loaded glyph: 26.6 pixels, or font units after FT_LOAD_NO_SCALE.
-        /// </summary>
-        public unsafe FT_Vector Advance
-        {
-            get
-            {
-                NativeGlyphSlotRec* slot = rec();
-                return new FT_Vector((int)slot->advance.x, (int)slot->advance.y);
-            }
-        }
-
-        /// <summary>
         /// The metrics of the loaded glyph, copied at the time of the call.
         /// </summary>
         public unsafe FT_Glyph_Metrics Metrics

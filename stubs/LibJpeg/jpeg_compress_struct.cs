@@ -63,7 +63,7 @@ namespace BitMiracle.LibJpeg.Classic
         public void jpeg_start_compress(bool write_all_tables)
         {
             if (Image_width <= 0 || Image_height <= 0 || Input_components <= 0)
-                m_err.Fail("Empty JPEG image (DNL not supported)");
+                m_err.Fail("The image size or its number of components is zero");
 
             int expectedComponents;
             switch (In_color_space)
@@ -92,7 +92,7 @@ namespace BitMiracle.LibJpeg.Classic
             }
 
             if (Input_components != expectedComponents)
-                m_err.Fail("Bogus input colorspace");
+                m_err.Fail("The rows are in a colour space the encoder does not take");
 
             m_rowBytes = Image_width * Input_components;
             m_pixels = new byte[(long)m_rowBytes * Image_height];
@@ -121,7 +121,7 @@ namespace BitMiracle.LibJpeg.Classic
         public void jpeg_finish_compress()
         {
             if (m_nextScanline < Image_height)
-                m_err.Fail("Application transferred too few scanlines");
+                m_err.Fail("Fewer rows were given than the image height");
 
             IntPtr handle = TurboJpegNative.tjInitCompress();
             IntPtr jpeg = IntPtr.Zero;
@@ -137,7 +137,7 @@ namespace BitMiracle.LibJpeg.Classic
                 var bytes = new byte[(int)size.ToUInt64()];
                 System.Runtime.InteropServices.Marshal.Copy(jpeg, bytes, 0, bytes.Length);
                 if (!Dest.Emit(bytes, bytes.Length))
-                    m_err.Fail("Suspending data destinations are not supported");
+                    m_err.Fail("The destination did not take the data");
             }
             finally
             {

@@ -222,12 +222,12 @@ namespace BitMiracle.LibJpeg.Classic
                     break;
 
                 default:
-                    m_err.Fail("Unsupported color conversion request");
+                    m_err.Fail("The data cannot be turned into the colour space asked");
                     return false;
             }
 
             if (Quantize_colors)
-                m_err.Fail("Color quantization is not supported");
+                m_err.Fail("Reducing the colours to a palette is not done here");
 
             m_rowBytes = Output_width * Output_components;
             m_pixels = new byte[(long)m_rowBytes * Output_height];
@@ -280,7 +280,7 @@ namespace BitMiracle.LibJpeg.Classic
         {
             byte[] d = m_data;
             if (d.Length < 2 || d[0] != 0xFF || d[1] != (byte)JPEG_MARKER.SOI)
-                m_err.Fail("Not a JPEG file: starts with something else than SOI");
+                m_err.Fail("The data does not start with a JPEG start-of-image marker");
 
             m_marker.m_sawSOI = true;
             int pos = 2;
@@ -293,13 +293,13 @@ namespace BitMiracle.LibJpeg.Classic
                     pos++;
 
                 if (pos >= d.Length)
-                    m_err.Fail("Premature end of JPEG file");
+                    m_err.Fail("The JPEG data ends too early");
 
                 int marker = d[pos++];
                 if (marker == (int)JPEG_MARKER.EOI)
                 {
                     if (requireImage)
-                        m_err.Fail("JPEG datastream contains no image");
+                        m_err.Fail("The JPEG data holds no frame");
 
                     return ReadResult.JPEG_HEADER_TABLES_ONLY;
                 }
@@ -309,11 +309,11 @@ namespace BitMiracle.LibJpeg.Classic
                     continue;
 
                 if (pos + 2 > d.Length)
-                    m_err.Fail("Premature end of JPEG file");
+                    m_err.Fail("The JPEG data ends too early");
 
                 int length = (d[pos] << 8) | d[pos + 1];
                 if (length < 2 || pos + length > d.Length)
-                    m_err.Fail("Bogus marker length");
+                    m_err.Fail("A JPEG marker segment has a wrong length");
 
                 int segment = pos + 2;
                 int segmentLength = length - 2;
@@ -337,7 +337,7 @@ namespace BitMiracle.LibJpeg.Classic
 
                     case JPEG_MARKER.SOS:
                         if (!m_marker.m_sawSOF)
-                            m_err.Fail("Invalid JPEG file structure: SOS before SOF");
+                            m_err.Fail("A JPEG scan comes before its frame header");
 
                         m_input_scan_number = 1;
                         return ReadResult.JPEG_HEADER_OK;
@@ -359,19 +359,19 @@ namespace BitMiracle.LibJpeg.Classic
         {
             byte[] d = m_data;
             if (m_marker.m_sawSOF)
-                m_err.Fail("Invalid JPEG file structure: two SOF markers");
+                m_err.Fail("The JPEG data has a second frame header");
 
             if (length < 6)
-                m_err.Fail("Bogus marker length");
+                m_err.Fail("A JPEG marker segment has a wrong length");
 
             if (d[pos] != 8)
-                m_err.Fail(string.Format("Unsupported JPEG data precision {0}", d[pos]));
+                m_err.Fail(string.Format("JPEG samples of {0} bits are not read here", d[pos]));
 
             Image_height = (d[pos + 1] << 8) | d[pos + 2];
             Image_width = (d[pos + 3] << 8) | d[pos + 4];
             Num_components = d[pos + 5];
             if (Image_width <= 0 || Image_height <= 0 || Num_components <= 0 || length < 6 + 3 * Num_components)
-                m_err.Fail("Empty JPEG image (DNL not supported)");
+                m_err.Fail("The image size or its number of components is zero");
 
             m_componentIds = new byte[Num_components];
             for (int i = 0; i < Num_components; i++)

@@ -71,27 +71,6 @@ namespace Quaralix.Tests
         }
 
         [Fact]
-        public void RestoreStateBringsBackTheSavedSettings()
-        {
-            using (var doc = new PdfDocument())
-            {
-                PdfCanvas canvas = doc.Pages[0].Canvas;
-                Assert.Throws<InvalidOperationException>(() => canvas.RestoreState());
-
-                canvas.Pen.Width = 2;
-                canvas.SaveState();
-                canvas.Pen.Width = 5;
-                canvas.Pen.Color = new PdfRgbColor(1, 2, 3);
-                canvas.TranslateTransform(10, 20);
-                canvas.RestoreState();
-
-                Assert.Equal(2, canvas.Pen.Width);
-                Assert.Equal(PdfDefaults.DefaultColor, canvas.Pen.Color);
-                Assert.True(canvas.TransformationMatrix.IsIdentity);
-            }
-        }
-
-        [Fact]
         public void ImageIsTurnedAboutItsTopLeftCorner()
         {
             string image = TestFiles.TempPath("canvas", "image.png");

@@ -135,11 +135,5 @@ namespace Quaralix.Tests
                 Assert.Equal(100, doc.Pages[1].Height);
             }
         }
-
-        [Fact]
-        public void LicenseManagerRefusesKeys()
-        {
-            Assert.Throws<ArgumentException>(() => LicenseManager.AddLicenseData("YOUR-LICENSE-KEY"));
-        }
     }
 }

@@ -107,6 +107,41 @@ namespace Quaralix.Tests
         }
 
         [Fact]
+        public void AddedFontsAreListedAsThemselvesKeptApartAndUnembedded()
+        {
+            string path = TestFiles.TempPath("FontModelTests", "added.pdf");
+            using (var doc = new PdfDocument())
+            {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
+                PdfFont[] added =
+                {
+                    doc.AddFont("Liberation Sans", false, false, false, false),
+                    doc.AddFontFromFile("/usr/share/fonts/truetype/liberation/LiberationSerif-Regular.ttf"),
+                    doc.AddFont(PdfBuiltInFont.Courier),
+                };
+                for (int i = 0; i < added.Length; i++)
+                {
+                    canvas.Font = added[i];
+                    canvas.TextPosition = new PdfPoint(20, 40 + 40 * i);
+                    canvas.DrawString("Word" + i, null);
+                }
+
+                Assert.Equal(added, fonts(doc));
+                doc.ReplaceDuplicateFonts();
+                doc.Save(path);
+                Assert.Equal(added, fonts(doc));
+                Assert.Equal(new[] { "LiberationSans", "LiberationSerif", "Courier" }, fonts(doc).Select(f => f.Name));
+                fonts(doc)[0].Unembed();
+                doc.Save(path);
+            }
+
+            string list = TestFiles.Tool("pdffonts", path);
+            Assert.Matches(new Regex(@"^LiberationSans\s.*Identity-H\s+no\s", RegexOptions.Multiline), list);
+            Assert.Matches(new Regex(@"^LiberationSerif\s.*Identity-H\s+yes\s", RegexOptions.Multiline), list);
+            Assert.Equal("Word0\nWord1\nWord2", TestFiles.Tool("pdftotext", path + " -").Trim());
+        }
+
+        [Fact]
         public void UnembedOfCompositeFontDropsDescendantProgram()
         {
             byte[] program = File.ReadAllBytes(LiberationSans);

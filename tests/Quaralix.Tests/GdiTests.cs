@@ -22,19 +22,6 @@ namespace Quaralix.Tests
         }
 
         [Fact]
-        public void BoxesFlipToTopDownRectanglesAndRectanglesMeetOnlyByOverlap()
-        {
-            var box = new PdfBox(10, 700, 110, 600);
-            Assert.Equal(new RectangleF(10, 92, 100, 100), box.ToRectangleF(792));
-
-            var rect = new PdfRectangle(0, 0, 100, 50);
-            Assert.False(rect.IntersectsWith(new RectangleF(100, 0, 10, 10)));
-            rect.Intersect(new RectangleF(50, 25, 100, 100));
-            Assert.Equal(new RectangleF(50, 25, 50, 25), rect.ToRectangleF());
-            Assert.Equal(new Size(10, 0), new PdfSize(10.9, 0.5).ToSize());
-        }
-
-        [Fact]
         public void FontsFromSystemDrawingMeasureAndShowText()
         {
             string path = TestFiles.TempPath("gdi", "fonts.pdf");

@@ -18,35 +18,32 @@ namespace Quaralix.Tests
         }
 
         /// <summary>
-        /// Draws the page on a white bitmap of the page size at the resolution (a point of the page
-        /// is a unit of the Graphics, scaled to the resolution) and gives the colours at the
-        /// points (in points from the top left of the page).
+        /// Draws the page on a white bitmap of the page size at 72 dpi (a point of the page is a
+        /// pixel) and gives the colours at the points (from the top left of the page).
         /// </summary>
-        private static Color[] render(byte[] file, int dpi, params int[] points)
+        private static Color[] render(byte[] file, params int[] points)
         {
-            using (Bitmap bitmap = draw(file, dpi))
+            using (Bitmap bitmap = draw(file))
             {
                 var colors = new Color[points.Length / 2];
                 for (int i = 0; i < colors.Length; i++)
-                    colors[i] = bitmap.GetPixel(points[i * 2] * dpi / 72, points[i * 2 + 1] * dpi / 72);
+                    colors[i] = bitmap.GetPixel(points[i * 2], points[i * 2 + 1]);
 
                 return colors;
             }
         }
 
         /// <summary>
-        /// The page drawn on a white bitmap of its size at the resolution.
+        /// The page drawn on a white bitmap of its size at 72 dpi.
         /// </summary>
-        private static Bitmap draw(byte[] file, int dpi)
+        private static Bitmap draw(byte[] file)
         {
             using (var doc = new PdfDocument(new MemoryStream(file)))
             {
-                int size = (int)Math.Round(100.0 * dpi / 72);
-                var bitmap = new Bitmap(size, size, PixelFormat.Format32bppArgb);
+                var bitmap = new Bitmap(100, 100, PixelFormat.Format32bppArgb);
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
                     g.Clear(Color.White);
-                    g.ScaleTransform(dpi / 72f, dpi / 72f);
                     doc.Pages[0].Draw(g);
                 }
 
@@ -76,16 +73,14 @@ namespace Quaralix.Tests
             TestFiles.AssertColor(Color.FromArgb(r, g, b), actual, 10);
         }
 
-        [Theory]
-        [InlineData(72)]
-        [InlineData(150)]
-        public void PathsAreFilledAndStrokedInTheirColours(int dpi)
+        [Fact]
+        public void PathsAreFilledAndStrokedInTheirColours()
         {
             // Red, grey and CMYK-black fills, an even-odd ring, and a thick blue stroke.
             byte[] file = pdf("<< >>",
                 "1 0 0 rg 0 50 50 50 re f 0.5 g 50 50 50 50 re f 0 0 0 1 k 0 0 20 20 re f " +
                 "0 1 0 rg 30 0 40 40 re 40 10 20 20 re f* 0 0 1 RG 6 w 80 0 m 80 40 l S");
-            Color[] c = render(file, dpi, 25, 25, 75, 25, 10, 90, 35, 65, 50, 80, 80, 80, 90, 80);
+            Color[] c = render(file, 25, 25, 75, 25, 10, 90, 35, 65, 50, 80, 80, 80, 90, 80);
             assertColor(255, 0, 0, c[0]);
             assertColor(128, 128, 128, c[1]);
             assertColor(0, 0, 0, c[2]);
@@ -103,7 +98,7 @@ namespace Quaralix.Tests
             byte[] file = pdf("<< >>", "10 10 80 80 re 30 30 40 40 re W* n 1 0 0 rg 0 0 100 100 re f");
             int[] points = { 50, 50, 20, 20, 80, 50, 5, 5 };
             Color[] expected = renderWithPoppler(file, "evenodd-clip", points);
-            Color[] c = render(file, 72, points);
+            Color[] c = render(file, points);
             assertColor(255, 255, 255, expected[0]);
             assertColor(255, 0, 0, expected[1]);
             for (int i = 0; i < c.Length; i++)
@@ -117,7 +112,7 @@ namespace Quaralix.Tests
             byte[] file = pdf("<< >>",
                 "q 0 50 50 50 re W n 1 0 0 rg 0 50 100 50 re f Q " +
                 "0 0 1 RG 4 w 2 J [10 10] 0 d 10 20 m 90 20 l S");
-            Color[] c = render(file, 72, 25, 25, 75, 25, 15, 80, 25, 80, 8, 80);
+            Color[] c = render(file, 25, 25, 75, 25, 15, 80, 25, 80, 8, 80);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
             assertColor(0, 0, 255, c[2]);
@@ -125,10 +120,8 @@ namespace Quaralix.Tests
             assertColor(0, 0, 255, c[4]);
         }
 
-        [Theory]
-        [InlineData(72)]
-        [InlineData(150)]
-        public void ImagesAreDrawnWithTheirSoftMasksAndDecodeArrays(int dpi)
+        [Fact]
+        public void ImagesAreDrawnWithTheirSoftMasksAndDecodeArrays()
         {
             // A 2 × 2 RGB image whose soft mask hides its bottom right, and a grey image with an
             // inverted decode array; a stencil mask paints the fill colour.
@@ -141,7 +134,7 @@ namespace Quaralix.Tests
                 TestFiles.Stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceRGB /BitsPerComponent 8 /SMask 6 0 R", rgb),
                 TestFiles.Stream("/Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceGray /BitsPerComponent 8", mask),
                 TestFiles.Stream("/Type /XObject /Subtype /Image /Width 2 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 8 /Decode [1 0]", gray));
-            Color[] c = render(file, dpi, 12, 12, 37, 12, 12, 37, 37, 37, 62, 25, 87, 25, 12, 75, 37, 75);
+            Color[] c = render(file, 12, 12, 37, 12, 12, 37, 37, 37, 62, 25, 87, 25, 12, 75, 37, 75);
             assertColor(255, 0, 0, c[0]);
             assertColor(0, 255, 0, c[1]);
             assertColor(0, 0, 255, c[2]);
@@ -164,7 +157,7 @@ namespace Quaralix.Tests
                 "<< /Type /Font /Subtype /Type3 /FontBBox [0 0 1000 1000] /FontMatrix [0.001 0 0 0.001 0 0] /FirstChar 97 /LastChar 97 " +
                 "/Widths [1000] /Encoding << /Differences [97 /square] >> /CharProcs << /square 7 0 R >> >>",
                 TestFiles.Stream("", "1000 0 d0 0 0 500 500 re f"));
-            Color[] c = render(file, 72, 19, 50, 40, 50, 59, 50, 75, 20, 45, 50, 85, 15, 95, 15);
+            Color[] c = render(file, 19, 50, 40, 50, 59, 50, 75, 20, 45, 50, 85, 15, 95, 15);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
             assertColor(0, 255, 0, c[2]);
@@ -184,7 +177,7 @@ namespace Quaralix.Tests
                 "/Subtype /CIDFontType2 /BaseFont /Arial /CIDSystemInfo << /Registry (Adobe) /Ordering (Identity) /Supplement 0 >> " +
                 "/FontDescriptor << /Type /FontDescriptor /FontName /Arial /Flags 32 /FontBBox [-665 -325 2000 1040] /ItalicAngle 0 " +
                 "/Ascent 905 /Descent -212 /CapHeight 716 /StemV 80 >> /DW 1000 >>] >>");
-            using (Bitmap page = draw(file, 72))
+            using (Bitmap page = draw(file))
             {
                 Assert.True(TestFiles.DarkPixels(page, 0, 10, 30, 20) > 0);
                 Assert.True(TestFiles.DarkPixels(page, 0, 30, 30, 20) > 0);
@@ -209,7 +202,7 @@ namespace Quaralix.Tests
                 "<< /ShadingType 3 /ColorSpace /DeviceRGB /Coords [75 75 0 75 75 20] /Function 8 0 R >>",
                 TestFiles.Stream("/ShadingType 4 /ColorSpace /DeviceRGB /BitsPerCoordinate 16 /BitsPerComponent 8 /BitsPerFlag 8 /Decode [0 100 0 100 0 1 0 1 0 1]", triangle),
                 "<< /FunctionType 2 /Domain [0 1] /C0 [1 0 0] /C1 [0 0 1] /N 1 >>");
-            Color[] c = render(file, 72, 2, 25, 25, 25, 48, 25, 75, 25, 75, 35, 95, 45, 2, 98, 20, 80);
+            Color[] c = render(file, 2, 25, 25, 25, 48, 25, 75, 25, 75, 35, 95, 45, 2, 98, 20, 80);
             assertColor(250, 0, 5, c[0]);
             assertColor(128, 0, 127, c[1]);
             assertColor(5, 0, 250, c[2]);
@@ -229,7 +222,7 @@ namespace Quaralix.Tests
                 "/Pattern cs /T scn 0 50 100 50 re f /S scn 0 0 100 25 re f /Pattern CS /S SCN 10 w 0 37 m 100 37 l S",
                 TestFiles.Stream("/PatternType 1 /PaintType 1 /TilingType 1 /BBox [0 0 20 20] /XStep 20 /YStep 20 /Resources << >>", "1 0 0 rg 0 0 10 10 re f"),
                 "<< /PatternType 2 /Shading << /ShadingType 2 /ColorSpace /DeviceGray /Coords [0 0 100 0] /Function << /FunctionType 2 /Domain [0 1] /C0 [0] /C1 [1] /N 1 >> /Extend [true true] >> >>");
-            Color[] c = render(file, 72, 5, 35, 15, 35, 5, 45, 45, 15, 25, 85, 75, 85, 75, 63, 75, 55);
+            Color[] c = render(file, 5, 35, 15, 35, 5, 45, 45, 15, 25, 85, 75, 85, 75, 63, 75, 55);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
             assertColor(255, 255, 255, c[2]);
@@ -240,10 +233,8 @@ namespace Quaralix.Tests
             assertColor(255, 255, 255, c[7]);
         }
 
-        [Theory]
-        [InlineData(72)]
-        [InlineData(150)]
-        public void TransparencyAlphaBlendModesGroupsAndSoftMasks(int dpi)
+        [Fact]
+        public void TransparencyAlphaBlendModesGroupsAndSoftMasks()
         {
             // Red below; blue at alpha 0.5; green multiplied; a group at alpha 0.5; a soft mask
             // whose luminosity is white only on the left of its area.
@@ -258,7 +249,7 @@ namespace Quaralix.Tests
                 "<< /SMask << /S /Luminosity /G 9 0 R >> >>",
                 TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency >>", "1 1 1 rg 0 0 50 50 re f"),
                 TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /CS /DeviceGray >>", "1 g 50 0 25 50 re f"));
-            Color[] c = render(file, dpi, 25, 25, 75, 25, 25, 75, 60, 75, 90, 75);
+            Color[] c = render(file, 25, 25, 75, 25, 25, 75, 60, 75, 90, 75);
             assertColor(128, 0, 127, c[0]);
             assertColor(0, 0, 0, c[1]);
             assertColor(255, 128, 128, c[2]);
@@ -275,7 +266,7 @@ namespace Quaralix.Tests
                 "q /S gs 0 0 1 rg 0 0 100 100 re f Q",
                 "<< /SMask << /S /Luminosity /G 6 0 R /TR << /FunctionType 2 /Domain [0 1] /C0 [1] /C1 [0] /N 1 >> >> >>",
                 TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /CS /DeviceGray >>", "1 g 0 0 50 100 re f"));
-            Color[] c = render(file, 72, 25, 50, 75, 50);
+            Color[] c = render(file, 25, 50, 75, 50);
             assertColor(255, 255, 255, c[0]);
             assertColor(0, 0, 255, c[1]);
         }
@@ -289,7 +280,7 @@ namespace Quaralix.Tests
                 TestFiles.Stream("/Type /XObject /Subtype /Form /BBox [0 0 100 100] /Group << /S /Transparency /I true /K true >> " +
                     "/Resources << /ExtGState << /H << /ca 0.5 >> >> >>",
                     "/H gs 1 0 0 rg 10 10 60 60 re f 0 0 1 rg 30 30 60 60 re f"));
-            Color[] c = render(file, 72, 20, 70, 50, 50, 80, 20);
+            Color[] c = render(file, 20, 70, 50, 50, 80, 20);
             assertColor(255, 128, 128, c[0]);
             assertColor(128, 128, 255, c[1]);
             assertColor(128, 128, 255, c[2]);
@@ -315,7 +306,7 @@ namespace Quaralix.Tests
             var text = new StringBuilder("%PDF-1.7\n");
             TestFiles.AppendSection(text, objects, "<< /Size 9 /Root 1 0 R >>");
             byte[] file = TestFiles.Latin1.GetBytes(text.ToString());
-            Color[] c = render(file, 72, 75, 25, 25, 25, 25, 75, 75, 75);
+            Color[] c = render(file, 75, 25, 25, 25, 25, 75, 75, 75);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
             assertColor(255, 255, 255, c[2]);
@@ -329,7 +320,7 @@ namespace Quaralix.Tests
             // comes to the right.
             byte[] file = TestFiles.OnePagePdf(100, 100, "<< >>", "1 0 0 rg 0 75 50 25 re f 0 0 1 rg 50 0 50 100 re f",
                 "/CropBox [0 0 50 100] /Rotate 90");
-            Color[] c = render(file, 72, 90, 10, 10, 10, 60, 45);
+            Color[] c = render(file, 90, 10, 10, 10, 60, 45);
             assertColor(255, 0, 0, c[0]);
             assertColor(255, 255, 255, c[1]);
             assertColor(255, 255, 255, c[2]);

@@ -18,6 +18,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
     internal abstract partial class CreatedFont : FontImpl
     {
         private PdfDictionaryImpl m_fontDictionary;
+        private FontDictionary m_writtenDictionary;
 
         private PdfFontEmbedStyle m_embedStyle = PdfFontEmbedStyle.FullFont;
 
@@ -76,9 +77,27 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             return null;
         }
 
+        /// <summary>
+        /// The description of the font's own dictionary as the last save wrote it (the page
+        /// painter reads it); null for any other dictionary.
+        /// </summary>
         public override FontDictionary GetFontDictionary(PdfDictionaryImpl fontDictionary)
         {
-            return null;
+            if (!IsOwnDictionary(fontDictionary))
+                return null;
+
+            if (m_writtenDictionary == null)
+                m_writtenDictionary = new ParsedFont(m_document, m_document.GetEncodingsManager(), m_fontDictionary).GetMainDictionary();
+
+            return m_writtenDictionary;
+        }
+
+        /// <summary>
+        /// True for the font dictionary that pages and forms use for this font, filled or not.
+        /// </summary>
+        public bool IsOwnDictionary(PdfDictionaryImpl fontDictionary)
+        {
+            return fontDictionary != null && fontDictionary == m_fontDictionary;
         }
 
         public override FontImpl CopyTo(IDocument newDocument, CopiedIndirectObjects copiedObjects)
@@ -151,6 +170,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
         {
             if (m_fontDictionary != null)
                 writeObjects(m_fontDictionary);
+
+            m_writtenDictionary = null;
         }
 
         protected abstract void writeObjects(PdfDictionaryImpl fontDictionary);

@@ -43,7 +43,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
             foreach (FontImpl font in m_fonts)
             {
-                if (font.GetFontDictionary(fontDictionary) != null)
+                // An added font is known by its own dictionary, which stays empty until a save.
+                CreatedFont created = font as CreatedFont;
+                if (created != null ? created.IsOwnDictionary(fontDictionary) : font.GetFontDictionary(fontDictionary) != null)
                     return font;
             }
 
@@ -112,8 +114,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             foreach (KeyValuePair<PdfDictionaryImpl, PdfDictionaryImpl> use in uses)
             {
                 PdfDictionaryImpl font = use.Value;
-                // Direct font dictionaries cannot be shared by reference.
-                if (!font.Indirect || replacements.ContainsKey(font))
+                // Direct font dictionaries cannot be shared by reference; each added font is
+                // another font, whatever its dictionary holds so far.
+                if (!font.Indirect || replacements.ContainsKey(font) || GetFontBy(font) is CreatedFont)
                     continue;
 
                 int hash = comparer.CalculateHashCode(font);

@@ -143,6 +143,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             }
             set
             {
+                // Only a stencil mask goes under /Mask; a mask of grey levels (an alpha channel)
+                // is a soft mask.
+                if (value != null && !value.IsMask)
+                {
+                    SoftMaskImage = value;
+                    return;
+                }
+
                 m_maskImage = value;
                 if (value == null)
                     m_stream.RemoveItem(KnownNames.Mask);

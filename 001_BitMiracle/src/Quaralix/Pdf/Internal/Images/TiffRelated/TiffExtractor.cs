@@ -611,7 +611,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated
 
             uint threshold = (uint)thresholdLevel;
             if (thresholdLevel == 0)
-                threshold = (maxGrayLevel - minGrayLevel) / 2;
+                threshold = (maxGrayLevel + minGrayLevel) / 2;
 
             int scanlineSize = outImage.ScanlineSize();
             byte[] buffer = new byte[scanlineSize * height];
@@ -672,7 +672,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.TiffRelated
                 uint threshold = (uint)thresholdLevel;
                 if (thresholdLevel == 0)
                 {
-                    threshold = (maxGrayLevel - minGrayLevel) / 2;
+                    threshold = (maxGrayLevel + minGrayLevel) / 2;
                 }
 
                 int scanlineSize = outImage.ScanlineSize();

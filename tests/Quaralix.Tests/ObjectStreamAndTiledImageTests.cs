@@ -9,9 +9,11 @@ using Xunit;
 namespace Quaralix.Tests
 {
     /// <summary>
-    /// Faults found by running the image, font and optimizer jobs on files made by other tools.
+    /// Rules of writing object streams and of reading TIFF files: an object stream's header stays
+    /// apart from a first object that is a number, and tiles smaller than the image are read into
+    /// their places.
     /// </summary>
-    public class ImageAndFontFaultTests
+    public class ObjectStreamAndTiledImageTests
     {
         [Fact]
         public void ObjectStreamHeaderIsSeparatedFromAFirstObjectThatIsANumber()
@@ -28,7 +30,7 @@ namespace Quaralix.Tests
             var source = new StringBuilder("%PDF-1.7\n");
             TestFiles.AppendSection(source, objects, "<< /Size 6 /Root 2 0 R >>");
 
-            string path = TestFiles.TempPath("ImageAndFontFaultTests", "number-first.pdf");
+            string path = TestFiles.TempPath("ObjectStreamAndTiledImageTests", "number-first.pdf");
             using (var doc = new PdfDocument(new MemoryStream(TestFiles.Latin1.GetBytes(source.ToString()))))
             {
                 doc.SaveOptions.UseObjectStreams = true;

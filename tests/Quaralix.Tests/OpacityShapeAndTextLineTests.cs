@@ -8,16 +8,19 @@ using Xunit;
 namespace Quaralix.Tests
 {
     /// <summary>
-    /// Faults once seen in drawing on pages, in the layout add-on and in the GDI+ add-on.
+    /// Rules of drawing on pages, through the canvas, the layout add-on and the GDI+ add-on: an
+    /// opacity that does not change needs no transparency (the version asked stays), a rectangle
+    /// of negative size is drawn like the same rectangle given from its other corner, and fonts
+    /// added with underline or strikeout draw their lines.
     /// </summary>
-    public class DrawingAndLayoutFaultTests
+    public class OpacityShapeAndTextLineTests
     {
         [Fact]
         public void OpaqueDrawingKeepsTheVersionAsked()
         {
             // The layout sets the opacity of each text run, 100 by default; an opacity that does
             // not change needs no transparency, so the document stays at PDF 1.3.
-            string path = TestFiles.TempPath("DrawingAndLayoutFaultTests", "version.pdf");
+            string path = TestFiles.TempPath("OpacityShapeAndTextLineTests", "version.pdf");
             PdfDocumentBuilder.Create().Version(PdfVersion.Pdf13).Generate(path, document =>
                 document.Pages(page => page.Content().Border(b => b.Thickness(1)).Text("Opaque")));
 
@@ -27,7 +30,7 @@ namespace Quaralix.Tests
         [Fact]
         public void RoundedRectangleOfNegativeSizeIsRounded()
         {
-            string path = TestFiles.TempPath("DrawingAndLayoutFaultTests", "rounded.pdf");
+            string path = TestFiles.TempPath("OpacityShapeAndTextLineTests", "rounded.pdf");
             using (var doc = new PdfDocument())
             {
                 doc.Pages[0].Canvas.DrawRectangle(new PdfRectangle(100, 100, -50, -50), 10, PdfDrawMode.Fill);
@@ -45,7 +48,7 @@ namespace Quaralix.Tests
         [Fact]
         public void UnderlineAndStrikeoutFontsDrawTheirLines()
         {
-            string path = TestFiles.TempPath("DrawingAndLayoutFaultTests", "lines.pdf");
+            string path = TestFiles.TempPath("OpacityShapeAndTextLineTests", "lines.pdf");
             using (var doc = new PdfDocument())
             {
                 PdfCanvas canvas = doc.Pages[0].Canvas;
