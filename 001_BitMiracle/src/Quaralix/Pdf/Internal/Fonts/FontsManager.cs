@@ -41,12 +41,30 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             if (fontDictionary == null)
                 return null;
 
+            CreatedFont added = getAddedFont(fontDictionary);
+            if (added != null)
+                return added;
+
             foreach (FontImpl font in m_fonts)
             {
-                // An added font is known by its own dictionary, which stays empty until a save.
-                CreatedFont created = font as CreatedFont;
-                if (created != null ? created.IsOwnDictionary(fontDictionary) : font.GetFontDictionary(fontDictionary) != null)
+                if (font.GetFontDictionary(fontDictionary) != null)
                     return font;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// The font added to the document whose own dictionary this is (it stays empty until a
+        /// save), or null.
+        /// </summary>
+        private CreatedFont getAddedFont(PdfDictionaryImpl fontDictionary)
+        {
+            foreach (FontImpl font in m_fonts)
+            {
+                CreatedFont created = font as CreatedFont;
+                if (created != null && created.IsOwnDictionary(fontDictionary))
+                    return created;
             }
 
             return null;
@@ -116,7 +134,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 PdfDictionaryImpl font = use.Value;
                 // Direct font dictionaries cannot be shared by reference; each added font is
                 // another font, whatever its dictionary holds so far.
-                if (!font.Indirect || replacements.ContainsKey(font) || GetFontBy(font) is CreatedFont)
+                if (!font.Indirect || replacements.ContainsKey(font) || getAddedFont(font) != null)
                     continue;
 
                 int hash = comparer.CalculateHashCode(font);
