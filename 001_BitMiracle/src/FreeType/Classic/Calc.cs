@@ -273,11 +273,11 @@ namespace BitMiracle.FreeType.Classic
             }
             else if (out_y == 0)
             {
-                return (out_x >= 0) ? in_y : -in_y;
+                return (out_x >= 0) ? -in_y : in_y;
             }
             else if (out_x == 0)
             {
-                return (out_y >= 0) ? -in_x : in_x;
+                return (out_y >= 0) ? in_x : -in_x;
             }
             else // hard case
             {
