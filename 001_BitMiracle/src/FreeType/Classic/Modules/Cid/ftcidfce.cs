@@ -301,7 +301,7 @@ namespace BitMiracle.FreeType.Classic.Modules.Cid
                     if (offsets[n - 1] > offsets[n])
                     {
                         cleanupSubrs(face);
-                        return error;
+                        return FT_Err.Syntax_Error;
                     }
                 }
 				
