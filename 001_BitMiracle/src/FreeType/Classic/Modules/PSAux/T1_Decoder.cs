@@ -1235,7 +1235,7 @@ namespace BitMiracle.FreeType.Classic.Modules.PSAux
                                     decoder.zones[i1].currentPosition += delta;
                                     decoder.zones[i1].length += delta;
 
-                                    decoder.zones[i1].length += decoder.subrs[idx + 1].offset - decoder.subrs[idx].offset;
+                                    decoder.zones[i1].length += decoder.subrs[idx + 1].offset - decoder.subrs[idx].offset - delta;
                                 }
 
                                 if (decoder.zones[i1].block == null)
