@@ -118,6 +118,14 @@ namespace BitMiracle.Quaralix.FontLib
         public override void AddGlyphMapping(ushort characterCode, ushort glyphIndex)
         {
             checkMap();
+            // For a code below the run, the run is extended downwards with glyph 0 entries.
+            if (characterCode < m_firstCode)
+            {
+                m_glyphIdArray.InsertRange(0, new ushort[m_firstCode - characterCode]);
+                m_firstCode = characterCode;
+                m_entryCount = (ushort) m_glyphIdArray.Count;
+            }
+
             ushort entryIndex = getEntryIndexByFirstCode(characterCode);
 
             // For a code past the run, the gap is filled with glyph 0. For example, with first
