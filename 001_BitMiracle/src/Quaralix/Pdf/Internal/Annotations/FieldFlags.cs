@@ -29,6 +29,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Annotations
         DoNotScroll = 1 << 23,
         Comb = 1 << 24,
         RadiosInUnison = 1 << 25,
-        RichText = 1 << 27
+        RichText = 1 << 25
     }
 }
