@@ -19,7 +19,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         public static Bitmap FromStream(Stream stream, bool forceDecode = false)
         {
             if (forceDecode)
-                return loadBitmapWithFallback(stream, getLibTiffDecodedImage, getGdiImage);
+            {
+                Bitmap decoded = loadBitmapWithFallback(stream, getLibTiffDecodedImage, getGdiImage);
+                if (decoded != null)
+                    return decoded;
+
+                stream.Position = 0;
+                return getGdiImage(stream);
+            }
 
             Image image = loadBitmapWithFallback(stream, getGdiImage, getLibTiffDecodedImage);
             if (!shallDecodeImage(image))
