@@ -196,9 +196,16 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
             // At end of stream ReadByte returns -1, which is no defined filter value, so
             // applyFilter throws for it.
             PngPredictorFilter retval = (PngPredictorFilter)imageStream.ReadByte();
-            // The count Read returns is not checked, so a short read leaves the tail of the row
-            // zero and it is still decoded.
-            imageStream.Read(currentRow, 0, currentRow.Length);
+            // Read may return fewer bytes than asked, so it is repeated until the row is full; if
+            // the stream ends first the tail of the row stays zero and it is still decoded.
+            int offset = 0;
+            while (offset < currentRow.Length)
+            {
+                int count = imageStream.Read(currentRow, offset, currentRow.Length - offset);
+                if (count <= 0)
+                    break;
+                offset += count;
+            }
 
             return retval;
         }
