@@ -120,10 +120,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
                 {
                     // The y axis is flipped because document text space grows upward, while the
                     // direct drawing is placed from the baseline.
-                    output.Graphics.ScaleTransform(1, -1);
-                    Color c = GdiUtils.ConvertToGdiColor(brush.Color, brush.Opacity);
-                    using (SolidBrush gdiBrush = new SolidBrush(c))
-                        GraphicsContext.DrawFromBaseline(fontText, fontSize, output.Graphics, 0, 0, gdiBrush);
+                    using (GraphicsStateRestorer restorer = new GraphicsStateRestorer(output.Graphics))
+                    {
+                        output.Graphics.ScaleTransform(1, -1);
+                        Color c = GdiUtils.ConvertToGdiColor(brush.Color, brush.Opacity);
+                        using (SolidBrush gdiBrush = new SolidBrush(c))
+                            GraphicsContext.DrawFromBaseline(fontText, fontSize, output.Graphics, 0, 0, gdiBrush);
+                    }
                 }
             }
             catch (FreeTypeException e)
@@ -182,10 +185,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
 
         private static void changeResolution(GraphicsOutput output, int newDpiX, int newDpiY, ref LineParameters lineParams)
         {
-            // Both operands are ints, so this is integer division. For example, 600 / 300 gives 2,
-            // and 299 / 300 gives 0 if RoundResolution returns a higher value.
-            float sx = output.DpiX / newDpiX;
-            float sy = output.DpiY / newDpiY;
+            // The division is done in floating point. For example, 600 / 300 gives 2,
+            // and 299 / 300 gives about 0.997 if RoundResolution returns a higher value.
+            float sx = (float)output.DpiX / newDpiX;
+            float sy = (float)output.DpiY / newDpiY;
             PdfMatrix change = new PdfMatrix(sx, 0, 0, sy, 0, 0);
             output.TransformMatrix(change, true);
 

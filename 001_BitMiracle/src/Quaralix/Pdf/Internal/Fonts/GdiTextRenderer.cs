@@ -17,9 +17,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Fonts
             LineParameters lineParams)
         {
             // The y axis is flipped so that the text is not drawn upside down in document space.
-            output.Graphics.ScaleTransform(1, -1);
+            using (GraphicsStateRestorer restorer = new GraphicsStateRestorer(output.Graphics))
             using (Font f = new Font("Arial", (float)fontSize))
             {
+                output.Graphics.ScaleTransform(1, -1);
                 Color c = GdiUtils.ConvertToGdiColor(brush.Color, brush.Opacity);
                 using (SolidBrush gdiBrush = new SolidBrush(c))
                     output.Graphics.DrawString(text.Text, f, gdiBrush, 0, 0);
