@@ -153,7 +153,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Functions
             if (hasSameInput)
                 return m_lastOutput;
 
-            m_lastInput = input;
+            m_lastInput = (double[])input.Clone();
 
             calculateImpl(input);
             return m_lastOutput;
@@ -418,8 +418,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Functions
                 double temp = m_encode[k] - m_encode[j];
 
                 double temp1 = 1;
-                if (k < m_decode.Length)
-                    temp1 = m_decode[k] - m_decode[j];
+                if (k < m_domain.Length)
+                    temp1 = m_domain[k] - m_domain[j];
 
                 m_inputMultiplier[i] = temp / temp1;
             }
