@@ -76,9 +76,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Functions
             if (sameAsPrevious)
                 return m_lastOutput;
 
-            // The caller's array is stored by reference. Changing it afterwards affects the next
-            // cache comparison.
-            m_lastInput = input;
+            // A copy of the caller's array is stored, so later changes to it do not affect the
+            // next cache comparison.
+            m_lastInput = (double[])input.Clone();
 
             PostScriptStack stack = new PostScriptStack();
 
