@@ -8,6 +8,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
     {
         private int m_hival;
         private int m_bytesPerRow;
+        private int m_bitsPerComponent;
+        private int m_width;
         private byte[] m_colorTable;
 
         private byte[] m_row;
@@ -26,12 +28,14 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
             if (m_colorTable.Length != expectedColorTableLength && m_colorTable.Length < expectedColorTableLength)
                 throw new PdfException("Unsupported or invalid colorspace.");
 
+            m_bitsPerComponent = image.BitsPerComponent;
+            m_width = image.Width;
             int rowBits = image.BitsPerComponent * image.ComponentCount * image.Width;
             m_bytesPerRow = rowBits / 8;
             if (rowBits % 8 != 0)
                 m_bytesPerRow++;
 
-            m_row = new byte[m_bytesPerRow * 4];
+            m_row = new byte[m_width * 4];
         }
 
         public void ApplyPaletteAndWriteScanline(Tiff tif, byte[] scanline, int scanlineIndex)
@@ -45,7 +49,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
 
         public void ApplyPaletteAndWriteTile(Tiff tif, byte[] tile, int index)
         {
-            int desiredTileBufferLength = tile.Length * 4;
+            int desiredTileBufferLength = tile.Length * 4 * (8 / m_bitsPerComponent);
             if (m_tile == null || m_tile.Length != desiredTileBufferLength)
                 m_tile = new byte[desiredTileBufferLength];
 
@@ -57,9 +61,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
         {
             int n = 0;
             int l = 0;
-            while (l < source.Length)
+            int bitPos = 0;
+            while (l < source.Length && n < dest.Length)
             {
-                int srcIndex = source[l];
+                int srcIndex = (source[l] >> (8 - m_bitsPerComponent - bitPos)) & ((1 << m_bitsPerComponent) - 1);
                 if (srcIndex > m_hival)
                     srcIndex = m_hival;
                 int colorIndex = srcIndex * 4;
@@ -67,7 +72,12 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
                 dest[n++] = m_colorTable[colorIndex + 1];
                 dest[n++] = m_colorTable[colorIndex + 2];
                 dest[n++] = m_colorTable[colorIndex + 3];
-                l++;
+                bitPos += m_bitsPerComponent;
+                if (bitPos >= 8)
+                {
+                    bitPos = 0;
+                    l++;
+                }
             }
         }
     }
