@@ -42,6 +42,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
             // Each output pixel holds four samples, one for each CMYK channel taken from the
             // palette.
             tif.SetField(TiffTag.SAMPLESPERPIXEL, 4);
+            tif.SetField(TiffTag.BITSPERSAMPLE, 8);
             if (doNotCompress)
             {
                 tif.SetField(TiffTag.COMPRESSION, Compression.NONE);
@@ -76,9 +77,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
             }
 
             byte[] indexedScanline = new byte[pixelBytes];
-            // Each index byte expands to four CMYK bytes, so the output row is four times the
-            // index row.
-            byte[] cmykScanline = new byte[pixelBytes * 4];
+            // Each palette index expands to four CMYK bytes, so the output row is four bytes
+            // per pixel.
+            byte[] cmykScanline = new byte[m_image.Width * 4];
 
             for (int i = 0; i < m_image.Height; ++i)
             {
@@ -89,12 +90,12 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
                 int index = 0;
                 int position = 0;
 
-                // Each byte is read as one palette index, so this expansion matches the palette
-                // only at 8 bits per component.
-                for (; index < indexedScanline.Length; ++index)
+                // Palette indices are packed most significant bit first, BitsPerComponent bits
+                // each.
+                for (; index < m_image.Width; ++index)
                 {
                     // Palette entries are four bytes long, so index 2 starts at byte 8.
-                    int paletteIndex = indexedScanline[index] * 4;
+                    int paletteIndex = ImageImpl.ReadSample(indexedScanline, index * m_image.BitsPerComponent, m_image.BitsPerComponent) * 4;
 
                     // An index past the end of the palette becomes all-zero CMYK, which is white,
                     // instead of reading out of range.
