@@ -134,9 +134,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
             if (numColors == 0)
                 numColors = cinfo.Desired_number_of_colors;
 
-            ushort[] red = new ushort[numColors];
-            ushort[] green = new ushort[numColors];
-            ushort[] blue = new ushort[numColors];
+            // 8-bit samples need a full 1 << 8 entry colormap; unused entries stay zero.
+            int paletteSize = Math.Max(numColors, 1 << 8);
+            ushort[] red = new ushort[paletteSize];
+            ushort[] green = new ushort[paletteSize];
+            ushort[] blue = new ushort[paletteSize];
 
             if (colormap != null)
             {

@@ -135,9 +135,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.JpegRelated
             if (colorCount == 0)
                 colorCount = cinfo.Desired_number_of_colors;
 
-            ushort[] red = new ushort[colorCount];
-            ushort[] green = new ushort[colorCount];
-            ushort[] blue = new ushort[colorCount];
+            // 8-bit samples need a full 1 << 8 entry colormap; unused entries stay zero.
+            int paletteSize = System.Math.Max(colorCount, 1 << 8);
+            ushort[] red = new ushort[paletteSize];
+            ushort[] green = new ushort[paletteSize];
+            ushort[] blue = new ushort[paletteSize];
 
             // jpeglib stores output in planar format -- expand it
             if (colormap != null)
