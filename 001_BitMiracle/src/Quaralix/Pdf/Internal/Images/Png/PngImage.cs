@@ -402,7 +402,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
 
             short trans;
             data.ReadShort(out trans);
-            int transparentGray = trans;
+            int transparentGray = trans & 0xFFFF;
             remainderLength -= 2;
 
             if (ActiveFrame.Image.BitsPerComponent == 16)
@@ -425,13 +425,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
 
             short trans;
             data.ReadShort(out trans);
-            int red = trans;
+            int red = trans & 0xFFFF;
 
             data.ReadShort(out trans);
-            int green = trans;
+            int green = trans & 0xFFFF;
 
             data.ReadShort(out trans);
-            int blue = trans;
+            int blue = trans & 0xFFFF;
 
             remainderLength -= 6;
 
@@ -603,7 +603,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
                 float yb = m_greenX * xb / m_greenY;
                 float zb = xb * ((1.0f - m_greenX) / m_greenY - 1.0f);
 
-                float xc = m_blueY * ((m_redX - m_greenX) * m_whitePointY - (m_whitePointX - m_greenX) * m_whitePointY +
+                float xc = m_blueY * ((m_redX - m_greenX) * m_whitePointY - (m_whitePointX - m_greenX) * m_redY +
                     (m_whitePointX - m_redX) * m_greenY) / z;
                 float yc = xc * m_blueX / m_blueY;
                 float zc = xc * ((1.0f - m_blueX) / m_blueY - 1.0f);
