@@ -51,6 +51,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
             if (pos + 2 >= buffer.Length)
                 return null;
 
+            pos++;
             byte compressed = buffer[pos++];
             byte method = buffer[pos++];
 
@@ -63,10 +64,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Png
             }
 
             // Skip language tag
-            pos = skipToNull(buffer, pos);
+            pos = Math.Min(skipToNull(buffer, pos) + 1, buffer.Length);
 
             // Skip translated keyword
-            pos = skipToNull(buffer, pos);
+            pos = Math.Min(skipToNull(buffer, pos) + 1, buffer.Length);
 
             while (pos < buffer.Length && buffer[pos] == 0)
                 pos++;
