@@ -423,7 +423,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             {
                 short value;
                 data.ReadShort(out value);
-                int graylevel = value;
+                int graylevel = value & 0xFFFF;
                 remainderLength -= 2;
 
                 if (ActiveFrame.Image.BitsPerComponent == 16)
@@ -446,11 +446,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
             {
                 short value;
                 data.ReadShort(out value);
-                int transparentRed = value;
+                int transparentRed = value & 0xFFFF;
                 data.ReadShort(out value);
-                int transparentGreen = value;
+                int transparentGreen = value & 0xFFFF;
                 data.ReadShort(out value);
-                int transparentBlue = value;
+                int transparentBlue = value & 0xFFFF;
                 remainderLength -= 6;
 
                 if (ActiveFrame.Image.BitsPerComponent == 16)
@@ -744,10 +744,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                     return toLength((long)ActiveFrame.Image.Width * 3 * ActiveFrame.Image.Height);
 
                 case ColorType.Indexed:
-                    if (m_interlaceMethod == InterlacingScheme.Adam7)
-                        return toLength(((long)bitsPerComponent * ActiveFrame.Image.Width + 7) / 8 * ActiveFrame.Image.Height);
-
-                    break;
+                    return toLength(((long)bitsPerComponent * ActiveFrame.Image.Width + 7) / 8 * ActiveFrame.Image.Height);
 
                 case ColorType.GrayscaleAndAlpha:
                     return toLength((long)ActiveFrame.Image.Width * ActiveFrame.Image.Height); // 8 bits per pixel, alpha ignored
@@ -823,6 +820,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images
                     int idx = unpackedRow[p];
                     if (idx < m_transparencyPalette.Length)
                         row[0] = m_transparencyPalette[idx];
+                    else
+                        row[0] = 255;
 
                     PngUtils.SetPixel(m_maskImageBytes, row, 0, 1, pixelOffsetX, y, 8, imageWidth);
                     pixelOffsetX += step;
