@@ -188,7 +188,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
 			}
 			else
 			{
-				streamToUse = m_stream;
+				streamToUse = m_stream ?? provider.CreateStream(0);
 				filters = getFilterList(provider);
 				decodeParmsList = getDecodeParamsList(provider);
 			}
@@ -276,7 +276,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
 		{
 			ShallowAssign(obj);
 
+			obj.PrepareStream(provider);
 			m_stream = obj.m_stream;
+			m_streamOffset = obj.m_streamOffset;
 			m_doNotChangeCompressionUponWrite = obj.m_doNotChangeCompressionUponWrite;
 			if (ID > 0)
 				provider.KeepStreamDecoder(ID, null);
@@ -290,8 +292,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Objects
 			// provider.
 			PrepareStream(copiedObjects.Source);
 
-			Stream newStream = copiedObjects.TargetProvider.CreateStream((int)m_stream.Length);
-			StreamUtils.WriteTo(copiedObjects.Source.GetCopyBuffer(), m_stream, newStream);
+			Stream newStream = copiedObjects.TargetProvider.CreateStream(m_stream != null ? (int)m_stream.Length : 0);
+			if (m_stream != null)
+				StreamUtils.WriteTo(copiedObjects.Source.GetCopyBuffer(), m_stream, newStream);
 			PdfStreamImpl obj = PdfStreamImpl.FromStream(newStream);
 			if (Indirect)
 				copiedObjects.Add(ID, obj);
