@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Text;
 using System.Text.RegularExpressions;
 using BitMiracle.Quaralix.Pdf;
 using Xunit;
@@ -150,6 +152,26 @@ namespace Quaralix.Tests
                 assertColor(Color.Red, page.GetPixel(125, 5));
                 assertColor(Color.White, page.GetPixel(125, 55));
             }
+
+            // Resources inherited from the page tree, with the font dictionary given by
+            // reference, still serve the read text once the page gets its own.
+            var inherited = new StringBuilder("%PDF-1.4\n");
+            TestFiles.AppendSection(inherited, new SortedDictionary<int, string>
+            {
+                { 1, "<< /Type /Catalog /Pages 2 0 R >>" },
+                { 2, "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 200 100] /Resources << /Font 5 0 R >> >>" },
+                { 3, "<< /Type /Page /Parent 2 0 R /Contents 4 0 R >>" },
+                { 4, TestFiles.Stream("", "BT /F1 24 Tf 10 50 Td (Hello) Tj ET") },
+                { 5, "<< /F1 6 0 R >>" },
+                { 6, "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>" },
+            }, "<< /Size 7 /Root 1 0 R >>");
+            path = save("inherited", doc =>
+            {
+                PdfCanvas canvas = doc.Pages[0].Canvas;
+                canvas.Font = doc.AddFont(PdfBuiltInFont.Courier);
+                canvas.DrawString("Added", null);
+            }, Encoding.ASCII.GetBytes(inherited.ToString()));
+            Assert.Contains("Helvetica", TestFiles.Tool("pdffonts", path));
         }
 
         [Fact]

@@ -431,6 +431,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal
 
                     newDict.Add(key, newSubArray);
                 }
+                else
+                {
+                    newDict.Add(key, item);
+                }
             }
 
             m_dictionary = newDict;
