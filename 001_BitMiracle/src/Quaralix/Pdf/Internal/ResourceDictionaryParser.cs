@@ -13,6 +13,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal
     {
         private static readonly LogWrapper Log = new LogWrapper("ResourceDictionaryParser");
 
+        // Patterns whose resources are being parsed on this thread, so a pattern reached again
+        // through its own resources is not parsed endlessly.
+        [ThreadStatic]
+        private static HashSet<Objects.PdfDictionaryImpl> patternsInProgress;
+
         public static void Parse(
             IDocument document, ResourceDictionary resources, CanvasImpl canvas,
             Dictionary<Objects.PdfStreamImpl, XObjectImpl> parsedFormDictionaries)
@@ -125,11 +130,24 @@ namespace BitMiracle.Quaralix.Pdf.Internal
             CanvasImpl canvas,
             Dictionary<Objects.PdfStreamImpl, XObjectImpl> parsedFormDictionaries)
         {
+            if (patternsInProgress == null)
+                patternsInProgress = new HashSet<Objects.PdfDictionaryImpl>();
+
             foreach (Objects.PdfDictionaryImpl dictionary in resources.EnumeratePatterns(document))
             {
-                ResourceDictionary patternResources = ResourceDictionary.Create(document, dictionary);
-                if (patternResources != null)
-                    ResourceDictionaryParser.Parse(document, patternResources, canvas, parsedFormDictionaries);
+                if (!patternsInProgress.Add(dictionary))
+                    continue;
+
+                try
+                {
+                    ResourceDictionary patternResources = ResourceDictionary.Create(document, dictionary);
+                    if (patternResources != null)
+                        ResourceDictionaryParser.Parse(document, patternResources, canvas, parsedFormDictionaries);
+                }
+                finally
+                {
+                    patternsInProgress.Remove(dictionary);
+                }
             }
         }
     }
