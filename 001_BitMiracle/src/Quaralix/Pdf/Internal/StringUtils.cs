@@ -266,7 +266,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal
                 //
                 // But on practice we need to handle some invalid files so we add
                 // an experimental routine to support exponents in input real values.
-                j++;
 
                 // The exponent is parsed as a signed integer, so a malformed exponent throws
                 // FormatException or OverflowException instead of ending the number.
@@ -483,9 +482,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         /// <returns>Converted string.</returns>
         public static string ConvertToUnicode(string text, ICharacterEncoding encoding)
         {
-            // The text is encoded as UTF-8 and those bytes are then decoded with the given
+            // The text is encoded as Latin1 and those bytes are then decoded with the given
             // encoding.
-            var bytes = DefaultEncoding.GetBytes(text);
+            var bytes = Latin1Encoding.GetBytes(text);
             return encoding.GetString(bytes);
         }
 
