@@ -189,7 +189,7 @@ namespace BitMiracle.Quaralix.Streams
 					throw new ArgumentException("Invalid seek origin");
 			}
 
-			return m_position;
+			return m_position - m_origin;
 		}
 
 		public override Byte[] GetBuffer()
