@@ -42,7 +42,7 @@ namespace BitMiracle.Quaralix.Streams
         public override long Seek(object clientData, long offset, SeekOrigin origin)
         {
             if (!m_disabled && m_stream != null)
-                m_stream.Seek(offset, origin);
+                return m_stream.Seek(offset, origin);
 
             return offset;
         }
