@@ -62,7 +62,10 @@ namespace BitMiracle.Quaralix.Streams
             {
                 byte[] buffer = new byte[stream.Length];
                 stream.Position = 0;
-                stream.Read(buffer, 0, buffer.Length);
+                int offset = 0;
+                int read;
+                while (offset < buffer.Length && (read = stream.Read(buffer, offset, buffer.Length - offset)) > 0)
+                    offset += read;
                 return buffer;
             }
             finally
