@@ -241,12 +241,12 @@ internal static class GraphicsHelper
         {
             for (int j = 0; j < data.Width; ++j)
             {
-                if (compareWithMaskColor(data, rawData, i, j, maskColor) != 0)
+                if (compareWithMaskColor(data, rawData, i, j, maskColor) == 0)
                 {
                     int end = j + 1;
                     while (end < data.Width)
                     {
-                        if (compareWithMaskColor(data, rawData, i, end, maskColor) == 0)
+                        if (compareWithMaskColor(data, rawData, i, end, maskColor) != 0)
                         {
                             break;
                         }
