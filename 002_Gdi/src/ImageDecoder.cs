@@ -35,6 +35,7 @@ internal static class ImageDecoder
         }
         catch (ArgumentException)
         {
+            stream.Position = 0;
             return fallbackLoader(stream, layerFactory);
         }
     }
