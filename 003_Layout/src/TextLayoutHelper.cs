@@ -22,7 +22,7 @@ static class TextLayoutHelper
         while (enumerator.MoveNext())
         {
             string element = enumerator.GetTextElement();
-            double width = widthHandler(element, context.MissingGlyphMapper);
+            double width = widthHandler(element, systemMissingGlyphMapper);
 
             var item = new TextElement(element, width);
             if (isLeftToRight)
