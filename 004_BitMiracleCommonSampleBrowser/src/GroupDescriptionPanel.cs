@@ -101,7 +101,7 @@ namespace BitMiracle.Common.SampleBrowser
             m_descriptionLabel.Location = new Point(HorizontalMargin,
                                                     TopMargin);
 
-            m_descriptionLabel.Size = getControlSize(m_descriptionLabel.Text, HorizontalMargin);
+            m_descriptionLabel.Size = getControlSize(m_descriptionLabel.Text, HorizontalMargin, m_descriptionLabel.Font);
 
             // Running y offset. With TopMargin 10 and a 40 px description, the first link sits at
             // 10 + 40 + 10 = 60.
@@ -132,13 +132,18 @@ namespace BitMiracle.Common.SampleBrowser
 
         private Size getControlSize(string text, int x)
         {
+            return getControlSize(text, x, Font);
+        }
+
+        private Size getControlSize(string text, int x, Font font)
+        {
             int labelWidth = getDescriptionLabelWidth(x);
             // Height is limited to ShortDescriptionMaxHeight, so longer text is cut off in the
             // fixed-size label.
             Size measureSize = new Size(labelWidth, ShortDescriptionMaxHeight);
             using (Graphics gr = Graphics.FromImage(m_bmpForMeasuring))
             {
-                SizeF size = gr.MeasureString(text, Font, measureSize);
+                SizeF size = gr.MeasureString(text, font, measureSize);
                 // The casts truncate, and the +1 keeps the text from being clipped: 123.4 becomes
                 // 124.
                 return new Size((int)size.Width + 1, (int)size.Height + 1);
