@@ -80,6 +80,7 @@ namespace Quaralix.Tests
                 .ToArray();
             Assert.Equal(new[]
             {
+                "20 20 rgb 3 8 jpeg no",
                 "40 40 gray 1 1 ccitt no",
                 "40 40 rgb 3 8 jpx no",
                 "40 40 rgb 3 8 jpeg no",
@@ -108,11 +109,14 @@ namespace Quaralix.Tests
         private static byte[] sourceDocument()
         {
             byte[] program = File.ReadAllBytes("/usr/share/fonts/truetype/liberation/LiberationSans-Regular.ttf");
-            byte[] fontPage = TestFiles.OnePagePdf(400, 300, "<< /Font << /F1 5 0 R /F2 8 0 R /F3 11 0 R >> >>",
-                "BT /F1 12 Tf 20 300 Td (One) Tj /F2 12 Tf (Two) Tj /F3 12 Tf (Three) Tj ET", "",
+            // An LZW colour image shown at 20 pt, drawn first.
+            byte[] red = Enumerable.Range(0, 40 * 40 * 3).Select(i => (byte)(i % 3 == 0 ? 255 : 0)).ToArray();
+            byte[] fontPage = TestFiles.OnePagePdf(400, 300, "<< /Font << /F1 5 0 R /F2 8 0 R /F3 11 0 R >> /XObject << /Lz 14 0 R >> >>",
+                "q 20 0 0 20 300 60 cm /Lz Do Q BT /F1 12 Tf 20 300 Td (One) Tj /F2 12 Tf (Two) Tj /F3 12 Tf (Three) Tj ET", "",
                 TestFiles.TrueTypeFont(5, "ABCDEF+LiberationSans", program)
                     .Concat(TestFiles.TrueTypeFont(8, "ABCDEF+LiberationSans", program))
-                    .Concat(TestFiles.TrueTypeFont(11, "Arial", program)).ToArray());
+                    .Concat(TestFiles.TrueTypeFont(11, "Arial", program))
+                    .Concat(new[] { TestFiles.Stream("/Type /XObject /Subtype /Image /Width 40 /Height 40 /ColorSpace /DeviceRGB /BitsPerComponent 8 /Filter /LZWDecode", TestFiles.LzwEncode(red, 1)) }).ToArray());
 
             var output = new MemoryStream();
             using (var doc = new PdfDocument(new MemoryStream(fontPage)))

@@ -293,6 +293,52 @@ namespace Quaralix.Tests
         }
 
         /// <summary>
+        /// A plain LZW encoder: codes start at 9 bits, 256 clears the table, 257 ends the data.
+        /// The decoder adds each entry one code later than the encoder, hence "next - 1".
+        /// </summary>
+        public static byte[] LzwEncode(byte[] data, int earlyChange)
+        {
+            var table = new Dictionary<string, int>();
+            var output = new List<byte>();
+            int next = 258, bits = 0, bitCount = 0, width = 9;
+            void put(int code)
+            {
+                bits = (bits << width) | code;
+                for (bitCount += width; bitCount >= 8; bitCount -= 8)
+                    output.Add((byte)(bits >> (bitCount - 8)));
+
+                bits &= (1 << bitCount) - 1;
+            }
+            int widthFor(int count) => count >= 2048 ? 12 : count >= 1024 ? 11 : count >= 512 ? 10 : 9;
+            int codeOf(string s) => s.Length == 1 ? s[0] : table[s];
+
+            put(256);
+            string w = "";
+            foreach (byte b in data)
+            {
+                string wc = w + (char)b;
+                if (wc.Length == 1 || table.ContainsKey(wc))
+                {
+                    w = wc;
+                    continue;
+                }
+
+                put(codeOf(w));
+                table[wc] = next++;
+                w = ((char)b).ToString();
+                width = widthFor(next - 1 + earlyChange);
+            }
+
+            put(codeOf(w));
+            width = widthFor(next + earlyChange);
+            put(257);
+            if (bitCount > 0)
+                output.Add((byte)(bits << (8 - bitCount)));
+
+            return output.ToArray();
+        }
+
+        /// <summary>
         /// A one-page PDF with a correct xref table. Object 1 is the catalog, 2 the page tree
         /// (with a media box of the given size), 3 the page (with the given resources, content
         /// and extra page entries), 4 the content stream; the extra objects are numbered from 5.

@@ -39,7 +39,8 @@ namespace BitMiracle.Quaralix.Samples
                             }
                         }
                         else if (image.Compression == PdfImageCompression.Group4Fax ||
-                                 image.Compression == PdfImageCompression.LZW)
+                                 (image.Compression == PdfImageCompression.LZW &&
+                                  image.ComponentCount == 1 && image.BitsPerComponent == 1))
                         {
                             int ratio = Math.Min(image.Width / width, image.Height / height);
                             image.ResizeTo(image.Width / ratio, image.Height / ratio, PdfImageCompression.Group4Fax);

@@ -128,7 +128,9 @@ namespace optimizer
                                 }
                             }
                             else if (img.Compression == PdfImageCompression.Group4Fax
-                                     || img.Compression == PdfImageCompression.LZW)
+                                     || (img.Compression == PdfImageCompression.LZW
+                                         && img.ComponentCount == 1
+                                         && img.BitsPerComponent == 1))
                             {
                                 // Both displayed sizes are below the pixel sizes here, so each
                                 // ratio is at least 1 and the division cannot be by zero. For
