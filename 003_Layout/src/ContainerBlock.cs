@@ -19,16 +19,16 @@ internal class ContainerBlock : LineItem
         action(Block);
     }
 
-    public LineMeasurement Measure(fm placementContext)
+    public LineMeasurement Measure(PlacementContext placementContext)
     {
-        LayoutResult size = Block.Measure(placementContext.bpl);
+        LayoutResult size = Block.Measure(placementContext.AvailableSize);
         // Returns null when the block cannot be placed in the offered space.
         if (size.RequiresMoreSpace())
         {
             return null;
         }
 
-        int i = placementContext.bpk;
+        int i = placementContext.StartIndex;
         // A complete block ends at its own index, which ends it in the line; a block that goes on
         // moves the next index past it.
         int j = size.IsComplete() ? i : i + 1;

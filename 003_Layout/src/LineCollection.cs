@@ -29,12 +29,12 @@ internal class LineCollection
         foreach (TextLineElement element in elements)
         {
             LineMeasurement m = element.Measurement;
-            _maxAscent = Math.Max(_maxAscent, m.bpp);
-            // Line height is the bpp value times the bps factor.
-            _maxLineHeight = Math.Max(_maxLineHeight, m.bpp * m.bps);
-            minCenter = Math.Min(minCenter, m.bpq);
-            maxCenter = Math.Max(maxCenter, m.bpr);
-            _totalHeight = _totalHeight + m.bpo;
+            _maxAscent = Math.Max(_maxAscent, m.Height);
+            // Line height is the Height value times the LineHeight factor.
+            _maxLineHeight = Math.Max(_maxLineHeight, m.Height * m.LineHeight);
+            minCenter = Math.Min(minCenter, m.Ascent);
+            maxCenter = Math.Max(maxCenter, m.Descent);
+            _totalHeight = _totalHeight + m.Width;
         }
 
         // The bounds widen by half the gap between line height and ascent on each side; for

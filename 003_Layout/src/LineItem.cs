@@ -16,7 +16,7 @@ internal interface LineItem
     /// Measures the part of the piece that fits, starting at the context's index; null when
     /// nothing fits.
     /// </summary>
-    LineMeasurement Measure(fm placementContext);
+    LineMeasurement Measure(PlacementContext placementContext);
 
     void Draw(RenderContext renderContext);
 }

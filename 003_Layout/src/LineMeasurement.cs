@@ -15,26 +15,26 @@ internal sealed class LineMeasurement
     public LineMeasurement(double width, double ascent, double descent, double lineHeight,
         int startIndex, int endIndex, int nextIndex, int totalIndex)
     {
-        bpo = width;
-        bpq = ascent;
-        bpr = descent;
-        bpp = descent - ascent;
-        bps = lineHeight;
+        Width = width;
+        Ascent = ascent;
+        Descent = descent;
+        Height = descent - ascent;
+        LineHeight = lineHeight;
         StartIndex = startIndex;
         EndIndex = endIndex;
         NextIndex = nextIndex;
         TotalIndex = totalIndex;
     }
 
-    public double bpo { get; }
+    public double Width { get; }
 
-    public double bpp { get; }
+    public double Height { get; }
 
-    public double bpq { get; }
+    public double Ascent { get; }
 
-    public double bpr { get; }
+    public double Descent { get; }
 
-    public double bps { get; }
+    public double LineHeight { get; }
 
     public int StartIndex { get; }
 

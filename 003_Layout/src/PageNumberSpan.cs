@@ -25,9 +25,9 @@ internal class PageNumberSpan : TextRunSpan
     /// time.
     /// </summary>
     protected override bool CacheLayout => false;
-    public override LineMeasurement Measure(fm placementContext)
+    public override LineMeasurement Measure(PlacementContext placementContext)
     {
-        UpdateText(placementContext.bpj);
+        UpdateText(placementContext.Anchors);
         return base.Measure(placementContext);
     }
 

@@ -14,7 +14,7 @@ internal sealed class TextLayoutBuilder
 {
     private const string NewLine = "\n";
     private readonly DocumentContext document;
-    private readonly List<eh> lines;
+    private readonly List<ParagraphNode> lines;
     private readonly LazyValue<TextContainer> container;
 
     private TextStyleModel textStyle;
@@ -23,7 +23,7 @@ internal sealed class TextLayoutBuilder
 
     public TextLayoutBuilder(DocumentContext document)
     {
-        lines = new List<eh>();
+        lines = new List<ParagraphNode>();
         textStyle = TextStyleModel.Default;
         this.document = document;
         // The container is created on first access through CreateContainer.
@@ -145,14 +145,14 @@ internal sealed class TextLayoutBuilder
     public void Layout(ILayoutContainer container)
     {
         // Lines without their own alignment take the builder's alignment; lines with one keep it.
-        foreach (eh line in lines)
+        foreach (ParagraphNode line in lines)
         {
-            line.boa ??= Alignment;
+            line.Alignment ??= Alignment;
         }
 
         container = LayoutExtensions.WithTextStyle(container, textStyle);
         // A single line is attached directly; more lines go through LayoutColumns, which applies
-        // the indent and skips lines flagged bob.
+        // the indent and skips empty lines.
         if (lines.Count == 1)
         {
             LayoutExtensions.AttachChild(container, lines[0]);
@@ -216,17 +216,17 @@ internal sealed class TextLayoutBuilder
         // The first element ever added opens a line even when newLine is false.
         if (newLine || lines.Count == 0)
         {
-            StartNewLine().akz(element);
+            StartNewLine().Add(element);
         }
         else
         {
-            lines[lines.Count - 1].akz(element);
+            lines[lines.Count - 1].Add(element);
         }
     }
 
-    private eh StartNewLine()
+    private ParagraphNode StartNewLine()
     {
-        var fragment = new eh(document);
+        var fragment = new ParagraphNode(document);
         lines.Add(fragment);
         return fragment;
     }
@@ -244,7 +244,7 @@ internal sealed class TextLayoutBuilder
     private void LayoutColumns(ColumnSettings containerBlock)
     {
         containerBlock.VerticalSpacing = indent;
-        foreach (eh line in lines.Where(l => !l.bob))
+        foreach (ParagraphNode line in lines.Where(l => !l.IsEmpty))
         {
             LayoutExtensions.AttachChild(containerBlock.Content(), line);
         }

@@ -40,7 +40,7 @@ internal class TextRunSpan : LineItem
     {
     }
 
-    public virtual LineMeasurement Measure(fm placementContext)
+    public virtual LineMeasurement Measure(PlacementContext placementContext)
     {
         if (!CacheLayout)
         {
@@ -60,9 +60,9 @@ internal class TextRunSpan : LineItem
 
         GetAscentDescent(Style.WithNormalScript(), out double ascent, out double descent);
 
-        int start = placementContext.bpk;
-        // Leading spaces are skipped only when bpn is set and bpm is not.
-        if (!placementContext.bpm && placementContext.bpn)
+        int start = placementContext.StartIndex;
+        // Leading spaces are skipped only when FirstInLine is set and FirstInBlock is not.
+        if (!placementContext.FirstInBlock && placementContext.FirstInLine)
         {
             while (start < run.Count && run[start].Text == Space)
             {
@@ -77,14 +77,14 @@ internal class TextRunSpan : LineItem
             return new LineMeasurement(0, ascent, descent, Style.GetLineSpacing());
         }
 
-        int end = run.IndexAtOffset(start, placementContext.bpl.Width);
+        int end = run.IndexAtOffset(start, placementContext.AvailableSize.Width);
         // Returns null when not even one glyph fits.
         if (end < start)
         {
             return null;
         }
 
-        (int last, int next)? breakRange = FindBreak(run, start, end, placementContext.bpn);
+        (int last, int next)? breakRange = FindBreak(run, start, end, placementContext.FirstInLine);
         if (breakRange == null)
         {
             return null;

@@ -6,14 +6,14 @@ using BitMiracle.Quaralix.Pdf;
 /// A paragraph: line pieces laid out in lines that wrap at the available width. Lines that do not
 /// fit the available height go to the next page; the position reached is kept between pages.
 /// </summary>
-internal sealed class eh : LayoutNode, ShapeElement
+internal sealed class ParagraphNode : LayoutNode, ShapeElement
 {
     private readonly DocumentContext document;
     private readonly List<LineItem> items = new List<LineItem>();
     private int itemIndex;
     private int textIndex;
 
-    public eh(DocumentContext document)
+    public ParagraphNode(DocumentContext document)
     {
         this.document = document;
     }
@@ -21,14 +21,14 @@ internal sealed class eh : LayoutNode, ShapeElement
     /// <summary>
     /// Horizontal alignment of the lines; null aligns them to the left.
     /// </summary>
-    public PdfTextAlign? boa { get; set; }
+    public PdfTextAlign? Alignment { get; set; }
 
     /// <summary>
     /// True for a line with no pieces, which is not laid out.
     /// </summary>
-    public bool bob => items.Count == 0;
+    public bool IsEmpty => items.Count == 0;
 
-    public void akz(LineItem item)
+    public void Add(LineItem item)
     {
         items.Add(item);
     }
@@ -95,9 +95,9 @@ internal sealed class eh : LayoutNode, ShapeElement
             double lineHeight = line.Top - line.Bottom;
             double baseline = y - line.Bottom;
             double x = 0;
-            if (boa == PdfTextAlign.Center)
+            if (Alignment == PdfTextAlign.Center)
                 x = (availableSize.Width - line.Height) / 2;
-            else if (boa == PdfTextAlign.Right)
+            else if (Alignment == PdfTextAlign.Right)
                 x = availableSize.Width - line.Height;
 
             foreach (TextLineElement element in line.Lines)
@@ -108,13 +108,13 @@ internal sealed class eh : LayoutNode, ShapeElement
                     StartIndex = m.StartIndex,
                     EndIndex = m.EndIndex,
                     Offset = line.Bottom,
-                    Size = new PdfSize(m.bpo, lineHeight),
+                    Size = new PdfSize(m.Width, lineHeight),
                 };
 
                 Canvas.Translate(x, baseline);
                 element.Item.Draw(renderContext);
                 Canvas.Translate(-x, -baseline);
-                x += m.bpo;
+                x += m.Width;
             }
 
             y += lineHeight;
@@ -172,13 +172,13 @@ internal sealed class eh : LayoutNode, ShapeElement
             // Leading spaces are kept only at the very start of the paragraph, and a word may be
             // split only when it is the first piece of its line.
             bool firstInBlock = item == 0 && text == 0;
-            fm context = new fm(Anchors, text, new PdfSize(availableSize.Width - usedWidth, availableSize.Height), firstInBlock, elements.Count == 0);
+            PlacementContext context = new PlacementContext(Anchors, text, new PdfSize(availableSize.Width - usedWidth, availableSize.Height), firstInBlock, elements.Count == 0);
             LineMeasurement m = items[item].Measure(context);
             if (m == null)
                 break;
 
             elements.Add(new TextLineElement(items[item], m));
-            usedWidth += m.bpo;
+            usedWidth += m.Width;
             if (!m.IsLast)
             {
                 text = m.NextIndex;
