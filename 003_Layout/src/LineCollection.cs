@@ -2,44 +2,46 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 /// <summary>
-/// Summary metrics for a set of measured lines, held under the Left, Right, Bottom and Top names.
+/// The extent of a line of measured pieces relative to its baseline, with y growing downward: Top
+/// (above the baseline, negative) and Bottom, widened to the line height, and the width of the
+/// pieces together.
 /// </summary>
 internal class LineCollection
 {
     private readonly TextLineElement[] _elements;
-    private readonly double _maxAscent;
+    private readonly double _maxHeight;
     private readonly double _maxLineHeight;
-    private readonly double _minCenter;
-    private readonly double _maxCenter;
-    private readonly double _totalHeight;
+    private readonly double _top;
+    private readonly double _bottom;
+    private readonly double _width;
 
     [SuppressMessage("Performance", "CA1819:Properties should not return arrays")]
     public TextLineElement[] Lines => _elements;
-    public double Left => _maxAscent;
-    public double Right => _maxLineHeight;
-    public double Bottom => _minCenter;
-    public double Top => _maxCenter;
-    public double Height => _totalHeight;
+    public double MaxHeight => _maxHeight;
+    public double MaxLineHeight => _maxLineHeight;
+    public double Top => _top;
+    public double Bottom => _bottom;
+    public double Width => _width;
     public LineCollection(TextLineElement[] elements)
     {
         _elements = elements;
-        double minCenter = double.MaxValue;
-        double maxCenter = double.MinValue;
+        double top = double.MaxValue;
+        double bottom = double.MinValue;
 
         foreach (TextLineElement element in elements)
         {
             LineMeasurement m = element.Measurement;
-            _maxAscent = Math.Max(_maxAscent, m.Height);
+            _maxHeight = Math.Max(_maxHeight, m.Height);
             // Line height is the Height value times the LineHeight factor.
             _maxLineHeight = Math.Max(_maxLineHeight, m.Height * m.LineHeight);
-            minCenter = Math.Min(minCenter, m.Ascent);
-            maxCenter = Math.Max(maxCenter, m.Descent);
-            _totalHeight = _totalHeight + m.Width;
+            top = Math.Min(top, m.Ascent);
+            bottom = Math.Max(bottom, m.Descent);
+            _width = _width + m.Width;
         }
 
-        // The bounds widen by half the gap between line height and ascent on each side; for
-        // example height 14 and ascent 10 add 2 above and below.
-        _minCenter = minCenter - (_maxLineHeight - _maxAscent) / 2;
-        _maxCenter = maxCenter + (_maxLineHeight - _maxAscent) / 2;
+        // The bounds widen by half the gap between the line height and the largest height on each
+        // side; for example line height 14 and height 10 add 2 above and below.
+        _top = top - (_maxLineHeight - _maxHeight) / 2;
+        _bottom = bottom + (_maxLineHeight - _maxHeight) / 2;
     }
 }

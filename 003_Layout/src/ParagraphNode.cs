@@ -73,8 +73,8 @@ internal sealed class ParagraphNode : LayoutNode, ShapeElement
         double height = 0;
         foreach (LineCollection line in lines)
         {
-            width = Math.Max(width, line.Height);
-            height += line.Top - line.Bottom;
+            width = Math.Max(width, line.Width);
+            height += line.Bottom - line.Top;
         }
 
         if (nextItem >= items.Count)
@@ -92,13 +92,13 @@ internal sealed class ParagraphNode : LayoutNode, ShapeElement
         double y = 0;
         foreach (LineCollection line in lines)
         {
-            double lineHeight = line.Top - line.Bottom;
-            double baseline = y - line.Bottom;
+            double lineHeight = line.Bottom - line.Top;
+            double baseline = y - line.Top;
             double x = 0;
             if (Alignment == PdfTextAlign.Center)
-                x = (availableSize.Width - line.Height) / 2;
+                x = (availableSize.Width - line.Width) / 2;
             else if (Alignment == PdfTextAlign.Right)
-                x = availableSize.Width - line.Height;
+                x = availableSize.Width - line.Width;
 
             foreach (TextLineElement element in line.Lines)
             {
@@ -107,7 +107,7 @@ internal sealed class ParagraphNode : LayoutNode, ShapeElement
                 {
                     StartIndex = m.StartIndex,
                     EndIndex = m.EndIndex,
-                    Offset = line.Bottom,
+                    Offset = line.Top,
                     Size = new PdfSize(m.Width, lineHeight),
                 };
 
@@ -148,7 +148,7 @@ internal sealed class ParagraphNode : LayoutNode, ShapeElement
                 break;
 
             LineCollection line = new LineCollection(elements.ToArray());
-            double lineHeight = line.Top - line.Bottom;
+            double lineHeight = line.Bottom - line.Top;
             if (height + lineHeight > availableSize.Height + LayoutOptions.Epsilon)
                 break;
 
