@@ -168,14 +168,14 @@ internal class TextRunSpan : LineItem
 
     private static double ToUserSpace(double value, PdfMatrix matrix, double fontSize)
     {
-        __naff3b5bd8255039886215236.__nbd7333b06d436e7cae2560e0(matrix, 0, value * fontSize, out double x, out double y);
+        FontLineMetrics.TransformPoint(matrix, 0, value * fontSize, out double x, out double y);
         return y;
     }
 
     private static void GetAscentDescent(TextStyleModel style, out double ascent, out double descent)
     {
         PdfFont font = style.GetFont();
-        PdfBox bounds = __naff3b5bd8255039886215236.__n216a6bbd2653609466e44d1a(font);
+        PdfBox bounds = FontLineMetrics.GetFontBox(font);
         double fontSize = style.GetScaledFontSize();
         PdfMatrix matrix = font.TransformationMatrix;
         // Takes the larger of the font ascent and the bounding box top, and the smaller descent,
@@ -186,12 +186,12 @@ internal class TextRunSpan : LineItem
 
     private static void GetUnderlineMetrics(TextStyleModel style, out double position, out double thickness)
     {
-        GetLineMetrics(style, __naff3b5bd8255039886215236.__naa52cd823b66ae2f51565341, size => size * 0.1, out position, out thickness);
+        GetLineMetrics(style, FontLineMetrics.GetUnderlineMetrics, size => size * 0.1, out position, out thickness);
     }
 
     private static void GetStrikeMetrics(TextStyleModel style, out double position, out double thickness)
     {
-        GetLineMetrics(style, __naff3b5bd8255039886215236.__n02b12c6625d8eb937a299901, size => size / 3, out position, out thickness);
+        GetLineMetrics(style, FontLineMetrics.GetStrikeoutMetrics, size => size / 3, out position, out thickness);
     }
 
     private static void GetLineMetrics(TextStyleModel style, MetricsGetter getter, Func<double, double> defaultPosition,
@@ -213,7 +213,7 @@ internal class TextRunSpan : LineItem
         PdfMatrix matrix = font.TransformationMatrix;
         position = -ToUserSpace(fontPosition.Value, matrix, fontSize);
         // A zero thickness from the font keeps the default thickness.
-        if (!__naff3b5bd8255039886215236.__nd3bff2f46df9d97c71c9e1e2(fontThickness.Value, 0))
+        if (!FontLineMetrics.AreClose(fontThickness.Value, 0))
         {
             thickness = ToUserSpace(fontThickness.Value, matrix, fontSize);
         }

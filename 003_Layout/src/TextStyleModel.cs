@@ -370,7 +370,7 @@ internal sealed class TextStyleModel : IEquatable<TextStyleModel>
     /// </summary>
     private bool BelongsTo(PdfDocument doc)
     {
-        return font == null || font.nvcov == doc.nvcov;
+        return font == null || font.DocumentId == doc.DocumentId;
     }
 
     public override string? ToString()

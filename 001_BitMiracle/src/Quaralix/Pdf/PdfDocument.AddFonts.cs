@@ -11,7 +11,7 @@ namespace BitMiracle.Quaralix.Pdf
         /// <summary>
         /// Identifies the document; a font of the document has the same value.
         /// </summary>
-        internal string nvcov
+        internal string DocumentId
         {
             get { return InternalDocument.Id; }
         }

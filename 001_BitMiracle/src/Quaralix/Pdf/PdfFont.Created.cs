@@ -25,7 +25,7 @@ namespace BitMiracle.Quaralix.Pdf
         /// <summary>
         /// Identifies the document the font belongs to (equal to the document's).
         /// </summary>
-        internal string nvcov
+        internal string DocumentId
         {
             get { return m_font.Document.Id; }
         }
