@@ -28,7 +28,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
     private readonly IDocument m_document;
     private readonly Graphics m_graphics;
     private readonly bool m_needsBlending;
-    private readonly GraphicsState4 m_savedGraphics;
+    private readonly FullGraphicsState m_savedGraphics;
     private readonly Stack<CanvasClip> m_savedClips = new Stack<CanvasClip>();
     private readonly Stack<CanvasLayer> m_layers = new Stack<CanvasLayer>();
     private readonly Dictionary<Tuple<PdfDictionaryImpl, PdfMatrix>, byte[]> m_softMasks = new Dictionary<Tuple<PdfDictionaryImpl, PdfMatrix>, byte[]>();
@@ -44,7 +44,7 @@ internal sealed partial class GdiCanvas : IDrawOutput, IDisposable
         m_document = document;
         m_graphics = g;
         m_needsBlending = needsBlending;
-        m_savedGraphics = new GraphicsState4(g, null);
+        m_savedGraphics = new FullGraphicsState(g, null);
     }
 
     public bool PaintsMarks

@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 /// <summary>
 /// Holds a snapshot of the Graphics settings that can be restored together as a group.
 /// </summary>
-internal class GraphicsState3
+internal class GraphicsStateSnapshot
 {
     #region Fields
 
@@ -21,7 +21,7 @@ internal class GraphicsState3
     #region Constructors
 
     //! \brief This constructor fills all the properties by its arguments.
-    public GraphicsState3(SmoothingMode smoothingMode, PixelOffsetMode pixelOffsetMode, GraphicsUnit pageUnit, Matrix transform)
+    public GraphicsStateSnapshot(SmoothingMode smoothingMode, PixelOffsetMode pixelOffsetMode, GraphicsUnit pageUnit, Matrix transform)
     {
         this.smoothingMode = smoothingMode;
         this.pixelOffsetMode = pixelOffsetMode;

@@ -4,7 +4,7 @@ using System.Drawing.Text;
 
 using LayerData = BitMiracle.Quaralix.Pdf.Internal.Objects.PdfDictionaryImpl;
 
-internal partial class GraphicsState4
+internal partial class FullGraphicsState
 {
     private readonly LayerData? source;
     private readonly Region? clip;
@@ -19,7 +19,7 @@ internal partial class GraphicsState4
     /// Captures the drawing settings of g along with info, so Restore can put them back in one
     /// call.
     /// </summary>
-    public GraphicsState4(Graphics g, LayerData info)
+    public FullGraphicsState(Graphics g, LayerData info)
     {
         interpolationMode = g.InterpolationMode;
         pageUnit = g.PageUnit;
