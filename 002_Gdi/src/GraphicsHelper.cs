@@ -32,7 +32,8 @@ internal static class GraphicsHelper
     }
 
     /// <summary>
-    /// Scales the transform so later drawing is specified in 1/72-inch units on this device.
+    /// Scales the transform by 72/dpi, so that drawing given in pixels at the device's resolution
+    /// takes one unit of the Graphics per point.
     /// </summary>
     public static void ApplyDpiScale(Graphics g)
     {
