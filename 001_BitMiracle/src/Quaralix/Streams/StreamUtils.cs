@@ -62,15 +62,29 @@ namespace BitMiracle.Quaralix.Streams
             {
                 byte[] buffer = new byte[stream.Length];
                 stream.Position = 0;
-                int offset = 0;
-                int read;
-                while (offset < buffer.Length && (read = stream.Read(buffer, offset, buffer.Length - offset)) > 0)
-                    offset += read;
+                stream.ReadFully(buffer);
                 return buffer;
             }
             finally
             {
                 stream.Position = oldPosition;
+            }
+        }
+
+        /// <summary>
+        /// Reads from the current position until the buffer is full or the stream ends; Read may
+        /// give fewer bytes than asked at a time. What the stream does not fill keeps its values.
+        /// </summary>
+        public static void ReadFully(this Stream stream, byte[] buffer)
+        {
+            int total = 0;
+            while (total < buffer.Length)
+            {
+                int read = stream.Read(buffer, total, buffer.Length - total);
+                if (read <= 0)
+                    break;
+
+                total += read;
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using BitMiracle.Quaralix.Pdf.Internal.Images.Png;
+using BitMiracle.Quaralix.Streams;
 
 namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
 {
@@ -196,16 +197,9 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Codecs
             // At end of stream ReadByte returns -1, which is no defined filter value, so
             // applyFilter throws for it.
             PngPredictorFilter retval = (PngPredictorFilter)imageStream.ReadByte();
-            // Read may return fewer bytes than asked, so it is repeated until the row is full; if
-            // the stream ends first the tail of the row stays zero and it is still decoded.
-            int offset = 0;
-            while (offset < currentRow.Length)
-            {
-                int count = imageStream.Read(currentRow, offset, currentRow.Length - offset);
-                if (count <= 0)
-                    break;
-                offset += count;
-            }
+            // If the stream ends before the row is full, the tail of the row stays zero and it is
+            // still decoded.
+            imageStream.ReadFully(currentRow);
 
             return retval;
         }

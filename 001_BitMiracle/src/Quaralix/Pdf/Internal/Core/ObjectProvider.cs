@@ -759,7 +759,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
             int size = (int)Math.Min(ParserUtils.TrailerSearchSize, m_stream.Length);
             byte[] tail = new byte[size];
             m_stream.Position = m_stream.Length - size;
-            readFully(m_stream, tail);
+            m_stream.ReadFully(tail);
 
             int found = Utils.IndexOf(tail, StringBytes.StartXref, tail.Length, true);
             if (found < 0)
@@ -1101,7 +1101,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
 
             byte[] data = new byte[length];
             m_stream.Position = start;
-            readFully(m_stream, data);
+            m_stream.ReadFully(data);
             return data;
         }
 
@@ -1118,19 +1118,6 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Core
         #endregion
 
         #region Private methods
-
-        private static void readFully(Stream stream, byte[] buffer)
-        {
-            int total = 0;
-            while (total < buffer.Length)
-            {
-                int read = stream.Read(buffer, total, buffer.Length - total);
-                if (read <= 0)
-                    break;
-
-                total += read;
-            }
-        }
 
         private bool catalogIsValid()
         {

@@ -60,11 +60,11 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
         private void applyPalette(byte[] source, byte[] dest)
         {
             int n = 0;
-            int l = 0;
-            int bitPos = 0;
-            while (l < source.Length && n < dest.Length)
+            int bitOffset = 0;
+            while (bitOffset + m_bitsPerComponent <= source.Length * 8 && n < dest.Length)
             {
-                int srcIndex = (source[l] >> (8 - m_bitsPerComponent - bitPos)) & ((1 << m_bitsPerComponent) - 1);
+                // Palette indices are packed most significant bit first.
+                int srcIndex = ImageImpl.ReadSample(source, bitOffset, m_bitsPerComponent);
                 if (srcIndex > m_hival)
                     srcIndex = m_hival;
                 int colorIndex = srcIndex * 4;
@@ -72,12 +72,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Extraction
                 dest[n++] = m_colorTable[colorIndex + 1];
                 dest[n++] = m_colorTable[colorIndex + 2];
                 dest[n++] = m_colorTable[colorIndex + 3];
-                bitPos += m_bitsPerComponent;
-                if (bitPos >= 8)
-                {
-                    bitPos = 0;
-                    l++;
-                }
+                bitOffset += m_bitsPerComponent;
             }
         }
     }
