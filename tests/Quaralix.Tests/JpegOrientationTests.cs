@@ -134,5 +134,20 @@ namespace Quaralix.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ExifDirectoryLinkedBackToItselfIsReadOnce()
+        {
+            byte[] exif = TestFiles.Exif(0x112, 6);
+            // The link to the next directory points back at the first one, at offset 8.
+            exif[exif.Length - 4] = 8;
+            using (var doc = new PdfDocument())
+            using (Bitmap bitmap = storedBitmap(6))
+            {
+                PdfImage image = doc.AddImage(new MemoryStream(TestFiles.WithApp1(TestFiles.Encode(bitmap, ImageFormat.Jpeg), exif)));
+                Assert.Equal(Width, image.Width);
+                Assert.Equal(Height, image.Height);
+            }
+        }
     }
 }

@@ -135,8 +135,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal
         {
             get
             {
-                // The cast truncates toward zero, so a stored 0.505 reads back as 50.
-                return (int)(m_canvas.OpacityStroke * 100);
+                // Rounded, so that a stored 0.29 reads back as 29 and not as 28.
+                return (int)System.Math.Round(m_canvas.OpacityStroke * 100);
             }
 
             set

@@ -34,7 +34,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Enumeration
                 return;
 
             PdfArrayImpl array = doc.GetArray(acroformDict["Fields"]);
-            processActionsInArrayOfAcroformFields(doc, array, onAction);
+            processActionsInArrayOfAcroformFields(doc, array, onAction, new System.Collections.Generic.HashSet<PdfDictionaryImpl>());
         }
 
         private static void processActions(System.Collections.Generic.IEnumerable<ActionImpl> actions, Action<ActionImpl> onAction)
@@ -94,10 +94,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Enumeration
         }
 
         /// <summary>
-        /// Recurses into /Kids, so nested field hierarchies are covered. No check here stops a
-        /// reference cycle.
+        /// Recurses into /Kids, so nested field hierarchies are covered. A field already visited
+        /// is skipped, so /Kids that lead back to an ancestor end the walk.
         /// </summary>
-        private static void processActionsInArrayOfAcroformFields(IDocument doc, PdfArrayImpl array, Action<ActionImpl> onAction)
+        private static void processActionsInArrayOfAcroformFields(IDocument doc, PdfArrayImpl array, Action<ActionImpl> onAction, System.Collections.Generic.HashSet<PdfDictionaryImpl> visited)
         {
             if (array == null)
                 return;
@@ -105,6 +105,8 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Enumeration
             foreach (PdfObjectImpl arrayElement in array)
             {
                 PdfDictionaryImpl dict = doc.GetDictionary(arrayElement);
+                if (!visited.Add(dict))
+                    continue;
 
                 // dict and actions are used without null checks, so a field entry that does not
                 // resolve to a dictionary is not guarded here.
@@ -113,7 +115,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Enumeration
                     onAction(a);
 
                 PdfArrayImpl kidsArray = doc.GetArray(dict["Kids"]);
-                processActionsInArrayOfAcroformFields(doc, kidsArray, onAction);
+                processActionsInArrayOfAcroformFields(doc, kidsArray, onAction, visited);
             }
         }
     }

@@ -31,12 +31,13 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Functions
 
         private static Function createFunction(PdfDictionaryImpl dict, ICore provider, DocumentProblems problems)
         {
-            // Domain and Range are both required here, and both are read before the type is
-            // checked. A missing Range fails even for the exponential type, whose constructor
-            // would accept null.
+            // Domain is always required. Range is required too, except for the exponential type,
+            // whose constructor accepts null.
             double[] domain = parseRequiredArrayOfNumbers(dict, "Domain", provider, problems);
-            double[] range = parseRequiredArrayOfNumbers(dict, "Range", provider, problems);
             FunctionType functionType = (FunctionType)(int)dict.GetRequiredNumber("FunctionType", provider, problems);
+            double[] range = null;
+            if (functionType != FunctionType.ExponentialInterpolation || dict.ContainsKey("Range"))
+                range = parseRequiredArrayOfNumbers(dict, "Range", provider, problems);
             if (functionType == FunctionType.Sampled)
                 return createSampledFunction(domain, range, dict, provider, problems);
             else if (functionType == FunctionType.ExponentialInterpolation)

@@ -168,9 +168,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Functions
         private void calculate(PostScriptStack stack, int startIndex)
         {
             PostScriptOperatorProcessor processor = new PostScriptOperatorProcessor(m_problems);
-            // The loop starts at index 0, so the outer "{" is passed to the operator processor. It
-            // stops at the first "}" it meets.
-            for (int j = startIndex; j < m_tokens.Count; )
+            // startIndex is the "{" that opens the block, and the loop stops at the "}" that
+            // closes it. A nested block is skipped and kept for the if or ifelse after it.
+            Stack<int> blocks = new Stack<int>();
+            for (int j = startIndex + 1; j < m_tokens.Count; )
             {
                 PdfObjectImpl token = m_tokens[j++];
                 if (token.IsNumber)
@@ -183,15 +184,29 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Functions
                 string unknown = t.ToString();
                 switch (unknown)
                 {
+                    case "{":
+                        blocks.Push(j - 1);
+                        j = skipBlock(j - 1);
+                        continue;
+
                     case "}":
                         return;
 
-                    // The if and ifelse keywords are skipped without taking their operands off the
-                    // stack.
+                    // The condition is popped, then its block (or one of the two) runs.
                     case "if":
+                        {
+                            int block = blocks.Pop();
+                            if (stack.PopBool())
+                                calculate(stack, block);
+                        }
                         continue;
 
                     case "ifelse":
+                        {
+                            int falseBlock = blocks.Pop();
+                            int trueBlock = blocks.Pop();
+                            calculate(stack, stack.PopBool() ? trueBlock : falseBlock);
+                        }
                         continue;
 
                     default:
@@ -199,6 +214,23 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Functions
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// Returns the index after the "}" that closes the block opened at the given index.
+        /// </summary>
+        private int skipBlock(int index)
+        {
+            int depth = 0;
+            for (; index < m_tokens.Count; index++)
+            {
+                if (tokenEqualsTo(m_tokens[index], "{"))
+                    depth++;
+                else if (tokenEqualsTo(m_tokens[index], "}") && --depth == 0)
+                    return index + 1;
+            }
+
+            return index;
         }
 
         private void popResultFromStack(PostScriptStack stack)

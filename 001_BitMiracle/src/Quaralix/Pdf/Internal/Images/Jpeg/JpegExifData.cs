@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
 {
     internal class JpegExifData
@@ -54,6 +56,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
         };
 
         private byte[] m_bytes;
+        private HashSet<int> m_visitedDirectories;
 
         // Information about the interoperability we're currently reading
         private bool m_readingInteroperabilityTag;
@@ -147,6 +150,7 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
 
             // go to the first directory passed to this fuction, in this directory we expect the orientation tag
             // the fuction will call itself recursively
+            m_visitedDirectories = new HashSet<int>();
             processExifDirectory(14, 6, exifBytes.Length - 4);
 
             // if going to the offset is not 8, then we have something that needs processing
@@ -173,6 +177,10 @@ namespace BitMiracle.Quaralix.Pdf.Internal.Images.Jpeg
 
         private void processExifDirectory(int start, int offsetBase, int exifLength)
         {
+            // Tracking visited starts stops loops when directory offsets point back at each other.
+            if (!m_visitedDirectories.Add(start))
+                return;
+
             int numberOfTags = readShort(start);
 
             if (start + 2 + (numberOfTags * 12) > offsetBase + exifLength)
